@@ -1,0 +1,38 @@
+using System.Data.SqlClient;
+
+using LORVAVEX.BCPGGF.DataLayer.DBFuncs;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
+using LORVAVEX.DBMAESTRA;
+using LORVAVEX.PROCNASA.DataAccess;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
+using LORVAVEX.DBFuncs;
+
+namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
+{
+    /// <summary>
+    /// Clase que representa el acceso al libro TipoRelacionCFDISAT
+    /// </summary>
+    internal class CLS_TipoRelacionCFDI_DAL : Guardata.Core.DataLayer.CLS_TipoRelacionCFDI_DAL
+    {
+        /// <summary>
+        /// The book name is the key the base class uses to resolve the physical tables of this
+        /// book.
+        /// </summary>
+        public override string BookName => "TipoRelacionCFDISAT";
+
+        /// <summary>
+        /// The entity instance also serves as the field-name map returned by FieldName.
+        /// </summary>
+        private EntityObjects.CLS_TipoRelacionCFDI_Info _FieldNames = new EntityObjects.CLS_TipoRelacionCFDI_Info();
+        public override Guardata.Core.EntityObjects.CLS_TipoRelacionCFDI_Info.FieldNames FieldName => _FieldNames;
+
+        /// <summary>
+        /// An empty connection string is passed to the base unchanged; how the base treats it is
+        /// decided there.
+        /// </summary>
+        public CLS_TipoRelacionCFDI_DAL(string ConnectionString = "") : base(ConnectionString)
+        {
+        }
+    }
+}

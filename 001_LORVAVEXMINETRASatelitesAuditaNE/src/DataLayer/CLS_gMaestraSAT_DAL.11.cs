@@ -1,0 +1,16 @@
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
+
+namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer {
+    public partial class CLS_gMaestraSAT_DAL:CLS_gMaestraDAL {
+
+        CLS_GeneralConfig_BAL generalConfigBAL = new CLS_GeneralConfig_BAL();
+        /// <summary>
+        /// Starts empty; readers must handle the empty value until a table name is assigned.
+        /// </summary>
+        string HeaderTableName = string.Empty;
+        CLS_gMaestraSATFieldNames fieldname = new CLS_gMaestraSATFieldNames();
+
+    }
+}
