@@ -1,4 +1,3 @@
-using LORVAVEX.DBMAESTRA;
 using LORVAVEX.PROCNASA.DataAccess;
 using System;
 using System.Data;

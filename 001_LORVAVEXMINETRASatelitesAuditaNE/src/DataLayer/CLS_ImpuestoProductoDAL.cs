@@ -26,7 +26,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
     /// </summary>
     public class CLS_ImpuestoProductoDAL : Guardata.Core.DataLayer.CLS_ImpuestoProducto_DAL
     {
-        private CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA MaestraDAL;
+        private LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA MaestraDAL;
         private string HeaderTableName;
         public override string BookName => "Aud_ImpuestoProducto";
         public CLS_BackgroundCallBack CallBack;
@@ -41,7 +41,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
         {
             if (LORVAVEX.PROCNASA.GLOBAL.CONFIG != null && !string.IsNullOrEmpty(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString))
                 ConnectionString = LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString;
-            MaestraDAL = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA();
+            MaestraDAL = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA();
             HeaderTableName = MaestraDAL.GetHeaderTableName(BookName);
         }
 
@@ -76,7 +76,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWLOADING" });
-                var dalMaestra = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
+                var dalMaestra = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
                 var headerTableName = dalMaestra.GetHeaderTableName(BookName);
                 if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("uuid"))
                 {
@@ -87,7 +87,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     string detTable = dalMaestra.GetDetailTableName("gComprobanteSATENC");
                     var BAL = new CLS_gMaestraSAT_BAL();
                     CLS_gMaestraSAT_DAL DAL = new CLS_gMaestraSAT_DAL();
-                    CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
+                    LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
                     CLS_BookInfo bookInfo = BOOK_BAL.GetBook(BookName);
                     DataTable dtTable = BAL.GetTableSchema(BookName, "1");
                     // Base folio for this batch. Each new row takes nextFolio plus the number of
@@ -308,7 +308,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
         {
             try
             {
-                var dalMaestra = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
+                var dalMaestra = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
                 string headerTableName = dalMaestra.GetHeaderTableName(BookName);
                 string query = string.Format("SELECT * FROM {0} WHERE {1} > 0 AND  {2} = {3}", headerTableName, "Num_Doc", "IdDetalle", idDet);
                 DataTable dt = SqlHelper.ExecuteDatatable(query, ConnectionString);
@@ -349,14 +349,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWLOADING" });
-                var dalMaestra = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
+                var dalMaestra = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
                 var headerTableName = dalMaestra.GetHeaderTableName(BookName);
                 if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("uuid"))
                 {
                     int count = 0;
                     StringBuilder script = new StringBuilder();
                     string tableName = dalMaestra.GetHeaderTableName("gComprobanteSATENC");
-                    CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
+                    LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
                     CLS_BookInfo bookInfo = BOOK_BAL.GetBook("gComprobanteSATENC");
                     CLS_Book_Document BookMaestra = new CLS_Book_Document(bookInfo);
                     for (var j = 0; j < dt.Rows.Count; j++)
@@ -546,7 +546,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWLOADING" });
-                var headerTableName = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName(BookName);
+                var headerTableName = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName(BookName);
                 if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("uuid"))
                 {
                     var buffer = 500;
@@ -574,8 +574,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                         {
                             // The invoice header and detail table names are resolved again for
                             // each invoice.
-                            var headerTableName1 = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName("gComprobanteSATENC");
-                            var detailTableName1 = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetDetailTableName("gComprobanteSATENC");
+                            var headerTableName1 = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName("gComprobanteSATENC");
+                            var detailTableName1 = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetDetailTableName("gComprobanteSATENC");
                             // All detail rows of the invoice, in the order the server returns
                             // them. They are used by position when a concept cannot be told apart
                             // by a single match.
@@ -1044,7 +1044,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "SHOWLOADING" });
-                var dalMaestra = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
+                var dalMaestra = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString };
                 var headerTableName = dalMaestra.GetHeaderTableName(BookName);
                 if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("uuid"))
                 {
@@ -1053,7 +1053,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     string detTable = dalMaestra.GetDetailTableName("gComprobanteSATENC");
                     var BAL = new CLS_gMaestraSAT_BAL();
                     CLS_gMaestraSAT_DAL DAL = new CLS_gMaestraSAT_DAL();
-                    CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new CONSOFT.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
+                    LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book BOOK_BAL = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer.CLS_Book();
                     CLS_BookInfo bookInfo = BOOK_BAL.GetBook(BookName);
                     DataTable dtTable = BAL.GetTableSchema(BookName, "1");
                     var nextFolio = DAL.GetFolioOnly(BookName);
@@ -1352,7 +1352,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
         {
             try
             {
-                var headerTableName = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName(BookName);
+                var headerTableName = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName(BookName);
                 if (dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("uuid"))
                 {
                     var buffer = 1000;
@@ -1378,8 +1378,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             comprobante = Comprobante.Deserialize(xml);
                         if (comprobante != null && comprobante.Conceptos != null && comprobante.Conceptos.Count > 0)
                         {
-                            var headerTableName1 = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName("gComprobanteSATENC");
-                            var detailTableName1 = new CONSOFT.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetDetailTableName("gComprobanteSATENC");
+                            var headerTableName1 = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetHeaderTableName("gComprobanteSATENC");
+                            var detailTableName1 = new LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA { ConnectionString = ConnectionString }.GetDetailTableName("gComprobanteSATENC");
                             query = string.Format("select Det.iddet " +
                                                      "from {0} Det " +
                                                      "left outer join {1} Enc on (Enc.Num_Doc = Det.Num_doc) " +

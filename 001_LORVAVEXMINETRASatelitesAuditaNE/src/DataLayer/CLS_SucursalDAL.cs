@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using LORVAVEX.DBMAESTRA;
-using LORVAVEX.DBFuncs;
 using LORVAVEX.PROCNASA.DataAccess;
 using System.Collections.Generic;
 

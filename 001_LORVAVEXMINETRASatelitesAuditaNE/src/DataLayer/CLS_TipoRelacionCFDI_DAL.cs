@@ -1,12 +1,7 @@
 using System.Data.SqlClient;
 
-using LORVAVEX.BCPGGF.DataLayer.DBFuncs;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
-using LORVAVEX.DBMAESTRA;
-using LORVAVEX.PROCNASA.DataAccess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.DBFuncs;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 {

@@ -1,13 +1,10 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Data.SqlClient;
 
-using LORVAVEX.BCPGGF.DataLayer.DBFuncs;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
-using LORVAVEX.DBMAESTRA;
 using LORVAVEX.PROCNASA.DataAccess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.DBFuncs;
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 {
     /// <summary>
@@ -31,7 +28,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
 
-                Guardata.Core.EntityObjects.CLS_gMaestraInfo miINFO = new Guardata.Core.EntityObjects.CLS_gMaestraInfo();
+                CLS_gMaestraInfo miINFO = new CLS_gMaestraInfo();
                 // This master instance is created without a connection string, unlike the one in
                 // the other classes.
                 CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA maestraDAL = new CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA();
@@ -69,7 +66,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             try
             {
 
-                Guardata.Core.EntityObjects.CLS_gMaestraInfo miINFO = new Guardata.Core.EntityObjects.CLS_gMaestraInfo();
+                CLS_gMaestraInfo miINFO = new CLS_gMaestraInfo();
                 CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA maestraDAL = new CoreFoundation.eBOOK.DataLayer.CLS_MAESTRA();
                 gRecibosSATTbn = maestraDAL.GetHeaderTableName(BookName);
                 gComprobanteSATENCTbn = maestraDAL.GetHeaderTableName(BookName3);

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 
-using LORVAVEX.BCPGGF.DataLayer.DBFuncs;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
-using LORVAVEX.DBMAESTRA;
+using static LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
 using LORVAVEX.PROCNASA.DataAccess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.DBFuncs;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer

@@ -2,12 +2,7 @@ using System;
 using System.Text;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.Guardata.Core.EventArguments;
-using LORVAVEX.MINETRA.Satelites.Guardata.Core.Delegates;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EventArguments;
-using LORVAVEX.PROCNASA.estandar;
 using LORVAVEX.PROCNASA.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CFDIFormaterEntities;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer

@@ -1,4 +1,6 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Collections;
 using System.Data;
 using System.Text;
@@ -22,7 +24,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
     /// master records by UUID, installs the report procedures, and purges invoices along with their
     /// related records.
     /// </summary>
-    public class CLS_gMaestraSAT_DAL : CLS_gMaestraDAL
+    public partial class CLS_gMaestraSAT_DAL : CLS_gMaestraDAL
 	{
 		#region Members
 

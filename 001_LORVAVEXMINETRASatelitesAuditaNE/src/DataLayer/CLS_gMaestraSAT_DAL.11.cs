@@ -1,4 +1,5 @@
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 
@@ -6,10 +7,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer {
     public partial class CLS_gMaestraSAT_DAL:CLS_gMaestraDAL {
 
         CLS_GeneralConfig_BAL generalConfigBAL = new CLS_GeneralConfig_BAL();
-        /// <summary>
-        /// Starts empty; readers must handle the empty value until a table name is assigned.
-        /// </summary>
-        string HeaderTableName = string.Empty;
         CLS_gMaestraSATFieldNames fieldname = new CLS_gMaestraSATFieldNames();
 
     }

@@ -1,4 +1,6 @@
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.Pagos;
 using LORVAVEX.PROCNASA;
@@ -25,8 +27,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
         /// <param name="ComprobanteInfo">Información del comprobante</param>
         /// <param name="ImpuestosTrasladados">Impuestos trasladados</param>
         /// <param name="ImpuestosRetenidos">Impuestos retenidos</param>
-        public int Save(GDCore.CLS_gMaestraInfo MaestraInfo, GDCore.CLS_gComprobanteInfo ComprobanteInfo
-            , List<CLS_ImpuestosTrasladosInfo> ImpuestosTrasladados, List<CLS_ImpuestosRetencionesInfo> ImpuestosRetenidos
+        public int Save(CLS_gMaestraInfo MaestraInfo, GDCore.CLS_gComprobanteInfo ComprobanteInfo
+            , List<GDCore.CLS_ImpuestosTrasladosInfo> ImpuestosTrasladados, List<GDCore.CLS_ImpuestosRetencionesInfo> ImpuestosRetenidos
             , List<CLS_PagoSATInfo> Pagos = null
             )
         {
@@ -247,7 +249,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             sb.AppendLine("DELETE FROM " + TableNameImpuestosTraslados + " WHERE IDCOMPROBANTE=@IdMaestra");
             sb.AppendLine("DELETE FROM " + TableNameImpuestosRetenidos + " WHERE IDCOMPROBANTE=@IdMaestra");
 
-            foreach (CLS_ImpuestosTrasladosInfo it in ImpuestosTrasladados)
+            foreach (GDCore.CLS_ImpuestosTrasladosInfo it in ImpuestosTrasladados)
             {
                 sb.AppendLine(string.Format("select @BookId = cve_bloq, @Id = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", "Aud_ImpuestosTraslados"));
                 sb.AppendLine("INSERT INTO " + TableNameImpuestosTraslados + "(");
@@ -262,7 +264,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                 sb.Append(")");
                 sb.AppendLine("update dbconf_bloq set fol_act = fol_act + 1 where cve_bloq = @BookId");
             }
-            foreach (CLS_ImpuestosRetencionesInfo ir in ImpuestosRetenidos)
+            foreach (GDCore.CLS_ImpuestosRetencionesInfo ir in ImpuestosRetenidos)
             {
                 sb.AppendLine(string.Format("select @BookId = cve_bloq, @Id = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", "Aud_ImpuestosRetenciones"));
                 sb.AppendLine("INSERT INTO " + TableNameImpuestosRetenidos + "(");

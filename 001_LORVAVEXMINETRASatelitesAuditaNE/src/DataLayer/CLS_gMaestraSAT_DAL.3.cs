@@ -1,12 +1,13 @@
 #region Using
 
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Text;
 using System.Data;
 using System.Collections.Generic;
 
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.XLSLib;
 
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
@@ -18,14 +19,9 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.Pagos;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.ComercioExterior;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.INE;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.LeyendasFiscales;
 using System.Linq;
 using LORVAVEX.PROCNASA;
-using CFDLib.Utilities;
 using CFDLib.Entities.Complementos.Nomina12;
-using CFDLib.Entities;
-using static LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.INE.CLS_EntidadInfo;
 
 #endregion // Using
 
@@ -98,7 +94,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             String fechapago = MaestraInfo.FechaPago.ToString("yyyy-MM-dd H:mm:ss");
             fechapago = ((MaestraInfo.FechaPago.Year == 1) ? "NULL" : string.Format("'{0}'", fechapago));
 
-            LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CLS_gMaestraSATFieldNames gMaestraSATFieldNames = new CLS_gMaestraSATFieldNames();
+            CLS_gMaestraSATFieldNames gMaestraSATFieldNames = new CLS_gMaestraSATFieldNames();
 
             QueryB.AppendLine("declare @BookId_gRecibo numeric(9,0)");
             QueryB.AppendLine("declare @IdgRecibo numeric(9,0)");

@@ -1,4 +1,6 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -9,7 +11,7 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.Pagos
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 using LORVAVEX.PROCNASA;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using LORVAVEX.PROCNASA.DataAccess;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
@@ -17,20 +19,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
     /// <summary>
     /// Capa de datos para gMaestraSAT
     /// </summary>
-    public class CLS_gMaestraSAT_DAL:CLS_gMaestraDAL
+    public partial class CLS_gMaestraSAT_DAL:CLS_gMaestraDAL
     {
         #region Properties
 
-        /// <summary>
-        /// This name selects the dbconf_bloq row that supplies the master record's folio.
-        /// </summary>
-        public override string BookName
-        {
-            get
-            {
-                return CatalogsNames.gMaestraSAT;
-            }
-        }
 
         #endregion Properties
 

@@ -1,12 +1,10 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
-using LORVAVEX.MINETRA.Satelites.Guardata.Core.Enumerators;
-using LORVAVEX.PROCNASA.BusinessLogic;
-using LORVAVEX.PROCNASA.Tools;
 using LORVAVEX.PROCNASA;
 using LORVAVEX.MINETRA;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;

@@ -1,13 +1,12 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Collections.Generic;
 using System.Data;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.PROCNASA;
 using LORVAVEX.PROCNASA.DataAccess;
 using System.Xml.Serialization;
-using CFDLib.Comprobante;
-using CFDLib.Entities;
-using CFDLib.Entities.Complements;
 using CFDLib.Entities.Complementos.Nomina12;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_2;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
@@ -16,7 +15,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 {
     public partial class CLS_gMaestraSAT_DAL : Guardata.Core.DataLayer.CLS_gMaestraDAL
     {
-        public String Save5(Guardata.Core.EntityObjects.CLS_gMaestraInfo MaestraInfo, CLS_gComprobanteInfo ComprobanteInfo, List<CLS_ImpuestosTrasladosInfo> ImpuestosTrasladados, List<CLS_ImpuestosRetencionesInfo> ImpuestosRetenidos, String ImpuestosTrasladadosTableName, String ImpuestosRetenidosTableName, String ComprobanteHeaderTableName, String ComprobanteDetailTableName, List<NominaEntity> Nomina12 = null, String gReciboSATTablename = "", Comprobante ComprobanteNomina = null, String VersionNomina = null)
+        public String Save5(CLS_gMaestraInfo MaestraInfo, CLS_gComprobanteInfo ComprobanteInfo, List<CLS_ImpuestosTrasladosInfo> ImpuestosTrasladados, List<CLS_ImpuestosRetencionesInfo> ImpuestosRetenidos, String ImpuestosTrasladadosTableName, String ImpuestosRetenidosTableName, String ComprobanteHeaderTableName, String ComprobanteDetailTableName, List<NominaEntity> Nomina12 = null, String gReciboSATTablename = "", Comprobante ComprobanteNomina = null, String VersionNomina = null)
         {
             int i = 0;
             String uuidNomina = string.Empty;

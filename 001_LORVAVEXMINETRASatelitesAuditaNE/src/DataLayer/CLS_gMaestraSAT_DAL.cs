@@ -1,5 +1,6 @@
 #region Librerias
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -8,8 +9,8 @@ using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using LORVAVEX.EVRERA.DataAccess;
-using LORVAVEX.EVRERA.GLOBAL;
+using LORVAVEX.PROCNASA.DataAccess;
+using static LORVAVEX.PROCNASA.GLOBAL;
 #endregion
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
@@ -64,7 +65,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                 CLS_MAESTRA dalMaestra = new CLS_MAESTRA { ConnectionString = this.ConnectionString };
                 HeaderTableName = dalMaestra.GetHeaderTableName(BookName);
                 if (!string.IsNullOrWhiteSpace(HeaderTableName))
-                    return (Functions.UpdateinBook(this.BookName, listCamposUpdate, null, (long)gMaestraInfo.ID, this.ConnectionString));
+                    return (Functions.UpdateinBook(this.BookName, listCamposUpdate, null, (int)gMaestraInfo.ID, this.ConnectionString));
             }
             return 0;
         }

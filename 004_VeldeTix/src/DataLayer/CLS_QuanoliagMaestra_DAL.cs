@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using VeldeTix.EntityObjects;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using System.Text;
 
 namespace VeldeTix.DataLayer
@@ -432,12 +432,12 @@ namespace VeldeTix.DataLayer
         /// not a DataRow, so the DBNull checks only skip values that are DBNull.Value itself;
         /// property values pass through, and ToString on a null string property throws.
         /// </summary>
-        public LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_gMaestraInfo GetEntityObjects3(CLS_QuanoliagMaestra_Info fieldName)
+        public CLS_QuanoliagMaestra_Info GetEntityObjects3(CLS_QuanoliagMaestra_Info fieldName)
         {
             try
             {
-                LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_gMaestraInfo entityObject = new LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_gMaestraInfo();
-                LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_gMaestraInfo item = entityObject;
+                CLS_QuanoliagMaestra_Info entityObject = new CLS_QuanoliagMaestra_Info();
+                CLS_QuanoliagMaestra_Info item = entityObject;
                 if (!IsDBNull(fieldName.FechaTimbrado)) item.FechaTimbrado = fieldName.FechaTimbrado;
                 if (!IsDBNull(fieldName.Folio)) item.Folio = fieldName.Folio.ToString();
                 if (!IsDBNull(fieldName.ID)) item.ID = Convert.ToInt32(fieldName.ID);

@@ -17,7 +17,7 @@ namespace VeldeTix.EntityObjects
         private string m_TipoNomina;
         private bool m_IsValid;
         private bool m_Cancelado;
-        private bool m_AcuseCancelado;
+        private string m_AcuseCancelado;
         private string m_Moneda;
         private string m_informacion;
         private int m_Año;
@@ -278,7 +278,7 @@ namespace VeldeTix.EntityObjects
             get { return m_Cancelado; }
             set { m_Cancelado = value; }
         }
-        public bool AcuseCancelado
+        public string AcuseCancelado
         {
             get { return m_AcuseCancelado; }
             set { m_AcuseCancelado = value; }

@@ -1,5 +1,4 @@
 using System;
-using Minetra.MinetraData;
 
 
 namespace VeldeTix.EntityObjects 
@@ -9,98 +8,98 @@ namespace VeldeTix.EntityObjects
     /// constant in DataBaseFieldName with the same string, so renaming a column means editing both
     /// places or the two lookups will disagree.
     /// </summary>
-    public class CLS_gMaestraSATFieldNames : CLS_QuanoliagMaestra_Info
+    public class CLS_gMaestraSATFieldNames : CLS_QuanoliagMaestra_Info.FieldNames
     {
         #region Fields
         /// <summary>
         /// These members are virtual, so a derived class can map a field to a different column. The
         /// constants in DataBaseFieldName are not overridden along with them.
         /// </summary>
-        public virtual string AgrupacionId { get { return "AgrupacionIdSAT"; } }
-        public virtual string Cancelado { get { return "CanceladoSAT"; } }
-        public virtual string ClaveNomina { get { return "ClaveNominaSAT"; } }
+        public override string AgrupacionId { get { return "AgrupacionIdSAT"; } }
+        public override string Cancelado { get { return "CanceladoSAT"; } }
+        public override string ClaveNomina { get { return "ClaveNominaSAT"; } }
         /// <summary>
         /// The property is spelled "Año" but the column is "AnioSAT"; code that builds column names
         /// from property names would produce the wrong name here.
         /// </summary>
-        public virtual string Año { get { return "AnioSAT"; } }
-        public virtual string CanceladoContabilizado { get { return "CanceladoContabilizadoSAT"; } }
-        public virtual string FechaFacturacion { get { return "FechaFacturacionSAT"; } }
-        public virtual string FechaGeneracionPoliza { get { return "FechaGeneracionPolizaSAT"; } }
-        public virtual string FechaPago { get { return "FechaPagoSAT"; } }
-        public virtual string FechaTimbrado { get { return "FechaTimbradoSAT"; } }
-        public virtual string Folio { get { return "FolioSAT"; } }
+        public override string Año { get { return "AnioSAT"; } }
+        public override string CanceladoContabilizado { get { return "CanceladoContabilizadoSAT"; } }
+        public override string FechaFacturacion { get { return "FechaFacturacionSAT"; } }
+        public override string FechaGeneracionPoliza { get { return "FechaGeneracionPolizaSAT"; } }
+        public override string FechaPago { get { return "FechaPagoSAT"; } }
+        public override string FechaTimbrado { get { return "FechaTimbradoSAT"; } }
+        public override string Folio { get { return "FolioSAT"; } }
         /// <summary>
         /// The key column is the only name that does not follow the field-name-plus-"SAT" pattern,
         /// so it cannot be derived from the property name.
         /// </summary>
-        public virtual string ID { get { return "Num_doc"; } }
-        public virtual string IdPDF { get { return "IdPDFSAT"; } }
-        public virtual string Informacion { get { return "InformacionSAT"; } }
-        public virtual string IsValid { get { return "IsValidSAT"; } }
-        public virtual string Iva { get { return "IvaSAT"; } }
-        public virtual string Mes { get { return "MesSAT"; } }
-        public virtual string Moneda { get { return "MonedaSAT"; } }
-        public virtual string Origen { get { return "OrigenSAT"; } }
-        public virtual string PeriodicidadPago { get { return "PeriodicidadPagoSAT"; } }
-        public virtual string PolizaGenerada { get { return "PolizaGeneradaSAT"; } }
-        public virtual string RazonSocialEmisor { get { return "RazonSocialEmisorSAT"; } }
-        public virtual string RazonSocialReceptor { get { return "RazonSocialReceptorSAT"; } }
-        public virtual string RFCEmisor { get { return "RFCEmisorSAT"; } }
-        public virtual string RFCReceptor { get { return "RFCReceptorSAT"; } }
-        public virtual string Subtotal { get { return "SubtotalSAT"; } }
-        public virtual string Serie { get { return "SerieSAT"; } }
-        public virtual string TipoComprobante { get { return "TipoComprobanteSAT"; } }
+        public override string ID { get { return "Num_doc"; } }
+        public override string IdPDF { get { return "IdPDFSAT"; } }
+        public override string Informacion { get { return "InformacionSAT"; } }
+        public override string IsValid { get { return "IsValidSAT"; } }
+        public override string Iva { get { return "IvaSAT"; } }
+        public override string Mes { get { return "MesSAT"; } }
+        public override string Moneda { get { return "MonedaSAT"; } }
+        public override string Origen { get { return "OrigenSAT"; } }
+        public override string PeriodicidadPago { get { return "PeriodicidadPagoSAT"; } }
+        public override string PolizaGenerada { get { return "PolizaGeneradaSAT"; } }
+        public override string RazonSocialEmisor { get { return "RazonSocialEmisorSAT"; } }
+        public override string RazonSocialReceptor { get { return "RazonSocialReceptorSAT"; } }
+        public override string RFCEmisor { get { return "RFCEmisorSAT"; } }
+        public override string RFCReceptor { get { return "RFCReceptorSAT"; } }
+        public override string Subtotal { get { return "SubtotalSAT"; } }
+        public override string Serie { get { return "SerieSAT"; } }
+        public override string TipoComprobante { get { return "TipoComprobanteSAT"; } }
         /// <summary>
         /// The property is TipoDeCambio but the column drops the "De", giving "TipoCambioSAT".
         /// </summary>
-        public virtual string TipoDeCambio { get { return "TipoCambioSAT"; } }
-        public virtual string TipoNomina { get { return "TipoNominaSAT"; } }
-        public virtual string Total { get { return "TotalSAT"; } }
+        public override string TipoDeCambio { get { return "TipoCambioSAT"; } }
+        public override string TipoNomina { get { return "TipoNominaSAT"; } }
+        public override string Total { get { return "TotalSAT"; } }
         /// <summary>
         /// The property name is lowercase but the column is "UUIDSAT"; lookups that compare names
         /// with case sensitivity must use the returned string.
         /// </summary>
-        public virtual string uuid { get { return "UUIDSAT"; } }
-        public virtual string XML { get { return "XmlSAT"; } }
+        public override string uuid { get { return "UUIDSAT"; } }
+        public override string XML { get { return "XmlSAT"; } }
         #endregion
 
-        public virtual string AcuseCancelado { get { return "AcuseCanceladoSAT"; } }
-        public virtual string Descuento { get { return "DescuentoSAT"; } }
-        public virtual string ISHPorcentaje { get { return "ISHPorcentajeSAT"; } }
-        public virtual string ISHImporte { get { return "ISHImporteSAT"; } }
+        public override string AcuseCancelado { get { return "AcuseCanceladoSAT"; } }
+        public override string Descuento { get { return "DescuentoSAT"; } }
+        public override string ISHPorcentaje { get { return "ISHPorcentajeSAT"; } }
+        public override string ISHImporte { get { return "ISHImporteSAT"; } }
         /// <summary>
         /// The property is VersionCFDI while the column, and the matching constant named Version,
         /// use only "VersionSAT".
         /// </summary>
-        public virtual string VersionCFDI { get { return "VersionSAT"; } }
-        public virtual string FormaDePago { get { return "FormaDePagoSAT"; } }
-        public virtual string MetodoDePago { get { return "MetodoDePagoSAT"; } }
+        public override string VersionCFDI { get { return "VersionSAT"; } }
+        public override string FormaDePago { get { return "FormaDePagoSAT"; } }
+        public override string MetodoDePago { get { return "MetodoDePagoSAT"; } }
         /// <summary>
         /// EstatusSAT, FechaIniSAT and the next property already end in "SAT" in their names, so no
         /// second suffix is added; for the first two the column name is the same as the property
         /// name.
         /// </summary>
-        public virtual string EstatusSAT { get { return "EstatusSAT"; } }
-        public virtual string FechaIniSAT { get { return "FechaIniSAT"; } }
+        public override string EstatusSAT { get { return "EstatusSAT"; } }
+        public override string FechaIniSAT { get { return "FechaIniSAT"; } }
         /// <summary>
         /// FechaUltSAT maps to "FechaActualizacionSAT", not "FechaUltSAT"; the property name cannot
         /// be used as the column name.
         /// </summary>
-        public virtual string FechaUltSAT { get { return "FechaActualizacionSAT"; } }
-        public virtual string MontoPago { get { return "MontoPagoSAT"; } }
-        public virtual string FechaCancelacion { get { return "FechaCancelacionSAT"; } }
-        public virtual string FechaCambioEstatus { get { return "FechaCambioEstatusSAT"; } }
-        public virtual string LugarExpedicion { get { return "LugarExpedicionSAT"; } }
+        public override string FechaUltSAT { get { return "FechaActualizacionSAT"; } }
+        public override string MontoPago { get { return "MontoPagoSAT"; } }
+        public override string FechaCancelacion { get { return "FechaCancelacionSAT"; } }
+        public override string FechaCambioEstatus { get { return "FechaCambioEstatusSAT"; } }
+        public override string LugarExpedicion { get { return "LugarExpedicionSAT"; } }
         /// <summary>
         /// In these five columns the number comes after the suffix ("ObservacionesSAT1"), while the
         /// property names put it at the end of the field name.
         /// </summary>
-        public virtual string Observaciones1 { get { return "ObservacionesSAT1"; } }
-        public virtual string Observaciones2 { get { return "ObservacionesSAT2"; } }
-        public virtual string Observaciones3 { get { return "ObservacionesSAT3"; } }
-        public virtual string Observaciones4 { get { return "ObservacionesSAT4"; } }
-        public virtual string Observaciones5 { get { return "ObservacionesSAT5"; } }
+        public override string Observaciones1 { get { return "ObservacionesSAT1"; } }
+        public override string Observaciones2 { get { return "ObservacionesSAT2"; } }
+        public override string Observaciones3 { get { return "ObservacionesSAT3"; } }
+        public override string Observaciones4 { get { return "ObservacionesSAT4"; } }
+        public override string Observaciones5 { get { return "ObservacionesSAT5"; } }
 
         /// <summary>
         /// Constant copies of the column names, usable where a compile-time value is needed, such

@@ -7,11 +7,8 @@ using System.IO;
 using System.Data;
 using DevExpress.XtraEditors;
 using LORVAVEX.PROCNASA.BackgroundTask;
-using LORVAVEX.PROCNASA.GLOBAL;
-using LORVAVEX.PROCNASA.DBManagement.DataBase.Object;
-using LORVAVEX.PROCNASA.DBManagement.DataBase;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using LORVAVEX.PROCNASA.BusinessLayer;
-using LORVAVEX.PROCNASA.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
@@ -19,12 +16,9 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
 
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ERP;
-using CFDi;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP
 {

@@ -1,11 +1,6 @@
 using System.Xml.XPath;
 using System.Xml.Xsl;
 
-using LORVAVEX.MINETRA.Satelites.Cryptography.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.CFD.Core.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.CFD.Core.BusinessLayer.Minetra;
-using LORVAVEX.MINETRA.Satelites.CFD.Core.Data;
-using LORVAVEX.MINETRA.Satelites.CFD.Core.Data.Generics;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP
 {

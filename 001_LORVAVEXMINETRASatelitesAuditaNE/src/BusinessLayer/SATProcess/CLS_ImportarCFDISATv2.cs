@@ -122,7 +122,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
         /// </summary>
         public void ImportWeb(int SesionId, int tipo)
         {
-            CFDIType _tipo = (tipo == 0 ? CFDIType.Issued : CFDIType.Received);
+            CFDIType _tipo = (tipo == 0 ? CFDIType.Invoice : CFDIType.Received);
             string sError = string.Empty;
             CLS_SATProcess_DAL _SATProcessDAL = new CLS_SATProcess_DAL() { ConnectionString = ConnectionString };
 
@@ -143,7 +143,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
 
                 DirectoryInfo di_Issued = new DirectoryInfo(pathEmitidos);
                 DirectoryInfo di_Received = new DirectoryInfo(pathRecibidos);
-                DirectoryInfo di = _tipo == CFDIType.Issued ? di_Issued : di_Received;
+                DirectoryInfo di = _tipo == CFDIType.Invoice ? di_Issued : di_Received;
 
                 DataTable dtStatus = _SATProcessDAL.CargarStatusProcesos(SesionId);
                 // The session must have a status row; an empty table throws, and the error is

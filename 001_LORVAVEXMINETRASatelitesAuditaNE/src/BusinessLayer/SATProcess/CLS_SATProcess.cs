@@ -1,8 +1,8 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Collections.Generic;
 using LORVAVEX.PROCNASA;
 using System.Windows.Forms;
-using LORVAVEX.MINETRA.Cryptography.BusinessLayer;
 using System.Diagnostics;
 using System.IO;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATProcess;
@@ -12,8 +12,6 @@ using DevExpress.XtraEditors;
 using System.Threading;
 using CFDlib;
 using System.Linq;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.DefensaDelContribuyente;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.DefensaDelContribuyente;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
@@ -1762,7 +1760,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Application.DoEvents();
         }
 
-        public Guardata.Core.EntityObjects.CLS_gMaestraInfo GetMaestraFromMetadata(DataRow rw)
+        public CLS_gMaestraInfo GetMaestraFromMetadata(DataRow rw)
         {
             if (rw == null)
                 return null;
@@ -1774,10 +1772,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             string tipoComprobante = iOXML_BAL.getTipoComprobante(rw[ColumnNames.Metadata.TipoComprobante].ToString());
             string origen = rw[ColumnNames.Metadata.RFCEmisor].ToString() == CompanyInfo.Rfc ? "Clientes" : "Proveedores";
 
-            Guardata.Core.EntityObjects.CLS_AgrupacionesInfo agrupacionSATinfo = new Guardata.Core.BusinessLayer.CLS_AgrupacionesSAT_BAL().GetAgrupacionSinClasificar(origen, tipoComprobante);
+            Guardata.Core.EntityObjects.CLS_AgrupacionesInfo agrupacionSATinfo = new CLS_AgrupacionesSAT_BAL().GetAgrupacionSinClasificar(origen, tipoComprobante);
             int agrupacionId = agrupacionSATinfo != null ? agrupacionSATinfo.Id : 0;
 
-            Guardata.Core.EntityObjects.CLS_gMaestraInfo gInfo = new Guardata.Core.EntityObjects.CLS_gMaestraInfo()
+            CLS_gMaestraInfo gInfo = new CLS_gMaestraInfo()
             {
                 uuid = rw[ColumnNames.Metadata.UUID].ToString(),
                 RFCEmisor = rw[ColumnNames.Metadata.RFCEmisor].ToString(),
@@ -1799,7 +1797,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             return gInfo;
         }
 
-        public Guardata.Core.EntityObjects.CLS_gComprobanteInfo GetComprobanteFromMaestra(Guardata.Core.EntityObjects.CLS_gMaestraInfo gInfo)
+        public Guardata.Core.EntityObjects.CLS_gComprobanteInfo GetComprobanteFromMaestra(CLS_gMaestraInfo gInfo)
         {
             Guardata.Core.EntityObjects.CLS_gComprobanteInfo cInfo = new Guardata.Core.EntityObjects.CLS_gComprobanteInfo()
             {

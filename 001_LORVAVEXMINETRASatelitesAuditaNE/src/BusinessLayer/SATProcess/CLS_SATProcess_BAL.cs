@@ -1,4 +1,6 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Linq;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer.DataAccess.SQL;
 using System.Data;
@@ -68,8 +70,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                 {
                     count = count + 1;
                     LoadingSplash.SetWaitFormCaption(string.Format("Validando {0} de {1}", count, DT.Rows.Count));
-                    Guardata.Core.EntityObjects.CLS_gMaestraInfo oGuardataInfoSAT = new Guardata.Core.EntityObjects.CLS_gMaestraInfo();
-                    EntityObjects.CLS_gMaestraSATFieldNames eGuardataInfoSATFieldNamesSAT = new EntityObjects.CLS_gMaestraSATFieldNames();
+                    CLS_gMaestraInfo oGuardataInfoSAT = new CLS_gMaestraInfo();
+                    CLS_gMaestraSATFieldNames eGuardataInfoSATFieldNamesSAT = new CLS_gMaestraSATFieldNames();
                     CLS_gMaestraSAT_BAL oGuardataSAT_BAL = new CLS_gMaestraSAT_BAL();
 
                     // Verificamos si este UUID ya se encontraba registrado para cambiar su estatus (o no encontramos en GuardataSAT

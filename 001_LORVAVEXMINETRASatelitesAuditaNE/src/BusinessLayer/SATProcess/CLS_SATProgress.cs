@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 

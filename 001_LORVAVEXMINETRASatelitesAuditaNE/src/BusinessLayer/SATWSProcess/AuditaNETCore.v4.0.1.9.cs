@@ -13,6 +13,7 @@ using LORVAVEX.MINETRA.CoreFoundation.Estuder.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess {
+    using Service = LORVAVEX.MINETRA.Satelites.AuditaNET.Core.RequestService.Service;
     public class CLS_RequestService {
         public WebProxy Proxy { get; set; }
         public CLS_RequestService() {
@@ -137,7 +138,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess {
             }
             return XDocument.Parse(result);
         }
-        public string GetValueAttrib(XDocument XD, string[] tree) {
+        public string GetValueAttrib(XDocument XD, params string[] tree) {
             string Value = string.Empty; XElement subXelement = null; int level = 0;
             foreach (string str in tree) {
                 if (level == 0) subXelement = XD.Element(str);

@@ -1,6 +1,5 @@
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.DefaultBooks;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATAltaProcess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
 using LORVAVEX.PROCNASA.BusinessLayer;
@@ -8,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
 using System.Windows.Forms;
-using LORVAVEX.PROCNASA.EntityObjects;
 using System.IO;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess

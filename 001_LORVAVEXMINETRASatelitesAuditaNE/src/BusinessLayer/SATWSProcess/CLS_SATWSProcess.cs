@@ -27,7 +27,6 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.SolicitaDescargaService;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.VerificaSolicitudDescargaService;
 using System.IO.Compression;
 using System.ServiceModel.Security;
-using LORVAVEX.MINETRA.Core.BusinessLayer;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
 {
@@ -223,7 +222,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
         private static LORVAVEX.PROCNASA.BusinessLayer.CLS_WebService.SOAP.WsRequestInfo BuildRequestPOST(LORVAVEX.MINETRA.Satelites.AuditaNET.Core.SolicitaDescargaService.SolicitudDescargaMasivaTercero request, string token)
         {
             var WsRequest = new LORVAVEX.PROCNASA.BusinessLayer.CLS_WebService.SOAP.WsRequestInfo();
-            var Url = "https://cfdidescargamasivasolicitud.clouda.sat.gob.mx/SolicitaDescargaService.svc?WSDL";
+            var Url = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.SolicitaDescargaService.SolicitaDescargaServiceClient().Endpoint.Address.Uri.AbsoluteUri;
             WsRequest.SoapAction = @"http://DescargaMasivaTerceros.sat.gob.mx/ISolicitaDescargaService/SolicitaDescarga";
             WsRequest.MethodName = @"SolicitaDescarga";
             WsRequest.CustomHttpRequest = (System.Net.HttpWebRequest)System.Net.HttpWebRequest.Create(Url);

@@ -1,4 +1,3 @@
-using LORVAVEX.PROCNASA.BD;
 using System;
 using System.Diagnostics;
 using System.Net.NetworkInformation;

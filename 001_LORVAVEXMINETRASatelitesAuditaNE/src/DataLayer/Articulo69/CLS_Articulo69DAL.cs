@@ -10,7 +10,7 @@ using LORVAVEX.PROCNASA.DataAccess;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Articulo69;
-using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
+using static LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects.DefaultBooks;

@@ -12,10 +12,9 @@ using System.Data;
 using System.Globalization;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using LORVAVEX.PROCNASA.DataAccess;
 using LORVAVEX.PROCNASA.BackgroundTask;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.ModEnums.ERP;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using FieldType = LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer.ModEnums.FieldType;
 

@@ -1,13 +1,7 @@
-using ABARROTERO3.Common.BusinessLayer;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.DXErrorProvider;
-using DevExpress.XtraTab.ViewInfo;
-using LORVAVEX.MINETRA.Minetra.Core.BusinessLayer;
-using LORVAVEX.MINETRA.Minetra.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.WinForms;
-using LORVAVEX.PROCNASA.ADOData;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -19,20 +13,13 @@ using System.Timers;
 using VeldeTix.BusinessLayer;
 using VeldeTix.EntityObjects;
 using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.Data;
-using AdmEcolBAL;
 using DevExpress.XtraGrid.Views.Base;
-using AuditaNET.WinForms.Forms.FormsHelpers;
 using DevExpress.Utils;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraGrid;
-using DevExpress.Data.Summary;
 using System.Data;
-using EntityInfoAns;
-using CrystalDecisions.CrystalReports.Engine;
-using LORVAVEX.PROCNASA.Utilidades;
-using LORVAVEX.MINETRA.Satelites.Audita.Core.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 
 namespace AuditaNET.Forms
 {

@@ -1,6 +1,5 @@
-using AuditaNET.Clases.eBook;
-using DevExpress.XtraTreeList;
 using DevExpress.XtraEditors;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -265,7 +264,7 @@ namespace AuditaNET.Forms
                             // This handler reads the row as the Guardata voucher type, while the
                             // XML, print and PDF handlers read it as CLS_QuanoliagMaestra_Info.
                             // The grid's row type decides which of them get a non-null row.
-                            var gMaestraInfoRow = (this.TempGridCheckMarkSelection.GetSelectedRow(0) as LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_gMaestraInfo);
+                            var gMaestraInfoRow = (this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo);
                             if (gMaestraInfoRow.Cancelado == false)
                                 throw new Exception("Este comprobante no está cancelado");
                             string acuse = gMaestraInfoRow.AcuseCancelado;

@@ -1,4 +1,5 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
@@ -13,37 +14,29 @@ using System.Xml;
 
 using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.ClsTaskManager.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 
 #endregion CORE
 
 #region SATELITES
-using LORVAVEX.MINETRA.Satelites.Audita.Core.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.Audita.Core.DataLayer;
-using LORVAVEX.MINETRA.Satelites.Audita.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.AuditaNETWinForms.AuditaNET;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.Procnasa.Core.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.ProcnasaGrids.Core.BusinessLayer;
 #endregion SATELITES
 
 #region PROCNASA
 
 using LORVAVEX.PROCNASA.BusinessLayer;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 #endregion PROCNASA
 
 #region WINFORMS
-using LORVAVEX.MINETRA.WinForms.Auditanet.Catalogos;
 using LORVAVEX.MINETRA.WinForms.Common;
 using LORVAVEX.MINETRA.WinForms.Common.Classes;
-using LORVAVEX.MINETRA.WinForms.Common.Classes.GridCheckMarkSelection;
 
 using VeldeTix.EntityObjects;
 using VeldeTix.BusinessLayer;

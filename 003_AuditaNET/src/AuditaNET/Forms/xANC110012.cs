@@ -17,14 +17,10 @@ using VeldeTix.EntityObjects;
 using VeldeTix.Helpers;
 using System.Data.SqlClient;
 using System.Runtime.Serialization.Json;
-using LORVAVEX.MINETRA.Common.FUNCTIONS;
 using ProcnasaBackgroundTask = LORVAVEX.PROCNASA.BackgroundTask;
 using ProcnasaControls = LORVAVEX.PROCNASA.Controls;
-using LORVAVEX.MINETRA.WinForms.Business;
-using LORVAVEX.MINETRA.WinForms.Common.Baches;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
-using LORVAVEX.MINETRA.CoreFoundation.eBook.Main;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
@@ -33,11 +29,7 @@ using System.Linq.Expressions;
 using LORVAVEX.MINETRA.WinForms.Common;
 using LORVAVEX.MINETRA.WinForms.Common.Classes;
 using LORVAVEX.MINETRA.WinForms;
-using DevExpress.Utils.Menu;
-using MinetraPresentation.Helpers;
-using MinetraPresentation.Classes;
 using static AuditaNET.Forms.xANC110012;
-using DevExpress.XtraGrid.Views.Base.Handler;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Columns;
 
@@ -207,7 +199,7 @@ namespace AuditaNET.Forms
                 VerPDFBarButtonItem.Visibility = BarItemVisibility.Always;
 
 
-                LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.CLS_GeneralConfigInfo generalConfig = new LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.CLS_GeneralConfigBAL().GetGeneralConfig();
+                CLS_GeneralConfig_Info generalConfig = new CLS_GeneralConfig_BAL().GetGeneralConfigInfo();
                 CurrentSettings = new GeneralSettings
                 {
                     SatelliteName = "GUARDATA",

@@ -2,9 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using LORVAVEX.MINETRA.WinForms;
-using LORVAVEX.MINETRA.Satelites.SQMM.XBRL.DTS.Core.BusinessLayer;
-using LORVAVEX.MINETRA.Satelites.SQMM.XBRL.DTS.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.SQMM.XBRL.DTS.EntityObjects;
 namespace AuditaNET.Forms
 {
     partial class xANC150010

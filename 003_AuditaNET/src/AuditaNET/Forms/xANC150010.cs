@@ -1,6 +1,6 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Windows.Forms;
-using LORVAVEX.AUDITA.NET.Winforms;
 using System.Collections.Generic;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;

@@ -1,8 +1,8 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Xml;
 using System.IO;
 using System.Windows.Forms;
-using LORVAVEX.AUDITA.NET.Winforms;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 

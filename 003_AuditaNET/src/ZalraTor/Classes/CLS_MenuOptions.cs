@@ -1,4 +1,6 @@
 using System;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -8,9 +10,8 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.WinForms;
 using LORVAVEX.MINETRA.WinForms.Common;
 using LORVAVEX.PROCNASA.DataAccess;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
-using LORVAVEX.MINETRA.CoreFoundation.Common.BusinessLayer;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
@@ -278,7 +279,7 @@ namespace ZalraTor.Classes
             {
                 CLS_gMaestraSAT_BAL BL = new CLS_gMaestraSAT_BAL();
                 string[] uuidsStr = null;
-                LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CLS_gMaestraSATFieldNames FieldsUtilizar;
+                CLS_gMaestraSATFieldNames FieldsUtilizar;
                 CLS_gMaestraInfo EO;
                 string rowsId;
 
@@ -304,7 +305,7 @@ namespace ZalraTor.Classes
                     uuidsStr[0] = UUID;
                 }
 
-                FieldsUtilizar = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CLS_gMaestraSATFieldNames();
+                FieldsUtilizar = new CLS_gMaestraSATFieldNames();
 
                 // Only the first UUID is checked for import and decides the report. Nómina
                 // receipts use "GetRecibosSAT" and every other origin uses "GetComprobantesSAT".

@@ -360,7 +360,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper.Catalogo
         /// </summary>
         public const string TemplateVersion = "4.2.1.8";
 
-        public CoreFoundation.eBOOK.BusinessLayer.CLS_BookStructure GetBookStructure(string AssemblyName)
+        public CoreFoundation.eBook.BusinessLayer.CLS_BookStructure GetBookStructure(string AssemblyName)
         {
             string bookDescription = "Book para Importacion de Proveedore Paper Auditanet.";
             //Datos del Libro

@@ -1,7 +1,5 @@
 using CFDLib.Entities;
 using CFDlibSerializer.Entities.Cfd32;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATF.Tools;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Entities;
 using LORVAVEX.PROCNASA;
 using System;
 using System.Collections.Generic;

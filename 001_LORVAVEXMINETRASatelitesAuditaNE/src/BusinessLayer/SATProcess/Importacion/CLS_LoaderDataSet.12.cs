@@ -1,13 +1,9 @@
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Helpers;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataAccessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Properties;
-using LORVAVEX.MINETRA.SAT.FormatoFiscal;
-using LORVAVEX.HSCBII.Lib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using CFDlibSerializer = CFDlibSerializer.Entities.Cfd32;
+using Cfd32 = CFDlibSerializer.Entities.Cfd32;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {
@@ -19,7 +15,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
         /// all. When elements exist but none is a payroll node, it returns an empty list. Callers
         /// must handle both outcomes. FileName is not read by the shown code.
         /// </summary>
-        private List<CFDLib.Entities.Complementos.Nomina12.NominaEntity> CreateNomina12Object_List(string FileName, CFDlibSerializer.Comprobante Comprobante)
+        private List<CFDLib.Entities.Complementos.Nomina12.NominaEntity> CreateNomina12Object_List(string FileName, Cfd32.Comprobante Comprobante)
         {
             try
             {

@@ -6,36 +6,8 @@ using System.Xml;
 using System.Xml.Serialization;
 using CFDlibSerializer.Entities.Cfd33;
 using Ionic.Zip;
-using CFDLib.Entities.Complementos.Divisas_3_3;
-using CFDLib.Entities.Complementos.GastosHidrocarburos10;
-using CFDLib.Entities.Complementos.PagoEnEspecie;
-using CFDLib.Entities.Complementos.RequisitosTransparencia10.PlanAportacionSorteos;
-using CFDLib.Entities.Complementos.RequisitosTransparencia10.PlanPrestacionSorteos;
-using CFDLib.Entities.Complementos.Vehiculos_1_0;
-using ConsoftProc.Util;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CFD.v3_3;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CFD.v3_3.Catalogs;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess.CFD.v3_3;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CFD.v1_3.Catalogs;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess.CFD.v1_3;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess.CFD;
-using LORVAVEX.MINETRA.Framework.BusinessLayer.Shared;
-using LORVAVEX.MINETRA.Framework.DataLayer.Shared;
 using System.Linq;
-using CFDLib.Entities.Complementos.ImpuestosLocales;
-using CFDLib.Entities.Complementos.IntroduccionEnajenacionAcciones10;
-using CFDLib.Entities.Complementos.Leyendas10;
 using CFDLib.Entities.Complementos.Nomina12;
-using CFDLib.Entities.Complementos.OperacionesBursatilesFinTec10;
-using CFDLib.Entities.Complementos.OperacionesRelacionadas10;
-using CFDLib.Entities.Complementos.PagoEnEspecie10;
-using CFDLib.Entities.Complementos.RequisitosTransparencia10.CuentasIndividuales;
-using CFDLib.Entities.Complementos.RequisitosTransparencia10.ModalidadCuentaGlobal;
-using CFDLib.Entities.Complementos.ValesDeDespensa10;
-using CFDLib.Entities.Complementos.VentaVehiculos11;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Bibliotecas.Datos.Shared;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.DataLayer.SATProcess.CFD.v_3_3;
-using Procesamiento_USD;
 
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion

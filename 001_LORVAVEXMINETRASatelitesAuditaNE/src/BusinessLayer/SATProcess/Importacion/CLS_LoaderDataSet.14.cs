@@ -7,7 +7,7 @@ using System.Xml;
 using System.Collections.Generic;
 using CFDLib;
 using CFDlibSerializer.Entities.Cfd32;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 
 

@@ -3,25 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Data;
-using LORVAVEX.PROCNASA.GLOBAL;
-using LORVAVEX.MINETRA.GLOBALUTILS;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 using CFDlibSerializer.Entities.Cfd32;
 using CFDlibSerializer.Entities.Cfd33;
 using CFDlibSerializer.Entities.Cfd40;
 using CFDLib.Entities.Complementos.Nomina12;
-using CFDLib.Entities.Complementos.Pagos10;
 using System.Xml;
-using LORVAVEX.MINETRA.CFD;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using LORVAVEX.MINETRA.Satelites.Guardata.Business.Classes.SAT;
-using LORVAVEX.MINETRA.GLOBALBLC.SATProcess.Validacion;
-using LORVAVEX.MINETRA.Satelites.Guardata.Business.Classes;
-using LORVAVEX.MINETRA.Procnasa.Catalogs.Client.Business.CatalogCollection;
-using LORVAVEX.MINETRA.Procnasa.Catalogs.Entities.SAT;
-using CFDLib.Entities.Complementos.TimbreFiscalDigital;
 using System.Xml.Linq;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Validacion;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {

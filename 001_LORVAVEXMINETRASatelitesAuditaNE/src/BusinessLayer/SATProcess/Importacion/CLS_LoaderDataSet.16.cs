@@ -1,9 +1,4 @@
-using CFDlibSerializer.Entities.Complemento.Nomina11.Otropago;
-using MinetraLogic;
-using GuardataCore.BusinessObject;
-using LORVAVEX.MINETRA.DATA.Helper;
 using LORVAVEX.PROCNASA;
-using PROCNASA;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -5,9 +5,8 @@ using System.Linq;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {
-    public class CLS_LoaderDataSet
+    public partial class CLS_LoaderDataSet
     {
-        DataSet data;
 
         public struct ConfigImport
         {

@@ -3,11 +3,8 @@ using System.Data;
 using System.Linq;
 using System.Xml;
 using LORVAVEX.PROCNASA;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.DAL;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using CFDlibSerializer.Entities.Cfd32;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.PresentationLayer;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.DLL;
 using System.Security.Cryptography;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion

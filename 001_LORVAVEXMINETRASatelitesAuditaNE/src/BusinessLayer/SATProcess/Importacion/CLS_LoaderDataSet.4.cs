@@ -4,19 +4,10 @@ using System.Windows.Forms;
 using System.Data;
 using System.Data.OleDb;
 using System.Resources;
-using MinetraLogic;
-using CryptoSys.Ssl;
-using MinetraData;
-using Cryptography;
-using GuardataCore;
 using CFDlibSerializer.Entities.Cfd32;
 using System.Xml.Serialization;
 using System.Xml;
-using DevExpress.Utils;
 using System.Security.Cryptography;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.ServicioTimbrado.Implementacion;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.ServicioTimbrado;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.ServicioTimbrado.Entidades;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {

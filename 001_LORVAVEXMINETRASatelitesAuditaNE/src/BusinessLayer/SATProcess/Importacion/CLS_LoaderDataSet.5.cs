@@ -523,7 +523,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     {
                                         int IdImpuesto = this.data.Tables["ImpuestosTraslados"].Rows.Count;
                                         DataRow gImpuestosTraslados = this.data.Tables["ImpuestosTraslados"].NewRow();
-                                        CLS_ImpuestosTrasladosInfo ImpuestoTrasladoInfo = new CLS_ImpuestosTrasladosInfo();
+                                        Guardata.Core.EntityObjects.CLS_ImpuestosTrasladosInfo ImpuestoTrasladoInfo = new Guardata.Core.EntityObjects.CLS_ImpuestosTrasladosInfo();
 
                                         // "DERSAN" and "DERECHO DE SANEAMIENTO" are both stored as
                                         // "DERSAN". Any other name is stored uppercased, and the
@@ -604,7 +604,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                 System.Data.DataTable dt = ds.Tables[0];
                                 // One info object is reused for all rows. Each case sets both
                                 // fields, so nothing carries over from the previous row.
-                                CLS_ImpuestosRetencionesInfo ImpuestoRetencionInfo = new CLS_ImpuestosRetencionesInfo();
+                                Guardata.Core.EntityObjects.CLS_ImpuestosRetencionesInfo ImpuestoRetencionInfo = new Guardata.Core.EntityObjects.CLS_ImpuestosRetencionesInfo();
 
                                 foreach (System.Data.DataRow row in dt.Rows)
                                 {

@@ -4,16 +4,12 @@ using System.Data;
 using System.Linq;
 using System.Xml;
 using CFDlibSerializer.Entities.Cfd33;
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {
     public partial class CLS_LoaderDataSet
     {
-        private DataSet data;
-
-        public CLS_LoaderSettings LoaderSettings { get; set; }
-
         private void Load_CFDIRelacionados_33(Comprobante Comprobante, int IdMaestra)
         {
             try

@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 using System.Xml;
 
-using LORVAVEX.PROCNASA.GLOBAL;
+using static LORVAVEX.PROCNASA.GLOBAL;
 
 
 
@@ -19,7 +19,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
 
 
-        private System.Data.DataSet data;
 
   
 

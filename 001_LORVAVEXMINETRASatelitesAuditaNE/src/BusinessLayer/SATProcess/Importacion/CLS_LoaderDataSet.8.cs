@@ -1,9 +1,4 @@
 using CFDlibSerializer.Entities.Cfd40;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion.ConfigImports;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.DataModels.Models.Base;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.DataModels.Models.Content;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.DataModels.Models.Content.SatProcess;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.DataModels.Models.ModelView;
 using LORVAVEX.PROCNASA;
 using System;
 using System.Data;

@@ -1,11 +1,8 @@
 using CFDLib;
 using CFDLib.Entities.Complementos.Nomina12;
-using CFDlibSerializer.Controller;
 using Cfd32 = CFDlibSerializer.Entities.Cfd32;
 using Cfd33 = CFDlibSerializer.Entities.Cfd33;
 using Cfd40 = CFDlibSerializer.Entities.Cfd40;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.GenericTables;
-using LORVAVEX.PROCNASA.Kernel;
 using System;
 using System.Data;
 

@@ -4,11 +4,7 @@ using System.Linq;
 
 
 using System.Data.SqlClient;
-using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer.DataAccess.SQL;
-using ParmsCommon = LORVAVEX.MINETRA.CoreFoundation.Common.Constants.CommonParameters;
 
-using LORVAVEX.MINETRA.CoreFoundation.Common.FileIO;
-using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer.Base;
 using System.ServiceModel;
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {

@@ -1,4 +1,3 @@
-using LORVAVEX.MINETRA.CoreFoundation.Common.BusinessLayer.FilesDirectories;
 
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Importacion
 {

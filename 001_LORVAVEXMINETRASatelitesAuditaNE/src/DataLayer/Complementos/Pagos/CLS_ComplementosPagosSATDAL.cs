@@ -1,4 +1,5 @@
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
+using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.DataLayer;
@@ -123,12 +124,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                                     var comprobante32 = new Guardata.Core.EntityObjects.cfdv3_2.Comprobante();
                                     var version = oGmaestraSAT_BAL.GetVersionComprobante(oGmaestraInfo.XML);
 
-                                    if (version.Equals(Application.values_CFDi.XMLVersion.version_33.ToString()))
+                                    if (version.Equals("3.3"))
                                     {
                                         comprobante33 = Comprobante.Deserialize(xml);
                                         oGmaestraInfo = IOxml.GetXMLInfo3_3(oGmaestraInfo, comprobante33, bitacora);
                                         IOxml.SetRetencionesLocales33(comprobante33);
-                                        gComprobanteSAT = CLS_IoXML_BAL.CreategComprobanteObject3_3(gComprobanteSAT, comprobante33, xml);
+                                        gComprobanteSAT = CLS_IoXML_BAL.CreategComprobanteObject3_3(gComprobanteSAT, comprobante33, xml, "Texto");
 
                                         // From here on uuid holds the UUID read from the XML
                                         // rather than the one from the input row. The error list
@@ -141,7 +142,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                                         comprobante32 = Guardata.Core.EntityObjects.cfdv3_2.Comprobante.Deserialize(xml);
                                         oGmaestraInfo = IOxml.GetXMLInfo(oGmaestraInfo, comprobante32, bitacora);
                                         IOxml.SetImpuestoISH(ref oGmaestraInfo, comprobante32);
-                                        gComprobanteSAT = CLS_IoXML_BAL.CreategComprobanteObject(gComprobanteSAT, comprobante32, xml);
+                                        gComprobanteSAT = CLS_IoXML_BAL.CreategComprobanteObject(gComprobanteSAT, comprobante32, xml, "Texto");
 
                                         uuid = oGmaestraInfo.uuid;
                                     }
@@ -750,7 +751,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             // afterwards.
             _query = "select CAST(SERVERPROPERTY('productversion') AS VARCHAR)";
             var _serverVersion = "9.02";
-            CLS_Template oCLS_Template;
+            CoreFoundation.eBook.BusinessLayer.CLS_Template oCLS_Template;
             try
             {
                 _serverVersion = Convert.ToString(SqlHelper.ExecuteScalar(_query, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 9999));
@@ -759,7 +760,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             {
 
             }
-            oCLS_Template = new CLS_Template();
+            oCLS_Template = new CoreFoundation.eBook.BusinessLayer.CLS_Template();
 
             if (_tableSchema != null && _tableSchema.Columns.Count > 0 && TemplateId > 0)
             {
@@ -857,7 +858,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             _new_col = "";
             _query = "select CAST(SERVERPROPERTY('productversion') AS VARCHAR)";
             var _serverVersion = "9.02";
-            CLS_Template oCLS_Template;
+            CoreFoundation.eBook.BusinessLayer.CLS_Template oCLS_Template;
             try
             {
                 _serverVersion = Convert.ToString(SqlHelper.ExecuteScalar(_query, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 9999));
@@ -866,7 +867,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             {
 
             }
-            oCLS_Template = new CLS_Template();
+            oCLS_Template = new CoreFoundation.eBook.BusinessLayer.CLS_Template();
 
             if (_tableSchema != null && _tableSchema.Columns.Count > 0 && TemplateId > 0)
             {
@@ -1034,7 +1035,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             _new_col = "";
             _query = "select CAST(SERVERPROPERTY('productversion') AS VARCHAR)";
             var _serverVersion = "9.02";
-            CLS_Template oCLS_Template;
+            CoreFoundation.eBook.BusinessLayer.CLS_Template oCLS_Template;
             try
             {
                 _serverVersion = Convert.ToString(SqlHelper.ExecuteScalar(_query, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 9999));
@@ -1043,7 +1044,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             {
 
             }
-            oCLS_Template = new CLS_Template();
+            oCLS_Template = new CoreFoundation.eBook.BusinessLayer.CLS_Template();
 
             if (_tableSchema != null && _tableSchema.Columns.Count > 0 && TemplateId > 0)
             {
@@ -1142,7 +1143,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             _new_col = "";
             _query = "select CAST(SERVERPROPERTY('productversion') AS VARCHAR)";
             var _serverVersion = "9.02";
-            CLS_Template oCLS_Template;
+            CoreFoundation.eBook.BusinessLayer.CLS_Template oCLS_Template;
             try
             {
                 _serverVersion = Convert.ToString(SqlHelper.ExecuteScalar(_query, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 9999));
@@ -1151,7 +1152,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
             {
 
             }
-            oCLS_Template = new CLS_Template();
+            oCLS_Template = new CoreFoundation.eBook.BusinessLayer.CLS_Template();
 
             if (_tableSchema != null && _tableSchema.Columns.Count > 0 && TemplateId > 0)
             {

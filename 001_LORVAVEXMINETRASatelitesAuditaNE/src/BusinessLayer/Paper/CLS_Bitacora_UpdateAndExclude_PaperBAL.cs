@@ -1,0 +1,31 @@
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+
+namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper
+{
+    /// <summary>
+    /// Log of the changes and exclusions made by hand to the SAP records of Paper (book
+    /// Bitacora_UpdateAndExclude_Paper: Fecha, Accion, CfdiNumRegistroSAP, PaymentNumRegistroSAP, UUID, Usuario, Detalle).
+    /// </summary>
+    public class CLS_Bitacora_UpdateAndExclude_PaperBAL
+    {
+        public const string BookName = "Bitacora_UpdateAndExclude_Paper";
+
+        /// <summary>
+        /// Query of the log for one action, filtered by the report's prompts: the dates only when
+        /// @FXFECHAS is 'S', each number or UUID only when given.
+        /// </summary>
+        string Script(string accion)
+        {
+            return string.Format(@"SELECT Fecha, Accion, CfdiNumRegistroSAP, PaymentNumRegistroSAP, UUID, Usuario, Detalle FROM [{0}]
+WHERE NUM_DOC > 0 AND Accion = '{1}'
+  AND (ISNULL(@FXFECHAS, 'N') <> 'S' OR CAST(Fecha AS DATE) BETWEEN CAST(@FHAINI AS DATE) AND CAST(@FHAFIN AS DATE))
+  AND (ISNULL(@CFDINUM, '') = '' OR CfdiNumRegistroSAP = @CFDINUM)
+  AND (ISNULL(@PAYMENTNUM, '') = '' OR PaymentNumRegistroSAP = @PAYMENTNUM)
+  AND (ISNULL(@UUID, '') = '' OR UUID = @UUID)
+ORDER BY Fecha DESC", new CLS_MAESTRA().GetHeaderTableName(BookName), accion);
+        }
+
+        public string ScriptsBitacoraModificaciones() { return Script("MODIFICACION"); }
+        public string ScriptsBitacoraExclusiones() { return Script("EXCLUSION"); }
+    }
+}
