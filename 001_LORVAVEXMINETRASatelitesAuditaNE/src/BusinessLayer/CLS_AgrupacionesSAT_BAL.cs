@@ -9,10 +9,11 @@ using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 {
     /// <summary>Classifications of the CFDI downloaded from the SAT (book AgrupacionesSAT).</summary>
-    public class CLS_AgrupacionesSAT_BAL
+    public class CLS_AgrupacionesSAT_BAL : LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.CLS_AgrupacionesBAL
     {
-        public const string BookName = "AgrupacionesSAT";
         static readonly CLS_AgrupacionesSATFieldNames F = new CLS_AgrupacionesSATFieldNames();
+        public override string BookName { get { return "AgrupacionesSAT"; } }
+        public override CLS_AgrupacionesInfo.FieldNames FieldName { get { return F; } }
 
         /// <summary>The default classifications (one per origin and voucher type).</summary>
         public List<CLS_AgrupacionesInfo> GetAgreupacionesDefault()

@@ -14,7 +14,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using VeldeTix.EntityObjects;
-using VeldeTix.Helpers;
 using System.Data.SqlClient;
 using System.Runtime.Serialization.Json;
 using ProcnasaBackgroundTask = LORVAVEX.PROCNASA.BackgroundTask;
