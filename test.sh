@@ -1,8 +1,11 @@
 #!/bin/bash
-# Builds the whole solution and runs the tests under Mono (the README's test command).
+# Builds the whole solution, starts the stand-ins the tests use (SQL Server and SAT, stubs/) and runs the
+# tests under Mono, in an X display of their own (Xvfb). The README's test command.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build AuditaNET.sln -nologo -v q
+bash stubs/SqlServer/start.sh
+bash stubs/SAT/start.sh tests/data
 RUNNER="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48" -name xunit.console.exe | head -1)"
 export MONO_IOMAP=all
-mono "$RUNNER" tests/AuditaNET.Tests/bin/Debug/AuditaNET.Tests.dll -parallel none
+xvfb-run -a mono "$RUNNER" tests/AuditaNET.Tests/bin/Debug/AuditaNET.Tests.dll -parallel none

@@ -112,7 +112,8 @@ class Parser
             case "DECLARE": case "EXEC": case "EXECUTE": case "PRINT": case "RAISERROR": case "THROW": case "RETURN": case "USE": case "BREAK": case "CONTINUE":
                 i++; return new Node { Kind = u == "EXECUTE" ? "exec" : u.ToLowerInvariant(), A = u == "BREAK" || u == "CONTINUE" || (u == "RETURN" && (i >= t.Count || Starts.Contains(U() ?? ""))) ? new List<Tok>() : Collect() };
             case "CREATE": case "ALTER":
-                if (U(1) == "PROCEDURE" || U(1) == "PROC" || U(1) == "FUNCTION" || U(1) == "TRIGGER")
+                int k = U(1) == "OR" && U(2) == "ALTER" ? 3 : 1;
+                if (U(k) == "PROCEDURE" || U(k) == "PROC" || U(k) == "FUNCTION" || U(k) == "TRIGGER")
                 { var n = new Node { Kind = "proc", Name = m_text.Substring(t[i].Pos) }; i = t.Count; return n; }
                 break;
         }
@@ -575,13 +576,14 @@ partial class Session : IDisposable
 
     void CreateProc(string def)
     {
-        var toks = Lex.Tokens(def); string kind = toks[1].U == "FUNCTION" ? "FN" : toks[1].U == "TRIGGER" ? "TR" : "P";
-        int i = 2; while (i + 1 < toks.Count && toks[i + 1].T == ".") i += 2;
+        var toks = Lex.Tokens(def); int o = toks[1].U == "OR" ? 2 : 0;
+        string kind = toks[1 + o].U == "FUNCTION" ? "FN" : toks[1 + o].U == "TRIGGER" ? "TR" : "P";
+        int i = 2 + o; while (i + 1 < toks.Count && toks[i + 1].T == ".") i += 2;
         string name = toks[i].T.ToLowerInvariant();
         bool exists = new NpgsqlCommand("SELECT 1 FROM tds_procs WHERE name=$1", m_c) { Parameters = { Translator.Param(name) } }.ExecuteScalar() != null;
-        if (toks[0].U == "CREATE" && exists) throw new SqlErr("There is already an object named '" + toks[i].T + "' in the database.");
+        if (toks[0].U == "CREATE" && o == 0 && exists) throw new SqlErr("There is already an object named '" + toks[i].T + "' in the database.");
         if (toks[0].U == "ALTER" && !exists) throw new SqlErr("Cannot alter '" + toks[i].T + "' because it does not exist.");
-        Exec1("INSERT INTO tds_procs VALUES ($1,$2,$3) ON CONFLICT (name) DO UPDATE SET def=EXCLUDED.def, kind=EXCLUDED.kind", name, "CREATE" + def.Substring(toks[0].T.Length), kind);
+        Exec1("INSERT INTO tds_procs VALUES ($1,$2,$3) ON CONFLICT (name) DO UPDATE SET def=EXCLUDED.def, kind=EXCLUDED.kind", name, "CREATE" + def.Substring(toks[o].Pos - toks[0].Pos + toks[o].T.Length), kind);
         m_tds.StmtDone(-1, false);
     }
 

@@ -5,7 +5,7 @@ using LORVAVEX.PROCNASA.DataAccess;
 
 namespace LORVAVEX.PROCNASA.Classes
 {
-    /// <summary>A user of the program, kept in dbo.Usuarios of the system database (Sql/Usuarios.sql).</summary>
+    /// <summary>A user of the program, kept in dbo.Usuarios of the system database (Sql/00_Usuarios.sql of the program).</summary>
     public class CLS_USUARIO
     {
         public int Id { get; set; }

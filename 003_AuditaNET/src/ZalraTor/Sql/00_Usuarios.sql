@@ -7,3 +7,7 @@ CREATE TABLE dbo.Usuarios (
     Nombre NVARCHAR(150) NULL,
     Iniciales NVARCHAR(10) NOT NULL
 );
+GO
+-- The first user of a new installation (change its password after the first start).
+IF NOT EXISTS (SELECT 1 FROM dbo.Usuarios WHERE Login = 'admin')
+INSERT INTO dbo.Usuarios (Login, Password, Nombre, Iniciales) VALUES ('admin', 'admin', 'Administrador', 'ADM');
