@@ -19,7 +19,7 @@ namespace AuditaNET.Tests
 
         public DatabaseFixture()
         {
-            string run = "T" + DateTime.Now.ToString("MMddHHmmss");
+            string run = "T" + DateTime.Now.ToString("MMddHHmmss") + Process.GetCurrentProcess().Id;
             string sys = File.ReadAllText(Path.Combine(ProgramFolder, "Lorvavex.sys")).Replace("=AuditaNET_", "=" + run + "_");
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Lorvavex.sys"), sys);
             Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sql"));
