@@ -2,6 +2,7 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer;
 using LORVAVEX.PROCNASA;
 using LORVAVEX.PROCNASA.BackgroundTask;
+using DataAccess = LORVAVEX.PROCNASA.DataAccess;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -72,7 +73,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             // item is trimmed, stripped of surrounding quotes and re-quoted, so "a, 'b'" becomes
             // 'a','b'.
             if (!String.IsNullOrEmpty(UUIDs)) strSQL = String.Format(@"select num_doc as [Id], uuidsat as [UUID], fechafacturacionsat as [Fecha], xmlsat as [XML], '' as [Resultado] from gmaestrasat where num_doc>0 and uuidsat in ({0})", String.Join(",", UUIDs.Split(',').Select(uuid => String.Format("'{0}'", SqlText(uuid.Trim().Trim('\''))))));
-            this.dtCFDIs = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 1800);
+            this.dtCFDIs = DataAccess.SqlHelper.ExecuteDatatable(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 1800);
             this.CallBack.FireEvent(new CLS_BackgroundResponseInfo() { StepCustom = "LOADGRID", TableValue = dtCFDIs });
             this.CallBack.FireEvent(new CLS_BackgroundResponseInfo() { StepCustom = "NOWAITGRID" });
 
@@ -178,7 +179,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                             // would not see the #table. The procedure reports failure as text in
                             // the first cell of its first row. A null or empty cell, or no rows at
                             // all, counts as success.
-                            DataTable dtResultBulk = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(string.Format("EXEC [dbo].[{0}] '{1}', '{2}', '{3}', '{4}', '{5}', {6}", "SP_BulkInsertToTables", SqlText(GLOBAL.gUsuario.Iniciales), rw["TableTemp"].ToString(), rw["Book"].ToString(), rw["Fields"].ToString(), rw["FieldsKey"].ToString(), rw["Overwrite"]), con);
+                            DataTable dtResultBulk = DataAccess.SqlHelper.ExecuteDatatable(string.Format("EXEC [dbo].[{0}] '{1}', '{2}', '{3}', '{4}', '{5}', {6}", "SP_BulkInsertToTables", SqlText(GLOBAL.gUsuario.Iniciales), rw["TableTemp"].ToString(), rw["Book"].ToString(), rw["Fields"].ToString(), rw["FieldsKey"].ToString(), rw["Overwrite"]), con);
                             if (dtResultBulk != null && dtResultBulk.Rows.Count > 0 && dtResultBulk.Rows[0][0] != System.DBNull.Value && !String.IsNullOrEmpty(dtResultBulk.Rows[0][0].ToString()))
                                 throw new Exception(dtResultBulk.Rows[0][0].ToString());
                         }
@@ -432,7 +433,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                     // path. This happens only when a header in DBENC{Concept_CVE_BLOQ} already
                     // references this invoice through IDGMAESTRASAT. Otherwise nothing is written.
                     String strSQL = String.Format(@"SELECT C.NUM_DOC FROM DBENC{0} C WHERE C.NUM_DOC>0 AND C.IDGMAESTRASAT={1};", this.Concept_CVE_BLOQ, Num_Doc); ;
-                    DataTable dtDocExists = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
+                    DataTable dtDocExists = DataAccess.SqlHelper.ExecuteDatatable(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
                     if (dtDocExists != null && dtDocExists.Rows.Count > 0)
                     {
                         if (dtDocExists.Rows[0][0] != System.DBNull.Value && !string.IsNullOrWhiteSpace(dtDocExists.Rows[0][0].ToString()))
@@ -443,7 +444,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                             // re-importing the same invoice replaces its lines instead of
                             // duplicating them.
                             strSQL = string.Format("DELETE FROM DBDET{0} WHERE NUM_DOC={1};", Concept_CVE_BLOQ, iNumDoc);
-                            LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
+                            DataAccess.SqlHelper.ExecuteNonQuery(strSQL, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
 
                             string InitialInsert = string.Empty;
                             InitialInsert += string.Format("INSERT INTO DBDET{0} (CVE_BLOQ,CVE_ENC,NUM_DOC,FHA_ALTA,FHA_CAMBIO,ACTUALIZADO,USUARIO,CONT_DET,", Concept_CVE_BLOQ);
@@ -523,7 +524,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                                     strInsert += string.Format("'{0}','{1}','{2}','{3}',", SqlText(TrasladoImpuesto), SqlText(TrasladoTipoFactor), SqlText(RetencionImpuesto), SqlText(RetencionTipoFactor));
                                     strInsert += string.Format("{0},{1},{2},{3},{4},{5}", TrasladoBase, TrasladoTasaoCuota, TrasladoImporte, RetencionBase, RetencionTasaoCuota, RetencionImporte);
                                     strInsert += ");";
-                                    LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(strInsert, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
+                                    DataAccess.SqlHelper.ExecuteNonQuery(strInsert, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
                                 }
                             }
                             else
@@ -544,7 +545,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                                     strInsert += string.Format("'{0}','{1}','{2}','{3}',", SqlText(TrasladoImpuesto), SqlText(TrasladoTipoFactor), SqlText(RetencionImpuesto), SqlText(RetencionTipoFactor));
                                     strInsert += string.Format("{0},{1},{2},{3},{4},{5}", TrasladoBase, TrasladoTasaoCuota, TrasladoImporte, RetencionBase, RetencionTasaoCuota, RetencionImporte);
                                     strInsert += ");";
-                                    LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(strInsert, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
+                                    DataAccess.SqlHelper.ExecuteNonQuery(strInsert, GLOBAL.CONFIG.CONN_STRING_BOOK, 900);
                                 }
                             }
                         }
@@ -900,7 +901,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             }
 
             string strCreate = string.Format("CREATE TABLE [dbo].[{0}] ({1});", TableNameTemp, string.Join(",", colCreate));
-            LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(strCreate, connection, null, 0);
+            DataAccess.SqlHelper.ExecuteNonQuery(strCreate, connection, null, 0);
             // Rows.Find works only because InicializeDtBooks makes "Book" the primary key. Each
             // book is added at most once, because AddBookToImport is called only while that book's
             // table is still null.
@@ -991,7 +992,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             try
             {
                 string strCreate = string.Format("CREATE TABLE [dbo].[{0}] ({1});", tableName, String.Join(",", columns));
-                LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteNonQuery(strCreate, ConnectionString, null, 0);
+                DataAccess.SqlHelper.ExecuteNonQuery(strCreate, ConnectionString, null, 0);
             }
             catch (Exception e)
             {
