@@ -52,11 +52,11 @@ namespace VeldeTix.BusinessLayer
 
 
         /// <summary>
-        /// By default, Origen is a comma-separated list of three sources. The call goes through the
+        /// By default, Origen is a comma-separated list of the three sources, each quoted as the DAL requires. The call goes through the
         /// gMaestraDAL property, not the field. Errors are thrown again with only their message,
         /// which drops the original type and stack trace.
         /// </summary>
-        public List<CLS_QuanoliagMaestra_Info> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_QuanoliagMaestra_Info.FieldNames FieldName, string Origen = "Clientes,Proveedores,Recibos de Nómina")
+        public List<CLS_QuanoliagMaestra_Info> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_QuanoliagMaestra_Info.FieldNames FieldName, string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
         {
             try
             {

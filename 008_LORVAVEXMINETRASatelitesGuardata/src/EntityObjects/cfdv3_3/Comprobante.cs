@@ -11,7 +11,8 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
     public class Comprobante
     {
         public const string Ns = "http://www.sat.gob.mx/cfd/3";
-        public ComprobanteCfdiRelacionados CfdiRelacionados { get; set; }
+        /// <summary>Always present (empty when the CFDI relates none): the readers use it unchecked.</summary>
+        public ComprobanteCfdiRelacionados CfdiRelacionados { get; set; } = new ComprobanteCfdiRelacionados();
         public ComprobanteEmisor Emisor { get; set; }
         public ComprobanteReceptor Receptor { get; set; }
         [XmlArrayItem("Concepto")] public List<ComprobanteConcepto> Conceptos { get; set; }
@@ -52,7 +53,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
     [XmlType(Namespace = Comprobante.Ns)]
     public class ComprobanteCfdiRelacionados
     {
-        [XmlElement("CfdiRelacionado")] public List<ComprobanteCfdiRelacionadosCfdiRelacionado> CfdiRelacionado { get; set; }
+        [XmlElement("CfdiRelacionado")] public List<ComprobanteCfdiRelacionadosCfdiRelacionado> CfdiRelacionado { get; set; } = new List<ComprobanteCfdiRelacionadosCfdiRelacionado>();
         [XmlAttribute] public string TipoRelacion { get; set; }
     }
 
