@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Data;
@@ -23,11 +24,11 @@ namespace AuditaNET.Tests
         static int m_Doc = 1000;
 
         /// <summary>A gMaestraSAT row of a month: origin, series, branch, cancelled; returns its NUM_DOC.</summary>
-        static int MaestraSAT(string mes, string origen, string serie, int sucursal = 0, bool cancelado = false, string uuid = null)
+        static int MaestraSAT(string mes, string origen, string serie, int sucursal = 0, bool cancelado = false, string uuid = null, string fecha = "2021-01-15", double total = 116)
         {
             int d = ++m_Doc;
-            Sql(string.Format("INSERT INTO gMaestraSAT (NUM_DOC, MesSAT, AnioSAT, OrigenSAT, SerieSAT, FolioSAT, SucursalSAT, CanceladoSAT, UUIDSAT, TipoComprobanteSAT, TotalSAT, XmlSAT) " +
-                "VALUES ({0}, '{1}', 2021, '{2}', '{3}', '{0}', {4}, {5}, '{6}', 'I', 116, '<x/>')", d, mes, origen, serie, sucursal, cancelado ? 1 : 0, uuid ?? Guid.NewGuid().ToString()));
+            Sql(string.Format(System.Globalization.CultureInfo.InvariantCulture, "INSERT INTO gMaestraSAT (NUM_DOC, MesSAT, AnioSAT, OrigenSAT, SerieSAT, FolioSAT, SucursalSAT, CanceladoSAT, UUIDSAT, TipoComprobanteSAT, TotalSAT, XmlSAT, FechaTimbradoSAT, FechaFacturacionSAT) " +
+                "VALUES ({0}, '{1}', 2021, '{2}', '{3}', '{0}', {4}, {5}, '{6}', 'I', {7}, '<x/>', '{8}', '{8}')", d, mes, origen, serie, sucursal, cancelado ? 1 : 0, uuid ?? Guid.NewGuid().ToString(), total, fecha));
             return d;
         }
 
@@ -49,10 +50,10 @@ namespace AuditaNET.Tests
         }
 
         /// <summary>Reads a CFDI 3.3 text as CLS_ComplementosPagosSATDAL does: IsValid, GetXMLInfo3_3, CreategComprobanteObject3_3.</summary>
-        static CLS_QuanoliagMaestra_Info Read33(string xml, out CLS_gComprobanteInfo comprobante)
+        static CLS_QuanoliagMaestra_Info Read33(string xml, out CLS_gComprobanteInfo comprobante, string tipoFecha = "Fecha de Timbrado")
         {
             Company();
-            var io = new CLS_IoXML_BAL { GralConfig = new CLS_GeneralConfig_Info { TipoFecha = "Fecha de Timbrado" }, AgrupacionesList = new List<CLS_AgrupacionesInfo>() };
+            var io = new CLS_IoXML_BAL { GralConfig = new CLS_GeneralConfig_Info { TipoFecha = tipoFecha }, AgrupacionesList = new List<CLS_AgrupacionesInfo>() };
             Assert.True(io.IsValid(xml, "Texto"));
             var c33 = LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3.Comprobante.Deserialize(xml);
             var m = io.GetXMLInfo3_3(new CLS_QuanoliagMaestra_Info { XML = xml }, c33, new CLS_BitacoraInfo());
@@ -75,7 +76,7 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void Cfdi33OriginFollowsTheCompanyAndRelatedUuidsAreJoined()
+        public void Cfdi33OriginFollowsTheCompanyThePeriodTheConfiguredDateAndRelatedUuidsAreJoined()
         {
             CLS_gComprobanteInfo c;
             string r1 = Guid.NewGuid().ToString().ToUpper(), r2 = Guid.NewGuid().ToString().ToUpper();
@@ -83,9 +84,102 @@ namespace AuditaNET.Tests
                 .Replace("<cfdi:Emisor", "<cfdi:CfdiRelacionados TipoRelacion=\"04\"><cfdi:CfdiRelacionado UUID=\"" + r1 + "\"/><cfdi:CfdiRelacionado UUID=\"" + r2 + "\"/></cfdi:CfdiRelacionados><cfdi:Emisor");
             Assert.Equal("Proveedores", Read33(recibido, out c).Origen);
             Assert.Equal("04|" + r1 + "," + r2, c.CfdiRelacionadoTipoRelacion + "|" + c.CfdiRelacionadoUUID);
+            string finDeMayo = Cfdi33.Replace("Fecha=\"2021-06-15T10:30:00\"", "Fecha=\"2021-05-31T23:30:00\"");
+            Assert.Equal("Junio", Read33(finDeMayo, out c).Mes);
+            Assert.Equal("Mayo", Read33(finDeMayo, out c, "Fecha de Facturación").Mes);
             var ajeno = Assert.Throws<Exception>(() => Read33(Cfdi33.Replace(Kemper, "AAA010101AAA"), out c));
             Assert.Contains("ni para esta empresa", ajeno.Message);
             Assert.Equal("Este documento no es valido.", Assert.Throws<Exception>(() => new CLS_IoXML_BAL().IsValid("<a><b/></a>", "Texto")).Message);
+        }
+
+        /// <summary>Runs a report of CLS_Reports_BAL as the report viewer does: its stored SQL with the answers to its questions.</summary>
+        static DataTable Report(int id, Hashtable answers)
+        {
+            var bal = new LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_ReportBAL();
+            Assert.Equal(bal.GetQuestions(id).Select(q => q.FilterName).OrderBy(x => x), answers.Keys.Cast<string>().OrderBy(x => x));
+            return SqlHelper.ExecuteDatatable(bal.GetReport(id).SQLStatement, answers, Conn, -1);
+        }
+
+        [Fact]
+        public void DefaultProceduresInstallTwiceAndGiveTheTaxesOfACfdi()
+        {
+            var rep = new CLS_Reports_BAL();
+            rep.VerifyDefaultProcedures();
+            rep.VerifyDefaultProcedures();
+            int d = Maestra("Julio", "Clientes");
+            Sql(string.Format("INSERT INTO Aud_ImpuestosTraslados (NUM_DOC, IdComprobante, impuesto, tasa, importe) VALUES ({0}, {1}, 'IVA', 0.16, 16)", ++m_Doc, d));
+            Sql(string.Format("INSERT INTO Aud_ImpuestosRetenciones (NUM_DOC, IdComprobante, impuesto, importe) VALUES ({0}, {1}, 'ISR', 10)", ++m_Doc, d));
+            var t = SqlHelper.GetTableFromStoredProcedure("SP_AUD_GETIMPUESTOSXCOMPROBANTE", new Hashtable { { "@IDCOMPROBANTE", d } }, Conn);
+            Assert.Equal(new[] { "Traslado:IVA:16", "Retencion:ISR:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + r["Impuesto"] + ":" + r["Importe"]));
+            var ret = SqlHelper.GetTableFromStoredProcedure("usp_RPT_AuditanetRetenciones", new Hashtable { { "@IDCOMPROBANTE", d } }, Conn);
+            Assert.Equal("ISR", ret.Rows.Cast<DataRow>().Single()["Impuesto"]);
+        }
+
+        [Fact]
+        public void AuditReportComparesTheSatCfdiWithTheCompanysRecords()
+        {
+            string ok = Guid.NewGuid().ToString(), dif = Guid.NewGuid().ToString(), soloEmpresa = Guid.NewGuid().ToString();
+            MaestraSAT("Agosto", "Clientes", "A", uuid: ok, fecha: "2021-08-02"); MaestraSAT("Agosto", "Clientes", "A", uuid: dif, fecha: "2021-08-03", total: 50);
+            string soloSat = Sql("SELECT UUIDSAT FROM gMaestraSAT WHERE NUM_DOC = " + MaestraSAT("Agosto", "Proveedores", "P", fecha: "2021-08-04")).Rows[0][0].ToString();
+            MaestraSAT("Septiembre", "Clientes", "A", fecha: "2021-09-01");
+            foreach (string u in new[] { ok, dif, soloEmpresa }) Sql("UPDATE gMaestra SET FechaTimbrado = '2021-08-05' WHERE NUM_DOC = " + Maestra("Agosto", "Clientes", uuid: u));
+            var rep = new CLS_Reports_BAL();
+            int id = rep.GetOrCreateReporteAuditoria();
+            Assert.Equal(id, rep.GetOrCreateReporteAuditoria());
+            var t = Report(id, new Hashtable { { "@ANIO", 2021 }, { "@MES", 8 }, { "@PORFECHATIMBRADO", 1 }, { "@ORIGEN", "" } });
+            var estatus = t.Rows.Cast<DataRow>().Where(r => new[] { ok, dif, soloSat, soloEmpresa }.Contains(r["UUID"])).ToDictionary(r => r["UUID"].ToString(), r => r["EstatusInterno"].ToString());
+            Assert.Equal(new[] { "Correcto", "Total diferente", "Falta en la empresa", "Falta en el SAT" }, new[] { ok, dif, soloSat, soloEmpresa }.Select(u => estatus[u]));
+            Assert.Equal(new[] { soloSat }, Report(id, new Hashtable { { "@ANIO", 2021 }, { "@MES", 8 }, { "@PORFECHATIMBRADO", 1 }, { "@ORIGEN", "Proveedores" } }).Rows.Cast<DataRow>().Select(r => r["UUID"].ToString()));
+        }
+
+        [Fact]
+        public void MonthlySummaryCountsByDayOriginAndCancelled()
+        {
+            MaestraSAT("Octubre", "Clientes", "A", fecha: "2021-10-04"); MaestraSAT("Octubre", "Clientes", "A", fecha: "2021-10-04 17:00"); MaestraSAT("Octubre", "Clientes", "A", cancelado: true, fecha: "2021-10-04");
+            MaestraSAT("Octubre", "Proveedores", "P", fecha: "2021-10-09");
+            var rep = new CLS_Reports_BAL();
+            Func<int, string, string> resumen = (cancelados, origen) => string.Join(" ", Report(rep.GetOrCreateResumenMensual(), new Hashtable { { "@ANIO", 2021 }, { "@MES", 10 }, { "@CANCELADOS", cancelados }, { "@ORIGEN", origen }, { "@INICIALES", GLOBAL.gUsuario.Iniciales } })
+                .Rows.Cast<DataRow>().Select(r => r["Dia"] + ":" + r["Origen"] + ":" + r["Cantidad"] + ":" + Convert.ToDouble(r["Total"])));
+            Assert.Equal("4:Clientes:2:232 9:Proveedores:1:116", resumen(0, ""));
+            Assert.Equal("4:Clientes:3:348", resumen(1, "Clientes"));
+            var canc = Report(rep.GetOrCreateResumenMensualCancelados(), new Hashtable { { "@ANIO", 2021 }, { "@MES", 10 }, { "@ORIGEN", "" }, { "@INICIALES", GLOBAL.gUsuario.Iniciales } });
+            Assert.Equal("4:1", string.Join(" ", canc.Rows.Cast<DataRow>().Select(r => r["Dia"] + ":" + r["Cantidad"])));
+        }
+
+        [Fact]
+        public void AnnualProductsReportSumsTheConceptLinesOfValidCfdiByMonth()
+        {
+            string vig = Guid.NewGuid().ToString(), can = Guid.NewGuid().ToString(), pro = Guid.NewGuid().ToString();
+            MaestraSAT("Noviembre", "Clientes", "A", uuid: vig, fecha: "2019-11-05"); MaestraSAT("Noviembre", "Clientes", "A", cancelado: true, uuid: can, fecha: "2019-11-06");
+            MaestraSAT("Noviembre", "Proveedores", "P", uuid: pro, fecha: "2019-11-07");
+            foreach (string u in new[] { vig, can, pro })
+            {
+                int c = ++m_Doc;
+                Sql(string.Format("INSERT INTO gComprobanteSATENC (NUM_DOC, UUIDSAT, FechaTimbradoSAT) VALUES ({0}, '{1}', '2019-11-05'); INSERT INTO gComprobanteSATDET (NUM_DOC, noIdentificacion, Descripcion, Cantidad, Importe) " +
+                    "VALUES ({0}, 'SW-01', 'Licencia', 2, 2000), ({0}, 'SW-02', 'Soporte', 1, 500)", c, u));
+            }
+            var rep = new CLS_Reports_BAL();
+            Func<string, string> productos = origen => string.Join(" ", Report(rep.getOrCreateReportProducts(), new Hashtable { { "@ANIO", 2019 }, { "@ORIGEN", origen } })
+                .Rows.Cast<DataRow>().Select(r => r["Mes"] + ":" + r["Producto"] + ":" + Convert.ToDouble(r["Cantidad"]) + ":" + Convert.ToDouble(r["Importe"])));
+            Assert.Equal("11:SW-01:4:4000 11:SW-02:2:1000", productos(""));
+            Assert.Equal("11:SW-01:2:2000 11:SW-02:1:500", productos("Proveedores"));
+        }
+
+        [Fact]
+        public void SalesParetoAndMonthlyTotalsOfTheValidCfdi()
+        {
+            foreach (var v in new[] { "R1:700:0:2018-03-31 23:00", "R2:200:0:2018-03-01", "R3:100:0:2018-03-02", "R3:500:1:2018-03-02", "R4:900:0:2018-04-01" })
+            {
+                var f = v.Split(':');
+                int d = MaestraSAT("Marzo", "Clientes", "A", cancelado: f[2] == "1", fecha: v.Substring(v.IndexOf("2018")));
+                Sql("UPDATE gMaestraSAT SET AnioSAT = 2018, SubtotalSAT = " + f[1] + ", RFCReceptorSAT = '" + f[0] + "' WHERE NUM_DOC = " + d);
+            }
+            Sql("UPDATE gMaestraSAT SET AnioSAT = 2018, SubtotalSAT = 300, RFCEmisorSAT = 'P1' WHERE NUM_DOC = " + MaestraSAT("Abril", "Proveedores", "P", fecha: "2018-04-20"));
+            var rep = new CLS_Reports_BAL();
+            var pareto = Report(rep.getOrCreateReportVentasCliente8020(), new Hashtable { { "@FechaInicial", new DateTime(2018, 3, 1) }, { "@FechaFinal", new DateTime(2018, 3, 31) } });
+            Assert.Equal("R1:70:A R2:90:A R3:100:B", string.Join(" ", pareto.Rows.Cast<DataRow>().Select(r => r["Clave"] + ":" + Math.Round(Convert.ToDouble(r["Acumulado"])) + ":" + r["Clase"])));
+            var totales = Report(rep.getOrCreateReportIngresosVsEgresos(), new Hashtable { { "@ANIO", 2018 } });
+            Assert.Equal("3:1000:0 4:900:300", string.Join(" ", totales.Rows.Cast<DataRow>().Select(r => r["Mes"] + ":" + Convert.ToDouble(r["Ventas"]) + ":" + Convert.ToDouble(r["Compras"]))));
         }
 
         [Fact]

@@ -1,4 +1,4 @@
--- The SAT CFDI headers (book gComprobanteSATENC, columns of CLS_gMaestraSAT_DAL's save) and the CFDI related to them:
+-- The SAT CFDI headers and concept lines (book gComprobanteSATENC, columns of CLS_gMaestraSAT_DAL's save) and the CFDI related to them:
 -- relation types (TipoRelacionCFDISAT) and related UUIDs (UUIDRelacionadoCFDISAT), split by ProcUUIDRelacionados.
 EXEC dbo.usp_RegistraBook 'gComprobanteSATENC', 'gComprobanteSATENC', 'gComprobanteSATDET';
 EXEC dbo.usp_RegistraBook 'TipoRelacionCFDISAT', 'TipoRelacionCFDISAT';
@@ -6,8 +6,8 @@ EXEC dbo.usp_RegistraBook 'UUIDRelacionadoCFDISAT', 'UUIDRelacionadoCFDISAT';
 GO
 IF OBJECT_ID('gComprobanteSATENC') IS NULL
 CREATE TABLE gComprobanteSATENC (
-    [NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BLOQ] INT NULL, [FHA_ALTA] DATETIME NULL, [USUARIO] NVARCHAR(50) NULL, [CONT_ENC] INT NULL,
-    [IdgMaestraSAT] INT NULL, [UUIDSAT] NVARCHAR(255) NULL, [FechaTimbradoSAT] DATETIME NULL, [SerieSAT] NVARCHAR(255) NULL, [FolioSAT] NVARCHAR(255) NULL,
+    [NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BLOQ] INT NULL, [CVE_ENC] INT NULL, [FHA_ALTA] DATETIME NULL, [FHA_CAMBIO] DATETIME NULL, [USUARIO] NVARCHAR(50) NULL,
+    [ULTIMOUSR] NVARCHAR(50) NULL, [CONT_ENC] INT NULL, [IdgMaestraSAT] INT NULL, [UUIDSAT] NVARCHAR(255) NULL, [FechaTimbradoSAT] DATETIME NULL, [SerieSAT] NVARCHAR(255) NULL, [FolioSAT] NVARCHAR(255) NULL,
     [SubtotalSAT] FLOAT NULL, [DescuentoSAT] FLOAT NULL, [IvaSAT] FLOAT NULL, [TotalSAT] FLOAT NULL, [FormaDePagoSAT] NVARCHAR(255) NULL,
     [CondicionesDePagoSAT] NVARCHAR(255) NULL, [CantidadConLetraSAT] NVARCHAR(MAX) NULL, [ConfirmacionSAT] NVARCHAR(255) NULL,
     [TipoRelacionSAT] NVARCHAR(4) NULL, [CfdiRelacionadoUUIDSAT] NVARCHAR(MAX) NULL, [SelloCFDSAT] NVARCHAR(MAX) NULL, [SATSelloSAT] NVARCHAR(MAX) NULL,
@@ -20,6 +20,15 @@ CREATE TABLE gComprobanteSATENC (
     [ReceptorCodigoPostalSAT] NVARCHAR(255) NULL, [ReceptorResidenciafiscalSAT] NVARCHAR(255) NULL, [ReceptorNumRegIdTribSAT] NVARCHAR(255) NULL,
     [ReceptorUsoCFDISAT] NVARCHAR(255) NULL
 );
+GO
+IF OBJECT_ID('gComprobanteSATDET') IS NULL
+CREATE TABLE gComprobanteSATDET ([IDDET] INT IDENTITY(1,1) NOT NULL PRIMARY KEY, [NUM_DOC] INT NOT NULL, [CVE_BLOQ] INT NULL, [CVE_ENC] INT NULL,
+    [FHA_ALTA] DATETIME NULL, [USUARIO] NVARCHAR(50) NULL, [CONT_DET] INT NULL, [Cantidad] FLOAT NULL, [Descripcion] NVARCHAR(MAX) NULL, [Importe] FLOAT NULL,
+    [noIdentificacion] NVARCHAR(255) NULL, [unidad] NVARCHAR(255) NULL, [valorUnitario] FLOAT NULL, [ClaveProducto] NVARCHAR(255) NULL,
+    [ClaveProdServ] NVARCHAR(255) NULL, [ClaveUnidad] NVARCHAR(255) NULL, [DescuentoConcepto] FLOAT NULL, [TrasladoBase] FLOAT NULL,
+    [TrasladoImpuesto] NVARCHAR(50) NULL, [TrasladoTipoFactor] NVARCHAR(50) NULL, [TrasladoTasaoCuota] FLOAT NULL, [TrasladoImporte] FLOAT NULL,
+    [IvaTraslado] FLOAT NULL, [IEPSTraslado] FLOAT NULL, [RetencionBase] FLOAT NULL, [RetencionImpuesto] NVARCHAR(50) NULL,
+    [RetencionTipoFactor] NVARCHAR(50) NULL, [RetencionTasaoCuota] FLOAT NULL, [RetencionImporte] FLOAT NULL);
 GO
 IF OBJECT_ID('TipoRelacionCFDISAT') IS NULL
 CREATE TABLE TipoRelacionCFDISAT ([NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BLOQ] INT NULL, [FHA_ALTA] DATETIME NULL, [FHA_CAMBIO] DATETIME NULL,
