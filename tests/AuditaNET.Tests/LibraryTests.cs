@@ -21,7 +21,7 @@ namespace AuditaNET.Tests
     {
         static string Conn { get { return GLOBAL.CONFIG.SystemConnectionString; } }
         static DataTable Sql(string q) { return SqlHelper.ExecuteDatatable(q, Conn); }
-        static int m_Doc = 1000;
+        static int m_Doc = 900000;
 
         /// <summary>A gMaestraSAT row of a month: origin, series, branch, cancelled; returns its NUM_DOC.</summary>
         static int MaestraSAT(string mes, string origen, string serie, int sucursal = 0, bool cancelado = false, string uuid = null, string fecha = "2021-01-15", double total = 116)
@@ -41,18 +41,22 @@ namespace AuditaNET.Tests
         }
 
         const string Uuid33 = "5F2C1A3B-8D4E-4B6F-9A7C-1E2D3F4A5B6C", Kemper = "EKU9003173C9", Xodar = "XOJI740919U48";
-        static string Cfdi33 { get { return File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi33.xml")); } }
 
-        /// <summary>The company of the database is the issuer of the test CFDI (Kemper).</summary>
-        static void Company()
+        /// <summary>RFC of the company of the database (Kemper, the issuer of the test CFDI, unless the database has another one).</summary>
+        static string Rfc
         {
-            Sql("IF NOT EXISTS (SELECT 1 FROM Compania) INSERT INTO Compania (NUM_DOC, Rfc, RazonSocial) VALUES (1, '" + Kemper + "', 'ESCUELA KEMPER URGATE')");
+            get
+            {
+                Sql("IF NOT EXISTS (SELECT 1 FROM Compania WHERE NUM_DOC > 0) INSERT INTO Compania (NUM_DOC, Rfc, RazonSocial) VALUES (1, '" + Kemper + "', 'ESCUELA KEMPER URGATE')");
+                return Sql("SELECT Rfc FROM Compania WHERE NUM_DOC > 0 ORDER BY NUM_DOC").Rows[0][0].ToString();
+            }
         }
+        /// <summary>The test CFDI 3.3, issued by the company.</summary>
+        static string Cfdi33 { get { return File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi33.xml")).Replace(Kemper, Rfc); } }
 
         /// <summary>Reads a CFDI 3.3 text as CLS_ComplementosPagosSATDAL does: IsValid, GetXMLInfo3_3, CreategComprobanteObject3_3.</summary>
         static CLS_QuanoliagMaestra_Info Read33(string xml, out CLS_gComprobanteInfo comprobante, string tipoFecha = "Fecha de Timbrado")
         {
-            Company();
             var io = new CLS_IoXML_BAL { GralConfig = new CLS_GeneralConfig_Info { TipoFecha = tipoFecha }, AgrupacionesList = new List<CLS_AgrupacionesInfo>() };
             Assert.True(io.IsValid(xml, "Texto"));
             var c33 = LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3.Comprobante.Deserialize(xml);
@@ -72,7 +76,7 @@ namespace AuditaNET.Tests
             var iva = Assert.Single(CLS_IoXML_BAL.ImpuestosTrasladados);
             Assert.Equal("IVA:Tasa:0.16:160", iva.impuesto + ":" + iva.tipoFactor + ":" + Math.Round(iva.tasa, 2) + ":" + iva.importe);
             Assert.Empty(CLS_IoXML_BAL.ImpuestosRetenidos);
-            Assert.Equal(new object[] { Uuid33, Kemper, Xodar, "G03", 160d, null }, new object[] { c.UUID, c.EmisorRFC, c.ReceptorRFC, c.ReceptorUsoCFDI, c.Iva, c.CfdiRelacionadoUUID });
+            Assert.Equal(new object[] { Uuid33, Rfc, Xodar, "G03", 160d, null }, new object[] { c.UUID, c.EmisorRFC, c.ReceptorRFC, c.ReceptorUsoCFDI, c.Iva, c.CfdiRelacionadoUUID });
         }
 
         [Fact]
@@ -80,14 +84,14 @@ namespace AuditaNET.Tests
         {
             CLS_gComprobanteInfo c;
             string r1 = Guid.NewGuid().ToString().ToUpper(), r2 = Guid.NewGuid().ToString().ToUpper();
-            string recibido = Cfdi33.Replace(Kemper, "AAA010101AAA").Replace(Xodar, Kemper)
+            string rfc = Rfc, recibido = Cfdi33.Replace(rfc, "AAA010101AAA").Replace(Xodar, rfc)
                 .Replace("<cfdi:Emisor", "<cfdi:CfdiRelacionados TipoRelacion=\"04\"><cfdi:CfdiRelacionado UUID=\"" + r1 + "\"/><cfdi:CfdiRelacionado UUID=\"" + r2 + "\"/></cfdi:CfdiRelacionados><cfdi:Emisor");
             Assert.Equal("Proveedores", Read33(recibido, out c).Origen);
             Assert.Equal("04|" + r1 + "," + r2, c.CfdiRelacionadoTipoRelacion + "|" + c.CfdiRelacionadoUUID);
             string finDeMayo = Cfdi33.Replace("Fecha=\"2021-06-15T10:30:00\"", "Fecha=\"2021-05-31T23:30:00\"");
             Assert.Equal("Junio", Read33(finDeMayo, out c).Mes);
             Assert.Equal("Mayo", Read33(finDeMayo, out c, "Fecha de Facturación").Mes);
-            var ajeno = Assert.Throws<Exception>(() => Read33(Cfdi33.Replace(Kemper, "AAA010101AAA"), out c));
+            var ajeno = Assert.Throws<Exception>(() => Read33(Cfdi33.Replace(rfc, "AAA010101AAA"), out c));
             Assert.Contains("ni para esta empresa", ajeno.Message);
             Assert.Equal("Este documento no es valido.", Assert.Throws<Exception>(() => new CLS_IoXML_BAL().IsValid("<a><b/></a>", "Texto")).Message);
         }
@@ -225,21 +229,25 @@ namespace AuditaNET.Tests
             Assert.Equal(new[] { cli, pro }, l.Select(x => x.ID));
             Assert.Equal(u, l[0].uuid);
             Assert.Contains(u, l[0].XML);
-            Assert.Equal(new[] { pro }, bal.GetCancelledEntityObjectsbyMesAño("Abril", 2021, false, new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CLS_gMaestraEspecialInfo.FieldNames()).Select(x => x.ID));
+            Assert.Equal(new[] { pro }, bal.GetCancelledEntityObjectsbyMesAño("Abril", 2021, false, new CLS_gMaestraEspecialInfo.FieldNames()).Select(x => x.ID));
             Assert.Contains(u, bal.GetXML(u));
             Assert.Equal("", bal.GetXML(Guid.NewGuid().ToString()));
+            Sql("UPDATE gMaestra SET FechaTimbrado = '2021-03-10 23:30' WHERE NUM_DOC = " + pro);
+            var f = new CLS_gMaestraEspecialInfo.FieldNames();
+            Assert.Equal(new[] { pro }, bal.GetEntityObjectsByFechas2(new DateTime(2021, 3, 9), new DateTime(2021, 3, 10), f, "Proveedores").Select(x => x.ID));
+            Assert.Empty(bal.GetEntityObjectsByFechas2(new DateTime(2021, 3, 11), new DateTime(2021, 3, 12), f, "Proveedores"));
         }
 
         [Fact]
-        public void SpecialMasterTaxesOfTheMonthAndVersion33Filter()
+        public void SpecialMasterTaxesOfTheMonthAndTheFilterOfVersion33AndLater()
         {
-            int v33 = Maestra("Junio", "Clientes"), v32 = Maestra("Junio", "Clientes", version: "3.2");
-            Sql(string.Format("INSERT INTO Aud_ImpuestosTraslados (NUM_DOC, IdComprobante, impuesto, tasa, importe) VALUES ({0}, {1}, '002', 0.16, 16), ({2}, {3}, '002', 0.16, 32)", ++m_Doc, v33, ++m_Doc, v32));
+            int v33 = Maestra("Junio", "Clientes"), v32 = Maestra("Junio", "Clientes", version: "3.2"), v40 = Maestra("Junio", "Clientes", version: "4.0");
+            Sql(string.Format("INSERT INTO Aud_ImpuestosTraslados (NUM_DOC, IdComprobante, impuesto, tasa, importe) VALUES ({0}, {1}, '002', 0.16, 16), ({2}, {3}, '002', 0.16, 32), ({4}, {5}, '002', 0.08, 8)", ++m_Doc, v33, ++m_Doc, v32, ++m_Doc, v40));
             Sql(string.Format("INSERT INTO Aud_ImpuestosRetenciones (NUM_DOC, IdComprobante, impuesto, importe) VALUES ({0}, {1}, '001', 10)", ++m_Doc, v33));
             var bal = new CLS_gMaestraEspecialBAL();
-            Assert.Equal(3, bal.GetImpuestosbyMesAño("Junio", 2021).Rows.Count);
+            Assert.Equal(4, bal.GetImpuestosbyMesAño("Junio", 2021).Rows.Count);
             var t = bal.GetImpuestosbyMesAño3_3("Junio", 2021);
-            Assert.Equal(new[] { "Traslado:16", "Retencion:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + Convert.ToDouble(r["Importe"])).OrderByDescending(x => x));
+            Assert.Equal(new[] { "Traslado:8", "Traslado:16", "Retencion:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + Convert.ToDouble(r["Importe"])).OrderByDescending(x => x));
         }
 
         [Fact]
