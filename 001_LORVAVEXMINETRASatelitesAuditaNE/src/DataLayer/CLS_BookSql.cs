@@ -115,7 +115,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     foreach (var r in rows)
                     {
                         var ins = Command(cn, string.Format("INSERT INTO {0} (NUM_DOC, {1}) VALUES (@ID, {2})", t,
-                            string.Join(", ", r.Keys), string.Join(", ", r.Keys.Select(k => "@" + k))), r.Concat(id1));
+                            string.Join(", ", r.Keys.Select(k => "[" + k + "]")), string.Join(", ", r.Keys.Select(k => "@" + k))), r.Concat(id1));
                         ins.Transaction = tr;
                         ins.ExecuteNonQuery();
                     }

@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ContabilidadElectronica;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CalculoDiesel;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ContabilidadElectronica;
+using Xunit;
+
+namespace AuditaNET.Tests
+{
+    [Collection("Database")]
+    public class AccountingTests
+    {
+        static readonly string Fiel = Path.Combine(DatabaseFixture.DataFolder, "fiel");
+        static string Cer => Path.Combine(Fiel, "EKU9003173C9.cer");
+        static string Key => Path.Combine(Fiel, "EKU9003173C9.key");
+        static string Password => File.ReadAllText(Path.Combine(Fiel, "password.txt")).Trim();
+
+        // Job 21: the diesel payment methods are seeded once with the SAT codes and can be edited and removed.
+        [Fact]
+        public void DieselPaymentMethodsAreSeededOnceAndKeepTheirEdits()
+        {
+            var bal = new CLS_FormaDePagoDiesel_BAL();
+            bal.FillDefaultDatabase();
+            var cheque = bal.GetEntityObjectByClave("02");
+            Assert.Equal("Cheque nominativo", cheque.Descripcion);
+            cheque.Descripcion = "Cheque";
+            Assert.Equal(cheque.Id, bal.Save(cheque));
+            bal.FillDefaultDatabase();
+            Assert.Equal("Cheque", bal.GetEntityObject(cheque.Id).Descripcion);
+            Assert.Equal(21, new CLS_BookDataset(CLS_FormaDePagoDiesel_BAL.BookName, null).HeaderTable.Rows.Count);
+            Assert.Null(bal.GetEntityObjectByClave("01"));
+            Assert.Equal("Por definir", bal.GetEntityObjectByClave("99").Descripcion);
+            var nuevo = new CLS_FormaDePagoDiesel_Info { Clave = "X1", Descripcion = "Prueba" };
+            nuevo.Id = bal.Save(nuevo);
+            bal.Delete(nuevo.Id);
+            Assert.Null(bal.GetEntityObject(nuevo.Id));
+            Assert.Equal("Save: No recibí el parámetro correcto para guardar los datos.", Assert.Throws<Exception>(() => bal.Save(null)).Message);
+        }
+
+        // Job 22: the FIEL's validity is read from its certificate, saved, read back and turned into the PFX that signs the SAT requests.
+        [Fact]
+        public void TemporaryFielIsSavedReadBackAndGivesItsPfx()
+        {
+            var bal = new CLS_FielTemporal_BAL();
+            var info = bal.GetFIELInfoByTempFile(0, Cer, Key, Password);
+            var cert = new X509Certificate2(Cer);
+            Assert.Equal(cert.NotBefore, info.ValidoDe, TimeSpan.FromSeconds(1));
+            Assert.Equal(cert.NotAfter, info.ValidoHasta, TimeSpan.FromSeconds(1));
+            info.RutaCertificado = Cer; info.RutaKey = Key; info.ClavePrivada = Password; info.RFC = "EKU9003173C9";
+            info.Id = bal.Save(info);
+            var saved = bal.GetFIELInfo();
+            Assert.Equal(info.Id, saved.Id);
+            Assert.Equal(new[] { Cer, Key, "EKU9003173C9", Password }, new[] { saved.RutaCertificado, saved.RutaKey, saved.RFC, saved.ClavePrivada });
+            Assert.Equal(cert.NotAfter, saved.ValidoHasta, TimeSpan.FromSeconds(1));
+            using (var pfx = new CLS_FIEL_BAL().GetPfx())
+            {
+                var signer = new X509Certificate2(pfx.DataPfx, Password);
+                Assert.True(signer.HasPrivateKey);
+                Assert.Equal(cert.Thumbprint, signer.Thumbprint);
+                Assert.Contains("EKU9003173C9", signer.Subject);
+            }
+        }
+
+        [Theory]
+        [InlineData("wrong", "Contraseña incorrecta")]
+        [InlineData("", "Debe especificar contraseña del archivo")]
+        public void FielWithAWrongOrMissingPasswordIsRefused(string password, string message)
+        {
+            Assert.Equal(message, Assert.Throws<Exception>(() => new CLS_FielTemporal_BAL().ProcessCertificatePrivateFile(Cer, Key, password)).Message);
+        }
+
+        // Job 20: the trial balance serialises to the SAT's BalanzaComprobacion 1.3 and is kept by year and month with its accounts.
+        [Fact]
+        public void TrialBalanceIsTheSatXmlAndIsKeptByMonth()
+        {
+            var balanza = new CLS_BalanzaComprobacion_v1_3.Balanza { RFC = "EKU9003173C9", Mes = "01", Anio = 2024, TipoEnvio = "N" };
+            balanza.Ctas.Add(new CLS_BalanzaComprobacion_v1_3.BalanzaCtas { NumCta = "101.01", SaldoIni = 1000m, Debe = 500.25m, Haber = 200m, SaldoFin = 1300.25m });
+            var sw = new StringWriter();
+            new XmlSerializer(typeof(CLS_BalanzaComprobacion_v1_3.Balanza)).Serialize(sw, balanza);
+            XNamespace bce = "http://www.sat.gob.mx/esquemas/ContabilidadE/1_3/BalanzaComprobacion";
+            var root = XElement.Parse(sw.ToString());
+            Assert.Equal(bce + "Balanza", root.Name);
+            Assert.Equal(new[] { "Version=1.3", "RFC=EKU9003173C9", "Mes=01", "Anio=2024", "TipoEnvio=N" },
+                root.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name + "=" + a.Value));
+            var cta = Assert.Single(root.Elements(bce + "Ctas"));
+            Assert.Equal(new[] { "NumCta=101.01", "SaldoIni=1000", "Debe=500.25", "Haber=200", "SaldoFin=1300.25" }, cta.Attributes().Select(a => a.Name + "=" + a.Value));
+
+            var bal = new CLS_BalanzaComprobacion_BAL();
+            balanza.XMLSAT = sw.ToString();
+            int id = bal.Save(balanza);
+            balanza.Ctas[0].Debe = 600m;
+            Assert.Equal(id, bal.Save(balanza));
+            var data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024 AND MesSAT = '01'");
+            Assert.Equal(balanza.XMLSAT, Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["XMLSAT"]);
+            Assert.Equal(600.0, Convert.ToDouble(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Debe"]));
+            bal.Delete(2024, "01");
+            data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024");
+            Assert.Empty(data.HeaderTable.Rows);
+            Assert.Empty(data.DetailTable.Rows);
+        }
+
+        [Fact]
+        public void ChartOfAccountsIsTheSatXmlWithItsAccounts()
+        {
+            var catalogo = new CLS_CatalogoCuentas_v1_3_Info.Catalogo { RFC = "EKU9003173C9", Mes = "02", Anio = 2024 };
+            catalogo.Ctas.Add(new CLS_CatalogoCuentas_v1_3_Info.CatalogoCtas { CodAgrup = "102.01", NumCta = "102.01.001", Desc = "Bancos nacionales", SubCtaDe = "102.01", Nivel = 2, Natur = "D" });
+            var sw = new StringWriter();
+            new XmlSerializer(typeof(CLS_CatalogoCuentas_v1_3_Info.Catalogo)).Serialize(sw, catalogo);
+            XNamespace catalogocuentas = "http://www.sat.gob.mx/esquemas/ContabilidadE/1_3/CatalogoCuentas";
+            var root = XElement.Parse(sw.ToString());
+            Assert.Equal(catalogocuentas + "Catalogo", root.Name);
+            Assert.Equal(new[] { "CodAgrup", "NumCta", "Desc", "SubCtaDe", "Nivel", "Natur" }, Assert.Single(root.Elements(catalogocuentas + "Ctas")).Attributes().Select(a => a.Name.LocalName));
+
+            var bal = new CLS_CatalogoCuenta_BAL();
+            catalogo.XMLSAT = sw.ToString();
+            bal.Save(catalogo);
+            var data = new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024 AND MesSAT = '02'");
+            Assert.Equal("Bancos nacionales", Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Desc"]);
+            bal.Delete(2024, "02");
+            Assert.Empty(new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024").DetailTable.Rows);
+        }
+    }
+}
