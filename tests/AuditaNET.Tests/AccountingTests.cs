@@ -8,6 +8,9 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ContabilidadElectronica;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper.Catalogos;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Paper.Catalogos;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CalculoDiesel;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ContabilidadElectronica;
@@ -126,6 +129,38 @@ namespace AuditaNET.Tests
             Assert.Equal("Bancos nacionales", Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Desc"]);
             bal.Delete(2024, "02");
             Assert.Empty(new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024").DetailTable.Rows);
+        }
+
+        // Job 23: the Paper books of the table check (its procedure texts are not in Core's resources yet, so ChkPaper's own
+        // ExecuteAssemblyBookStructure stops there); its error catalogue is added once; the suppliers are found by RFC and number.
+        class PaperBooks : LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_AssemblyStructure
+        {
+            public override string GetAssemblyName() => ChkPaper.m_AssemblyName;
+            public override string GetAssemblyDescription() => "";
+            public override System.Drawing.Image GetAssemblyIcon() => null;
+            public override string GetAssemblyUrl() => "";
+            public override System.Collections.Generic.List<CLS_BookStructure> GetDefaultBookStruct() => new ChkPaper().GetDefaultBookStruct();
+        }
+
+        [Fact]
+        public void PaperBooksAreInstalledAndSuppliersAreFoundByRfc()
+        {
+            new PaperBooks().ExecuteAssemblyBookStructure();
+            var bitacora = new CLS_Bitacora_UpdateAndExclude_PaperBAL();
+            Assert.True(bitacora.GetSubsetProveedoresPaper() && bitacora.GetSubsetContactosPaper() && bitacora.GetSubsetBitacoraExclusiones());
+            new CLS_Errores_Paper_BAL().Default_Errores();
+            new CLS_Errores_Paper_BAL().Default_Errores();
+            Assert.Equal(8, new CLS_BookDataset("Errores_Paper", null).HeaderTable.Rows.Count);
+            new CLS_Paper_BAL().CreateMaestraSAPIndex();
+            var bal = new CLS_PProveedores_BAL();
+            bal.TruncateBook();
+            int id = bal.Save(new CLS_PProveedores_Info { Vendor = "100", Name = "Proveedor Uno", TaxNumber1 = "EKU9003173C9", Email = "uno@proveedor.example" });
+            bal.Save(new CLS_PProveedores_Info { Vendor = "200", Name = "Proveedor Dos", TaxNumber1 = "XAXX010101000" });
+            Assert.Equal(id, bal.ValidarProveedor("EKU9003173C9", "", ""));
+            Assert.Equal(id, bal.ValidarProveedor("EKU9003173C9", "", "100"));
+            Assert.Equal(0, bal.ValidarProveedor("EKU9003173C9", "", "200"));
+            Assert.Equal("100", Assert.Single(bal.GetProveedoresE().Rows.Cast<System.Data.DataRow>())["Vendor"]);
+            Assert.Equal("Proveedor Uno", bal.GetEntityObject(id).Name);
         }
     }
 }

@@ -22,7 +22,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Paper
             foreach (string e in errores)
             {
                 string[] p = e.Split('|');
-                CLS_BookSql.Execute(book, "IF NOT EXISTS (SELECT 1 FROM {0} WHERE Codigo = @C) INSERT INTO {0} (Codigo, Descripcion) VALUES (@C, @D)", ConnectionString, "C", p[0], "D", p[1]);
+                if (CLS_BookSql.Select(book, "SELECT 1 FROM {0} WHERE Codigo = @C", ConnectionString, "C", p[0]).Rows.Count == 0)
+                    CLS_BookSql.Save(book, 0, new System.Collections.Generic.Dictionary<string, object> { { "Codigo", p[0] }, { "Descripcion", p[1] } }, ConnectionString);
             }
         }
 
