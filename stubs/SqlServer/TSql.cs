@@ -80,7 +80,12 @@ class Parser
 {
     static readonly HashSet<string> Starts = new HashSet<string>("SELECT INSERT UPDATE DELETE CREATE ALTER DROP DECLARE SET IF ELSE BEGIN END EXEC EXECUTE WHILE RETURN PRINT TRUNCATE COMMIT ROLLBACK WITH GO BREAK CONTINUE RAISERROR THROW USE OPEN CLOSE FETCH DEALLOCATE SAVE MERGE GRANT".Split(' '));
     readonly List<Tok> t; readonly string m_text; int i;
-    public Parser(string text) { m_text = text; t = Lex.Tokens(text); }
+    public Parser(string text)
+    {
+        m_text = text; t = Lex.Tokens(text);
+        // A batch may start with a procedure call without EXEC.
+        if (t.Count > 0 && (t[0].K == K.W || t[0].K == K.Q) && !Starts.Contains(t[0].U ?? "") && t[0].U != "DENY" && t[0].U != "REVOKE") t.Insert(0, new Tok(K.W, "EXEC"));
+    }
     string U(int k = 0) => i + k < t.Count ? t[i + k].U : null;
 
     public List<Node> All() { var l = new List<Node>(); while (i < t.Count) { var n = Stmt(); if (n != null) l.Add(n); } return l; }
