@@ -7,6 +7,10 @@ using System.Xml.Serialization;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ERP;
+using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ContabilidadElectronica;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper.Catalogos;
@@ -161,6 +165,81 @@ namespace AuditaNET.Tests
             Assert.Equal(0, bal.ValidarProveedor("EKU9003173C9", "", "200"));
             Assert.Equal("100", Assert.Single(bal.GetProveedoresE().Rows.Cast<System.Data.DataRow>())["Vendor"]);
             Assert.Equal("Proveedor Uno", bal.GetEntityObject(id).Name);
+        }
+
+        // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
+        const string Empresa = "EKU9003173C9", Proveedor = "XAXX010101000";
+
+        /// <summary>The project's company, entered once.</summary>
+        static void Company()
+        {
+            if (new LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks.CLS_CompaniaBAL().GetCompaniaInfo() == null)
+                Book("Compania", "Rfc", Empresa, "RazonSocial", "ESCUELA KEMPER URGATE");
+        }
+
+        static int Book(string book, params object[] nv)
+        {
+            var f = new System.Collections.Generic.List<CLS_FieldValues>();
+            for (int i = 0; i < nv.Length; i += 2) f.Add(new CLS_FieldValues((string)nv[i], nv[i + 1]));
+            return Functions.InsertinBook(book, f, null, null);
+        }
+
+        /// <summary>A SAT payment CFDI paying the invoice CFDI uuid (amount, installment) in the SAT books, as the import leaves them.</summary>
+        static void SatPayment(string uuidPago, string uuidFactura, string pagado, string parcialidad, bool cancelado = false)
+        {
+            int pago = Book("gMaestraSAT", "UUIDSAT", uuidPago, "TipoComprobanteSAT", "P", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "CanceladoSAT", cancelado,
+                "FechaTimbradoSAT", new DateTime(2024, 1, 16), "FechaFacturacionSAT", new DateTime(2024, 1, 16));
+            Book("gMaestraSAT", "UUIDSAT", uuidFactura, "TipoComprobanteSAT", "I", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "TotalSAT", 1160.0, "CanceladoSAT", false);
+            int p = Book("ComplementosPagosPagoSAT", "OperacionIdSAT", pago, "FechaPagoSAT", "2024-01-15T10:00:00", "MonedaPSAT", "MXN", "TipoCambioPSAT", "1", "MontoSAT", pagado);
+            Book("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT", p, "IdDocumentoSAT", uuidFactura, "MonedaDRSAT", "MXN", "MetodoDePagoDRSAT", "PPD",
+                "NumParcialidadSAT", parcialidad, "ImpPagadoSAT", pagado);
+        }
+
+        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1")
+        {
+            new CLS_PagosERP_BAL().Save(new CLS_PagosERPInfo { RFCEmisor = Empresa, OrigenComprobante = "P", NoDocumentoPago = doc, UUIDPago = uuidPago, RFCProveedor = Proveedor,
+                ClaveProveedor = "100", FechaPago = new DateTime(2024, 1, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
+                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
+        }
+
+        [Fact]
+        public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
+        {
+            Company();
+            new CLS_ConfigERP_BAL().FillDefaultDatabase();
+            var bal = new CLS_PagoConciliado_BAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() };
+            bal.VerifyStoredProcedureConciliacionPagosSAT();
+            bal.VerifyStoredProcedureConciliacionPagosParcialidadSAT();
+            bal.verifyDefaultStoredProcedures();
+            string[] u = Enumerable.Range(1, 8).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
+            SatPayment(u[0], u[1], "1160.00", "1");
+            ErpPayment("PAG-OK", u[0], u[1], 1160);
+            SatPayment(u[2], u[3], "1000.00", "1");
+            ErpPayment("PAG-IMPORTE", u[2], u[3], 1160);
+            SatPayment(u[4], u[5], "1160.00", "2");
+            ErpPayment("PAG-PARCIALIDAD", u[4], u[5], 1160);
+            SatPayment(u[6], u[7], "1160.00", "1", true);
+            ErpPayment("PAG-CANCELADO", u[6], u[7], 1160);
+            ErpPayment("PAG-SINSAT", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500);
+
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
+
+            var data = new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'");
+            Func<string, System.Data.DataRow> pago = d => Assert.Single(data.HeaderTable.Select("NoDocumentoPago = '" + d + "'"));
+            Func<string, System.Data.DataRow> factura = d => Assert.Single(data.DetailTable.Select("NUM_DOC = " + pago(d)["NUM_DOC"]));
+            Assert.Equal(5, data.HeaderTable.Rows.Count);
+            Assert.Equal(new object[] { u[0], true, true, "OK" }, new[] { pago("PAG-OK")["UUIDPagoSAT"], pago("PAG-OK")["ExisteSAT"], pago("PAG-OK")["DatosCorrectos"], pago("PAG-OK")["Mensajes"] });
+            Assert.Equal(u[1], factura("PAG-OK")["UUIDFacturaSAT"]);
+            Assert.False((bool)pago("PAG-IMPORTE")["DatosCorrectos"]);
+            Assert.Contains("Importes pagados no coinciden", (string)factura("PAG-IMPORTE")["Errores"]);
+            Assert.Equal(160.0, Convert.ToDouble(factura("PAG-IMPORTE")["DiferenciaPago"]));
+            Assert.Equal("Parcialidad no coincide| ", factura("PAG-PARCIALIDAD")["Errores"]);
+            Assert.Equal(new object[] { false, "Complementos con diferencia" }, new[] { pago("PAG-PARCIALIDAD")["DatosCorrectos"], pago("PAG-PARCIALIDAD")["Mensajes"] });
+            Assert.Equal("Pago Cancelado", pago("PAG-CANCELADO")["Mensajes"]);
+            Assert.Equal(new object[] { false, "No se encontro Complemento de Pago" }, new[] { pago("PAG-SINSAT")["ExisteSAT"], pago("PAG-SINSAT")["Mensajes"] });
+
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
+            Assert.Equal(5, new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows.Count);
         }
     }
 }

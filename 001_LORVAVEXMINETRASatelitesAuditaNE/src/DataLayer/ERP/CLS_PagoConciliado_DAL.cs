@@ -1474,7 +1474,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                         Errores,
                         DatosCorrectos,
                         FacturaConciliadoManual,
-                        index = position,
+                        NUM_DOC = position,
                         ExisteSAT,
                         Plantillas,
                         Notificar,

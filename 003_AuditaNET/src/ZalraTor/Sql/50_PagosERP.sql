@@ -1,0 +1,68 @@
+-- ERP payments and their reconciliation with the SAT payment complements: the payments imported from the ERP (book PagosERP),
+-- the reconciliation results (book PagosConciliados, invoices in the detail), its settings (book ConfigERP, templates in the
+-- detail), the manual reconciliations (book ConciliacionManualREP) and the SAT payment complements the procedures read.
+EXEC dbo.usp_RegistraBook 'PagosERP', 'PagosERP';
+EXEC dbo.usp_RegistraBook 'PagosConciliados', 'PagosConciliados', 'PagosConciliadosDet';
+EXEC dbo.usp_RegistraBook 'ConfigERP', 'ConfigERP', 'ConfigERPDet';
+EXEC dbo.usp_RegistraBook 'ConciliacionManualREP', 'ConciliacionManualREP', 'ConciliacionManualREPDet';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT';
+EXEC dbo.usp_RegistraBook 'Compania', 'Compania';
+GO
+-- The project's company (CoreFoundation CLS_CompaniaBAL), whose name the reconciliation's e-mail templates carry.
+IF OBJECT_ID('Compania') IS NULL
+CREATE TABLE Compania (NUM_DOC INT NOT NULL PRIMARY KEY, Rfc NVARCHAR(20) NULL, RazonSocial NVARCHAR(500) NULL);
+GO
+IF OBJECT_ID('PagosERP') IS NULL
+CREATE TABLE PagosERP (NUM_DOC INT NOT NULL PRIMARY KEY, [Version] NVARCHAR(10) NULL, RFCEmisor NVARCHAR(15) NULL, OrigenComprobante NVARCHAR(20) NULL,
+    TipoComprobante NVARCHAR(255) NULL, NoDocumentoPago NVARCHAR(50) NULL, SeriePago NVARCHAR(50) NULL, FolioPago NVARCHAR(50) NULL, UUIDPago NVARCHAR(50) NULL,
+    ClaveProveedor NVARCHAR(255) NULL, RFCProveedor NVARCHAR(255) NULL, RazonSocialProveedor NVARCHAR(500) NULL, FechaPago DATETIME NULL, FormaPago NVARCHAR(255) NULL,
+    Moneda NVARCHAR(255) NULL, TipoCambio FLOAT NULL, MontoPago FLOAT NULL, FechaRegistro DATETIME NULL, SerieFactura NVARCHAR(50) NULL, FolioFactura NVARCHAR(50) NULL,
+    UUIDFactura NVARCHAR(50) NULL, FechaFacturacion DATETIME NULL, MonedaDR NVARCHAR(30) NULL, TipoCambioDR FLOAT NULL, Parcialidad NVARCHAR(255) NULL,
+    ImporteFactura FLOAT NULL, ImportePagado FLOAT NULL, SaldoFactura FLOAT NULL, Departamento NVARCHAR(255) NULL, ReferenciaERP NVARCHAR(1000) NULL,
+    HasError BIT NULL, MetodoPago NVARCHAR(255) NULL, Comentarios NVARCHAR(2000) NULL);
+GO
+IF OBJECT_ID('PagosConciliados') IS NULL
+CREATE TABLE PagosConciliados (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL,
+    NoDocumentoPago NVARCHAR(100) NULL, RFCEmpresa NVARCHAR(30) NULL, Clave NVARCHAR(100) NULL, RFC NVARCHAR(30) NULL, RazonSocial NVARCHAR(300) NULL,
+    FechaPago DATETIME NULL, FormaPago NVARCHAR(20) NULL, Moneda NVARCHAR(20) NULL, TipoComprobante NVARCHAR(100) NULL, OrigenComprobante NVARCHAR(100) NULL,
+    TipoCambio FLOAT NULL, MontoPago FLOAT NULL, SeriePago NVARCHAR(100) NULL, FolioPago NVARCHAR(100) NULL, UUIDPago NVARCHAR(50) NULL,
+    RFCReceptorSAT NVARCHAR(30) NULL, RFCEmisorSAT NVARCHAR(30) NULL, NombreEmisorSAT NVARCHAR(300) NULL, UUIDPagoSAT NVARCHAR(50) NULL,
+    FechaPagoSAT NVARCHAR(255) NULL, FechaFacturacionSAT NVARCHAR(255) NULL, FechaTimbradoSAT NVARCHAR(255) NULL, MonedaSAT NVARCHAR(100) NULL,
+    TipoCambioSAT FLOAT NULL, MontoPagoSAT FLOAT NULL, ExisteSAT BIT NULL, DatosCorrectos BIT NULL, ExisteEmpresa BIT NULL, Notificar BIT NULL,
+    CorreoProveedor NVARCHAR(1000) NULL, Plantillas NVARCHAR(20) NULL, Mensajes NVARCHAR(2000) NULL, Obligatorio BIT NULL, EstatusPagoSAT BIT NULL,
+    EstatusPagoERPEnSAT BIT NULL, SustitucionPago BIT NULL, CambioEstatus BIT NULL, ErroresPago NVARCHAR(2000) NULL, PagoConciliadoManual BIT NULL);
+GO
+IF OBJECT_ID('PagosConciliadosDet') IS NULL
+CREATE TABLE PagosConciliadosDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL,
+    IdPagoERP NVARCHAR(100) NULL, SerieFactura NVARCHAR(100) NULL, FolioFactura NVARCHAR(100) NULL, UUIDFactura NVARCHAR(50) NULL, MonedaDR NVARCHAR(20) NULL,
+    TipoCambioDR FLOAT NULL, MetodoPago NVARCHAR(20) NULL, Parcialidad NVARCHAR(20) NULL, Departamento NVARCHAR(100) NULL, ReferenciaERP NVARCHAR(200) NULL,
+    FechaRegistro DATETIME NULL, FechaFacturacion DATETIME NULL, ImporteFactura FLOAT NULL, ImportePagado FLOAT NULL, SaldoFactura FLOAT NULL,
+    Comentarios NVARCHAR(1000) NULL, UUIDFacturaSAT NVARCHAR(50) NULL, MetodoPagoSAT NVARCHAR(20) NULL, MonedaDRSAT NVARCHAR(20) NULL, TipoCambioDRSAT FLOAT NULL,
+    ImportePagadoSAT FLOAT NULL, ImporteFacturaSAT FLOAT NULL, DiferenciaFactura FLOAT NULL, DiferenciaPago FLOAT NULL, ExisteSAT BIT NULL, DatosCorrectos BIT NULL,
+    ExisteEmpresa BIT NULL, Mensajes NVARCHAR(2000) NULL, Errores NVARCHAR(2000) NULL, Obligatorio BIT NULL, EstatusFacturaSAT BIT NULL,
+    EstatusFacturaERPEnSAT BIT NULL, SustitucionFactura BIT NULL, TipoError NVARCHAR(2000) NULL, FacturaConciliadoManual BIT NULL);
+GO
+IF OBJECT_ID('ConfigERP') IS NULL
+CREATE TABLE ConfigERP (NUM_DOC INT NOT NULL PRIMARY KEY, TxtPath NVARCHAR(4000) NULL, ErroresPath NVARCHAR(4000) NULL, ExitososPath NVARCHAR(4000) NULL,
+    DiferenciaCantidades FLOAT NULL, FechaEntradaVigor DATETIME NULL, ToleranciaEntregaPendiente FLOAT NULL, FechaInicioValidacion DATETIME NULL);
+GO
+IF OBJECT_ID('ConfigERPDet') IS NULL
+CREATE TABLE ConfigERPDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, IdPlantilla FLOAT NULL, DMinimo FLOAT NULL, DMaximo FLOAT NULL);
+GO
+IF OBJECT_ID('ConciliacionManualREP') IS NULL
+CREATE TABLE ConciliacionManualREP (NUM_DOC INT NOT NULL PRIMARY KEY, NoDocumentoPago NVARCHAR(200) NULL, UUID NVARCHAR(200) NULL, Descripcion NVARCHAR(250) NULL,
+    ErrorAnterior NVARCHAR(MAX) NULL, MensajeAnterior NVARCHAR(MAX) NULL, Accion NVARCHAR(50) NULL);
+GO
+IF OBJECT_ID('ConciliacionManualREPDet') IS NULL
+CREATE TABLE ConciliacionManualREPDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, FacturaUUID NVARCHAR(MAX) NULL, Error NVARCHAR(MAX) NULL, Mensaje NVARCHAR(MAX) NULL);
+GO
+IF OBJECT_ID('ComplementosPagosPagoSAT') IS NULL
+CREATE TABLE ComplementosPagosPagoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, FechaPagoSAT NVARCHAR(50) NULL, FormaDePagoPSAT NVARCHAR(50) NULL,
+    MonedaPSAT NVARCHAR(50) NULL, TipoCambioPSAT NVARCHAR(50) NULL, MontoSAT NVARCHAR(50) NULL, NumOperacionSAT NVARCHAR(100) NULL, RFCSAT NVARCHAR(50) NULL);
+GO
+IF OBJECT_ID('ComplementosPagosDoctoRelacionadoSAT') IS NULL
+CREATE TABLE ComplementosPagosDoctoRelacionadoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, IdDocumentoSAT NVARCHAR(50) NULL, SerieSAT NVARCHAR(50) NULL,
+    FolioSAT NVARCHAR(50) NULL, MonedaDRSAT NVARCHAR(50) NULL, TipoCambioDRSAT NVARCHAR(50) NULL, MetodoDePagoDRSAT NVARCHAR(50) NULL, NumParcialidadSAT NVARCHAR(50) NULL,
+    ImpSaldoAntSAT NVARCHAR(50) NULL, ImpPagadoSAT NVARCHAR(50) NULL, ImpSaldoInsolutoSAT NVARCHAR(50) NULL);
+GO
