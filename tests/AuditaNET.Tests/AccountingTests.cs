@@ -185,25 +185,24 @@ namespace AuditaNET.Tests
         }
 
         /// <summary>A SAT payment CFDI paying the invoice CFDI uuid (amount, installment) in the SAT books, as the import leaves them.</summary>
-        static void SatPayment(string uuidPago, string uuidFactura, string pagado, string parcialidad, bool cancelado = false)
+        static void SatPayment(string uuidPago, string uuidFactura, string pagado, string parcialidad, bool cancelado = false, int mes = 1)
         {
             int pago = Book("gMaestraSAT", "UUIDSAT", uuidPago, "TipoComprobanteSAT", "P", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "CanceladoSAT", cancelado,
-                "FechaTimbradoSAT", new DateTime(2024, 1, 16), "FechaFacturacionSAT", new DateTime(2024, 1, 16));
+                "FechaTimbradoSAT", new DateTime(2024, mes, 16), "FechaFacturacionSAT", new DateTime(2024, mes, 16));
             Book("gMaestraSAT", "UUIDSAT", uuidFactura, "TipoComprobanteSAT", "I", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "TotalSAT", 1160.0, "CanceladoSAT", false);
-            int p = Book("ComplementosPagosPagoSAT", "OperacionIdSAT", pago, "FechaPagoSAT", "2024-01-15T10:00:00", "MonedaPSAT", "MXN", "TipoCambioPSAT", "1", "MontoSAT", pagado);
+            int p = Book("ComplementosPagosPagoSAT", "OperacionIdSAT", pago, "FechaPagoSAT", new DateTime(2024, mes, 15).ToString("s"), "MonedaPSAT", "MXN", "TipoCambioPSAT", "1", "MontoSAT", pagado);
             Book("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT", p, "IdDocumentoSAT", uuidFactura, "MonedaDRSAT", "MXN", "MetodoDePagoDRSAT", "PPD",
                 "NumParcialidadSAT", parcialidad, "ImpPagadoSAT", pagado);
         }
 
-        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1")
+        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
         {
             new CLS_PagosERP_BAL().Save(new CLS_PagosERPInfo { RFCEmisor = Empresa, OrigenComprobante = "P", NoDocumentoPago = doc, UUIDPago = uuidPago, RFCProveedor = Proveedor,
-                ClaveProveedor = "100", FechaPago = new DateTime(2024, 1, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
+                ClaveProveedor = "100", FechaPago = new DateTime(2024, mes, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
                 FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
         }
 
-        [Fact]
-        public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
+        static CLS_PagoConciliado_BAL Reconciliation()
         {
             Company();
             new CLS_ConfigERP_BAL().FillDefaultDatabase();
@@ -211,6 +210,13 @@ namespace AuditaNET.Tests
             bal.VerifyStoredProcedureConciliacionPagosSAT();
             bal.VerifyStoredProcedureConciliacionPagosParcialidadSAT();
             bal.verifyDefaultStoredProcedures();
+            return bal;
+        }
+
+        [Fact]
+        public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
+        {
+            var bal = Reconciliation();
             string[] u = Enumerable.Range(1, 8).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
             SatPayment(u[0], u[1], "1160.00", "1");
             ErpPayment("PAG-OK", u[0], u[1], 1160);
@@ -240,6 +246,34 @@ namespace AuditaNET.Tests
 
             bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
             Assert.Equal(5, new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows.Count);
+        }
+
+        [Fact]
+        public void ManualReconciliationAcceptsAPaymentWithDifferencesUntilItIsUndone()
+        {
+            var bal = Reconciliation();
+            string uuidPago = Guid.NewGuid().ToString().ToUpper(), uuidFactura = Guid.NewGuid().ToString().ToUpper();
+            SatPayment(uuidPago, uuidFactura, "1000.00", "1", mes: 2);
+            ErpPayment("PAG-MANUAL", uuidPago, uuidFactura, 1160, mes: 2);
+            Func<string> mensajes = () => { bal.ConciliarPagos("2024-02-01", "2024-02-29", "P", ""); return (string)bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]; };
+            Assert.Equal("Complementos con diferencia", mensajes());
+
+            string error = null;
+            var callBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack();
+            callBack.GralCallBack += (o, e) => error = e.Response.MssgError ?? error;
+            var manual = new CLS_ConciliacionManualREP_BAL();
+            manual.AplicarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
+                new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Diferencia aceptada", Accion = "FORZADO" } });
+            Assert.Null(error);
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", mensajes());
+            Assert.Equal("Complementos con diferencia", manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
+
+            manual.EliminarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
+                new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Revisar", Accion = "ELIMINADO" } });
+            Assert.Null(error);
+            Assert.Equal("Complementos con diferencia", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal("Complementos con diferencia", mensajes());
         }
     }
 }
