@@ -269,11 +269,40 @@ namespace AuditaNET.Tests
             Assert.Equal("OK - Conciliado Manualmente por diferencias", mensajes());
             Assert.Equal("Complementos con diferencia", manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
 
+            Assert.Empty(bal.conciliacionManual_GetPendientes("ERP", "P", "", "PAG-MANUAL", "2024-02-01", "2024-02-29").Tables[0].Rows);
             manual.EliminarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
                 new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Revisar", Accion = "ELIMINADO" } });
             Assert.Null(error);
             Assert.Equal("Complementos con diferencia", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
             Assert.Equal("Complementos con diferencia", mensajes());
+        }
+
+        [Fact]
+        public void PendingPaymentsGetSuggestionsWithinToleranceAndAreMatchedByHand()
+        {
+            var bal = Reconciliation();
+            string[] u = Enumerable.Range(1, 4).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
+            SatPayment(u[0], u[1], "1150.00", "1", mes: 3);
+            ErpPayment("PAG-SINUUID", "", u[1], 1160, mes: 3);
+            SatPayment(u[2], u[3], "1160.00", "1", mes: 3);
+            ErpPayment("PAG-OTRO", u[2], u[3], 1160, mes: 3);
+            bal.ConciliarPagos("2024-03-01", "2024-03-31", "P", "");
+
+            var pendientes = bal.conciliacionManual_GetPendientes("ERP", "P", Proveedor, "", "2024-03-01", "2024-03-31");
+            var pago = Assert.Single(pendientes.Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { "PAG-SINUUID", u[1] }, new[] { pago["NoDocumentoPago"], Assert.Single(pago.GetChildRows("Facturas"))["UUIDFactura"] });
+            var sugerencia = Assert.Single(bal.conciliacionManual_GetSugerencias("ERP", pago["NUM_DOC"].ToString(), "3", "10").Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { u[0], u[1] }, new[] { sugerencia["UUIDSAT"], Assert.Single(sugerencia.GetChildRows("Documentos Relacionados"))["IdDocumentoSAT"] });
+            Assert.Empty(bal.conciliacionManual_GetSugerencias("ERP", pago["NUM_DOC"].ToString(), "3", "9").Tables[0].Rows);
+
+            var sat = Assert.Single(bal.conciliacionManual_GetPendientes("SAT", "P", Proveedor, "", "2024-03-01", "2024-03-31").Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { u[0], u[1] }, new[] { sat["UUIDSAT"], Assert.Single(sat.GetChildRows("Documentos Relacionados"))["IdDocumentoSAT"] });
+            Assert.Equal("PAG-SINUUID", Assert.Single(bal.conciliacionManual_GetSugerencias("SAT", sat["NUM_DOC"].ToString(), "3", "10").Tables[0].Rows.Cast<System.Data.DataRow>())["NoDocumentoPago"]);
+
+            bal.conciliacionManual_MakeConciliacion("PAG-SINUUID", u[0], "Pago identificado");
+            bal.ConciliarPagos("2024-03-01", "2024-03-31", "P", "");
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-SINUUID", u[0]).Rows[0]["Mensajes"]);
+            Assert.Empty(bal.conciliacionManual_GetPendientes("SAT", "P", Proveedor, "", "2024-03-01", "2024-03-31").Tables[0].Rows);
         }
     }
 }
