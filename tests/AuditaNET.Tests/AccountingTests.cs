@@ -246,6 +246,15 @@ namespace AuditaNET.Tests
 
             bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
             Assert.Equal(5, new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows.Count);
+
+            var erp = new CLS_PagosERP_BAL();
+            erp.VerifyDefaultStored();
+            erp.VerifyStoredProcedureResumidoAnualPagos();
+            var reporte = erp.CargarReporte("2024-01-01", "2024-01-31", "P", "").Tables["ALL"];
+            Func<string, object> msg = d => reporte.Select("NoDocumentoPago = '" + d + "'")[0]["msg"];
+            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago" }, new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT") });
+            var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
+            Assert.Equal(new[] { 5.0, 5140, 3, 3320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
         }
 
         [Fact]
