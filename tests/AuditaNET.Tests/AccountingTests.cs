@@ -108,10 +108,14 @@ namespace AuditaNET.Tests
             var data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024 AND MesSAT = '01'");
             Assert.Equal(balanza.XMLSAT, Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["XMLSAT"]);
             Assert.Equal(600.0, Convert.ToDouble(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Debe"]));
+            balanza.Id = 0;
+            balanza.Mes = "02";
+            int febrero = bal.Save(balanza);
             bal.Delete(2024, "01");
             data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024");
-            Assert.Empty(data.HeaderTable.Rows);
-            Assert.Empty(data.DetailTable.Rows);
+            Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
+            Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
+            bal.Delete(2024, "02");
         }
 
         [Fact]
@@ -244,7 +248,9 @@ namespace AuditaNET.Tests
             Assert.Equal("Pago Cancelado", pago("PAG-CANCELADO")["Mensajes"]);
             Assert.Equal(new object[] { false, "No se encontro Complemento de Pago" }, new[] { pago("PAG-SINSAT")["ExisteSAT"], pago("PAG-SINSAT")["Mensajes"] });
 
-            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "AAA010101AAA," + Empresa);
+            Assert.Empty(new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows);
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "AAA010101AAA," + Proveedor);
             Assert.Equal(5, new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows.Count);
 
             var erp = new CLS_PagosERP_BAL();
