@@ -319,5 +319,29 @@ namespace AuditaNET.Tests
             Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-SINUUID", u[0]).Rows[0]["Mensajes"]);
             Assert.Empty(bal.conciliacionManual_GetPendientes("SAT", "P", Proveedor, "", "2024-03-01", "2024-03-31").Tables[0].Rows);
         }
+
+        [Fact]
+        public void ErpImportReplacesThePaymentsItBringsAndSkipsIncompleteLines()
+        {
+            var erp = new CLS_PagosERP_BAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() };
+            var cols = "Version,RFCEmisor,OrigenComprobante,TipoComprobante,NoDocumentoPago,SeriePago,FolioPago,UUIDPago,ClaveProveedor,RFCProveedor,RazonSocialProveedor,FechaPago,FormaPago,Moneda,TipoCambio,MontoPago,FechaRegistro,SerieFactura,FolioFactura,UUIDFactura,FechaFacturacion,MonedaDR,TipoCambioDR,Parcialidad,ImporteFactura,ImportePagado,SaldoFactura,Departamento,ReferenciaERP,MetodoPago,Comentarios,Observaciones".Split(',');
+            Func<System.Data.DataTable> layout = () => { var t = new System.Data.DataTable(); foreach (var c in cols) t.Columns.Add(c); t.Columns.Add("HasError", typeof(bool)); return t; };
+            Action<System.Data.DataTable, string, string, bool, string> line = (t, doc, factura, error, obs) => t.Rows.Add("1.0", Empresa, "C", "P", doc, "A", "1", "abc-pago", "9", "XEXX010101000", "Cliente",
+                "2023-06-10", "03", "MXN", "1", "100", "2023-06-10", "F", "1", factura, "2023-06-01", "MXN", "1", "1", "100", "50", "50", "", "", "PPD", "", obs, error);
+            var lote = layout();
+            line(lote, "IMP-1", "F-1", false, "");
+            line(lote, "IMP-1", "F-2", false, "");
+            line(lote, "IMP-2", "F-3", true, "Valores incompletos");
+            Assert.Equal(2, erp.ImportBulkERP(lote, "C"));
+            var data = new CLS_BookDataset("PagosERP", "OrigenComprobante = 'C'").HeaderTable;
+            Assert.Equal(new[] { "F-1", "F-2" }, data.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["UUIDFactura"]).OrderBy(f => f));
+            Assert.Equal("ABC-PAGO", data.Rows[0]["UUIDPago"]);
+            Assert.Equal(50.0, Convert.ToDouble(data.Rows[0]["ImportePagado"]));
+
+            lote = layout();
+            line(lote, "IMP-1", "F-9", false, "");
+            erp.ImportBulkERP(lote, "C");
+            Assert.Equal("F-9", Assert.Single(new CLS_BookDataset("PagosERP", "OrigenComprobante = 'C'").HeaderTable.Rows.Cast<System.Data.DataRow>())["UUIDFactura"]);
+        }
     }
 }
