@@ -115,6 +115,11 @@ namespace AuditaNET.Tests
             data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024");
             Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
             Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
+            bal.GetOrCreateReportBalanzaComprobacion();
+            var reporte = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(new CLS_ReportBAL().GetReport(CLS_BalanzaComprobacion_BAL.ReportBalanzaComprobacion).SQLStatement,
+                new System.Collections.Hashtable { { "@ANIO", 2024 }, { "@MES", 2 } }, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 0);
+            var cuenta = Assert.Single(reporte.Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { "101.01", 600.0 }, new[] { cuenta["NumCta"], Convert.ToDouble(cuenta["Debe"]) });
             bal.Delete(2024, "02");
         }
 

@@ -2,9 +2,9 @@
 -- the reconciliation results (book PagosConciliados, invoices in the detail), its settings (book ConfigERP, templates in the
 -- detail), the manual reconciliations (book ConciliacionManualREP) and the SAT payment complements the procedures read.
 EXEC dbo.usp_RegistraBook 'PagosERP', 'PagosERP';
-EXEC dbo.usp_RegistraBook 'PagosConciliados', 'PagosConciliados', 'PagosConciliadosDet';
-EXEC dbo.usp_RegistraBook 'ConfigERP', 'ConfigERP', 'ConfigERPDet';
-EXEC dbo.usp_RegistraBook 'ConciliacionManualREP', 'ConciliacionManualREP', 'ConciliacionManualREPDet';
+EXEC dbo.usp_RegistraBook 'PagosConciliados', 'PagosConciliados', 'PagosConciliados_DET';
+EXEC dbo.usp_RegistraBook 'ConfigERP', 'ConfigERP', 'ConfigERP_DET';
+EXEC dbo.usp_RegistraBook 'ConciliacionManualREP', 'ConciliacionManualREP', 'ConciliacionManualREP_DET';
 EXEC dbo.usp_RegistraBook 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT';
 EXEC dbo.usp_RegistraBook 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT';
 EXEC dbo.usp_RegistraBook 'Compania', 'Compania';
@@ -34,8 +34,8 @@ CREATE TABLE PagosConciliados (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NU
     CorreoProveedor NVARCHAR(1000) NULL, Plantillas NVARCHAR(20) NULL, Mensajes NVARCHAR(2000) NULL, Obligatorio BIT NULL, EstatusPagoSAT BIT NULL,
     EstatusPagoERPEnSAT BIT NULL, SustitucionPago BIT NULL, CambioEstatus BIT NULL, ErroresPago NVARCHAR(2000) NULL, PagoConciliadoManual BIT NULL);
 GO
-IF OBJECT_ID('PagosConciliadosDet') IS NULL
-CREATE TABLE PagosConciliadosDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL,
+IF OBJECT_ID('PagosConciliados_DET') IS NULL
+CREATE TABLE PagosConciliados_DET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL,
     IdPagoERP NVARCHAR(100) NULL, SerieFactura NVARCHAR(100) NULL, FolioFactura NVARCHAR(100) NULL, UUIDFactura NVARCHAR(50) NULL, MonedaDR NVARCHAR(20) NULL,
     TipoCambioDR FLOAT NULL, MetodoPago NVARCHAR(20) NULL, Parcialidad NVARCHAR(20) NULL, Departamento NVARCHAR(100) NULL, ReferenciaERP NVARCHAR(200) NULL,
     FechaRegistro DATETIME NULL, FechaFacturacion DATETIME NULL, ImporteFactura FLOAT NULL, ImportePagado FLOAT NULL, SaldoFactura FLOAT NULL,
@@ -48,15 +48,15 @@ IF OBJECT_ID('ConfigERP') IS NULL
 CREATE TABLE ConfigERP (NUM_DOC INT NOT NULL PRIMARY KEY, TxtPath NVARCHAR(4000) NULL, ErroresPath NVARCHAR(4000) NULL, ExitososPath NVARCHAR(4000) NULL,
     DiferenciaCantidades FLOAT NULL, FechaEntradaVigor DATETIME NULL, ToleranciaEntregaPendiente FLOAT NULL, FechaInicioValidacion DATETIME NULL);
 GO
-IF OBJECT_ID('ConfigERPDet') IS NULL
-CREATE TABLE ConfigERPDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, IdPlantilla FLOAT NULL, DMinimo FLOAT NULL, DMaximo FLOAT NULL);
+IF OBJECT_ID('ConfigERP_DET') IS NULL
+CREATE TABLE ConfigERP_DET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, IdPlantilla FLOAT NULL, DMinimo FLOAT NULL, DMaximo FLOAT NULL);
 GO
 IF OBJECT_ID('ConciliacionManualREP') IS NULL
 CREATE TABLE ConciliacionManualREP (NUM_DOC INT NOT NULL PRIMARY KEY, NoDocumentoPago NVARCHAR(200) NULL, UUID NVARCHAR(200) NULL, Descripcion NVARCHAR(250) NULL,
     ErrorAnterior NVARCHAR(MAX) NULL, MensajeAnterior NVARCHAR(MAX) NULL, Accion NVARCHAR(50) NULL);
 GO
-IF OBJECT_ID('ConciliacionManualREPDet') IS NULL
-CREATE TABLE ConciliacionManualREPDet (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, FacturaUUID NVARCHAR(MAX) NULL, Error NVARCHAR(MAX) NULL, Mensaje NVARCHAR(MAX) NULL);
+IF OBJECT_ID('ConciliacionManualREP_DET') IS NULL
+CREATE TABLE ConciliacionManualREP_DET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, FacturaUUID NVARCHAR(MAX) NULL, Error NVARCHAR(MAX) NULL, Mensaje NVARCHAR(MAX) NULL);
 GO
 IF OBJECT_ID('ComplementosPagosPagoSAT') IS NULL
 CREATE TABLE ComplementosPagosPagoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, FechaPagoSAT NVARCHAR(50) NULL, FormaDePagoPSAT NVARCHAR(50) NULL,
