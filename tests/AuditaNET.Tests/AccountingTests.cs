@@ -1,0 +1,352 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ERP;
+using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ContabilidadElectronica;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Paper.Catalogos;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Paper.Catalogos;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.CalculoDiesel;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ContabilidadElectronica;
+using Xunit;
+
+namespace AuditaNET.Tests
+{
+    [Collection("Database")]
+    public class AccountingTests
+    {
+        static readonly string Fiel = Path.Combine(DatabaseFixture.DataFolder, "fiel");
+        static string Cer => Path.Combine(Fiel, "EKU9003173C9.cer");
+        static string Key => Path.Combine(Fiel, "EKU9003173C9.key");
+        static string Password => File.ReadAllText(Path.Combine(Fiel, "password.txt")).Trim();
+
+        // Job 21: the diesel payment methods are seeded once with the SAT codes and can be edited and removed.
+        [Fact]
+        public void DieselPaymentMethodsAreSeededOnceAndKeepTheirEdits()
+        {
+            var bal = new CLS_FormaDePagoDiesel_BAL();
+            bal.FillDefaultDatabase();
+            var cheque = bal.GetEntityObjectByClave("02");
+            Assert.Equal("Cheque nominativo", cheque.Descripcion);
+            cheque.Descripcion = "Cheque";
+            Assert.Equal(cheque.Id, bal.Save(cheque));
+            bal.FillDefaultDatabase();
+            Assert.Equal("Cheque", bal.GetEntityObject(cheque.Id).Descripcion);
+            Assert.Equal(21, new CLS_BookDataset(CLS_FormaDePagoDiesel_BAL.BookName, null).HeaderTable.Rows.Count);
+            Assert.Null(bal.GetEntityObjectByClave("01"));
+            Assert.Equal("Por definir", bal.GetEntityObjectByClave("99").Descripcion);
+            var nuevo = new CLS_FormaDePagoDiesel_Info { Clave = "X1", Descripcion = "Prueba" };
+            nuevo.Id = bal.Save(nuevo);
+            bal.Delete(nuevo.Id);
+            Assert.Null(bal.GetEntityObject(nuevo.Id));
+            Assert.Equal("Save: No recibí el parámetro correcto para guardar los datos.", Assert.Throws<Exception>(() => bal.Save(null)).Message);
+        }
+
+        // Job 22: the FIEL's validity is read from its certificate, saved, read back and turned into the PFX that signs the SAT requests.
+        [Fact]
+        public void TemporaryFielIsSavedReadBackAndGivesItsPfx()
+        {
+            var bal = new CLS_FielTemporal_BAL();
+            var info = bal.GetFIELInfoByTempFile(0, Cer, Key, Password);
+            var cert = new X509Certificate2(Cer);
+            Assert.Equal(cert.NotBefore, info.ValidoDe, TimeSpan.FromSeconds(1));
+            Assert.Equal(cert.NotAfter, info.ValidoHasta, TimeSpan.FromSeconds(1));
+            info.RutaCertificado = Cer; info.RutaKey = Key; info.ClavePrivada = Password; info.RFC = "EKU9003173C9";
+            info.Id = bal.Save(info);
+            var saved = bal.GetFIELInfo();
+            Assert.Equal(info.Id, saved.Id);
+            Assert.Equal(new[] { Cer, Key, "EKU9003173C9", Password }, new[] { saved.RutaCertificado, saved.RutaKey, saved.RFC, saved.ClavePrivada });
+            Assert.Equal(cert.NotAfter, saved.ValidoHasta, TimeSpan.FromSeconds(1));
+            using (var pfx = new CLS_FIEL_BAL().GetPfx())
+            {
+                var signer = new X509Certificate2(pfx.DataPfx, Password);
+                Assert.True(signer.HasPrivateKey);
+                Assert.Equal(cert.Thumbprint, signer.Thumbprint);
+                Assert.Contains("EKU9003173C9", signer.Subject);
+            }
+        }
+
+        [Theory]
+        [InlineData("wrong", "Contraseña incorrecta")]
+        [InlineData("", "Debe especificar contraseña del archivo")]
+        public void FielWithAWrongOrMissingPasswordIsRefused(string password, string message)
+        {
+            Assert.Equal(message, Assert.Throws<Exception>(() => new CLS_FielTemporal_BAL().ProcessCertificatePrivateFile(Cer, Key, password)).Message);
+        }
+
+        // Job 20: the trial balance serialises to the SAT's BalanzaComprobacion 1.3 and is kept by year and month with its accounts.
+        [Fact]
+        public void TrialBalanceIsTheSatXmlAndIsKeptByMonth()
+        {
+            var balanza = new CLS_BalanzaComprobacion_v1_3.Balanza { RFC = "EKU9003173C9", Mes = "01", Anio = 2024, TipoEnvio = "N" };
+            balanza.Ctas.Add(new CLS_BalanzaComprobacion_v1_3.BalanzaCtas { NumCta = "101.01", SaldoIni = 1000m, Debe = 500.25m, Haber = 200m, SaldoFin = 1300.25m });
+            var sw = new StringWriter();
+            new XmlSerializer(typeof(CLS_BalanzaComprobacion_v1_3.Balanza)).Serialize(sw, balanza);
+            XNamespace bce = "http://www.sat.gob.mx/esquemas/ContabilidadE/1_3/BalanzaComprobacion";
+            var root = XElement.Parse(sw.ToString());
+            Assert.Equal(bce + "Balanza", root.Name);
+            Assert.Equal(new[] { "Version=1.3", "RFC=EKU9003173C9", "Mes=01", "Anio=2024", "TipoEnvio=N" },
+                root.Attributes().Where(a => !a.IsNamespaceDeclaration).Select(a => a.Name + "=" + a.Value));
+            var cta = Assert.Single(root.Elements(bce + "Ctas"));
+            Assert.Equal(new[] { "NumCta=101.01", "SaldoIni=1000", "Debe=500.25", "Haber=200", "SaldoFin=1300.25" }, cta.Attributes().Select(a => a.Name + "=" + a.Value));
+
+            var bal = new CLS_BalanzaComprobacion_BAL();
+            balanza.XMLSAT = sw.ToString();
+            int id = bal.Save(balanza);
+            balanza.Ctas[0].Debe = 600m;
+            Assert.Equal(id, bal.Save(balanza));
+            var data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024 AND MesSAT = '01'");
+            Assert.Equal(balanza.XMLSAT, Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["XMLSAT"]);
+            Assert.Equal(600.0, Convert.ToDouble(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Debe"]));
+            balanza.Id = 0;
+            balanza.Mes = "02";
+            int febrero = bal.Save(balanza);
+            bal.Delete(2024, "01");
+            data = new CLS_BookDataset(CLS_BalanzaComprobacion_BAL.BookName, "AnioSAT = 2024");
+            Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.HeaderTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
+            Assert.Equal(febrero, Convert.ToInt32(Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["NUM_DOC"]));
+            bal.GetOrCreateReportBalanzaComprobacion();
+            var reporte = LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(new CLS_ReportBAL().GetReport(CLS_BalanzaComprobacion_BAL.ReportBalanzaComprobacion).SQLStatement,
+                new System.Collections.Hashtable { { "@ANIO", 2024 }, { "@MES", 2 } }, LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, 0);
+            var cuenta = Assert.Single(reporte.Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { "101.01", 600.0 }, new[] { cuenta["NumCta"], Convert.ToDouble(cuenta["Debe"]) });
+            bal.Delete(2024, "02");
+        }
+
+        [Fact]
+        public void ChartOfAccountsIsTheSatXmlWithItsAccounts()
+        {
+            var catalogo = new CLS_CatalogoCuentas_v1_3_Info.Catalogo { RFC = "EKU9003173C9", Mes = "02", Anio = 2024 };
+            catalogo.Ctas.Add(new CLS_CatalogoCuentas_v1_3_Info.CatalogoCtas { CodAgrup = "102.01", NumCta = "102.01.001", Desc = "Bancos nacionales", SubCtaDe = "102.01", Nivel = 2, Natur = "D" });
+            var sw = new StringWriter();
+            new XmlSerializer(typeof(CLS_CatalogoCuentas_v1_3_Info.Catalogo)).Serialize(sw, catalogo);
+            XNamespace catalogocuentas = "http://www.sat.gob.mx/esquemas/ContabilidadE/1_3/CatalogoCuentas";
+            var root = XElement.Parse(sw.ToString());
+            Assert.Equal(catalogocuentas + "Catalogo", root.Name);
+            Assert.Equal(new[] { "CodAgrup", "NumCta", "Desc", "SubCtaDe", "Nivel", "Natur" }, Assert.Single(root.Elements(catalogocuentas + "Ctas")).Attributes().Select(a => a.Name.LocalName));
+
+            var bal = new CLS_CatalogoCuenta_BAL();
+            catalogo.XMLSAT = sw.ToString();
+            bal.Save(catalogo);
+            var data = new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024 AND MesSAT = '02'");
+            Assert.Equal("Bancos nacionales", Assert.Single(data.DetailTable.Rows.Cast<System.Data.DataRow>())["Desc"]);
+            bal.Delete(2024, "02");
+            Assert.Empty(new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024").DetailTable.Rows);
+        }
+
+        // Job 23: the Paper books of the table check (its procedure texts are not in Core's resources yet, so ChkPaper's own
+        // ExecuteAssemblyBookStructure stops there); its error catalogue is added once; the suppliers are found by RFC and number.
+        class PaperBooks : LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_AssemblyStructure
+        {
+            public override string GetAssemblyName() => ChkPaper.m_AssemblyName;
+            public override string GetAssemblyDescription() => "";
+            public override System.Drawing.Image GetAssemblyIcon() => null;
+            public override string GetAssemblyUrl() => "";
+            public override System.Collections.Generic.List<CLS_BookStructure> GetDefaultBookStruct() => new ChkPaper().GetDefaultBookStruct();
+        }
+
+        [Fact]
+        public void PaperBooksAreInstalledAndSuppliersAreFoundByRfc()
+        {
+            new PaperBooks().ExecuteAssemblyBookStructure();
+            var bitacora = new CLS_Bitacora_UpdateAndExclude_PaperBAL();
+            Assert.True(bitacora.GetSubsetProveedoresPaper() && bitacora.GetSubsetContactosPaper() && bitacora.GetSubsetBitacoraExclusiones());
+            new CLS_Errores_Paper_BAL().Default_Errores();
+            new CLS_Errores_Paper_BAL().Default_Errores();
+            Assert.Equal(8, new CLS_BookDataset("Errores_Paper", null).HeaderTable.Rows.Count);
+            new CLS_Paper_BAL().CreateMaestraSAPIndex();
+            var bal = new CLS_PProveedores_BAL();
+            bal.TruncateBook();
+            int id = bal.Save(new CLS_PProveedores_Info { Vendor = "100", Name = "Proveedor Uno", TaxNumber1 = "EKU9003173C9", Email = "uno@proveedor.example" });
+            bal.Save(new CLS_PProveedores_Info { Vendor = "200", Name = "Proveedor Dos", TaxNumber1 = "XAXX010101000" });
+            Assert.Equal(id, bal.ValidarProveedor("EKU9003173C9", "", ""));
+            Assert.Equal(id, bal.ValidarProveedor("EKU9003173C9", "", "100"));
+            Assert.Equal(0, bal.ValidarProveedor("EKU9003173C9", "", "200"));
+            Assert.Equal("100", Assert.Single(bal.GetProveedoresE().Rows.Cast<System.Data.DataRow>())["Vendor"]);
+            Assert.Equal("Proveedor Uno", bal.GetEntityObject(id).Name);
+        }
+
+        // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
+        const string Empresa = "EKU9003173C9", Proveedor = "XAXX010101000";
+
+        /// <summary>The project's company, entered once.</summary>
+        static void Company()
+        {
+            if (new LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks.CLS_CompaniaBAL().GetCompaniaInfo() == null)
+                Book("Compania", "Rfc", Empresa, "RazonSocial", "ESCUELA KEMPER URGATE");
+        }
+
+        static int Book(string book, params object[] nv)
+        {
+            var f = new System.Collections.Generic.List<CLS_FieldValues>();
+            for (int i = 0; i < nv.Length; i += 2) f.Add(new CLS_FieldValues((string)nv[i], nv[i + 1]));
+            return Functions.InsertinBook(book, f, null, null);
+        }
+
+        /// <summary>A SAT payment CFDI paying the invoice CFDI uuid (amount, installment) in the SAT books, as the import leaves them.</summary>
+        static void SatPayment(string uuidPago, string uuidFactura, string pagado, string parcialidad, bool cancelado = false, int mes = 1)
+        {
+            int pago = Book("gMaestraSAT", "UUIDSAT", uuidPago, "TipoComprobanteSAT", "P", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "CanceladoSAT", cancelado,
+                "FechaTimbradoSAT", new DateTime(2024, mes, 16), "FechaFacturacionSAT", new DateTime(2024, mes, 16));
+            Book("gMaestraSAT", "UUIDSAT", uuidFactura, "TipoComprobanteSAT", "I", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "TotalSAT", 1160.0, "CanceladoSAT", false);
+            int p = Book("ComplementosPagosPagoSAT", "OperacionIdSAT", pago, "FechaPagoSAT", new DateTime(2024, mes, 15).ToString("s"), "MonedaPSAT", "MXN", "TipoCambioPSAT", "1", "MontoSAT", pagado);
+            Book("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT", p, "IdDocumentoSAT", uuidFactura, "MonedaDRSAT", "MXN", "MetodoDePagoDRSAT", "PPD",
+                "NumParcialidadSAT", parcialidad, "ImpPagadoSAT", pagado);
+        }
+
+        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
+        {
+            new CLS_PagosERP_BAL().Save(new CLS_PagosERPInfo { RFCEmisor = Empresa, OrigenComprobante = "P", NoDocumentoPago = doc, UUIDPago = uuidPago, RFCProveedor = Proveedor,
+                ClaveProveedor = "100", FechaPago = new DateTime(2024, mes, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
+                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
+        }
+
+        static CLS_PagoConciliado_BAL Reconciliation()
+        {
+            Company();
+            new CLS_ConfigERP_BAL().FillDefaultDatabase();
+            var bal = new CLS_PagoConciliado_BAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() };
+            bal.VerifyStoredProcedureConciliacionPagosSAT();
+            bal.VerifyStoredProcedureConciliacionPagosParcialidadSAT();
+            bal.verifyDefaultStoredProcedures();
+            return bal;
+        }
+
+        [Fact]
+        public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
+        {
+            var bal = Reconciliation();
+            string[] u = Enumerable.Range(1, 8).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
+            SatPayment(u[0], u[1], "1160.00", "1");
+            ErpPayment("PAG-OK", u[0], u[1], 1160);
+            SatPayment(u[2], u[3], "1000.00", "1");
+            ErpPayment("PAG-IMPORTE", u[2], u[3], 1160);
+            SatPayment(u[4], u[5], "1160.00", "2");
+            ErpPayment("PAG-PARCIALIDAD", u[4], u[5], 1160);
+            SatPayment(u[6], u[7], "1160.00", "1", true);
+            ErpPayment("PAG-CANCELADO", u[6], u[7], 1160);
+            ErpPayment("PAG-SINSAT", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500);
+
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
+
+            var data = new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'");
+            Func<string, System.Data.DataRow> pago = d => Assert.Single(data.HeaderTable.Select("NoDocumentoPago = '" + d + "'"));
+            Func<string, System.Data.DataRow> factura = d => Assert.Single(data.DetailTable.Select("NUM_DOC = " + pago(d)["NUM_DOC"]));
+            Assert.Equal(5, data.HeaderTable.Rows.Count);
+            Assert.Equal(new object[] { u[0], true, true, "OK" }, new[] { pago("PAG-OK")["UUIDPagoSAT"], pago("PAG-OK")["ExisteSAT"], pago("PAG-OK")["DatosCorrectos"], pago("PAG-OK")["Mensajes"] });
+            Assert.Equal(u[1], factura("PAG-OK")["UUIDFacturaSAT"]);
+            Assert.False((bool)pago("PAG-IMPORTE")["DatosCorrectos"]);
+            Assert.Contains("Importes pagados no coinciden", (string)factura("PAG-IMPORTE")["Errores"]);
+            Assert.Equal(160.0, Convert.ToDouble(factura("PAG-IMPORTE")["DiferenciaPago"]));
+            Assert.Equal("Parcialidad no coincide| ", factura("PAG-PARCIALIDAD")["Errores"]);
+            Assert.Equal(new object[] { false, "Complementos con diferencia" }, new[] { pago("PAG-PARCIALIDAD")["DatosCorrectos"], pago("PAG-PARCIALIDAD")["Mensajes"] });
+            Assert.Equal("Pago Cancelado", pago("PAG-CANCELADO")["Mensajes"]);
+            Assert.Equal(new object[] { false, "No se encontro Complemento de Pago" }, new[] { pago("PAG-SINSAT")["ExisteSAT"], pago("PAG-SINSAT")["Mensajes"] });
+
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "AAA010101AAA," + Empresa);
+            Assert.Empty(new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows);
+            bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "AAA010101AAA," + Proveedor);
+            Assert.Equal(5, new CLS_BookDataset("PagosConciliados", "OrigenComprobante = 'P'").HeaderTable.Rows.Count);
+
+            var erp = new CLS_PagosERP_BAL();
+            erp.VerifyDefaultStored();
+            erp.VerifyStoredProcedureResumidoAnualPagos();
+            var reporte = erp.CargarReporte("2024-01-01", "2024-01-31", "P", "").Tables["ALL"];
+            Func<string, object> msg = d => reporte.Select("NoDocumentoPago = '" + d + "'")[0]["msg"];
+            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago" }, new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT") });
+            var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
+            Assert.Equal(new[] { 5.0, 5140, 3, 3320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
+        }
+
+        [Fact]
+        public void ManualReconciliationAcceptsAPaymentWithDifferencesUntilItIsUndone()
+        {
+            var bal = Reconciliation();
+            string uuidPago = Guid.NewGuid().ToString().ToUpper(), uuidFactura = Guid.NewGuid().ToString().ToUpper();
+            SatPayment(uuidPago, uuidFactura, "1000.00", "1", mes: 2);
+            ErpPayment("PAG-MANUAL", uuidPago, uuidFactura, 1160, mes: 2);
+            Func<string> mensajes = () => { bal.ConciliarPagos("2024-02-01", "2024-02-29", "P", ""); return (string)bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]; };
+            Assert.Equal("Complementos con diferencia", mensajes());
+
+            string error = null;
+            var callBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack();
+            callBack.GralCallBack += (o, e) => error = e.Response.MssgError ?? error;
+            var manual = new CLS_ConciliacionManualREP_BAL();
+            manual.AplicarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
+                new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Diferencia aceptada", Accion = "FORZADO" } });
+            Assert.Null(error);
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", mensajes());
+            Assert.Equal("Complementos con diferencia", manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
+
+            Assert.Empty(bal.conciliacionManual_GetPendientes("ERP", "P", "", "PAG-MANUAL", "2024-02-01", "2024-02-29").Tables[0].Rows);
+            manual.EliminarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
+                new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Revisar", Accion = "ELIMINADO" } });
+            Assert.Null(error);
+            Assert.Equal("Complementos con diferencia", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal("Complementos con diferencia", mensajes());
+        }
+
+        [Fact]
+        public void PendingPaymentsGetSuggestionsWithinToleranceAndAreMatchedByHand()
+        {
+            var bal = Reconciliation();
+            string[] u = Enumerable.Range(1, 4).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
+            SatPayment(u[0], u[1], "1150.00", "1", mes: 3);
+            ErpPayment("PAG-SINUUID", "", u[1], 1160, mes: 3);
+            SatPayment(u[2], u[3], "1160.00", "1", mes: 3);
+            ErpPayment("PAG-OTRO", u[2], u[3], 1160, mes: 3);
+            bal.ConciliarPagos("2024-03-01", "2024-03-31", "P", "");
+
+            var pendientes = bal.conciliacionManual_GetPendientes("ERP", "P", Proveedor, "", "2024-03-01", "2024-03-31");
+            var pago = Assert.Single(pendientes.Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { "PAG-SINUUID", u[1] }, new[] { pago["NoDocumentoPago"], Assert.Single(pago.GetChildRows("Facturas"))["UUIDFactura"] });
+            var sugerencia = Assert.Single(bal.conciliacionManual_GetSugerencias("ERP", pago["NUM_DOC"].ToString(), "3", "10").Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { u[0], u[1] }, new[] { sugerencia["UUIDSAT"], Assert.Single(sugerencia.GetChildRows("Documentos Relacionados"))["IdDocumentoSAT"] });
+            Assert.Empty(bal.conciliacionManual_GetSugerencias("ERP", pago["NUM_DOC"].ToString(), "3", "9").Tables[0].Rows);
+
+            var sat = Assert.Single(bal.conciliacionManual_GetPendientes("SAT", "P", Proveedor, "", "2024-03-01", "2024-03-31").Tables["Encabezado"].Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { u[0], u[1] }, new[] { sat["UUIDSAT"], Assert.Single(sat.GetChildRows("Documentos Relacionados"))["IdDocumentoSAT"] });
+            Assert.Equal("PAG-SINUUID", Assert.Single(bal.conciliacionManual_GetSugerencias("SAT", sat["NUM_DOC"].ToString(), "3", "10").Tables[0].Rows.Cast<System.Data.DataRow>())["NoDocumentoPago"]);
+
+            bal.conciliacionManual_MakeConciliacion("PAG-SINUUID", u[0], "Pago identificado");
+            bal.ConciliarPagos("2024-03-01", "2024-03-31", "P", "");
+            Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-SINUUID", u[0]).Rows[0]["Mensajes"]);
+            Assert.Empty(bal.conciliacionManual_GetPendientes("SAT", "P", Proveedor, "", "2024-03-01", "2024-03-31").Tables[0].Rows);
+        }
+
+        [Fact]
+        public void ErpImportReplacesThePaymentsItBringsAndSkipsIncompleteLines()
+        {
+            var erp = new CLS_PagosERP_BAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() };
+            var cols = "Version,RFCEmisor,OrigenComprobante,TipoComprobante,NoDocumentoPago,SeriePago,FolioPago,UUIDPago,ClaveProveedor,RFCProveedor,RazonSocialProveedor,FechaPago,FormaPago,Moneda,TipoCambio,MontoPago,FechaRegistro,SerieFactura,FolioFactura,UUIDFactura,FechaFacturacion,MonedaDR,TipoCambioDR,Parcialidad,ImporteFactura,ImportePagado,SaldoFactura,Departamento,ReferenciaERP,MetodoPago,Comentarios,Observaciones".Split(',');
+            Func<System.Data.DataTable> layout = () => { var t = new System.Data.DataTable(); foreach (var c in cols) t.Columns.Add(c); t.Columns.Add("HasError", typeof(bool)); return t; };
+            Action<System.Data.DataTable, string, string, bool, string> line = (t, doc, factura, error, obs) => t.Rows.Add("1.0", Empresa, "C", "P", doc, "A", "1", "abc-pago", "9", "XEXX010101000", "Cliente",
+                "2023-06-10", "03", "MXN", "1", "100", "2023-06-10", "F", "1", factura, "2023-06-01", "MXN", "1", "1", "100", "50", "50", "", "", "PPD", "", obs, error);
+            var lote = layout();
+            line(lote, "IMP-1", "F-1", false, "");
+            line(lote, "IMP-1", "F-2", false, "");
+            line(lote, "IMP-2", "F-3", true, "Valores incompletos");
+            Assert.Equal(2, erp.ImportBulkERP(lote, "C"));
+            var data = new CLS_BookDataset("PagosERP", "OrigenComprobante = 'C'").HeaderTable;
+            Assert.Equal(new[] { "F-1", "F-2" }, data.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["UUIDFactura"]).OrderBy(f => f));
+            Assert.Equal("ABC-PAGO", data.Rows[0]["UUIDPago"]);
+            Assert.Equal(50.0, Convert.ToDouble(data.Rows[0]["ImportePagado"]));
+
+            lote = layout();
+            line(lote, "IMP-1", "F-9", false, "");
+            erp.ImportBulkERP(lote, "C");
+            Assert.Equal("F-9", Assert.Single(new CLS_BookDataset("PagosERP", "OrigenComprobante = 'C'").HeaderTable.Rows.Cast<System.Data.DataRow>())["UUIDFactura"]);
+        }
+    }
+}
