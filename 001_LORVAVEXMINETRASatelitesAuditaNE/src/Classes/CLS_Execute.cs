@@ -889,7 +889,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
             }
             catch (Exception ex)
             {
-                ErrorMessage = "Importarción_Manual: " + ex.Message + " ";
+                throw new Exception("Importarción_Manual: " + ex.Message);
             }
         }
         #endregion

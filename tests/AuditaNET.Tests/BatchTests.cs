@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.IO;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
+using LORVAVEX.PROCNASA;
+using LORVAVEX.PROCNASA.BusinessLayer;
+using LORVAVEX.PROCNASA.DataAccess;
+using Xunit;
+
+namespace AuditaNET.Tests
+{
+    /// <summary>The batch path "[EXEC] user pass OPTION [args]": CLS_Execute.ExecuteOption as Program passes it.</summary>
+    [Collection("Database")]
+    public class BatchTests
+    {
+        public const string Rfc = "EKU9003173C9", Uuid40 = "9B8A7C6D-5E4F-4A3B-8C2D-1F0E9D8C7B6A", Uuid33 = "5F2C1A3B-8D4E-4B6F-9A7C-1E2D3F4A5B6C";
+
+        public BatchTests() { Setup(); }
+
+        /// <summary>The company, the general settings and its FIEL, as the settings screens leave them.</summary>
+        public static void Setup()
+        {
+            Sql("IF NOT EXISTS (SELECT 1 FROM Compania) INSERT INTO Compania (NUM_DOC, Rfc, RazonSocial) VALUES (1, @R, 'ESCUELA KEMPER URGATE')", "@R", Rfc);
+            Sql("IF NOT EXISTS (SELECT 1 FROM gGeneralConfig) INSERT INTO gGeneralConfig (NUM_DOC, TipoFecha, DownloadZipPath, TypeBackupZip) VALUES (1, 'Fecha de Timbrado', @P, 0)",
+                "@P", Path.Combine(Path.GetTempPath(), "batch" + Guid.NewGuid().ToString("N")));
+            string fiel = Path.Combine(DatabaseFixture.DataFolder, "fiel");
+            var cer = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(fiel, Rfc + ".cer"));
+            if (new CLS_FIEL_BAL().GetPfx() == null)
+                new CLS_FielTemporal_BAL().Save(new CLS_FielTemporalInfo { RFC = Rfc, RutaCertificado = Path.Combine(fiel, Rfc + ".cer"), RutaKey = Path.Combine(fiel, Rfc + ".key"),
+                    ClavePrivada = File.ReadAllText(Path.Combine(fiel, "password.txt")).Trim(), ValidoDe = cer.NotBefore, ValidoHasta = cer.NotAfter });
+        }
+
+        public static CLS_ServerZeroClient.Response Run(string args) =>
+            (CLS_ServerZeroClient.Response)new CLS_Execute().ExecuteOption(string.Empty, args, AppDomain.CurrentDomain.BaseDirectory);
+
+        public static object Sql(string sql, params object[] nv)
+        {
+            var p = new Hashtable();
+            for (int i = 0; i < nv.Length; i += 2) p[nv[i]] = nv[i + 1];
+            var dt = SqlHelper.ExecuteDatatable(sql, p, GLOBAL.CONFIG.SystemConnectionString, -1);
+            return dt.Rows.Count > 0 && dt.Columns.Count > 0 ? dt.Rows[0][0] : null;
+        }
+
+        public static int Count(string table, string where, params object[] nv) => Convert.ToInt32(Sql("SELECT COUNT(*) FROM " + table + " WHERE " + where, nv));
+
+        [Fact]
+        public void AnriImportsTheFolderIntoGMaestraSATAndItsBooksOnce()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
+            File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"), Path.Combine(dir, "cfdi40.xml"));
+            for (int i = 0; i < 2; i++)
+            {
+                var r = Run("admin admin ANRI " + dir + " 0 1 0 0 0 0 0 0");
+                Assert.True(r.OK, r.Description);
+                Assert.Equal("Importación realizada correctamente.", r.Description);
+            }
+            Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND RFCEmisorSAT = @R AND TotalSAT = 2900 AND AnioSAT = 2023 AND MesSAT = 'Marzo' AND FechaTimbradoSAT = @F", "@U", Uuid40, "@R", Rfc, "@F", new DateTime(2023, 3, 20, 9, 16, 5)));
+            object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", Uuid40);
+            Assert.Equal(1, Count("gComprobanteSATENC", "IdgMaestraSAT = @I AND UUIDSAT = @U AND ReceptorRFCSAT = 'XOJI740919U48'", "@I", id, "@U", Uuid40));
+            Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Hospedaje web anual'", "@I", id));
+            Assert.Equal(1, Count("Aud_ImpuestosTraslados", "IdComprobante = @I AND importe = 400", "@I", id));
+        }
+
+        [Fact]
+        public void AndaDownloadsTheVerifiedPackagesOfARequestAndAndbImportsThem()
+        {
+            var s = SATTests.Request(new DateTime(2021, 6, 1), new DateTime(2021, 6, 30, 23, 59, 59), out _);
+            var bal = new CLS_Solicitud_BAL();
+            var r = Run("admin admin ANDA " + s.Id);
+            Assert.True(r.OK, r.Description);
+            Assert.Equal(CLS_SolicitudInfo.Estatus.Descargado, bal.GetEntityObject(s.Id).EstatusAuditaNET);
+            Assert.Equal(1, Count("SATWSDescarga", "IdSolicitud = @I AND IdPaquete = @P", "@I", s.IdSolicitud, "@P", s.IdSolicitud + "_01"));
+            r = Run("admin admin ANDB " + s.Id);
+            Assert.True(r.OK, r.Description);
+            Assert.Equal(CLS_SolicitudInfo.Estatus.ImportacionCompleta, bal.GetEntityObject(s.Id).EstatusAuditaNET);
+            Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33));
+        }
+
+        [Theory]
+        [InlineData("admin admin XYZ", "La opción especificada [XYZ] no existe")]
+        [InlineData("admin admin CHK", "Proceso no implementado. (En desarrollo...)")]
+        [InlineData("admin mala ANRI", "El usuario especificado no existe, favor de verificar los datos.")]
+        [InlineData("admin admin", "No se ha especificado la opción a ejecutar")]
+        [InlineData("admin admin ANCM 2023-03-01", "PerformEnvioSolicitud: No se recibieron los parámetros necesarios: ANCM [FechaInicial] [FechaFinal] [Emitidos/Recibidos] [Sobreescribir] [MantenerXML] [Días]")]
+        [InlineData("admin admin ANCM 2023-03-01 2023-03-31 2 0 1 0", "PerformEnvioSolicitud: El parámetro correspondiente al tipo de comprobante no es correcto, debe ser 0 para emitidos y 1 para recibidos.")]
+        [InlineData("admin admin ANDA 0", "PerformDescargaCFDI: No se recibió el Id de la solicitud.")]
+        [InlineData("admin admin ANDB 999", "PerformImportacionCFDI: No se ha cargado la solicitud.")]
+        [InlineData("admin admin ANRI /no/existe 0 1", "Importarción_Manual: StartImport: Could not find a part of the path")]
+        public void AFailedOptionAnswersAFailedResponseWithItsReason(string args, string reason)
+        {
+            var r = Run(args);
+            Assert.False(r.OK);
+            Assert.StartsWith(reason, r.Description);
+            Assert.Contains("<Campo2>False</Campo2>", r.Data);
+        }
+
+        [Theory]
+        [InlineData(CLS_SolicitudInfo.Estatus.Aceptada, "Debe esperar a que la solicitud termine de procesarse, y se descarguen los paquetes.")]
+        [InlineData(CLS_SolicitudInfo.Estatus.ImportacionCompleta, "Ya se ha solicitado previamente esta descarga [IdSolicitud = ID-{0}], no se pueden enviar nuevamente los mismos parámetros.")]
+        public void AncmRefusesARequestAlreadyMadeWithTheSameParameters(CLS_SolicitudInfo.Estatus estatus, string message)
+        {
+            int year = 2000 + (int)estatus;
+            var bal = new CLS_Solicitud_BAL();
+            int id = bal.Save(new CLS_SolicitudInfo { FechaSolicitud = DateTime.Now, FechaInicial = new DateTime(year, 3, 1), FechaFinal = new DateTime(year, 3, 31, 23, 59, 59),
+                RFCSolicitante = Rfc, RFCEmisor = Rfc, TipoSolicitud = "CFDI", IdSolicitud = "ID-" + year, EstatusAuditaNET = estatus });
+            var r = Run(string.Format("admin admin ANCM {0}-03-01 {0}-03-31 0 0 1 0", year));
+            Assert.True(r.OK, r.Description);
+            Assert.Equal(string.Format(message, year), r.Description);
+            Assert.Equal(1, Count("SATWSSolicitud", "FechaInicial = @F", "@F", new DateTime(year, 3, 1)));
+            Assert.Equal(estatus, bal.GetEntityObject(id).EstatusAuditaNET);
+        }
+    }
+}
