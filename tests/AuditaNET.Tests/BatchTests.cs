@@ -52,17 +52,23 @@ namespace AuditaNET.Tests
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
             File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"), Path.Combine(dir, "cfdi40.xml"));
-            for (int i = 0; i < 2; i++)
+            object first = null;
+            // Without overwrite a CFDI already there is left as it is; by default (overwrite) it is put in again in place of the old one.
+            foreach (string flags in new[] { " 0 1 0 0 0 0 0 0", " 0 1", "" })
             {
-                var r = Run("admin admin ANRI " + dir + " 0 1 0 0 0 0 0 0");
+                var r = Run("admin admin ANRI " + dir + flags);
                 Assert.True(r.OK, r.Description);
                 Assert.Equal("Importación realizada correctamente.", r.Description);
+                Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND RFCEmisorSAT = @R AND TotalSAT = 2900 AND AnioSAT = 2023 AND MesSAT = 'Marzo' AND FechaTimbradoSAT = @F",
+                    "@U", Uuid40, "@R", Rfc, "@F", new DateTime(2023, 3, 20, 9, 16, 5)));
+                object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", Uuid40);
+                Assert.Equal(flags == "", !id.Equals(first ?? id));
+                first = first ?? id;
+                Assert.Equal(1, Count("gComprobanteSATENC", "UUIDSAT = @U", "@U", Uuid40));
+                Assert.Equal(1, Count("gComprobanteSATENC", "IdgMaestraSAT = @I AND ReceptorRFCSAT = 'XOJI740919U48'", "@I", id));
+                Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Hospedaje web anual'", "@I", id));
+                Assert.Equal(1, Count("Aud_ImpuestosTraslados", "IdComprobante = @I AND importe = 400", "@I", id));
             }
-            Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND RFCEmisorSAT = @R AND TotalSAT = 2900 AND AnioSAT = 2023 AND MesSAT = 'Marzo' AND FechaTimbradoSAT = @F", "@U", Uuid40, "@R", Rfc, "@F", new DateTime(2023, 3, 20, 9, 16, 5)));
-            object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", Uuid40);
-            Assert.Equal(1, Count("gComprobanteSATENC", "IdgMaestraSAT = @I AND UUIDSAT = @U AND ReceptorRFCSAT = 'XOJI740919U48'", "@I", id, "@U", Uuid40));
-            Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Hospedaje web anual'", "@I", id));
-            Assert.Equal(1, Count("Aud_ImpuestosTraslados", "IdComprobante = @I AND importe = 400", "@I", id));
         }
 
         [Fact]
@@ -77,7 +83,8 @@ namespace AuditaNET.Tests
             r = Run("admin admin ANDB " + s.Id);
             Assert.True(r.OK, r.Description);
             Assert.Equal(CLS_SolicitudInfo.Estatus.ImportacionCompleta, bal.GetEntityObject(s.Id).EstatusAuditaNET);
-            Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33));
+            object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33);
+            Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Licencia de software'", "@I", id));
         }
 
         [Theory]

@@ -11,7 +11,7 @@ namespace CFDlibSerializer.Entities.Cfd33
     public class Comprobante
     {
         public const string Ns = "http://www.sat.gob.mx/cfd/3";
-        public ComprobanteCfdiRelacionados CfdiRelacionados { get; set; }
+        public ComprobanteCfdiRelacionados CfdiRelacionados { get; set; } = new ComprobanteCfdiRelacionados();
         public ComprobanteEmisor Emisor { get; set; }
         public ComprobanteReceptor Receptor { get; set; }
         [XmlArrayItem("Concepto")] public List<ComprobanteConcepto> Conceptos { get; set; }
@@ -46,7 +46,7 @@ namespace CFDlibSerializer.Entities.Cfd33
     [XmlType(Namespace = Comprobante.Ns)]
     public class ComprobanteCfdiRelacionados
     {
-        [XmlElement("CfdiRelacionado")] public List<ComprobanteCfdiRelacionadosCfdiRelacionado> CfdiRelacionado { get; set; }
+        [XmlElement("CfdiRelacionado")] public List<ComprobanteCfdiRelacionadosCfdiRelacionado> CfdiRelacionado { get; set; } = new List<ComprobanteCfdiRelacionadosCfdiRelacionado>();
         [XmlAttribute] public string TipoRelacion { get; set; }
     }
 

@@ -1,0 +1,47 @@
+-- The books that an import with overwrite clears of the CFDI it brings again (CLS_gMaestraSAT_DAL.ExecDeleteUUIDs).
+EXEC dbo.usp_RegistraBook 'ACuentaTercerosSAT', 'ACuentaTercerosSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosImpuestosSAT', 'ComplementosPagosImpuestosSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosTrasladoSAT', 'ComplementosPagosTrasladoSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosRetencionSAT', 'ComplementosPagosRetencionSAT';
+EXEC dbo.usp_RegistraBook 'ComplementosPagosTotalesSAT', 'ComplementosPagosTotalesSAT';
+EXEC dbo.usp_RegistraBook 'gRecibosSAT', 'gRecibosSAT';
+EXEC dbo.usp_RegistraBook 'ComercioExteriorSAT', 'ComercioExteriorSAT';
+EXEC dbo.usp_RegistraBook 'ComercioExteriorMercanciaSAT', 'ComercioExteriorMercanciaSAT';
+EXEC dbo.usp_RegistraBook 'MercanciaDescripcionEspecificaSAT', 'MercanciaDescripcionEspecificaSAT';
+EXEC dbo.usp_RegistraBook 'Aud_ImpuestoProducto', 'Aud_ImpuestoProducto';
+EXEC dbo.usp_RegistraBook 'AddendaNumOrdenSAT', 'AddendaNumOrdenSAT';
+EXEC dbo.usp_RegistraBook 'ValesDeDespensaSAT', 'ValesDeDespensaSAT', 'ValesDeDespensaSATDET';
+EXEC dbo.usp_RegistraBook 'TipoRelacionCFDISAT', 'TipoRelacionCFDISAT';
+EXEC dbo.usp_RegistraBook 'UUIDRelacionadoCFDISAT', 'UUIDRelacionadoCFDISAT';
+GO
+IF OBJECT_ID('ACuentaTercerosSAT') IS NULL CREATE TABLE ACuentaTercerosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, gMaestraSATID INT NULL);
+IF OBJECT_ID('ComplementosPagosPagoSAT') IS NULL
+CREATE TABLE ComplementosPagosPagoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, FechaPagoSAT NVARCHAR(50) NULL, FormaDePagoPSAT NVARCHAR(50) NULL,
+    MonedaPSAT NVARCHAR(50) NULL, TipoCambioPSAT NVARCHAR(50) NULL, MontoSAT NVARCHAR(50) NULL, NumOperacionSAT NVARCHAR(100) NULL, RFCSAT NVARCHAR(50) NULL);
+IF OBJECT_ID('ComplementosPagosDoctoRelacionadoSAT') IS NULL
+CREATE TABLE ComplementosPagosDoctoRelacionadoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, IdDocumentoSAT NVARCHAR(50) NULL, SerieSAT NVARCHAR(50) NULL,
+    FolioSAT NVARCHAR(50) NULL, MonedaDRSAT NVARCHAR(50) NULL, TipoCambioDRSAT NVARCHAR(50) NULL, MetodoDePagoDRSAT NVARCHAR(50) NULL, NumParcialidadSAT NVARCHAR(50) NULL,
+    ImpSaldoAntSAT NVARCHAR(50) NULL, ImpPagadoSAT NVARCHAR(50) NULL, ImpSaldoInsolutoSAT NVARCHAR(50) NULL);
+IF OBJECT_ID('ComplementosPagosImpuestosSAT') IS NULL CREATE TABLE ComplementosPagosImpuestosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComplementosPagosTrasladoSAT') IS NULL CREATE TABLE ComplementosPagosTrasladoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComplementosPagosRetencionSAT') IS NULL CREATE TABLE ComplementosPagosRetencionSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComplementosPagosTotalesSAT') IS NULL CREATE TABLE ComplementosPagosTotalesSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('gRecibosSAT') IS NULL CREATE TABLE gRecibosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, ComprobanteIdSAT INT NULL);
+IF OBJECT_ID('ComercioExteriorSAT') IS NULL CREATE TABLE ComercioExteriorSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComercioExteriorMercanciaSAT') IS NULL CREATE TABLE ComercioExteriorMercanciaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('MercanciaDescripcionEspecificaSAT') IS NULL CREATE TABLE MercanciaDescripcionEspecificaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('Aud_ImpuestoProducto') IS NULL CREATE TABLE Aud_ImpuestoProducto (NUM_DOC INT NOT NULL PRIMARY KEY, IdDetalle INT NULL);
+IF OBJECT_ID('AddendaNumOrdenSAT') IS NULL CREATE TABLE AddendaNumOrdenSAT (NUM_DOC INT NOT NULL PRIMARY KEY, UUIDSAT NVARCHAR(50) NULL);
+IF OBJECT_ID('ValesDeDespensaSAT') IS NULL CREATE TABLE ValesDeDespensaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, UUIDSAT NVARCHAR(50) NULL);
+IF OBJECT_ID('ValesDeDespensaSATDET') IS NULL CREATE TABLE ValesDeDespensaSATDET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL);
+IF OBJECT_ID('TipoRelacionCFDISAT') IS NULL
+CREATE TABLE TipoRelacionCFDISAT ([NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BLOQ] INT NULL, [FHA_ALTA] DATETIME NULL, [FHA_CAMBIO] DATETIME NULL,
+    [USUARIO] NVARCHAR(50) NULL, [ULTIMOUSR] NVARCHAR(50) NULL, [ACTUALIZADO] BIT NULL, [NUMDOCPADRE] INT NULL, [BLQPADRE] INT NULL, [CONT_ENC] INT NULL,
+    [Tipo] NVARCHAR(4) NULL, [UUIDMaestra] NVARCHAR(70) NULL, [IdOperacion] INT NULL);
+IF OBJECT_ID('UUIDRelacionadoCFDISAT') IS NULL
+CREATE TABLE UUIDRelacionadoCFDISAT ([NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BLOQ] INT NULL, [FHA_ALTA] DATETIME NULL, [FHA_CAMBIO] DATETIME NULL,
+    [USUARIO] NVARCHAR(50) NULL, [ULTIMOUSR] NVARCHAR(50) NULL, [ACTUALIZADO] BIT NULL, [NUMDOCPADRE] INT NULL, [BLQPADRE] INT NULL, [CONT_ENC] INT NULL,
+    [IdTipo] INT NULL, [TipoRelacion] NVARCHAR(4) NULL, [UUIDMaestra] NVARCHAR(70) NULL, [IdOperacion] INT NULL, [UUIDRelacionado] NVARCHAR(70) NULL);
+GO
