@@ -387,6 +387,7 @@ partial class Session
     const string Setup = @"
 CREATE EXTENSION IF NOT EXISTS citext;
 UPDATE pg_cast SET castcontext='i' WHERE castsource='int4'::regtype AND casttarget='bool'::regtype AND castcontext<>'i';
+DO $$ BEGIN CREATE CAST (numeric AS boolean) WITH INOUT AS ASSIGNMENT; EXCEPTION WHEN duplicate_object THEN NULL; END $$;
 CREATE TABLE IF NOT EXISTS tds_procs(name text PRIMARY KEY, def text, kind text);
 CREATE TABLE IF NOT EXISTS tds_names(lname text PRIMARY KEY, name text);
 CREATE OR REPLACE FUNCTION getdate() RETURNS timestamp LANGUAGE sql AS 'SELECT localtimestamp(3)';
