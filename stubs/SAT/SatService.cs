@@ -1,6 +1,6 @@
 // Stand-in for the SAT's mass download web services: a token for a request signed with a FIEL certificate, each
 // download request recorded, and each package a zip of the CFDI XML files (of the folder given) that match the
-// request's RFC (emisor or receptor) and dates (Fecha of the comprobante).
+// request's RFC (emisor or receptor) and dates (Fecha of the comprobante); for a Metadata request, one text file of their metadata lines.
 using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -70,8 +70,8 @@ class SatService(string folder)
             (cod, msg) = ("301", "XML Mal Formado: fechas no válidas");
         else if (cod == null && sol.RfcSolicitante != sol.RfcEmisor && sol.RfcSolicitante != sol.RfcReceptor)
             (cod, msg) = ("5001", "Tercero no autorizado");
-        else if (cod == null && sol.Tipo != "CFDI")
-            (cod, msg) = ("301", "XML Mal Formado: TipoSolicitud solo puede ser CFDI");
+        else if (cod == null && sol.Tipo != "CFDI" && sol.Tipo != "Metadata")
+            (cod, msg) = ("301", "XML Mal Formado: TipoSolicitud solo puede ser CFDI o Metadata");
         if (cod == null) m_Solicitudes[sol.Id] = sol;
         Console.WriteLine($"SolicitaDescarga {sol.RfcSolicitante} {sol.RfcEmisor}->{sol.RfcReceptor} {sol.FechaInicial:s}..{sol.FechaFinal:s}: {cod ?? "5000"} {sol.Id}");
         return new XElement(Sat + "SolicitaDescargaResponse", new XElement(Sat + "SolicitaDescargaResult",
@@ -116,8 +116,15 @@ class SatService(string folder)
         {
             var ms = new MemoryStream();
             using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                foreach (string file in sol.Paquetes[n - 1])
-                    zip.CreateEntryFromFile(file, (Uuid(file) ?? Path.GetFileNameWithoutExtension(file)) + ".xml");
+                if (sol.Tipo == "Metadata")
+                    using (var w = new StreamWriter(zip.CreateEntry(id + ".txt").Open()))
+                    {
+                        w.WriteLine("Uuid~RfcEmisor~NombreEmisor~RfcReceptor~NombreReceptor~RfcPac~FechaEmision~FechaCertificacionSat~Monto~EfectoComprobante~Estatus~FechaCancelacion");
+                        foreach (string file in sol.Paquetes[n - 1]) w.WriteLine(Metadata(file));
+                    }
+                else
+                    foreach (string file in sol.Paquetes[n - 1])
+                        zip.CreateEntryFromFile(file, (Uuid(file) ?? Path.GetFileNameWithoutExtension(file)) + ".xml");
             paquete = Convert.ToBase64String(ms.ToArray());
         }
         Console.WriteLine($"Descargar {id}: {cod ?? "5000"}");
@@ -166,6 +173,17 @@ class SatService(string folder)
             if ((s.RfcEmisor == null || s.RfcEmisor == emisor) && (s.RfcReceptor == null || s.RfcReceptor == receptor) && fecha >= s.FechaInicial && fecha <= s.FechaFinal)
                 yield return file;
         }
+    }
+
+    /// <summary>The metadata line of a CFDI: its stamp, parties, dates, total and type (active, not cancelled).</summary>
+    static string Metadata(string file)
+    {
+        XElement c = XElement.Load(file);
+        XElement E(string name) => c.Descendants().FirstOrDefault(e => e.Name.LocalName == name);
+        XElement em = E("Emisor"), re = E("Receptor"), t = E("TimbreFiscalDigital");
+        return string.Join("~", (string)t?.Attribute("UUID"), (string)em?.Attribute("Rfc"), (string)em?.Attribute("Nombre"), (string)re?.Attribute("Rfc"),
+            (string)re?.Attribute("Nombre"), (string)t?.Attribute("RfcProvCertif"), ((string)c.Attribute("Fecha"))?.Replace('T', ' '),
+            ((string)t?.Attribute("FechaTimbrado"))?.Replace('T', ' '), (string)c.Attribute("Total"), (string)c.Attribute("TipoDeComprobante"), "1", "");
     }
 
     static string Uuid(string file) =>
