@@ -72,6 +72,16 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
+        public void AnctCountsTheCFDIOfEachDayFromTheSATMetadata()
+        {
+            var r = Run("admin admin ANCT 2023-03-19 2023-03-21 0 0");
+            Assert.True(r.OK, r.Description);
+            Assert.Equal(1, Count("SAT_CFDI_Diario", "Fecha = @F AND TipoComprobante = 0 AND Cantidad = 1", "@F", new DateTime(2023, 3, 20)));
+            Assert.Equal(2, Count("SAT_CFDI_Diario", "Fecha IN (@A, @B) AND TipoComprobante = 0 AND Cantidad = 0", "@A", new DateTime(2023, 3, 19), "@B", new DateTime(2023, 3, 21)));
+            Assert.Equal(1, Count("SATWSSolicitud", "TipoSolicitud = 'Metadata' AND FechaInicial = @F AND EstatusAuditaNET = 3", "@F", new DateTime(2023, 3, 19)));
+        }
+
+        [Fact]
         public void AndaDownloadsTheVerifiedPackagesOfARequestAndAndbImportsThem()
         {
             var s = SATTests.Request(new DateTime(2021, 6, 1), new DateTime(2021, 6, 30, 23, 59, 59), out _);
