@@ -25,8 +25,8 @@ namespace AuditaNET.Tests
         public static void Setup()
         {
             Sql("IF NOT EXISTS (SELECT 1 FROM Compania) INSERT INTO Compania (NUM_DOC, Rfc, RazonSocial) VALUES (1, @R, 'ESCUELA KEMPER URGATE')", "@R", Rfc);
-            Sql("IF NOT EXISTS (SELECT 1 FROM gGeneralConfig) INSERT INTO gGeneralConfig (NUM_DOC, TipoFecha, DownloadZipPath, TypeBackupZip) VALUES (1, 'Fecha de Timbrado', @P, 0)",
-                "@P", Path.Combine(Path.GetTempPath(), "batch" + Guid.NewGuid().ToString("N")));
+            Sql("IF NOT EXISTS (SELECT 1 FROM gGeneralConfig) INSERT INTO gGeneralConfig (NUM_DOC) VALUES (1); " +
+                "UPDATE gGeneralConfig SET TipoFecha = 'Fecha de Timbrado', TypeBackupZip = 0, DownloadZipPath = ISNULL(DownloadZipPath, @P)", "@P", Path.Combine(Path.GetTempPath(), "batch"));
             string fiel = Path.Combine(DatabaseFixture.DataFolder, "fiel");
             var cer = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(fiel, Rfc + ".cer"));
             if (new CLS_FIEL_BAL().GetPfx() == null)
