@@ -52,18 +52,19 @@ namespace AuditaNET.Tests
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
             File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"), Path.Combine(dir, "cfdi40.xml"));
-            object first = null;
-            // Without overwrite a CFDI already there is left as it is; by default (overwrite) it is put in again in place of the old one.
-            foreach (string flags in new[] { " 0 1 0 0 0 0 0 0", " 0 1", "" })
+            object last = null;
+            // Without overwrite a CFDI already there is left as it is; by default, or with overwrite, it is put in again in place of the old one.
+            // A quoted path is read from the raw line (its flags then run to a ninth value, as the scheduler adds its [ProjectId=n]).
+            foreach (var (args, replaced) in new[] { (dir + " 0 1 0 0 0 0 0 0", false), (dir + " 0 1", false), (dir, true), ("\"" + dir + "\" 1 1 0 0 0 0 0 0 x", true) })
             {
-                var r = Run("admin admin ANRI " + dir + flags);
+                var r = Run("admin admin ANRI " + args);
                 Assert.True(r.OK, r.Description);
                 Assert.Equal("Importación realizada correctamente.", r.Description);
                 Assert.Equal(1, Count("gMaestraSAT", "UUIDSAT = @U AND RFCEmisorSAT = @R AND TotalSAT = 2900 AND AnioSAT = 2023 AND MesSAT = 'Marzo' AND FechaTimbradoSAT = @F",
                     "@U", Uuid40, "@R", Rfc, "@F", new DateTime(2023, 3, 20, 9, 16, 5)));
                 object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", Uuid40);
-                Assert.Equal(flags == "", !id.Equals(first ?? id));
-                first = first ?? id;
+                Assert.Equal(replaced, !id.Equals(last ?? id));
+                last = id;
                 Assert.Equal(1, Count("gComprobanteSATENC", "UUIDSAT = @U", "@U", Uuid40));
                 Assert.Equal(1, Count("gComprobanteSATENC", "IdgMaestraSAT = @I AND ReceptorRFCSAT = 'XOJI740919U48'", "@I", id));
                 Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Hospedaje web anual'", "@I", id));
