@@ -1,8 +1,6 @@
--- The CFDI of the company's own systems (book gMaestra, Core CLS_gMaestraEspecialInfo.FieldNames) and the taxes of
--- each CFDI (books Aud_ImpuestosTraslados and Aud_ImpuestosRetenciones, IdComprobante = NUM_DOC of its master record).
+-- The CFDI of the company's own systems (book gMaestra, Core CLS_gMaestraEspecialInfo.FieldNames); the taxes of each
+-- CFDI are in the books of 30_ImportacionSAT.sql.
 EXEC dbo.usp_RegistraBook 'gMaestra', 'gMaestra';
-EXEC dbo.usp_RegistraBook 'Aud_ImpuestosTraslados', 'Aud_ImpuestosTraslados';
-EXEC dbo.usp_RegistraBook 'Aud_ImpuestosRetenciones', 'Aud_ImpuestosRetenciones';
 GO
 IF OBJECT_ID('gMaestra') IS NULL
 CREATE TABLE gMaestra (
@@ -19,10 +17,3 @@ CREATE TABLE gMaestra (
     [FechaActualizacionSAT] NVARCHAR(255) NULL, [DeduccionImporteSAT] FLOAT NULL, [Observaciones1] NVARCHAR(MAX) NULL, [Observaciones2] NVARCHAR(MAX) NULL,
     [Observaciones3] NVARCHAR(MAX) NULL, [Observaciones4] NVARCHAR(MAX) NULL, [Observaciones5] NVARCHAR(MAX) NULL
 );
-GO
-IF OBJECT_ID('Aud_ImpuestosTraslados') IS NULL
-CREATE TABLE Aud_ImpuestosTraslados ([NUM_DOC] INT NOT NULL PRIMARY KEY, [IdComprobante] INT NOT NULL, [impuesto] NVARCHAR(50) NULL,
-    [tipoFactor] NVARCHAR(50) NULL, [tasa] FLOAT NULL, [importe] FLOAT NULL);
-GO
-IF OBJECT_ID('Aud_ImpuestosRetenciones') IS NULL
-CREATE TABLE Aud_ImpuestosRetenciones ([NUM_DOC] INT NOT NULL PRIMARY KEY, [IdComprobante] INT NOT NULL, [impuesto] NVARCHAR(50) NULL, [importe] FLOAT NULL);

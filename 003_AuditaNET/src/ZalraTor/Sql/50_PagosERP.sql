@@ -1,17 +1,10 @@
 -- ERP payments and their reconciliation with the SAT payment complements: the payments imported from the ERP (book PagosERP),
 -- the reconciliation results (book PagosConciliados, invoices in the detail), its settings (book ConfigERP, templates in the
--- detail), the manual reconciliations (book ConciliacionManualREP) and the SAT payment complements the procedures read.
+-- detail) and the manual reconciliations (book ConciliacionManualREP); the SAT payment complements they read are in 31_SobreescrituraSAT.sql.
 EXEC dbo.usp_RegistraBook 'PagosERP', 'PagosERP';
 EXEC dbo.usp_RegistraBook 'PagosConciliados', 'PagosConciliados', 'PagosConciliados_DET';
 EXEC dbo.usp_RegistraBook 'ConfigERP', 'ConfigERP', 'ConfigERP_DET';
 EXEC dbo.usp_RegistraBook 'ConciliacionManualREP', 'ConciliacionManualREP', 'ConciliacionManualREP_DET';
-EXEC dbo.usp_RegistraBook 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT';
-EXEC dbo.usp_RegistraBook 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT';
-EXEC dbo.usp_RegistraBook 'Compania', 'Compania';
-GO
--- The project's company (CoreFoundation CLS_CompaniaBAL), whose name the reconciliation's e-mail templates carry.
-IF OBJECT_ID('Compania') IS NULL
-CREATE TABLE Compania (NUM_DOC INT NOT NULL PRIMARY KEY, Rfc NVARCHAR(20) NULL, RazonSocial NVARCHAR(500) NULL);
 GO
 IF OBJECT_ID('PagosERP') IS NULL
 CREATE TABLE PagosERP (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL, NUMDOCPADRE INT NULL,
@@ -57,13 +50,3 @@ CREATE TABLE ConciliacionManualREP (NUM_DOC INT NOT NULL PRIMARY KEY, NoDocument
 GO
 IF OBJECT_ID('ConciliacionManualREP_DET') IS NULL
 CREATE TABLE ConciliacionManualREP_DET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, NUM_DOC INT NOT NULL, FacturaUUID NVARCHAR(MAX) NULL, Error NVARCHAR(MAX) NULL, Mensaje NVARCHAR(MAX) NULL);
-GO
-IF OBJECT_ID('ComplementosPagosPagoSAT') IS NULL
-CREATE TABLE ComplementosPagosPagoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, FechaPagoSAT NVARCHAR(50) NULL, FormaDePagoPSAT NVARCHAR(50) NULL,
-    MonedaPSAT NVARCHAR(50) NULL, TipoCambioPSAT NVARCHAR(50) NULL, MontoSAT NVARCHAR(50) NULL, NumOperacionSAT NVARCHAR(100) NULL, RFCSAT NVARCHAR(50) NULL);
-GO
-IF OBJECT_ID('ComplementosPagosDoctoRelacionadoSAT') IS NULL
-CREATE TABLE ComplementosPagosDoctoRelacionadoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, IdDocumentoSAT NVARCHAR(50) NULL, SerieSAT NVARCHAR(50) NULL,
-    FolioSAT NVARCHAR(50) NULL, MonedaDRSAT NVARCHAR(50) NULL, TipoCambioDRSAT NVARCHAR(50) NULL, MetodoDePagoDRSAT NVARCHAR(50) NULL, NumParcialidadSAT NVARCHAR(50) NULL,
-    ImpSaldoAntSAT NVARCHAR(50) NULL, ImpPagadoSAT NVARCHAR(50) NULL, ImpSaldoInsolutoSAT NVARCHAR(50) NULL);
-GO
