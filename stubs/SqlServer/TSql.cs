@@ -391,10 +391,10 @@ partial class Session : IDisposable
                     {
                         var cols = new List<TI>(); bool dec = false;
                         for (int i = 0; i < r.FieldCount; i++) dec |= r.GetFieldType(i) == typeof(decimal);
-                        var schema = m_fmtonly || dec ? r.GetColumnSchema() : null;
+                        var schema = r.GetColumnSchema();
                         for (int i = 0; i < r.FieldCount; i++)
                         {
-                            var ti = Tds.TypeFor(r.GetFieldType(i), OutName(r.GetName(i), orig), schema?[i].NumericPrecision ?? 0, schema?[i].NumericScale ?? 0);
+                            var ti = Tds.TypeFor(r.GetFieldType(i), OutName(r.GetName(i), orig, TableName(schema[i].TableOID)), schema[i].NumericPrecision ?? 0, schema[i].NumericScale ?? 0);
                             if (schema != null && (schema[i].IsIdentity == true || schema[i].IsAutoIncrement == true)) ti.Flags = 0x10;
                             cols.Add(ti);
                         }
@@ -430,10 +430,23 @@ partial class Session : IDisposable
     public int TranCount => m_trancount;
 
     static readonly HashSet<string> s_made = new HashSet<string>("?column? int4 int8 int2 numeric text varchar bool float8 count coalesce case max min sum avg tds_identity getdate timestamp".Split(' '));
-    string OutName(string pg, List<Tok> orig)
+    static readonly ConcurrentDictionary<uint, string> s_tables = new ConcurrentDictionary<uint, string>();
+    string TableName(uint oid)
+    {
+        if (oid == 0) return null;
+        return s_tables.GetOrAdd(oid, o =>
+        {
+            using var c = new NpgsqlConnection(Conn()); c.Open();
+            return new NpgsqlCommand("SELECT relname::text FROM pg_class WHERE oid = $1", c) { Parameters = { new NpgsqlParameter { Value = o, NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Oid } } }.ExecuteScalar() as string;
+        });
+    }
+
+    string OutName(string pg, List<Tok> orig, string table = null)
     {
         for (int i = 0; i < orig.Count; i++)
             if ((orig[i].K == K.W || orig[i].K == K.Q) && string.Equals(orig[i].T, pg, StringComparison.OrdinalIgnoreCase) && (i + 1 == orig.Count || orig[i + 1].T != "(")) return orig[i].T;
+        // Otherwise a column keeps the spelling its own table's CREATE TABLE gave it, as SQL Server does (SqlBulkCopy matches mappings by exact name).
+        if (table != null && m_names.TryGetValue(table.ToLowerInvariant() + "|" + pg, out var tn)) return tn.Substring(tn.IndexOf('|') + 1);
         if (m_names.TryGetValue(pg, out var n)) return n;
         return s_made.Contains(pg) ? "" : pg;
     }

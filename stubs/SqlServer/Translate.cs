@@ -9,7 +9,7 @@ using NpgsqlTypes;
 class Translator
 {
     readonly Session m_s; readonly Scope m_sc; readonly IDictionary<string, string> m_names;
-    public List<object> Pars = new List<object>(); public List<string> NewNames; public string TempCreated; string m_pre = "", m_post = "", m_table;
+    public List<object> Pars = new List<object>(); public List<string> NewNames; public string TempCreated; string m_pre = "", m_post = "", m_table, m_tkey;
     public Translator(Session s, Scope sc, IDictionary<string, string> names) { m_s = s; m_sc = sc; m_names = names; }
 
     static Tok R(string s) => new Tok(K.R, s);
@@ -118,6 +118,7 @@ class Translator
         }
         if (add) o.Add(R("ADD COLUMN"));
         (NewNames ??= new List<string>()).Add(d[0].T);
+        if (m_tkey != null) NewNames.Add(m_tkey + "|" + d[0].T);
         o.Add(d[0]); int j = 1;
         var ty = MapType(d, ref j, true); o.Add(R(ty));
         for (; j < d.Count; j++)
@@ -145,7 +146,7 @@ class Translator
     {
         int open = l.FindIndex(x => x.U == "("), close = Close(l, open);
         var o = new List<Tok> { l[0] }; m_table = Emit(Range(l, 2, open));
-        if (l[2].T.StartsWith("#")) { o.Add(R("TEMP")); TempCreated = l[2].T.ToLowerInvariant(); } else (NewNames ??= new List<string>()).Add(l[open - 1].T);
+        if (l[2].T.StartsWith("#")) { o.Add(R("TEMP")); TempCreated = l[2].T.ToLowerInvariant(); } else { (NewNames ??= new List<string>()).Add(l[open - 1].T); m_tkey = l[open - 1].T.ToLowerInvariant(); }
         o.AddRange(Range(l, 1, open)); o.Add(P("("));
         var defs = Session.Split(Range(l, open + 1, close));
         for (int i = 0; i < defs.Count; i++) { if (defs[i].Count == 0) continue; if (o[o.Count - 1].U != "(") o.Add(P(",")); o.AddRange(ColDef(defs[i], false)); }
@@ -453,12 +454,13 @@ CREATE OR REPLACE VIEW tds_info.tables AS
   SELECT current_database()::citext AS table_catalog, 'dbo'::citext AS table_schema, COALESCE(n.name, c.relname)::citext AS table_name, (CASE c.relkind WHEN 'v' THEN 'VIEW' ELSE 'BASE TABLE' END)::citext AS table_type
   FROM pg_class c LEFT JOIN tds_names n ON n.lname = c.relname WHERE c.relkind IN ('r', 'v', 'p') AND c.relnamespace = 'public'::regnamespace AND c.relname NOT LIKE 'tds\_%';
 CREATE OR REPLACE VIEW tds_info.columns AS
-  SELECT current_database()::citext AS table_catalog, 'dbo'::citext AS table_schema, COALESCE(tn.name, c.table_name)::citext AS table_name, COALESCE(cn.name, c.column_name)::citext AS column_name,
+  SELECT current_database()::citext AS table_catalog, 'dbo'::citext AS table_schema, COALESCE(tn.name, c.table_name)::citext AS table_name, COALESCE(substr(kn.name, strpos(kn.name, '|') + 1), cn.name, c.column_name)::citext AS column_name,
     c.ordinal_position::int AS ordinal_position, c.column_default::text AS column_default, c.is_nullable::citext AS is_nullable,
     (CASE c.data_type WHEN 'integer' THEN 'int' WHEN 'boolean' THEN 'bit' WHEN 'numeric' THEN 'decimal' WHEN 'double precision' THEN 'float' WHEN 'timestamp without time zone' THEN 'datetime'
       WHEN 'bytea' THEN 'varbinary' WHEN 'uuid' THEN 'uniqueidentifier' WHEN 'USER-DEFINED' THEN 'nvarchar' WHEN 'text' THEN 'nvarchar' WHEN 'character varying' THEN 'nvarchar' ELSE c.data_type END)::citext AS data_type,
     (CASE WHEN c.data_type IN ('USER-DEFINED', 'text') THEN -1 ELSE c.character_maximum_length END)::int AS character_maximum_length, c.numeric_precision::int AS numeric_precision, c.numeric_scale::int AS numeric_scale
-  FROM information_schema.columns c LEFT JOIN tds_names tn ON tn.lname = c.table_name LEFT JOIN tds_names cn ON cn.lname = c.column_name WHERE c.table_schema = 'public' AND c.table_name NOT LIKE 'tds\_%';
+  FROM information_schema.columns c LEFT JOIN tds_names tn ON tn.lname = c.table_name LEFT JOIN tds_names cn ON cn.lname = c.column_name
+    LEFT JOIN tds_names kn ON kn.lname = c.table_name || '|' || c.column_name WHERE c.table_schema = 'public' AND c.table_name NOT LIKE 'tds\_%';
 CREATE OR REPLACE VIEW tds_info.routines AS SELECT name::citext AS routine_name, (CASE kind WHEN 'P' THEN 'PROCEDURE' ELSE 'FUNCTION' END)::citext AS routine_type, 'dbo'::citext AS routine_schema FROM tds_procs;
 CREATE OR REPLACE VIEW tds_syscolumns AS SELECT tds_regclass(table_name)::oid::int AS object_id, column_name AS name, ordinal_position AS column_id FROM tds_info.columns;
 ";
