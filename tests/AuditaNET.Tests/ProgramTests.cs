@@ -1,0 +1,185 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using AuditaNET.Forms;
+using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
+using LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects;
+using LORVAVEX.PROCNASA;
+using LORVAVEX.PROCNASA.DataAccess;
+using Xunit;
+using ZalraTor.Classes;
+
+namespace AuditaNET.Tests
+{
+    /// <summary>The program's jobs (ZalraTor.exe): main window, CHK, CHKAUTO, EMI/REC, ANAB and VERPAGO.</summary>
+    [Collection("Database")]
+    public class ProgramTests
+    {
+        static readonly string Conn = GLOBAL.CONFIG.SystemConnectionString;
+        static readonly int Year = 2019;
+        static int s_Uuid;
+
+        /// <summary>Runs a job on this thread and answers each message box it shows with answer; closes any form of the
+        /// type given to close. Returns the texts of the message boxes and the names of the forms closed.</summary>
+        static List<string> Run(Action job, DialogResult answer = DialogResult.OK, Type close = null)
+        {
+            var seen = new List<string>();
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f.GetType().Name == "MessageBoxForm" && f.Visible)
+                    {
+                        seen.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
+                        f.DialogResult = answer;
+                    }
+                    else if (close != null && close.IsInstanceOfType(f) && f.Visible) { seen.Add(f.Name + ":" + f.Text); f.Close(); }
+            };
+            timer.Start();
+            try { job(); Pump(() => false, 300); }
+            finally { timer.Dispose(); }
+            return seen;
+        }
+
+        static void Pump(Func<bool> done, int ms = 20000)
+        {
+            var sw = Stopwatch.StartNew();
+            while (!done() && sw.ElapsedMilliseconds < ms) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+        }
+
+        static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
+        static void Call(object o, string name) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { o, EventArgs.Empty });
+
+        /// <summary>A CFDI row of the book gMaestraSAT, written by the eBook's own insert; returns its UUID.</summary>
+        static string Cfdi(string origen, int agrupacion, DateTime fecha, bool cancelado = false, string tipo = "ingreso")
+        {
+            string uuid = string.Format("{0:X8}-0000-4000-8000-{1:D12}", Process.GetCurrentProcess().Id, ++s_Uuid);
+            var f = new Dictionary<string, object> { { "UUIDSAT", uuid }, { "OrigenSAT", origen }, { "AgrupacionIdSAT", agrupacion }, { "AnioSAT", fecha.Year },
+                { "MesSAT", new[] { "Enero", "Febrero", "Marzo", "Abril", "Mayo", "Junio", "Julio", "Agosto", "Septiembre", "Octubre", "Noviembre", "Diciembre" }[fecha.Month - 1] },
+                { "FechaFacturacionSAT", fecha }, { "FechaTimbradoSAT", fecha }, { "CanceladoSAT", cancelado }, { "TipoComprobanteSAT", tipo }, { "SerieSAT", "A" },
+                { "FolioSAT", s_Uuid.ToString() }, { "RFCEmisorSAT", "AAA010101AAA" }, { "RFCReceptorSAT", "XAXX010101000" }, { "RazonSocialEmisorSAT", "Emisor" },
+                { "RazonSocialReceptorSAT", "Receptor" }, { "MonedaSAT", "MXN" }, { "TipoCambioSAT", 1.0 }, { "SubtotalSAT", 100.0 }, { "IvaSAT", 16.0 }, { "TotalSAT", 116.0 } };
+            Functions.InsertinBook("gMaestraSAT", f.Select(p => new CLS_FieldValues(p.Key, p.Value)).ToList(), null, Conn);
+            return uuid;
+        }
+
+        static int Clasificacion(string nombre, string origen) =>
+            Functions.InsertinBook("AgrupacionesSAT", new List<CLS_FieldValues> { new CLS_FieldValues("NombreSAT", nombre), new CLS_FieldValues("OrigenSAT", origen),
+                new CLS_FieldValues("TipoComprobanteSAT", "ingreso"), new CLS_FieldValues("IsDefaultSAT", true) }, null, Conn);
+
+        static int IdOf(string uuid) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + uuid + "'", Conn));
+
+        static bool s_Checked;
+        /// <summary>The table check of the program (VeldeTix CHK_DrareZo), which installs the EMI/REC procedures.</summary>
+        static void Checked()
+        {
+            if (!s_Checked) new VeldeTix.BusinessLayer.CHK_DrareZo().ExecuteAssemblyBookStructure();
+            s_Checked = true;
+        }
+
+        [Fact]
+        public void TheMainWindowOpensTheImportedReceiptsScreen()
+        {
+            using (var main = new ZalraTor.Forms.xIBM100010())
+            {
+                main.Show();
+                var seen = Run(() => Field<DevExpress.XtraBars.BarButtonItem>(main, "ANABBarButtonItem").PerformClick(), close: typeof(xANC110012));
+                Assert.Equal(new[] { "xANC110012:Comprobantes Importados SAT" }, seen);
+            }
+        }
+
+        [Fact]
+        public void ChkVerifiesTheBooksAndInstallsTheReportProcedures()
+        {
+            var seen = Run(() => new CLS_MenuOptions("CHK").PerformOption(), DialogResult.Yes);
+            Assert.Equal(new[] { "¿Confirma que desea ejecutar el proceso de verificación de tabla?", "Proceso de verificación de tablas terminado correctamente." }, seen);
+            Assert.Equal(1, SqlHelper.ExecuteDatatable("SELECT * FROM dbCONF_BLOQ WHERE DES_BLOQ = 'Meses'", Conn).Rows.Count);
+            Assert.Equal(2, SqlHelper.ExecuteDatatable("SELECT name FROM sysobjects WHERE name IN ('SP_REPORTEQUANOLIA_EMITIDOS', 'SP_REPORTEQUANOLIA_RECIBIDOS')", Conn).Rows.Count);
+        }
+
+        [Fact]
+        public void ChkAutoReportsItsProgressOverTheNamedPipe()
+        {
+            using (var server = new NamedPipeServerStream(CLS_MenuOptions.Server, PipeDirection.InOut))
+            {
+                var p = Process.Start(new ProcessStartInfo("mono", "ZalraTor.exe admin admin CHKAUTO") { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false });
+                server.WaitForConnection();
+                var text = new StringBuilder();
+                var buffer = new byte[1024];
+                for (int n; (n = server.Read(buffer, 0, buffer.Length)) > 0;) text.Append(Encoding.ASCII.GetString(buffer, 0, n));
+                Assert.True(p.WaitForExit(60000));
+                Assert.StartsWith("[PROGRESS]0[PROGRESS]", text.ToString());
+                Assert.EndsWith("[PROGRESS]100", text.ToString());
+                Assert.DoesNotContain("[ERROR]", text.ToString());
+            }
+        }
+
+        [Theory]
+        [InlineData(typeof(ZalraTor.Forms.xARC000001), "Clientes")]
+        [InlineData(typeof(ZalraTor.Forms.xARC000002), "Proveedores")]
+        public void EmiAndRecListTheCfdiOfTheirOriginInTheDateRange(Type screen, string origen)
+        {
+            Checked();
+            var day = new DateTime(Year, 3, 10);
+            string mine = Cfdi(origen, 0, day), other = Cfdi(origen == "Clientes" ? "Proveedores" : "Clientes", 0, day), later = Cfdi(origen, 0, day.AddDays(5));
+            using (var frm = (Form)Activator.CreateInstance(screen))
+            {
+                frm.Show();
+                Field<DevExpress.XtraEditors.DateEdit>(frm, "FirstDate").DateTime = day;
+                Field<DevExpress.XtraEditors.DateEdit>(frm, "LastDate").DateTime = day.AddDays(1);
+                Assert.Equal(new[] { "Proceso Finalizado" }, Run(() => Call(frm, "BuscarSimpleButton_Click")));
+                var rows = ((DataTable)Field<DevExpress.XtraGrid.GridControl>(frm, "ResultGridControl").DataSource).Rows.Cast<DataRow>().Select(r => r["UUID"].ToString()).ToList();
+                Assert.Contains(mine, rows);
+                Assert.DoesNotContain(other, rows);
+                Assert.DoesNotContain(later, rows);
+
+                Field<DevExpress.XtraEditors.DateEdit>(frm, "FirstDate").DateTime = day.AddDays(2);
+                Exception error = null;
+                Assert.Equal(new[] { "Proceso Finalizado" }, Run(() => error = Record.Exception(() => Call(frm, "BuscarSimpleButton_Click"))));
+                Assert.Equal("Fecha inicial y Fecha final incorrecta.", error.InnerException.Message);
+            }
+        }
+
+        [Fact]
+        public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
+        {
+            string rpt = Path.Combine(Path.GetTempPath(), "GetComprobantesSAT.rpt");
+            File.WriteAllText(rpt, "rpt");
+            var reports = new CLS_ReportBAL();
+            if (reports.GetReport("GetComprobantesSAT") == null)
+            {
+                int id = reports.Save(new CLS_ReportInfo { Name = "GetComprobantesSAT", Description = "Comprobantes SAT" }, null);
+                new CLS_FileAttach().Save(new CLS_FileAttachInfo { ProgramSec = "dbCONF_REPORTES", IdSec = id, FileName = rpt, FileData = File.ReadAllBytes(rpt) });
+            }
+            string a = Cfdi("Clientes", 0, new DateTime(Year, 4, 1), tipo: "pago"), b = Cfdi("Proveedores", 0, new DateTime(Year, 4, 2), tipo: "pago");
+            var option = new CLS_MenuOptions("VERPAGO");
+            option.ParameterList.Add(a + "," + b);
+            var start = DateTime.Now.AddSeconds(-1);
+            Run(() => option.PerformOption());
+            string pdf = new DirectoryInfo(Path.GetTempPath()).GetFiles("GetComprobantesSAT_*.pdf").Where(f => f.LastWriteTime >= start).Select(f => f.FullName).Single();
+            Assert.Contains(string.Format("Parameter #0 = {0},{1}", IdOf(a), IdOf(b)), File.ReadAllText(pdf));
+        }
+
+        [Fact]
+        public void VerPagoStopsAtAnUnknownUuidAndAtAMissingReport()
+        {
+            var option = new CLS_MenuOptions("VERPAGO");
+            option.ParameterList.Add("00000000-0000-0000-0000-000000000000");
+            Assert.StartsWith("El comprobante relacionado no está importado", Assert.Single(Run(() => option.PerformOption())));
+
+            option = new CLS_MenuOptions("VERPAGO");
+            option.ParameterList.Add(Cfdi("Recibos de Nómina", 0, new DateTime(Year, 4, 3), tipo: "egreso"));
+            Assert.StartsWith("No se ha encontrado el reporte.", Assert.Single(Run(() => option.PerformOption())));
+        }
+    }
+}
