@@ -36,6 +36,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         public void ExecDeleteUUIDs(ref SqlTransaction transacConnection) { m_gMaestraSATDAL.ExecDeleteUUIDs(ref transacConnection); }
         public void DROPTableUUIDS_TMP(ref SqlTransaction transacConnection) { m_gMaestraSATDAL.DROPTableUUIDS_TMP(ref transacConnection); }
 
+        /// <summary>The month by classification (AgrupacionId), through the SAT book's own procedure.</summary>
+        public override DataTable GetResumenMensual(int Anio, int Mes, bool MostrarCancelados, string Origen) { return m_gMaestraSATDAL.GetResumenMensual(Anio, Mes, MostrarCancelados, Origen); }
+
         /// <summary>Empty table with the columns of a book: tipo "1" the header table, "2" the detail table.</summary>
         public DataTable GetTableSchema(string Book, string tipo) { return m_gMaestraSATDAL.GetTableSchema(Book, tipo); }
     }

@@ -29,6 +29,14 @@ IF OBJECT_ID('UsuariosPermisos') IS NULL
 CREATE TABLE dbo.UsuariosPermisos (Login NVARCHAR(50) NOT NULL, Satelite NVARCHAR(20) NOT NULL, Posicion INT NOT NULL, Permitido BIT NOT NULL,
     PRIMARY KEY (Login, Satelite, Posicion));
 GO
+-- Series and branches assigned to users (VeldeTix CLS_QuanoliagMaestra_DAL); the restriction is on only while the books
+-- aud_userserie / aud_usersucursal are registered, so the tables stand here unregistered.
+IF OBJECT_ID('Aud_UserSerie') IS NULL
+CREATE TABLE Aud_UserSerie (NUM_DOC INT NOT NULL PRIMARY KEY, Serie NVARCHAR(50) NULL, AsignadoAUsuario NVARCHAR(50) NULL);
+GO
+IF OBJECT_ID('Aud_UserSucursal') IS NULL
+CREATE TABLE Aud_UserSucursal (NUM_DOC INT NOT NULL PRIMARY KEY, Sucursal INT NULL, AsignadoAUsuario NVARCHAR(50) NULL);
+GO
 -- One row per classification of the month: @Origen is the screen's quoted list, e.g. 'Clientes','Proveedores'.
 CREATE OR ALTER PROCEDURE dbo.usp_RPT_AuditaNet_ResumenMensual @Anio INT, @Mes INT, @Cancelados INT, @Origen NVARCHAR(MAX), @Iniciales NVARCHAR(20) = NULL
 AS
