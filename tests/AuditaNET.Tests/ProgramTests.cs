@@ -150,6 +150,73 @@ namespace AuditaNET.Tests
             }
         }
 
+        /// <summary>Waits for the screen's background searches (summary and rows) to end.</summary>
+        static void Idle(xANC110012 frm)
+        {
+            Pump(() => new[] { "callback", "callback2" }.All(c => Field<LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack>(frm, c).ThreadToRun?.IsAlive != true), 30000);
+            Pump(() => false, 300);
+        }
+
+        static xANC110012 Anab(int month)
+        {
+            var frm = new xANC110012 { CurrentSatellite = xANC110012.SatelliteType.AuditaNET };
+            frm.Show();
+            frm.AnioSpinEdit.EditValue = Year;
+            frm.MonthComboBoxEdit.SelectedIndex = month - 1;
+            frm.SearchSimpleButton.PerformClick();
+            Idle(frm);
+            return frm;
+        }
+
+        static DataTable Summary(xANC110012 frm) => (DataTable)Field<AuditaNET.Controls.CTRL_GeneralAgrupacion>(frm, "ctrL_GeneralAgrupacion1").pivot.DataSource;
+
+        /// <summary>Selects the summary row of a classification, as a click does, and returns the UUIDs the grid then lists.</summary>
+        static List<string> Rows(xANC110012 frm, int agrupacion)
+        {
+            var pivot = Field<AuditaNET.Controls.CTRL_GeneralAgrupacion>(frm, "ctrL_GeneralAgrupacion1").pivot;
+            pivot.ClearSelection();
+            Idle(frm);
+            foreach (DataGridViewRow r in pivot.Rows) r.Selected = Convert.ToInt32(((DataRowView)r.DataBoundItem)["AgrupacionId"]) == agrupacion;
+            Idle(frm);
+            return ((IEnumerable<VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info>)frm.ImportGrid2Control1.DataSource).Select(m => m.uuid).ToList();
+        }
+
+        [Fact]
+        public void AnabListsTheReceiptsOfAClassificationAndTheCancelledOnRequest()
+        {
+            int mine = Clasificacion("Ventas " + s_Uuid, "Clientes"), other = Clasificacion("Otras " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 5, 3);
+            string a = Cfdi("Clientes", mine, day), b = Cfdi("Clientes", mine, day.AddDays(1)), c = Cfdi("Clientes", mine, day, cancelado: true);
+            string d = Cfdi("Clientes", other, day), e = Cfdi("Clientes", mine, day.AddMonths(1));
+            using (var frm = Anab(5))
+            {
+                Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
+                Assert.Equal(new[] { a, b }, Rows(frm, mine).OrderBy(x => x));
+                Field<DevExpress.XtraBars.BarButtonItem>(frm, "ShowCancelledbarButtonItem").PerformClick();
+                Idle(frm);
+                Assert.Equal("3", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
+                Assert.Equal(new[] { a, b, c }, Rows(frm, mine).OrderBy(x => x));
+            }
+        }
+
+        [Fact]
+        public void AnabSearchesOnlyTheOriginsTheUserMayAccess()
+        {
+            int clientes = Clasificacion("C " + s_Uuid, "Clientes"), proveedores = Clasificacion("P " + s_Uuid, "Proveedores");
+            Cfdi("Clientes", clientes, new DateTime(Year, 6, 1));
+            Cfdi("Proveedores", proveedores, new DateTime(Year, 6, 1));
+            SqlHelper.ExecuteNonQuery("INSERT INTO dbo.UsuariosPermisos (Login, Satelite, Posicion, Permitido) VALUES ('admin', 'AUDITANET', 1, 0)", Conn);
+            try
+            {
+                using (var frm = Anab(6))
+                {
+                    Assert.Equal("'Clientes','Recibos de Nómina'", Field<Control>(frm, "OrigenlabelControl").Text);
+                    Assert.Equal(new[] { "Clientes" }, Summary(frm).Rows.Cast<DataRow>().Select(r => r["Origen"].ToString()).Distinct());
+                }
+            }
+            finally { SqlHelper.ExecuteNonQuery("DELETE FROM dbo.UsuariosPermisos WHERE Login = 'admin'", Conn); }
+        }
+
         [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
