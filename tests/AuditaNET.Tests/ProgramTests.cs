@@ -61,14 +61,14 @@ namespace AuditaNET.Tests
         static void Call(object o, string name) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { o, EventArgs.Empty });
 
         /// <summary>A CFDI row of the book gMaestraSAT, written by the eBook's own insert; returns its UUID.</summary>
-        static string Cfdi(string origen, int agrupacion, DateTime fecha, bool cancelado = false, string tipo = "ingreso")
+        static string Cfdi(string origen, int agrupacion, DateTime fecha, bool cancelado = false, string tipo = "ingreso", string xml = null)
         {
             string uuid = string.Format("{0:X8}-0000-4000-8000-{1:D12}", Process.GetCurrentProcess().Id, ++s_Uuid);
             var f = new Dictionary<string, object> { { "UUIDSAT", uuid }, { "OrigenSAT", origen }, { "AgrupacionIdSAT", agrupacion }, { "AnioSAT", fecha.Year },
                 { "MesSAT", new[] { "Enero", "Febrero", "Marzo", "Abril", "Mayo", "Junio", "Julio", "Agosto", "Septiembre", "Octubre", "Noviembre", "Diciembre" }[fecha.Month - 1] },
                 { "FechaFacturacionSAT", fecha }, { "FechaTimbradoSAT", fecha }, { "CanceladoSAT", cancelado }, { "TipoComprobanteSAT", tipo }, { "SerieSAT", "A" },
                 { "FolioSAT", s_Uuid.ToString() }, { "RFCEmisorSAT", "AAA010101AAA" }, { "RFCReceptorSAT", "XAXX010101000" }, { "RazonSocialEmisorSAT", "Emisor" },
-                { "RazonSocialReceptorSAT", "Receptor" }, { "MonedaSAT", "MXN" }, { "TipoCambioSAT", 1.0 }, { "SubtotalSAT", 100.0 }, { "IvaSAT", 16.0 }, { "TotalSAT", 116.0 } };
+                { "RazonSocialReceptorSAT", "Receptor" }, { "MonedaSAT", "MXN" }, { "TipoCambioSAT", 1.0 }, { "SubtotalSAT", 100.0 }, { "IvaSAT", 16.0 }, { "TotalSAT", 116.0 }, { "XmlSAT", xml } };
             Functions.InsertinBook("gMaestraSAT", f.Select(p => new CLS_FieldValues(p.Key, p.Value)).ToList(), null, Conn);
             return uuid;
         }
@@ -215,6 +215,37 @@ namespace AuditaNET.Tests
                 }
             }
             finally { SqlHelper.ExecuteNonQuery("DELETE FROM dbo.UsuariosPermisos WHERE Login = 'admin'", Conn); }
+        }
+
+        static void Check(xANC110012 frm, params string[] uuids)
+        {
+            var selection = Field<LORVAVEX.MINETRA.WinForms.Common.GridCheckBoxRowSelector>(frm, "TempGridCheckMarkSelection");
+            selection.ClearSelection();
+            foreach (var m in (IEnumerable<VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info>)frm.ImportGrid2Control1.DataSource)
+                if (uuids.Contains(m.uuid)) Field<ArrayList>(selection, "m_Selection").Add(m);
+        }
+
+        [Fact]
+        public void AnabViewsTheXmlOfExactlyOneCheckedReceiptAndExportsTheGrid()
+        {
+            int agrupacion = Clasificacion("Xml " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 7, 1);
+            string withXml = Cfdi("Clientes", agrupacion, day, xml: File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"))), without = Cfdi("Clientes", agrupacion, day);
+            using (var frm = Anab(7))
+            {
+                Rows(frm, agrupacion);
+                var view = Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerXMLbarButtonItem");
+                Check(frm, withXml);
+                Assert.Equal(new[] { "xANV100010:xANV100010" }, Run(view.PerformClick, close: typeof(xANV100010)));
+                Check(frm, without);
+                Assert.StartsWith("El registro seleccionado no contiene el XML.", Assert.Single(Run(view.PerformClick)));
+                Check(frm, withXml, without);
+                Assert.StartsWith("Solo debe seleccionar un xml para poder visualizarlo.", Assert.Single(Run(view.PerformClick)));
+
+                string exported = Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ExportExcelbarButtonItem").PerformClick));
+                Assert.StartsWith("Se exportó el archivo ", exported);
+                Assert.Equal("PK", Encoding.ASCII.GetString(File.ReadAllBytes(exported.Substring("Se exportó el archivo ".Length).Trim()), 0, 2));
+            }
         }
 
         [Fact]
