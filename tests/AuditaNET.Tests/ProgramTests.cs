@@ -23,17 +23,21 @@ namespace AuditaNET.Tests
 {
     /// <summary>The program's jobs (ZalraTor.exe): main window, CHK, CHKAUTO, EMI/REC, ANAB and VERPAGO.</summary>
     [Collection("Database")]
-    public class ProgramTests
+    public class ProgramTests : IDisposable
     {
+        /// <summary>Lets the messages left for the closed windows run, so that the runner can end.</summary>
+        public void Dispose() => Pump(() => false, 1000);
+
         static readonly string Conn = GLOBAL.CONFIG.SystemConnectionString;
         static readonly int Year = 2019;
         static int s_Uuid;
 
-        /// <summary>Runs a job on this thread and answers each message box it shows with answer; closes any form of the
-        /// type given to close. Returns the texts of the message boxes and the names of the forms closed.</summary>
-        static List<string> Run(Action job, DialogResult answer = DialogResult.OK, Type close = null)
+        /// <summary>Runs a job on this thread and answers each message box it shows with answer; a form of the type given
+        /// to close is handed to use, then closed. Returns the texts of the message boxes and the names of those forms.</summary>
+        static List<string> Run(Action job, DialogResult answer = DialogResult.OK, Type close = null, Action<Form> use = null)
         {
             var seen = new List<string>();
+            var handled = new HashSet<Form>();
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
@@ -43,7 +47,11 @@ namespace AuditaNET.Tests
                         seen.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f));
                         f.DialogResult = answer;
                     }
-                    else if (close != null && close.IsInstanceOfType(f) && f.Visible) { seen.Add(f.Name + ":" + f.Text); f.Close(); }
+                    else if (close != null && close.IsInstanceOfType(f) && f.Visible && handled.Add(f))
+                    {
+                        seen.Add(f.Name + ":" + f.Text);
+                        f.BeginInvoke((Action)(() => { use?.Invoke(f); f.Close(); }));
+                    }
             };
             timer.Start();
             try { job(); Pump(() => false, 300); }
@@ -245,6 +253,35 @@ namespace AuditaNET.Tests
                 string exported = Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ExportExcelbarButtonItem").PerformClick));
                 Assert.StartsWith("Se exportó el archivo ", exported);
                 Assert.Equal("PK", Encoding.ASCII.GetString(File.ReadAllBytes(exported.Substring("Se exportó el archivo ".Length).Trim()), 0, 2));
+            }
+        }
+
+        [Fact]
+        public void AnabGroupsTheCheckedReceiptsAndShowsTheGroup()
+        {
+            int agrupacion = Clasificacion("Grupo " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 8, 1);
+            string a = Cfdi("Clientes", agrupacion, day), b = Cfdi("Clientes", agrupacion, day), c = Cfdi("Clientes", agrupacion, day);
+            using (var frm = Anab(8))
+            {
+                Rows(frm, agrupacion);
+                Check(frm, a, b);
+                var seen = Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "CrearGrupoBarButtonItem").PerformClick, close: typeof(Forms.Grupos.xANC300010), use: f =>
+                {
+                    ((Forms.Grupos.xANC300010)f).NombreTextEdit.Text = "Auditoría " + a;
+                    Call(f, "AceptSimpleButton_Click");
+                });
+                Assert.Equal(new[] { "xANC300010:Crear Grupo SAT (8/" + Year + ")", "El Grupo ha sido creado correctamente." }, seen);
+
+                DataTable grupo = null;
+                Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerGruposBarButtonItem").PerformClick, close: typeof(Forms.Grupos.xANC290010), use: f =>
+                {
+                    Field<DevExpress.XtraEditors.SpinEdit>(f, "AnioSpinEdit").EditValue = Year;
+                    Field<DevExpress.XtraEditors.ComboBoxEdit>(f, "MonthComboBoxEdit").SelectedIndex = 7;
+                    Call(f, "SearchSimpleButton_Click");
+                    grupo = ((DataTable)Field<DevExpress.XtraGrid.GridControl>(f, "GridControl1").DataSource).Select("Nombre = 'Auditoría " + a + "'").CopyToDataTable();
+                });
+                Assert.Equal(new[] { a, b }, grupo.Rows.Cast<DataRow>().Select(r => r["UUID"].ToString()).OrderBy(x => x));
             }
         }
 
