@@ -286,6 +286,23 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
+        public void AnabMovesTheCheckedReceiptsToTheChosenClassification()
+        {
+            int from = Clasificacion("Origen " + s_Uuid, "Clientes"), to = Clasificacion("Destino " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 9, 1);
+            string moved = Cfdi("Clientes", from, day), kept = Cfdi("Clientes", from, day);
+            using (var frm = Anab(9))
+            {
+                Rows(frm, from);
+                Check(frm, moved);
+                Assert.Equal(new[] { "xANC140010:Asignar Agrupación" }, Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "AgrupacionBarButtonItem").PerformClick,
+                    close: typeof(xANC140010), use: f => { Field<DevExpress.XtraEditors.LookUpEdit>(f, "AgrupacionLookUpEdit").EditValue = to; Call(f, "AceptSimpleButton_Click"); }));
+                Assert.Equal(to, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + moved + "'", Conn)));
+                Assert.Equal(from, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + kept + "'", Conn)));
+            }
+        }
+
+        [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
             string rpt = Path.Combine(Path.GetTempPath(), "GetComprobantesSAT.rpt");
