@@ -303,6 +303,35 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
+        public void AnabPublishesAReportOnTheSelectedClassification()
+        {
+            int agrupacion = Clasificacion("Reportes " + s_Uuid, "Clientes");
+            Cfdi("Clientes", agrupacion, new DateTime(Year, 10, 1));
+            int report = new CLS_ReportBAL().Save(new CLS_ReportInfo { Name = "Resumen " + s_Uuid }, null);
+            List<string> seen = null;
+            using (var frm = Anab(10))
+            {
+                Rows(frm, agrupacion);
+                Assert.Equal(new[] { "xANC320010:Configuración de Reportes de las Agrupaciones SAT" }, Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ReportesBarButtonItem").PerformClick, close: typeof(Forms.Clasificaciones.xANC320010)));
+            }
+            using (var cls = new Forms.Clasificaciones.xANC320010 { AgrupacionId = agrupacion, GroupName = "Reportes", _ProgramName = "AuditaNET" })
+            {
+                cls.Show();
+                seen = Run(Field<DevExpress.XtraBars.BarButtonItem>(cls, "AddReportBarButtonItem").PerformClick, close: typeof(Forms.Clasificaciones.xANC330010), use: f =>
+                {
+                    var dialog = (Forms.Clasificaciones.xANC330010)f;
+                    dialog.ReportLookUpEdit.EditValue = report;
+                    dialog.ButtonNameTextEdit.Text = "Resumen del mes";
+                    Call(f, "AceptSimpleButton_Click");
+                });
+                Assert.Equal("Reporte guardado correctamente.", seen.Last());
+                var button = Assert.Single((IEnumerable<LORVAVEX.MINETRA.CoreFoundation.eBOOK.EntityObjects.InternalBooks.CLS_ButtonInfo>)cls.ReportesGridControl.DataSource);
+                Assert.Equal("Resumen del mes", button.Prompt);
+                Assert.Equal(report.ToString(), button.OptionTypeId);
+            }
+        }
+
+        [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
             string rpt = Path.Combine(Path.GetTempPath(), "GetComprobantesSAT.rpt");
