@@ -208,7 +208,7 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void AnabSearchesOnlyTheOriginsTheUserMayAccess()
+        public void AnabSearchesOnlyTheOriginsTheUserMayAccessAndYearsFrom2011()
         {
             int clientes = Clasificacion("C " + s_Uuid, "Clientes"), proveedores = Clasificacion("P " + s_Uuid, "Proveedores");
             Cfdi("Clientes", clientes, new DateTime(Year, 6, 1));
@@ -220,6 +220,8 @@ namespace AuditaNET.Tests
                 {
                     Assert.Equal("'Clientes','Recibos de Nómina'", Field<Control>(frm, "OrigenlabelControl").Text);
                     Assert.Equal(new[] { "Clientes" }, Summary(frm).Rows.Cast<DataRow>().Select(r => r["Origen"].ToString()).Distinct());
+                    frm.AnioSpinEdit.EditValue = 2010;
+                    Assert.Equal(new[] { "Debe establecer un año superior al 2010." }, Run(frm.SearchSimpleButton.PerformClick));
                 }
             }
             finally { SqlHelper.ExecuteNonQuery("DELETE FROM dbo.UsuariosPermisos WHERE Login = 'admin'", Conn); }
