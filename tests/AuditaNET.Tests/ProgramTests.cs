@@ -236,7 +236,7 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void AnabViewsTheXmlOfExactlyOneCheckedReceiptAndExportsTheGrid()
+        public void AnabViewsTheXmlOfOneCheckedReceiptPrintsTheirFormatAndExportsTheGrid()
         {
             int agrupacion = Clasificacion("Xml " + s_Uuid, "Clientes");
             var day = new DateTime(Year, 7, 1);
@@ -251,6 +251,12 @@ namespace AuditaNET.Tests
                 Assert.StartsWith("El registro seleccionado no contiene el XML.", Assert.Single(Run(view.PerformClick)));
                 Check(frm, withXml, without);
                 Assert.StartsWith("Solo debe seleccionar un xml para poder visualizarlo.", Assert.Single(Run(view.PerformClick)));
+
+                PrintFormat();
+                Check(frm, withXml, without);
+                var start = DateTime.Now.AddSeconds(-1);
+                Assert.StartsWith("El reporte se generó en ", Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerPrintFormatBarButtonItem").PerformClick)));
+                Assert.Contains(string.Format("Parameter #0 = {0},{1}", IdOf(withXml), IdOf(without)), File.ReadAllText(NewPdf(start)));
 
                 string exported = Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ExportExcelbarButtonItem").PerformClick));
                 Assert.StartsWith("Se exportó el archivo ", exported);
@@ -333,24 +339,27 @@ namespace AuditaNET.Tests
             }
         }
 
+        /// <summary>The print format of the CFDI (report GetComprobantesSAT and its template), as an administrator installs it.</summary>
+        static void PrintFormat()
+        {
+            var reports = new CLS_ReportBAL();
+            if (reports.GetReport("GetComprobantesSAT") != null) return;
+            int id = reports.Save(new CLS_ReportInfo { Name = "GetComprobantesSAT", Description = "Comprobantes SAT" }, null);
+            new CLS_FileAttach().Save(new CLS_FileAttachInfo { ProgramSec = "dbCONF_REPORTES", IdSec = id, FileName = "GetComprobantesSAT.rpt", FileData = Encoding.ASCII.GetBytes("rpt") });
+        }
+
+        static string NewPdf(DateTime since) => new DirectoryInfo(Path.GetTempPath()).GetFiles("GetComprobantesSAT_*.pdf").Where(f => f.LastWriteTime >= since).Select(f => f.FullName).Single();
+
         [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
-            string rpt = Path.Combine(Path.GetTempPath(), "GetComprobantesSAT.rpt");
-            File.WriteAllText(rpt, "rpt");
-            var reports = new CLS_ReportBAL();
-            if (reports.GetReport("GetComprobantesSAT") == null)
-            {
-                int id = reports.Save(new CLS_ReportInfo { Name = "GetComprobantesSAT", Description = "Comprobantes SAT" }, null);
-                new CLS_FileAttach().Save(new CLS_FileAttachInfo { ProgramSec = "dbCONF_REPORTES", IdSec = id, FileName = rpt, FileData = File.ReadAllBytes(rpt) });
-            }
+            PrintFormat();
             string a = Cfdi("Clientes", 0, new DateTime(Year, 4, 1), tipo: "pago"), b = Cfdi("Proveedores", 0, new DateTime(Year, 4, 2), tipo: "pago");
             var option = new CLS_MenuOptions("VERPAGO");
             option.ParameterList.Add(a + "," + b);
             var start = DateTime.Now.AddSeconds(-1);
             Run(() => option.PerformOption());
-            string pdf = new DirectoryInfo(Path.GetTempPath()).GetFiles("GetComprobantesSAT_*.pdf").Where(f => f.LastWriteTime >= start).Select(f => f.FullName).Single();
-            Assert.Contains(string.Format("Parameter #0 = {0},{1}", IdOf(a), IdOf(b)), File.ReadAllText(pdf));
+            Assert.Contains(string.Format("Parameter #0 = {0},{1}", IdOf(a), IdOf(b)), File.ReadAllText(NewPdf(start)));
         }
 
         [Fact]
