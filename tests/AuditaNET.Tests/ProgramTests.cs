@@ -316,7 +316,6 @@ namespace AuditaNET.Tests
             int agrupacion = Clasificacion("Reportes " + s_Uuid, "Clientes");
             Cfdi("Clientes", agrupacion, new DateTime(Year, 10, 1));
             int report = new CLS_ReportBAL().Save(new CLS_ReportInfo { Name = "Resumen " + s_Uuid }, null);
-            List<string> seen = null;
             using (var frm = Anab(10))
             {
                 Rows(frm, agrupacion);
@@ -325,7 +324,7 @@ namespace AuditaNET.Tests
             using (var cls = new Forms.Clasificaciones.xANC320010 { AgrupacionId = agrupacion, GroupName = "Reportes", _ProgramName = "AuditaNET" })
             {
                 cls.Show();
-                seen = Run(Field<DevExpress.XtraBars.BarButtonItem>(cls, "AddReportBarButtonItem").PerformClick, close: typeof(Forms.Clasificaciones.xANC330010), use: f =>
+                var seen = Run(Field<DevExpress.XtraBars.BarButtonItem>(cls, "AddReportBarButtonItem").PerformClick, close: typeof(Forms.Clasificaciones.xANC330010), use: f =>
                 {
                     var dialog = (Forms.Clasificaciones.xANC330010)f;
                     dialog.ReportLookUpEdit.EditValue = report;
