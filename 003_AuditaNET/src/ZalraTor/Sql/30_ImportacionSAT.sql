@@ -1,15 +1,3 @@
--- AuditaNET's general settings (book gGeneralConfig, CLS_GeneralConfig_Info: one row).
-EXEC dbo.usp_RegistraBook 'gGeneralConfig', 'gGeneralConfig';
-GO
-IF OBJECT_ID('gGeneralConfig') IS NULL
-CREATE TABLE gGeneralConfig (NUM_DOC INT NOT NULL PRIMARY KEY, AutoImmportClient BIT NULL, AutoImmportSupplier BIT NULL, AutoImmportProduct BIT NULL,
-    AutoImmportTrabajador BIT NULL, AutoImportSupplierProduct BIT NULL, AutoImportTrabajadorProduct BIT NULL, VisualizarInmediatamente BIT NULL,
-    ForceAnalysis BIT NULL, TryMonth BIT NULL, IntervalDays INT NULL, PartDay1 INT NULL, PartDay2 INT NULL, TipoFecha NVARCHAR(50) NULL,
-    DownloadZipPath NVARCHAR(500) NULL, ImportErrorPath NVARCHAR(500) NULL, FolderFacturasEmitidas NVARCHAR(500) NULL, FolderFacturasRecibidas NVARCHAR(500) NULL,
-    FolderRetencionesEmitidas NVARCHAR(500) NULL, FolderRetencionesRecibidas NVARCHAR(500) NULL, TypeBackupZip INT NULL, descargaAutomatica INT NULL,
-    EstadoDeCuentaCombustible BIT NULL, IDProyEspirit NVARCHAR(50) NULL, ImportarEspirit BIT NULL, ExportNameFormat NVARCHAR(250) NULL,
-    FormatOutputName NVARCHAR(250) NULL, MostrarImpuestos BIT NULL, MostrarImpuestosDet BIT NULL, MostrarImpuestosSum BIT NULL, TipoMigracion INT NULL);
-GO
 -- Where the CFDI import (CLS_ImportarCFDISATv2) writes each table it loads: book FieldsImport (CLS_FieldsImport_Info) and its column
 -- mapping (detail, CLS_FieldsImportDetail_Info); the destination books of the SAT CFDI.
 EXEC dbo.usp_RegistraBook 'FieldsImport', 'FieldsImport', 'FieldsImportDET';
@@ -69,13 +57,6 @@ BEGIN
         OR (C.COLUMN_NAME LIKE '%SAT%' AND C.COLUMN_NAME NOT IN ('SucursalSAT', 'DeduccionImporteSATSAT', 'numOrdenSAT') AND C.COLUMN_NAME NOT LIKE 'Observaciones%SAT'));
 END
 GO
--- Classifications of the SAT CFDI (book AgrupacionesSAT, CLS_AgrupacionesSATFieldNames); the import gives each CFDI its origin's default one.
-EXEC dbo.usp_RegistraBook 'AgrupacionesSAT', 'AgrupacionesSAT';
-GO
-IF OBJECT_ID('AgrupacionesSAT') IS NULL
-CREATE TABLE AgrupacionesSAT (NUM_DOC INT NOT NULL PRIMARY KEY, NombreSAT NVARCHAR(255) NULL, DescripcionSAT NVARCHAR(500) NULL, PrintFormaNameSAT NVARCHAR(255) NULL,
-    ParentIdSAT INT NULL, OrigenSAT NVARCHAR(50) NULL, TipoComprobanteSAT NVARCHAR(50) NULL, IsDefaultSAT BIT NULL);
-GO
 -- The project's company (book Compania, CoreFoundation CLS_CompaniaBAL): its RFC tells issued CFDI from received ones.
 EXEC dbo.usp_RegistraBook 'Compania', 'Compania';
 GO
@@ -114,4 +95,3 @@ GO
 IF OBJECT_ID('Aud_FielTemporal') IS NULL
 CREATE TABLE Aud_FielTemporal (NUM_DOC INT NOT NULL PRIMARY KEY, RutaCertificado NVARCHAR(4000) NULL, RutaKey NVARCHAR(4000) NULL, RFC NVARCHAR(250) NULL,
     ClavePrivada NVARCHAR(250) NULL, ValidoDe DATETIME NULL, ValidoHasta DATETIME NULL, Notificar BIT NULL DEFAULT 0, FHA_ALTA DATETIME NULL DEFAULT GETDATE());
-GO
