@@ -1,6 +1,6 @@
 // Stand-in for the SAT's mass download web services (Autenticacion, SolicitaDescarga, VerificaSolicitudDescarga,
 // DescargaMasiva): a SOAP 1.1 server on 127.0.0.1 whose packages are zips of the CFDI XML files of a folder.
-// It also answers the licence services (License.cs) and the central request service (RequestServer.cs).
+// It also answers the CFDI status query (ConsultaCFDI.cs), the licence services (License.cs) and the central request service (RequestServer.cs).
 // Usage: SAT [port] [cfdi folder] [Lorvavex.sys holding the EncryptionKey]
 using System.Net;
 using System.Text;
@@ -35,6 +35,7 @@ void Handle(HttpListenerContext ctx)
             SatService.NsSat + "/ISolicitaDescargaService/SolicitaDescarga" => sat.SolicitaDescarga(request, token),
             SatService.NsSat + "/IVerificaSolicitudDescargaService/VerificaSolicitudDescarga" => sat.VerificaSolicitudDescarga(request, token),
             SatService.NsSat + "/IDescargaMasivaTercerosService/Descargar" => sat.Descargar(request, token, out header),
+            ConsultaCFDI.Action => ConsultaCFDI.Consulta(request, sat.Folder),
             License.Ns + "GetProject" => License.GetProject(request),
             _ when action.StartsWith(License.Ns) => central.Handle(action[License.Ns.Length..], request),
             _ => throw new SoapFault("Acción desconocida: " + action)

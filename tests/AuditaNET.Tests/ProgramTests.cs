@@ -69,13 +69,14 @@ namespace AuditaNET.Tests
         static void Call(object o, string name) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, new object[] { o, EventArgs.Empty });
 
         /// <summary>A CFDI row of the book gMaestraSAT, written by the eBook's own insert; returns its UUID.</summary>
-        static string Cfdi(string origen, int agrupacion, DateTime fecha, bool cancelado = false, string tipo = "ingreso", string xml = null)
+        static string Cfdi(string origen, int agrupacion, DateTime fecha, bool cancelado = false, string tipo = "ingreso", string xml = null,
+            string uuid = null, string emisor = "AAA010101AAA", string receptor = "XAXX010101000")
         {
-            string uuid = string.Format("{0:X8}-0000-4000-8000-{1:D12}", Process.GetCurrentProcess().Id, ++s_Uuid);
+            uuid = uuid ?? string.Format("{0:X8}-0000-4000-8000-{1:D12}", Process.GetCurrentProcess().Id, ++s_Uuid);
             var f = new Dictionary<string, object> { { "UUIDSAT", uuid }, { "OrigenSAT", origen }, { "AgrupacionIdSAT", agrupacion }, { "AnioSAT", fecha.Year },
                 { "MesSAT", new[] { "Enero", "Febrero", "Marzo", "Abril", "Mayo", "Junio", "Julio", "Agosto", "Septiembre", "Octubre", "Noviembre", "Diciembre" }[fecha.Month - 1] },
                 { "FechaFacturacionSAT", fecha }, { "FechaTimbradoSAT", fecha }, { "CanceladoSAT", cancelado }, { "TipoComprobanteSAT", tipo }, { "SerieSAT", "A" },
-                { "FolioSAT", s_Uuid.ToString() }, { "RFCEmisorSAT", "AAA010101AAA" }, { "RFCReceptorSAT", "XAXX010101000" }, { "RazonSocialEmisorSAT", "Emisor" },
+                { "FolioSAT", s_Uuid.ToString() }, { "RFCEmisorSAT", emisor }, { "RFCReceptorSAT", receptor }, { "RazonSocialEmisorSAT", "Emisor" },
                 { "RazonSocialReceptorSAT", "Receptor" }, { "MonedaSAT", "MXN" }, { "TipoCambioSAT", 1.0 }, { "SubtotalSAT", 100.0 }, { "IvaSAT", 16.0 }, { "TotalSAT", 116.0 }, { "XmlSAT", xml } };
             Functions.InsertinBook("gMaestraSAT", f.Select(p => new CLS_FieldValues(p.Key, p.Value)).ToList(), null, Conn);
             return uuid;
@@ -308,6 +309,31 @@ namespace AuditaNET.Tests
                 Assert.Equal(to, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + moved + "'", Conn)));
                 Assert.Equal(from, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + kept + "'", Conn)));
             }
+        }
+
+        [Fact]
+        public void AnabValidatesTheCheckedReceiptsAgainstTheSat()
+        {
+            int agrupacion = Clasificacion("SAT " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 11, 1);
+            string xml = File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"));
+            // The SAT knows cfdi40.xml by its bare UUID: the suffix "-1" of the stored one is dropped for the query.
+            string known = Cfdi("Clientes", agrupacion, day, true, xml: xml, uuid: "9B8A7C6D-5E4F-4A3B-8C2D-1F0E9D8C7B6A-1", emisor: "EKU9003173C9", receptor: "XOJI740919U48");
+            string unknown = Cfdi("Clientes", agrupacion, day, true, xml: xml);
+            using (var frm = Anab(11))
+            {
+                Field<DevExpress.XtraBars.BarButtonItem>(frm, "ShowCancelledbarButtonItem").PerformClick();
+                Idle(frm);
+                Rows(frm, agrupacion);
+                Check(frm, known, unknown);
+                string seen = Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ValidarVsSATBarButtonItem").PerformClick));
+                Assert.StartsWith(string.Format("El proceso de validación ha finalizado, se encontraron: {0}0 comprobantes cancelados en SAT.{0}2 comprobantes cancelados en el Sistema.{0}1 comprobantes NO encontrados", Environment.NewLine), seen);
+                Idle(frm);
+            }
+            var rows = SqlHelper.ExecuteDatatable("SELECT UUIDSAT, CanceladoSAT, InformacionSAT FROM gMaestraSAT WHERE UUIDSAT IN ('" + known + "', '" + unknown + "')", Conn).Rows.Cast<DataRow>()
+                .ToDictionary(r => r[0].ToString(), r => Convert.ToBoolean(r[1]) + " " + r[2]);
+            Assert.Equal("False Documento Válido", rows[known]);
+            Assert.Equal("True ", rows[unknown]);
         }
 
         [Fact]
