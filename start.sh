@@ -1,7 +1,7 @@
 #!/bin/bash
 # Starts AuditaNET as its users do: builds it, starts the stand-ins it talks to (stubs/SqlServer on 127.0.0.1,14330,
 # stubs/SAT on 127.0.0.1:14380 serving the CFDI XML of tests/data), creates the database objects (Sql/CreateDatabase.cs)
-# and runs ZalraTor.exe with the arguments given, under Xvfb when there is no display.
+# and runs AuditaNET.exe with the arguments given, under Xvfb when there is no display.
 #   ./start.sh                          main window
 #   ./start.sh admin admin CHK          a menu option (user pass OPTION [args] [ProjectId=n])
 #   ./start.sh [EXEC] admin admin ANRI folder    a batch run
@@ -13,4 +13,4 @@ bash stubs/SAT/start.sh "${SAT_CFDI_FOLDER:-tests/data}"
 cd 003_AuditaNET/src/bin/Debug
 csharp -r:LORVAVEX.PROCNASA.dll Sql/CreateDatabase.cs
 export MONO_IOMAP=all
-if [ -n "${DISPLAY:-}" ]; then exec mono ZalraTor.exe "$@"; else exec xvfb-run -a mono ZalraTor.exe "$@"; fi
+if [ -n "${DISPLAY:-}" ]; then exec mono AuditaNET.exe "$@"; else exec xvfb-run -a mono AuditaNET.exe "$@"; fi

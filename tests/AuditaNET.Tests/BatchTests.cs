@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATWSProcess;
@@ -91,8 +92,9 @@ namespace AuditaNET.Tests
             Assert.True(r.OK, r.Description);
             Assert.Equal(CLS_SolicitudInfo.Estatus.Descargado, bal.GetEntityObject(s.Id).EstatusAuditaNET);
             Assert.Equal(1, Count("SATWSDescarga", "IdSolicitud = @I AND IdPaquete = @P", "@I", s.IdSolicitud, "@P", s.IdSolicitud + "_01"));
-            r = Run("admin admin ANDB " + s.Id);
-            Assert.True(r.OK, r.Description);
+            // ANDB as the request monitor starts it: "AuditaNET.exe user pass ANDB id [ProjectId=n] [EXEC]" beside itself.
+            new CLS_MonitorSolicitudesCFDI_BAL().LaunchImport(new CLS_SolicitudInfo { Id = s.Id, ProjectId = 1 });
+            for (int i = 0; i < 240 && bal.GetEntityObject(s.Id).EstatusAuditaNET != CLS_SolicitudInfo.Estatus.ImportacionCompleta; i++) System.Threading.Thread.Sleep(500);
             Assert.Equal(CLS_SolicitudInfo.Estatus.ImportacionCompleta, bal.GetEntityObject(s.Id).EstatusAuditaNET);
             object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33);
             Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Licencia de software'", "@I", id));

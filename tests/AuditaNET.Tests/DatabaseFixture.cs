@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using LORVAVEX.PROCNASA;
 using LORVAVEX.PROCNASA.BusinessLayer;
 using Xunit;
@@ -38,6 +39,11 @@ namespace AuditaNET.Tests
             GLOBAL.CONFIG.CONN_STRING_BOOK = GLOBAL.CONFIG.SystemConnectionString;
             GLOBAL.CONFIG.CLAVE_SISTEMA = "ZalraTor";
             GLOBAL.gUsuario = LORVAVEX.PROCNASA.Classes.CLS_USUARIO.GetUsuaurioByLogin_("admin");
+            // Project 1 of Projects.sys on this run's databases, for the runs the program starts with [ProjectId=1].
+            var projects = System.Xml.Linq.XDocument.Load(Path.Combine(ProgramFolder, "Projects.sys"));
+            foreach (var e in projects.Descendants().Where(e => e.Name.LocalName.EndsWith("Database")))
+                e.Value = CLS_Encryption.Encrypt(CLS_Encryption.Decrypt(e.Value).Replace("AuditaNET_", run + "_"));
+            projects.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Projects.sys"));
         }
     }
 

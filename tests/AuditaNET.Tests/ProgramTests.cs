@@ -21,7 +21,7 @@ using ZalraTor.Classes;
 
 namespace AuditaNET.Tests
 {
-    /// <summary>The program's jobs (ZalraTor.exe): main window, CHK, CHKAUTO, EMI/REC, ANAB and VERPAGO.</summary>
+    /// <summary>The program's jobs (AuditaNET.exe): main window, CHK, CHKAUTO, EMI/REC, ANAB and VERPAGO.</summary>
     [Collection("Database")]
     public class ProgramTests : IDisposable
     {
@@ -121,7 +121,7 @@ namespace AuditaNET.Tests
         {
             using (var server = new NamedPipeServerStream(CLS_MenuOptions.Server, PipeDirection.InOut))
             {
-                var p = Process.Start(new ProcessStartInfo("mono", "ZalraTor.exe admin admin CHKAUTO") { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false });
+                var p = Process.Start(new ProcessStartInfo("mono", "AuditaNET.exe admin admin CHKAUTO") { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false });
                 server.WaitForConnection();
                 var text = new StringBuilder();
                 var buffer = new byte[1024];
