@@ -84,6 +84,17 @@ namespace AuditaNET.Tests
             Assert.Equal(message, Assert.Throws<Exception>(() => new CLS_FielTemporal_BAL().ProcessCertificatePrivateFile(Cer, Key, password)).Message);
         }
 
+        // The key is extracted beside the .key as PEM encrypted with the FIEL's password: unreadable without it, the certificate's key with it.
+        [Fact]
+        public void FielKeyIsExtractedEncryptedWithItsPassword()
+        {
+            string pem = File.ReadAllText(new CLS_FielTemporal_BAL().ProcessCertificatePrivateFile(Cer, Key, Password).ResultKeyFile);
+            Assert.Throws<Org.BouncyCastle.Security.PasswordException>(() => new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(pem)).ReadObject());
+            var pair = (Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair)new Org.BouncyCastle.OpenSsl.PemReader(new StringReader(pem), new Clave()).ReadObject();
+            Assert.Equal(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(File.ReadAllBytes(Cer)).GetPublicKey(), pair.Public);
+        }
+        class Clave : Org.BouncyCastle.OpenSsl.IPasswordFinder { public char[] GetPassword() { return Password.ToCharArray(); } }
+
         // Job 20: the trial balance serialises to the SAT's BalanzaComprobacion 1.3 and is kept by year and month with its accounts.
         [Fact]
         public void TrialBalanceIsTheSatXmlAndIsKeptByMonth()

@@ -238,16 +238,21 @@ namespace AuditaNET.Tests
             Assert.Empty(bal.GetEntityObjectsByFechas2(new DateTime(2021, 3, 11), new DateTime(2021, 3, 12), f, "Proveedores"));
         }
 
+        /// <summary>Each company record gets the taxes of the SAT CFDI of its UUID, imported by ANRI; the 3.3 forms leave out the records of version 3.2.</summary>
         [Fact]
-        public void SpecialMasterTaxesOfTheMonthAndTheFilterOfVersion33AndLater()
+        public void SpecialMasterRecordsGetTheTaxesOfTheirOwnCfdiAndTheFilterOfVersion33AndLater()
         {
-            int v33 = Maestra("Junio", "Clientes"), v32 = Maestra("Junio", "Clientes", version: "3.2"), v40 = Maestra("Junio", "Clientes", version: "4.0");
-            Sql(string.Format("INSERT INTO Aud_ImpuestosTraslados (NUM_DOC, IdComprobante, impuesto, tasa, importe) VALUES ({0}, {1}, '002', 0.16, 16), ({2}, {3}, '002', 0.16, 32), ({4}, {5}, '002', 0.08, 8)", ++m_Doc, v33, ++m_Doc, v32, ++m_Doc, v40));
-            Sql(string.Format("INSERT INTO Aud_ImpuestosRetenciones (NUM_DOC, IdComprobante, impuesto, importe) VALUES ({0}, {1}, '001', 10)", ++m_Doc, v33));
+            BatchTests.Setup();
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string f in new[] { "cfdi32.xml", "cfdi33.xml", "cfdi40.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            var r = BatchTests.Run("admin admin ANRI " + dir);
+            Assert.True(r.OK, r.Description);
+            int v33 = Maestra("Junio", "Clientes", uuid: Uuid33), v32 = Maestra("Junio", "Clientes", uuid: "3C1D2E4F-6A7B-4C8D-9E0F-A1B2C3D4E5F6", version: "3.2"),
+                v40 = Maestra("Junio", "Clientes", uuid: BatchTests.Uuid40, version: "4.0");
             var bal = new CLS_gMaestraEspecialBAL();
-            Assert.Equal(4, bal.GetImpuestosbyMesAño("Junio", 2021).Rows.Count);
-            var t = bal.GetImpuestosbyMesAño3_3("Junio", 2021);
-            Assert.Equal(new[] { "Traslado:8", "Traslado:16", "Retencion:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + Convert.ToDouble(r["Importe"])).OrderByDescending(x => x));
+            Func<DataTable, IEnumerable<string>> taxes = t => t.Rows.Cast<DataRow>().Select(x => x["NUM_DOC"] + ":" + x["Tipo"] + ":" + x["Impuesto"] + ":" + Convert.ToDouble(x["Importe"])).OrderBy(x => x);
+            Assert.Equal(new[] { v33 + ":Traslado:IVA:160", v32 + ":Retencion:ISR:50", v32 + ":Traslado:IVA:80", v40 + ":Traslado:IVA:400" }, taxes(bal.GetFacturasAndImpuestosbyMesAño("Junio", 2021)));
+            Assert.Equal(new[] { v33 + ":Traslado:IVA:160", v40 + ":Traslado:IVA:400" }, taxes(bal.GetFacturasAndImpuestosbyMesAño3_3("Junio", 2021)));
         }
 
         [Fact]

@@ -142,10 +142,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             return List(Table(F, "ISNULL(M." + F.PolizaGenerada + ", 0) = 0 AND ISNULL(M." + F.Cancelado + ", 0) = 0", null, null), F);
         }
 
-        /// <summary>The month's taxes, one row per tax of each CFDI; Sum groups them by tax; the 3.3 forms keep only CFDI of version 3.3 and later.</summary>
+        /// <summary>
+        /// The month's taxes, one row per tax of each CFDI; Sum groups them by tax; the 3.3 forms keep only CFDI of version 3.3 and later.
+        /// The import keys the taxes by the NUM_DOC of the CFDI in gMaestraSAT, so a record reaches them through the SAT CFDI of its UUID.
+        /// </summary>
         DataTable Impuestos(string Mes, int Anio, string Origen, bool facturas, bool sum, bool v33)
         {
-            string tras = CLS_BookSql.Table("Aud_ImpuestosTraslados", Conn), ret = CLS_BookSql.Table("Aud_ImpuestosRetenciones", Conn);
+            string tras = CLS_BookSql.Table("Aud_ImpuestosTraslados", Conn), ret = CLS_BookSql.Table("Aud_ImpuestosRetenciones", Conn), sat = CLS_BookSql.Table("gMaestraSAT", Conn);
             string imp = "SELECT IdComprobante, 'Traslado' AS Tipo, impuesto AS Impuesto, tasa AS Tasa, importe AS Importe FROM " + tras +
                 " UNION ALL SELECT IdComprobante, 'Retencion', impuesto, NULL, importe FROM " + ret;
             var o = Origenes(Origen);
@@ -153,9 +156,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                 (o.Length > 0 ? string.Format(" AND M.{0} IN ({1})", F.Origen, string.Join(", ", o.Select((x, i) => "@O" + i))) : "");
             string cols = facturas ? "M.NUM_DOC, M." + F.uuid + ", M." + F.Serie + ", M." + F.Folio + ", M." + F.RFCEmisor + ", M." + F.RFCReceptor + ", M." + F.Subtotal + ", M." + F.Total + ", " : "";
             string sql = sum
-                ? "SELECT " + (facturas ? "M.NUM_DOC, M." + F.uuid + ", " : "") + "I.Tipo, I.Impuesto, SUM(I.Importe) AS Importe FROM {0} M INNER JOIN (" + imp + ") I ON I.IdComprobante = M.NUM_DOC WHERE " + where +
+                ? "SELECT " + (facturas ? "M.NUM_DOC, M." + F.uuid + ", " : "") + "I.Tipo, I.Impuesto, SUM(I.Importe) AS Importe FROM {0} M INNER JOIN " + sat + " S ON S.UUIDSAT = M." + F.uuid + " INNER JOIN (" + imp + ") I ON I.IdComprobante = S.NUM_DOC WHERE " + where +
                   " GROUP BY " + (facturas ? "M.NUM_DOC, M." + F.uuid + ", " : "") + "I.Tipo, I.Impuesto"
-                : "SELECT " + cols + "I.Tipo, I.Impuesto, I.Tasa, I.Importe FROM {0} M INNER JOIN (" + imp + ") I ON I.IdComprobante = M.NUM_DOC WHERE " + where + " ORDER BY M.NUM_DOC";
+                : "SELECT " + cols + "I.Tipo, I.Impuesto, I.Tasa, I.Importe FROM {0} M INNER JOIN " + sat + " S ON S.UUIDSAT = M." + F.uuid + " INNER JOIN (" + imp + ") I ON I.IdComprobante = S.NUM_DOC WHERE " + where + " ORDER BY M.NUM_DOC";
             return CLS_BookSql.Select(BookName, sql, Conn, new object[] { "MES", Mes, "ANIO", Anio }.Concat(o.SelectMany((x, i) => new object[] { "O" + i, x })).ToArray());
         }
         public DataTable GetImpuestosbyMesAño(string Mes, int Anio, string Origen) { return Impuestos(Mes, Anio, Origen, false, false, false); }

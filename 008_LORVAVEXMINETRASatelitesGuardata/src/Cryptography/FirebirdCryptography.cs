@@ -20,7 +20,7 @@ namespace Cryptography.Entities
         /// <summary>The certificate (DER) in base 64.</summary>
         public string Data { get; set; }
         public bool Active { get; set; }
-        /// <summary>Paths of the private key written as PEM and of the PFX (key and certificate, same password).</summary>
+        /// <summary>Paths of the private key written as PEM encrypted with the key's password and of the PFX (key and certificate, same password).</summary>
         public string ResultKeyFile { get; set; }
         public string PfxFile { get; set; }
         public int PrivateKeyLength { get; set; }
@@ -34,7 +34,7 @@ namespace Cryptography.Components
     /// <summary>SAT CSD/FIEL files: the PKCS#8 encrypted .key and the X.509 .cer.</summary>
     public class FirebirdCryptography
     {
-        /// <summary>Decrypts the key, checks it belongs to the certificate and writes it as PEM and PFX beside the key file.</summary>
+        /// <summary>Decrypts the key, checks it belongs to the certificate and writes it, encrypted with the same password, as PEM and PFX beside the key file.</summary>
         public CertificateInfo ExtractAndEncryptPrivateKeyEx(string KeyFile, string Password, string CertificateFile, DateTime? ControlDate)
         {
             AsymmetricKeyParameter key;
@@ -55,7 +55,7 @@ namespace Cryptography.Components
             try
             {
                 info.ResultKeyFile = KeyFile + ".pem";
-                using (var w = new StreamWriter(info.ResultKeyFile)) new PemWriter(w).WriteObject(key);
+                using (var w = new StreamWriter(info.ResultKeyFile)) new PemWriter(w).WriteObject(key, "AES-256-CBC", Password.ToCharArray(), new SecureRandom());
             }
             catch (Exception) { return new CertificateInfo { State = 6 }; }
             try
