@@ -88,7 +88,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer
         public DataTable GetFacturasAndImpuestos(string Mes, int Anio, string Origen, bool Sum)
         {
             var m = new CLS_MAESTRA { ConnectionString = ConnectionString };
-            string tras = m.GetHeaderTableName("ImpuestosTraslados"), ret = m.GetHeaderTableName("ImpuestosRetenciones");
+            string tras = m.GetHeaderTableName("Aud_ImpuestosTraslados"), ret = m.GetHeaderTableName("Aud_ImpuestosRetenciones");
             var p = new Hashtable { { "@Mes", Mes }, { "@Anio", Anio } };
             string[] origenes = (string.IsNullOrEmpty(Origen) ? "Clientes,Proveedores,Recibos de Nómina" : Origen).Replace("'", "").Split(',');
             for (int i = 0; i < origenes.Length; i++) p["@O" + i] = origenes[i].Trim();
