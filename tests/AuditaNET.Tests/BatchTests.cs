@@ -21,12 +21,10 @@ namespace AuditaNET.Tests
 
         public BatchTests() { Setup(); }
 
-        /// <summary>The company, the general settings and its FIEL, as the settings screens leave them.</summary>
+        /// <summary>The company and its FIEL, as the README's first steps set them.</summary>
         public static void Setup()
         {
             Sql("IF NOT EXISTS (SELECT 1 FROM Compania) INSERT INTO Compania (NUM_DOC, Rfc, RazonSocial) VALUES (1, @R, 'ESCUELA KEMPER URGATE')", "@R", Rfc);
-            Sql("IF NOT EXISTS (SELECT 1 FROM gGeneralConfig) INSERT INTO gGeneralConfig (NUM_DOC) VALUES (1); " +
-                "UPDATE gGeneralConfig SET TipoFecha = 'Fecha de Timbrado', TypeBackupZip = 0, DownloadZipPath = ISNULL(DownloadZipPath, @P)", "@P", Path.Combine(Path.GetTempPath(), "batch"));
             string fiel = Path.Combine(DatabaseFixture.DataFolder, "fiel");
             var cer = new System.Security.Cryptography.X509Certificates.X509Certificate2(Path.Combine(fiel, Rfc + ".cer"));
             if (new CLS_FIEL_BAL().GetPfx() == null)
@@ -45,13 +43,20 @@ namespace AuditaNET.Tests
             return dt.Rows.Count > 0 && dt.Columns.Count > 0 ? dt.Rows[0][0] : null;
         }
 
+        /// <summary>A new folder holding the named files of tests/data.</summary>
+        public static string Folder(params string[] files)
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string f in files) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            return dir;
+        }
+
         public static int Count(string table, string where, params object[] nv) => Convert.ToInt32(Sql("SELECT COUNT(*) FROM " + table + " WHERE " + where, nv));
 
         [Fact]
         public void AnriImportsTheFolderIntoGMaestraSATAndItsBooksOnce()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
-            File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"), Path.Combine(dir, "cfdi40.xml"));
+            string dir = Folder("cfdi40.xml");
             object last = null;
             // Without overwrite a CFDI already there is left as it is; by default, or with overwrite, it is put in again in place of the old one.
             // A quoted path is read from the raw line (its flags then run to a ninth value, as the scheduler adds its [ProjectId=n]).

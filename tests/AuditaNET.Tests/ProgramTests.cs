@@ -86,6 +86,14 @@ namespace AuditaNET.Tests
             Functions.InsertinBook("AgrupacionesSAT", new List<CLS_FieldValues> { new CLS_FieldValues("NombreSAT", nombre), new CLS_FieldValues("OrigenSAT", origen),
                 new CLS_FieldValues("TipoComprobanteSAT", "ingreso"), new CLS_FieldValues("IsDefaultSAT", true) }, null, Conn);
 
+        /// <summary>Imports CFDI files of tests/data through ANRI, after the README's first steps (the company).</summary>
+        static void Import(params string[] files)
+        {
+            BatchTests.Setup();
+            var r = BatchTests.Run("admin admin ANRI " + BatchTests.Folder(files));
+            Assert.True(r.OK, r.Description);
+        }
+
         static int IdOf(string uuid) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + uuid + "'", Conn));
 
         static bool s_Checked;
@@ -166,11 +174,11 @@ namespace AuditaNET.Tests
             Pump(() => false, 300);
         }
 
-        static xANC110012 Anab(int month)
+        static xANC110012 Anab(int month, int year = 0)
         {
             var frm = new xANC110012 { CurrentSatellite = xANC110012.SatelliteType.AuditaNET };
             frm.Show();
-            frm.AnioSpinEdit.EditValue = Year;
+            frm.AnioSpinEdit.EditValue = year > 0 ? year : Year;
             frm.MonthComboBoxEdit.SelectedIndex = month - 1;
             frm.SearchSimpleButton.PerformClick();
             Idle(frm);
@@ -191,20 +199,22 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void AnabListsTheReceiptsOfAClassificationAndTheCancelledOnRequest()
+        public void AnabListsTheImportedReceiptsUnderSinClasificarAndTheCancelledOnRequest()
         {
-            int mine = Clasificacion("Ventas " + s_Uuid, "Clientes"), other = Clasificacion("Otras " + s_Uuid, "Clientes");
-            var day = new DateTime(Year, 5, 3);
-            string a = Cfdi("Clientes", mine, day), b = Cfdi("Clientes", mine, day.AddDays(1)), c = Cfdi("Clientes", mine, day, cancelado: true);
-            string d = Cfdi("Clientes", other, day), e = Cfdi("Clientes", mine, day.AddMonths(1));
-            using (var frm = Anab(5))
+            Import("cfdi40.xml");
+            string a = BatchTests.Uuid40;
+            int mine = Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", a)), other = Clasificacion("Otras " + s_Uuid, "Clientes");
+            var day = new DateTime(2023, 3, 20);
+            string c = Cfdi("Clientes", mine, day, cancelado: true), d = Cfdi("Clientes", other, day), e = Cfdi("Clientes", mine, day.AddMonths(1));
+            using (var frm = Anab(3, 2023))
             {
-                Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
-                Assert.Equal(new[] { a, b }, Rows(frm, mine).OrderBy(x => x));
+                DataRow row = Summary(frm).Select("AgrupacionId = " + mine).Single();
+                Assert.Equal("Sin clasificar 1", row["Agrupacion"] + " " + row["Cantidad"]);
+                Assert.Equal(new[] { a }, Rows(frm, mine));
                 Field<DevExpress.XtraBars.BarButtonItem>(frm, "ShowCancelledbarButtonItem").PerformClick();
                 Idle(frm);
-                Assert.Equal("3", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
-                Assert.Equal(new[] { a, b, c }, Rows(frm, mine).OrderBy(x => x));
+                Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
+                Assert.Equal(new[] { a, c }.OrderBy(x => x), Rows(frm, mine).OrderBy(x => x));
             }
         }
 
@@ -253,7 +263,6 @@ namespace AuditaNET.Tests
                 Check(frm, withXml, without);
                 Assert.StartsWith("Solo debe seleccionar un xml para poder visualizarlo.", Assert.Single(Run(view.PerformClick)));
 
-                PrintFormat();
                 Check(frm, withXml, without);
                 var start = DateTime.Now.AddSeconds(-1);
                 Assert.StartsWith("El reporte se generó en ", Assert.Single(Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerPrintFormatBarButtonItem").PerformClick)));
@@ -364,22 +373,14 @@ namespace AuditaNET.Tests
             }
         }
 
-        /// <summary>The print format of the CFDI (report GetComprobantesSAT and its template), as an administrator installs it.</summary>
-        static void PrintFormat()
-        {
-            var reports = new CLS_ReportBAL();
-            if (reports.GetReport("GetComprobantesSAT") != null) return;
-            int id = reports.Save(new CLS_ReportInfo { Name = "GetComprobantesSAT", Description = "Comprobantes SAT" }, null);
-            new CLS_FileAttach().Save(new CLS_FileAttachInfo { ProgramSec = "dbCONF_REPORTES", IdSec = id, FileName = "GetComprobantesSAT.rpt", FileData = Encoding.ASCII.GetBytes("rpt") });
-        }
-
-        static string NewPdf(DateTime since) => new DirectoryInfo(Path.GetTempPath()).GetFiles("GetComprobantesSAT_*.pdf").Where(f => f.LastWriteTime >= since).Select(f => f.FullName).Single();
+        static string NewPdf(DateTime since, string report = "GetComprobantesSAT") =>
+            new DirectoryInfo(Path.GetTempPath()).GetFiles(report + "_*.pdf").Where(f => f.LastWriteTime >= since).Select(f => f.FullName).Single();
 
         [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
-            PrintFormat();
-            string a = Cfdi("Clientes", 0, new DateTime(Year, 4, 1), tipo: "pago"), b = Cfdi("Proveedores", 0, new DateTime(Year, 4, 2), tipo: "pago");
+            Import("cfdi40.xml", "cfdi33.xml");
+            string a = BatchTests.Uuid40, b = BatchTests.Uuid33;
             var option = new CLS_MenuOptions("VERPAGO");
             option.ParameterList.Add(a + "," + b);
             var start = DateTime.Now.AddSeconds(-1);
@@ -388,15 +389,18 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void VerPagoStopsAtAnUnknownUuidAndAtAMissingReport()
+        public void VerPagoStopsAtAnUnknownUuidAndPrintsPayrollReceiptsWithTheirReport()
         {
             var option = new CLS_MenuOptions("VERPAGO");
             option.ParameterList.Add("00000000-0000-0000-0000-000000000000");
             Assert.StartsWith("El comprobante relacionado no está importado", Assert.Single(Run(() => option.PerformOption())));
 
             option = new CLS_MenuOptions("VERPAGO");
-            option.ParameterList.Add(Cfdi("Recibos de Nómina", 0, new DateTime(Year, 4, 3), tipo: "egreso"));
-            Assert.StartsWith("No se ha encontrado el reporte.", Assert.Single(Run(() => option.PerformOption())));
+            string recibo = Cfdi("Recibos de Nómina", 0, new DateTime(Year, 4, 3), tipo: "egreso");
+            option.ParameterList.Add(recibo);
+            var start = DateTime.Now.AddSeconds(-1);
+            Run(() => option.PerformOption());
+            Assert.Contains("Parameter #0 = " + IdOf(recibo), File.ReadAllText(NewPdf(start, "GetRecibosSAT")));
         }
     }
 }
