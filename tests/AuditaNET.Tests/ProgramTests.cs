@@ -206,11 +206,16 @@ namespace AuditaNET.Tests
             int mine = Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", a)), other = Clasificacion("Otras " + s_Uuid, "Clientes");
             var day = new DateTime(2023, 3, 20);
             string c = Cfdi("Clientes", mine, day, cancelado: true), d = Cfdi("Clientes", other, day), e = Cfdi("Clientes", mine, day.AddMonths(1));
+            BatchTests.Sql("UPDATE gGeneralConfig SET MostrarImpuestos = 1, MostrarImpuestosSum = 1");
             using (var frm = Anab(3, 2023))
             {
+                BatchTests.Sql("UPDATE gGeneralConfig SET MostrarImpuestos = 0, MostrarImpuestosSum = 0");
                 DataRow row = Summary(frm).Select("AgrupacionId = " + mine).Single();
                 Assert.Equal("Sin clasificar 1", row["Agrupacion"] + " " + row["Cantidad"]);
                 Assert.Equal(new[] { a }, Rows(frm, mine));
+                // The taxes of the imported CFDI (IVA 400) as a column of their own, when the settings ask for them.
+                var view = Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "ImportGrid1View");
+                Assert.Equal(400m, Convert.ToDecimal(view.GetRowCellValue(0, view.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Single(x => x.FieldName == "IVA"))));
                 Field<DevExpress.XtraBars.BarButtonItem>(frm, "ShowCancelledbarButtonItem").PerformClick();
                 Idle(frm);
                 Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
