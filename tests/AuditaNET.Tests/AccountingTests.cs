@@ -144,27 +144,15 @@ namespace AuditaNET.Tests
             Assert.Empty(new CLS_BookDataset(CLS_CatalogoCuenta_BAL.BookName, "AnioSAT = 2024").DetailTable.Rows);
         }
 
-        // Job 23: the Paper books of the table check (its procedure texts are not in Core's resources yet, so ChkPaper's own
-        // ExecuteAssemblyBookStructure stops there); its error catalogue is added once; the suppliers are found by RFC and number.
-        class PaperBooks : LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_AssemblyStructure
-        {
-            public override string GetAssemblyName() => ChkPaper.m_AssemblyName;
-            public override string GetAssemblyDescription() => "";
-            public override System.Drawing.Image GetAssemblyIcon() => null;
-            public override string GetAssemblyUrl() => "";
-            public override System.Collections.Generic.List<CLS_BookStructure> GetDefaultBookStruct() => new ChkPaper().GetDefaultBookStruct();
-        }
-
+        // Job 23: ChkPaper installs the Paper books, procedures, reports, templates and error catalogue (added once); the suppliers are found
+        // by RFC and number; the Paper report and the comparison flag the SAP payments against the imported CFDI.
         [Fact]
-        public void PaperBooksAreInstalledAndSuppliersAreFoundByRfc()
+        public void PaperCheckRunsAndItsReportFlagsSapPaymentsAgainstTheSat()
         {
-            new PaperBooks().ExecuteAssemblyBookStructure();
-            var bitacora = new CLS_Bitacora_UpdateAndExclude_PaperBAL();
-            Assert.True(bitacora.GetSubsetProveedoresPaper() && bitacora.GetSubsetContactosPaper() && bitacora.GetSubsetBitacoraExclusiones());
-            new CLS_Errores_Paper_BAL().Default_Errores();
+            BatchTests.Setup();
+            new ChkPaper().ExecuteAssemblyBookStructure();
             new CLS_Errores_Paper_BAL().Default_Errores();
             Assert.Equal(8, new CLS_BookDataset("Errores_Paper", null).HeaderTable.Rows.Count);
-            new CLS_Paper_BAL().CreateMaestraSAPIndex();
             var bal = new CLS_PProveedores_BAL();
             bal.TruncateBook();
             int id = bal.Save(new CLS_PProveedores_Info { Vendor = "100", Name = "Proveedor Uno", TaxNumber1 = "EKU9003173C9", Email = "uno@proveedor.example" });
@@ -173,7 +161,35 @@ namespace AuditaNET.Tests
             Assert.Equal(id, bal.ValidarProveedor("EKU9003173C9", "", "100"));
             Assert.Equal(0, bal.ValidarProveedor("EKU9003173C9", "", "200"));
             Assert.Equal("100", Assert.Single(bal.GetProveedoresE().Rows.Cast<System.Data.DataRow>())["Vendor"]);
-            Assert.Equal("Proveedor Uno", bal.GetEntityObject(id).Name);
+
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "paper" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string f in new[] { "cfdi40.xml", "cfdi33.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            var r = BatchTests.Run("admin admin ANRI " + dir);
+            Assert.True(r.OK, r.Description);
+            // The SAP payments as entered in the book: one as the SAT has it but without its payment complement, one with another RFC and invoice amount.
+            Book("MaestraSAP", "Vendor", "100", "RFC", Empresa, "CfdiNumRegistroSAP", "5100000001", "PaymentNumRegistroSAP", "1500000001", "UUIDFactura", BatchTests.Uuid40,
+                "FechaFactura", new DateTime(2023, 3, 20), "FechaPago", new DateTime(2023, 4, 10), "ImporteFactura", 2900.0, "ImportePagado", 2900.0, "Moneda", "MXN", "MetodoPago", "PPD");
+            Book("MaestraSAP", "Vendor", "200", "RFC", Proveedor, "CfdiNumRegistroSAP", "5100000002", "PaymentNumRegistroSAP", "1500000002", "UUIDFactura", BatchTests.Uuid33,
+                "FechaFactura", new DateTime(2021, 6, 15), "FechaPago", new DateTime(2021, 7, 1), "ImporteFactura", 1000.0, "ImportePagado", 1160.0, "Moneda", "MXN", "MetodoPago", "PPD");
+
+            string conn = LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString;
+            Func<string, string, string, string[]> reporte = (tipo, rfc, desde) => LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable(new CLS_ReportBAL().GetReport("ReportePaper").SQLStatement,
+                new System.Collections.Hashtable { { "@FHAINI", desde }, { "@FHAFIN", "" }, { "@CampoFecha", "FechaFactura" }, { "@RFCBusqueda", rfc }, { "@UUIDBusqueda", "" },
+                    { "@NumRegistroBusqueda", "" }, { "@Tipo", tipo }, { "@Usuario", "admin" }, { "@TIPOUUID", "" }, { "@TIPOREGBUS", "" } }, conn, 0)
+                .Rows.Cast<System.Data.DataRow>().Select(x => x["Vendor"] + ":" + x["Errores"]).ToArray();
+            Assert.Equal(new[] { "100:E01", "200:E01,E02,E05" }, reporte("", "", ""));
+            Assert.Empty(reporte("Correctos", "", ""));
+            Assert.Equal(new[] { "200:E01,E02,E05" }, reporte("Errores", Proveedor, ""));
+            Assert.Equal(new[] { "100:E01" }, reporte("", "", "2023-01-01"));
+
+            // The comparison by error of the catalogue: the invoices were not issued to the company (E03); a supplier, or one error of a supplier, is left out.
+            Func<string[]> comparativo = () => LORVAVEX.PROCNASA.DataAccess.SqlHelper.ExecuteDatatable("EXEC SP_Aud_PaperComparativo02", new System.Collections.Hashtable(), conn, 0)
+                .Rows.Cast<System.Data.DataRow>().Select(x => x["Vendor"] + ":" + x["CodigoError"] + ":" + x["DescripcionError"]).ToArray();
+            Assert.Equal(new[] { "100:E01:Complemento de pago no emitido", "100:E03:RFC Receptor no coinciden", "200:E01:Complemento de pago no emitido",
+                "200:E02:RFC Proveedor no coinciden", "200:E03:RFC Receptor no coinciden", "200:E05:Importes de factura no coinciden" }, comparativo());
+            Book("ExcluirProveedoresAndErrores", "Vendor", "200", "TipoExclusion", CLS_ExcluirProveedoresAndErrores_Info.TipoExclusionPaper.ExcluirProveedor.ToString());
+            Book("ExcluirProveedoresAndErrores", "Vendor", "100", "TipoExclusion", CLS_ExcluirProveedoresAndErrores_Info.TipoExclusionPaper.ExcluirError.ToString(), "CodigoError", "E03");
+            Assert.Equal(new[] { "100:E01:Complemento de pago no emitido" }, comparativo());
         }
 
         // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
