@@ -18,6 +18,9 @@ namespace AuditaNET.Tests
     public class BatchTests
     {
         public const string Rfc = "EKU9003173C9", Uuid40 = "9B8A7C6D-5E4F-4A3B-8C2D-1F0E9D8C7B6A", Uuid33 = "5F2C1A3B-8D4E-4B6F-9A7C-1E2D3F4A5B6C";
+        /// <summary>The CFDI of data/pagos: a supplier's payments (3.3 of two invoices, 4.0 of a third) and credit note (relating the first two) to the company.</summary>
+        public const string Pago33 = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E33", Pago40 = "4D2E6F80-3B5C-4D7E-9F10-2B3C4D5E6F40", Nota = "5E3F7091-4C6D-4E8F-A021-3C4D5E6F7011",
+            Factura1 = "6F408102-5D7E-4F90-B132-4D5E6F708101", Factura2 = "6F408102-5D7E-4F90-B132-4D5E6F708102", Factura3 = "6F408102-5D7E-4F90-B132-4D5E6F708103";
 
         public BatchTests() { Setup(); }
 
@@ -70,6 +73,29 @@ namespace AuditaNET.Tests
                 Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Hospedaje web anual'", "@I", id));
                 Assert.Equal(1, Count("Aud_ImpuestosTraslados", "IdComprobante = @I AND importe = 400", "@I", id));
             }
+        }
+
+        /// <summary>Imports the CFDI of data/pagos as ANRI does (again in place of the old ones); returns the gMaestraSAT ids of a UUID.</summary>
+        public static Func<string, object> ImportPagos()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pagos" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string f in Directory.GetFiles(Path.Combine(DatabaseFixture.DataFolder, "pagos"))) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            var r = Run("admin admin ANRI " + dir);
+            Assert.True(r.OK, r.Description);
+            return u => Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", u);
+        }
+
+        [Fact]
+        public void AnriImportsThePaymentComplementsAndTheRelatedCfdi()
+        {
+            var id = ImportPagos();
+            object pago = Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I AND MontoSAT = '2320.00' AND MonedaPSAT = 'MXN'", "@I", id(Pago33));
+            Assert.Equal(2, Count("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT = @P AND ImpPagadoSAT = '1160.00' AND NumParcialidadSAT = '1' AND IdDocumentoSAT IN (@A, @B)",
+                "@P", pago, "@A", Factura1, "@B", Factura2));
+            pago = Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I AND MontoSAT = '1150.00'", "@I", id(Pago40));
+            Assert.Equal(1, Count("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT = @P AND ImpPagadoSAT = '1150.00' AND IdDocumentoSAT = @A", "@P", pago, "@A", Factura3));
+            object tipo = Sql("SELECT NUM_DOC FROM TipoRelacionCFDISAT WHERE IdOperacion = @I AND Tipo = '01' AND UUIDMaestra = @U", "@I", id(Nota), "@U", Nota);
+            Assert.Equal(2, Count("UUIDRelacionadoCFDISAT", "IdTipo = @T AND IdOperacion = @I AND UUIDRelacionado IN (@A, @B)", "@T", tipo, "@I", id(Nota), "@A", Factura1, "@B", Factura2));
         }
 
         [Fact]

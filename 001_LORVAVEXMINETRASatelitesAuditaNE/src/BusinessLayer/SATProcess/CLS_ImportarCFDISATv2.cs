@@ -745,7 +745,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
 
                         case "UUIDRelacionadoCFDI":
                             int FolioUUIDRelacionadoCFDI = _gMaestraDAL.GetFolioOnly(book.BookDestino, ref connection, ref transacConnection);
-
+                            FolioUUIDRelacionadoCFDI--;
                             foreach (DataRow drTable in dataToImport.Tables["UUIDRelacionadoCFDI"].Rows)
                             {
                                 drTable["NUM_DOC"] = FolioUUIDRelacionadoCFDI + Convert.ToInt32(drTable["NUM_DOC"].ToString());

@@ -45,3 +45,16 @@ CREATE TABLE UUIDRelacionadoCFDISAT ([NUM_DOC] INT NOT NULL PRIMARY KEY, [CVE_BL
     [USUARIO] NVARCHAR(50) NULL, [ULTIMOUSR] NVARCHAR(50) NULL, [ACTUALIZADO] BIT NULL, [NUMDOCPADRE] INT NULL, [BLQPADRE] INT NULL, [CONT_ENC] INT NULL,
     [IdTipo] INT NULL, [TipoRelacion] NVARCHAR(4) NULL, [UUIDMaestra] NVARCHAR(70) NULL, [IdOperacion] INT NULL, [UUIDRelacionado] NVARCHAR(70) NULL);
 GO
+-- The import's mapping (FieldsImport, 30_ImportacionSAT.sql) of the payment complements and the related CFDI, once their tables stand:
+-- parents before children, each column C of the loaded table to the book's column that is C with "SAT" put in.
+IF NOT EXISTS (SELECT 1 FROM FieldsImport WHERE Producto = 'AuditaNet' AND NUM_DOC = 6)
+BEGIN
+    INSERT INTO FieldsImport (NUM_DOC, Producto, BookOrigen, BookDestino, BookDestinoInterno) VALUES
+        (6, 'AuditaNet', 'ComplementosPagosPago', 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT'),
+        (7, 'AuditaNet', 'ComplementosPagosDoctoRelacionado', 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT'),
+        (8, 'AuditaNet', 'TipoRelacionCFDI', 'TipoRelacionCFDISAT', 'TipoRelacionCFDISAT'), (9, 'AuditaNet', 'UUIDRelacionadoCFDI', 'UUIDRelacionadoCFDISAT', 'UUIDRelacionadoCFDISAT');
+    INSERT INTO FieldsImportDET (NUM_DOC, CampoOrigen, CampoDestino)
+    SELECT F.NUM_DOC, REPLACE(C.COLUMN_NAME, 'SAT', ''), C.COLUMN_NAME FROM FieldsImport F INNER JOIN INFORMATION_SCHEMA.COLUMNS C ON C.TABLE_NAME = F.BookDestinoInterno
+    WHERE F.Producto = 'AuditaNet' AND F.NUM_DOC > 5;
+END
+GO

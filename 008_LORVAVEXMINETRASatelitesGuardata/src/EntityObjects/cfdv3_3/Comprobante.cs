@@ -16,7 +16,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
         public ComprobanteEmisor Emisor { get; set; }
         public ComprobanteReceptor Receptor { get; set; }
         [XmlArrayItem("Concepto")] public List<ComprobanteConcepto> Conceptos { get; set; }
-        public ComprobanteImpuestos Impuestos { get; set; }
+        public ComprobanteImpuestos Impuestos { get; set; } = new ComprobanteImpuestos();
         public ComprobanteComplemento Complemento { get; set; }
         [XmlAttribute] public string Version { get; set; }
         [XmlAttribute] public string Serie { get; set; }
@@ -81,7 +81,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
     [XmlType(Namespace = Comprobante.Ns)]
     public class ComprobanteConcepto
     {
-        public ComprobanteConceptoImpuestos Impuestos { get; set; }
+        public ComprobanteConceptoImpuestos Impuestos { get; set; } = new ComprobanteConceptoImpuestos();
         [XmlElement("InformacionAduanera")] public List<ComprobanteConceptoInformacionAduanera> InformacionAduanera { get; set; }
         [XmlAttribute] public string ClaveProdServ { get; set; }
         [XmlAttribute] public string NoIdentificacion { get; set; }
@@ -100,8 +100,8 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
     [XmlType(Namespace = Comprobante.Ns)]
     public class ComprobanteConceptoImpuestos
     {
-        [XmlArrayItem("Traslado")] public List<ComprobanteConceptoImpuestosTraslado> Traslados { get; set; }
-        [XmlArrayItem("Retencion")] public List<ComprobanteConceptoImpuestosRetencion> Retenciones { get; set; }
+        [XmlArrayItem("Traslado")] public List<ComprobanteConceptoImpuestosTraslado> Traslados { get; set; } = new List<ComprobanteConceptoImpuestosTraslado>();
+        [XmlArrayItem("Retencion")] public List<ComprobanteConceptoImpuestosRetencion> Retenciones { get; set; } = new List<ComprobanteConceptoImpuestosRetencion>();
     }
 
     [XmlType(Namespace = Comprobante.Ns)]
@@ -120,8 +120,8 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3
     [XmlType(Namespace = Comprobante.Ns)]
     public class ComprobanteImpuestos
     {
-        [XmlArrayItem("Retencion")] public List<ComprobanteImpuestosRetencion> Retenciones { get; set; }
-        [XmlArrayItem("Traslado")] public List<ComprobanteImpuestosTraslado> Traslados { get; set; }
+        [XmlArrayItem("Retencion")] public List<ComprobanteImpuestosRetencion> Retenciones { get; set; } = new List<ComprobanteImpuestosRetencion>();
+        [XmlArrayItem("Traslado")] public List<ComprobanteImpuestosTraslado> Traslados { get; set; } = new List<ComprobanteImpuestosTraslado>();
         [XmlAttribute] public decimal TotalImpuestosRetenidos { get; set; }
         [XmlAttribute] public decimal TotalImpuestosTrasladados { get; set; }
     }
