@@ -8,6 +8,8 @@ using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ERP;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
@@ -177,7 +179,7 @@ namespace AuditaNET.Tests
         }
 
         // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
-        const string Empresa = "EKU9003173C9", Proveedor = "XAXX010101000";
+        const string Empresa = "EKU9003173C9", Proveedor = "IIA040805DZ4";
 
         /// <summary>The project's company, entered once.</summary>
         static void Company()
@@ -191,17 +193,6 @@ namespace AuditaNET.Tests
             var f = new System.Collections.Generic.List<CLS_FieldValues>();
             for (int i = 0; i < nv.Length; i += 2) f.Add(new CLS_FieldValues((string)nv[i], nv[i + 1]));
             return Functions.InsertinBook(book, f, null, null);
-        }
-
-        /// <summary>A SAT payment CFDI paying the invoice CFDI uuid (amount, installment) in the SAT books, as the import leaves them.</summary>
-        static void SatPayment(string uuidPago, string uuidFactura, string pagado, string parcialidad, bool cancelado = false, int mes = 1)
-        {
-            int pago = Book("gMaestraSAT", "UUIDSAT", uuidPago, "TipoComprobanteSAT", "P", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "CanceladoSAT", cancelado,
-                "FechaTimbradoSAT", new DateTime(2024, mes, 16), "FechaFacturacionSAT", new DateTime(2024, mes, 16));
-            Book("gMaestraSAT", "UUIDSAT", uuidFactura, "TipoComprobanteSAT", "I", "RFCEmisorSAT", Proveedor, "RFCReceptorSAT", Empresa, "TotalSAT", 1160.0, "CanceladoSAT", false);
-            int p = Book("ComplementosPagosPagoSAT", "OperacionIdSAT", pago, "FechaPagoSAT", new DateTime(2024, mes, 15).ToString("s"), "MonedaPSAT", "MXN", "TipoCambioPSAT", "1", "MontoSAT", pagado);
-            Book("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT", p, "IdDocumentoSAT", uuidFactura, "MonedaDRSAT", "MXN", "MetodoDePagoDRSAT", "PPD",
-                "NumParcialidadSAT", parcialidad, "ImpPagadoSAT", pagado);
         }
 
         static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
@@ -226,15 +217,25 @@ namespace AuditaNET.Tests
         public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
         {
             var bal = Reconciliation();
-            string[] u = Enumerable.Range(1, 8).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
-            SatPayment(u[0], u[1], "1160.00", "1");
-            ErpPayment("PAG-OK", u[0], u[1], 1160);
-            SatPayment(u[2], u[3], "1000.00", "1");
-            ErpPayment("PAG-IMPORTE", u[2], u[3], 1160);
-            SatPayment(u[4], u[5], "1160.00", "2");
-            ErpPayment("PAG-PARCIALIDAD", u[4], u[5], 1160);
-            SatPayment(u[6], u[7], "1160.00", "1", true);
-            ErpPayment("PAG-CANCELADO", u[6], u[7], 1160);
+            var id = BatchTests.ImportPagos();
+            // The payments update writes the complements of a payment CFDI again from its XML.
+            object antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.Pago33));
+            var uuids = new System.Data.DataTable();
+            uuids.Columns.Add("uuid");
+            uuids.Rows.Add(BatchTests.Pago33);
+            new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
+            Assert.Equal(2, BatchTests.Count("ComplementosPagosDoctoRelacionadoSAT D INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = D.OperacionIdSAT",
+                "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND P.MontoSAT = '2320.00' AND D.ImpPagadoSAT = '1160.00'", "@I", id(BatchTests.Pago33), "@A", antes));
+            var cancelado = new System.Data.DataTable();
+            cancelado.Columns.Add("UUID");
+            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
+            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
+            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
+            ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura1, 1160);
+            ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura2, 1160);
+            ErpPayment("PAG-IMPORTE", BatchTests.Pago33, BatchTests.Factura1, 1000);
+            ErpPayment("PAG-PARCIALIDAD", BatchTests.Pago33, BatchTests.Factura2, 1160, "2");
+            ErpPayment("PAG-CANCELADO", BatchTests.Cancelado, BatchTests.Factura4, 580);
             ErpPayment("PAG-SINSAT", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500);
 
             bal.ConciliarPagos("2024-01-01", "2024-01-31", "P", "");
@@ -243,8 +244,8 @@ namespace AuditaNET.Tests
             Func<string, System.Data.DataRow> pago = d => Assert.Single(data.HeaderTable.Select("NoDocumentoPago = '" + d + "'"));
             Func<string, System.Data.DataRow> factura = d => Assert.Single(data.DetailTable.Select("NUM_DOC = " + pago(d)["NUM_DOC"]));
             Assert.Equal(5, data.HeaderTable.Rows.Count);
-            Assert.Equal(new object[] { u[0], true, true, "OK" }, new[] { pago("PAG-OK")["UUIDPagoSAT"], pago("PAG-OK")["ExisteSAT"], pago("PAG-OK")["DatosCorrectos"], pago("PAG-OK")["Mensajes"] });
-            Assert.Equal(u[1], factura("PAG-OK")["UUIDFacturaSAT"]);
+            Assert.Equal(new object[] { BatchTests.Pago33, true, true, "OK" }, new[] { pago("PAG-OK")["UUIDPagoSAT"], pago("PAG-OK")["ExisteSAT"], pago("PAG-OK")["DatosCorrectos"], pago("PAG-OK")["Mensajes"] });
+            Assert.Equal(new[] { BatchTests.Factura1, BatchTests.Factura2 }, data.DetailTable.Select("NUM_DOC = " + pago("PAG-OK")["NUM_DOC"], "UUIDFacturaSAT").Select(r => r["UUIDFacturaSAT"]));
             Assert.False((bool)pago("PAG-IMPORTE")["DatosCorrectos"]);
             Assert.Contains("Importes pagados no coinciden", (string)factura("PAG-IMPORTE")["Errores"]);
             Assert.Equal(160.0, Convert.ToDouble(factura("PAG-IMPORTE")["DiferenciaPago"]));
@@ -265,16 +266,16 @@ namespace AuditaNET.Tests
             Func<string, object> msg = d => reporte.Select("NoDocumentoPago = '" + d + "'")[0]["msg"];
             Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago" }, new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT") });
             var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
-            Assert.Equal(new[] { 5.0, 5140, 3, 3320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
+            Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
         }
 
         [Fact]
         public void ManualReconciliationAcceptsAPaymentWithDifferencesUntilItIsUndone()
         {
             var bal = Reconciliation();
-            string uuidPago = Guid.NewGuid().ToString().ToUpper(), uuidFactura = Guid.NewGuid().ToString().ToUpper();
-            SatPayment(uuidPago, uuidFactura, "1000.00", "1", mes: 2);
-            ErpPayment("PAG-MANUAL", uuidPago, uuidFactura, 1160, mes: 2);
+            string uuidPago = BatchTests.Pago33;
+            BatchTests.ImportPagos();
+            ErpPayment("PAG-MANUAL", uuidPago, BatchTests.Factura1, 1000, mes: 2);
             Func<string> mensajes = () => { bal.ConciliarPagos("2024-02-01", "2024-02-29", "P", ""); return (string)bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]; };
             Assert.Equal("Complementos con diferencia", mensajes());
 
@@ -301,11 +302,9 @@ namespace AuditaNET.Tests
         public void PendingPaymentsGetSuggestionsWithinToleranceAndAreMatchedByHand()
         {
             var bal = Reconciliation();
-            string[] u = Enumerable.Range(1, 4).Select(i => Guid.NewGuid().ToString().ToUpper()).ToArray();
-            SatPayment(u[0], u[1], "1150.00", "1", mes: 3);
+            string[] u = { BatchTests.Pago40, BatchTests.Factura3 };
+            BatchTests.ImportPagos();
             ErpPayment("PAG-SINUUID", "", u[1], 1160, mes: 3);
-            SatPayment(u[2], u[3], "1160.00", "1", mes: 3);
-            ErpPayment("PAG-OTRO", u[2], u[3], 1160, mes: 3);
             bal.ConciliarPagos("2024-03-01", "2024-03-31", "P", "");
 
             var pendientes = bal.conciliacionManual_GetPendientes("ERP", "P", Proveedor, "", "2024-03-01", "2024-03-31");

@@ -18,9 +18,10 @@ namespace AuditaNET.Tests
     public class BatchTests
     {
         public const string Rfc = "EKU9003173C9", Uuid40 = "9B8A7C6D-5E4F-4A3B-8C2D-1F0E9D8C7B6A", Uuid33 = "5F2C1A3B-8D4E-4B6F-9A7C-1E2D3F4A5B6C";
-        /// <summary>The CFDI of data/pagos: a supplier's payments (3.3 of two invoices, 4.0 of a third) and credit note (relating the first two) to the company.</summary>
-        public const string Pago33 = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E33", Pago40 = "4D2E6F80-3B5C-4D7E-9F10-2B3C4D5E6F40", Nota = "5E3F7091-4C6D-4E8F-A021-3C4D5E6F7011",
-            Factura1 = "6F408102-5D7E-4F90-B132-4D5E6F708101", Factura2 = "6F408102-5D7E-4F90-B132-4D5E6F708102", Factura3 = "6F408102-5D7E-4F90-B132-4D5E6F708103";
+        /// <summary>The CFDI of data/pagos, from a supplier to the company: payments (3.3 of invoices 1 and 2, 4.0 of 3, 4.0 of 4 that a test cancels) and a credit note relating 1 and 2.</summary>
+        public const string Pago33 = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E33", Pago40 = "4D2E6F80-3B5C-4D7E-9F10-2B3C4D5E6F40", Cancelado = "7A4B8C9D-5E6F-4A7B-8C9D-0E1F2A3B4C41",
+            Nota = "5E3F7091-4C6D-4E8F-A021-3C4D5E6F7011", Factura1 = "6F408102-5D7E-4F90-B132-4D5E6F708101", Factura2 = "6F408102-5D7E-4F90-B132-4D5E6F708102",
+            Factura3 = "6F408102-5D7E-4F90-B132-4D5E6F708103", Factura4 = "6F408102-5D7E-4F90-B132-4D5E6F708104";
 
         public BatchTests() { Setup(); }
 
@@ -78,6 +79,7 @@ namespace AuditaNET.Tests
         /// <summary>Imports the CFDI of data/pagos as ANRI does (again in place of the old ones); returns the gMaestraSAT ids of a UUID.</summary>
         public static Func<string, object> ImportPagos()
         {
+            Setup();
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pagos" + Guid.NewGuid().ToString("N"))).FullName;
             foreach (string f in Directory.GetFiles(Path.Combine(DatabaseFixture.DataFolder, "pagos"))) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
             var r = Run("admin admin ANRI " + dir);

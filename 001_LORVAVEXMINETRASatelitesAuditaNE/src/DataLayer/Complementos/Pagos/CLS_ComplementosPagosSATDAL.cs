@@ -112,7 +112,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                             // silently. They are not added to listaUUIDs.
                             if (!string.IsNullOrEmpty(xml))
                             {
-                                if (IOxml.IsValid(xml, nameof(xml)))
+                                if (IOxml.IsValid(xml, "Texto"))
                                 {                        
                                     oGmaestraInfo = new CLS_gMaestraInfo();
 
