@@ -73,6 +73,19 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
+        public void AnriWithTheClientFlagAddsTheReceiversOfTheIssuedCfdiToTheClientsOnce()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string f in new[] { "cfdi40.xml", "cfdi33.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            for (int i = 0; i < 2; i++)
+            {
+                var r = Run("admin admin ANRI " + dir + " 1 1 1 0 0 0 0 0");
+                Assert.True(r.OK, r.Description);
+                Assert.Equal(1, Count("eClient", "RFC = 'XOJI740919U48' AND RazonSocial = 'INGRID XODAR JIMENEZ' AND UsoCFDI = 'G03' AND NUM_DOC > 0 AND USUARIO IS NOT NULL"));
+            }
+        }
+
+        [Fact]
         public void AnctCountsTheCFDIOfEachDayFromTheSATMetadata()
         {
             var r = Run("admin admin ANCT 2023-03-19 2023-03-21 0 0");

@@ -105,7 +105,7 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
-        public void DefaultProceduresInstallTwiceAndGiveTheTaxesOfACfdi()
+        public void DefaultProceduresInstallTwiceAndGiveTheTaxesAndTheQrCodeOfACfdi()
         {
             var rep = new CLS_Reports_BAL();
             rep.VerifyDefaultProcedures();
@@ -117,6 +117,12 @@ namespace AuditaNET.Tests
             Assert.Equal(new[] { "Traslado:IVA:16", "Retencion:ISR:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + r["Impuesto"] + ":" + r["Importe"]));
             var ret = SqlHelper.GetTableFromStoredProcedure("usp_RPT_AuditanetRetenciones", new Hashtable { { "@IDCOMPROBANTE", d } }, Conn);
             Assert.Equal("ISR", ret.Rows.Cast<DataRow>().Single()["Impuesto"]);
+            // The print formats' QR code as the screens store it; the payroll and foreign trade procedures read their books' columns.
+            new LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.CLS_QRCodeBAL().BuildAndInsertQRCode(99, d, 116, 1, "3.3", "sello-12345678", Kemper, Xodar, Uuid33, 2);
+            var qr = SqlHelper.GetTableFromStoredProcedure("RPT_USP_GetQRCode", new Hashtable { { "@Aplicacion", 99 }, { "@IdDocumento", d } }, Conn).Rows.Cast<DataRow>().Single();
+            Assert.Equal(LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.CLS_QRCodeBAL.GetCadenaQR(116, "3.3", "sello-12345678", Kemper, Xodar, Uuid33), qr["Cadena"]);
+            Assert.Empty(SqlHelper.GetTableFromStoredProcedure("RPT_USP_GetPercepcionesAuditaNET", new Hashtable { { "@UUID", Uuid33 } }, Conn).Rows);
+            Assert.Empty(SqlHelper.GetTableFromStoredProcedure("usp_RPT_GET_COMERCIOEXTERIORSAT", new Hashtable { { "@IDMAESTRA", d } }, Conn).Rows);
         }
 
         [Fact]
@@ -248,6 +254,26 @@ namespace AuditaNET.Tests
             Assert.Equal(4, bal.GetImpuestosbyMesAño("Junio", 2021).Rows.Count);
             var t = bal.GetImpuestosbyMesAño3_3("Junio", 2021);
             Assert.Equal(new[] { "Traslado:8", "Traslado:16", "Retencion:10" }, t.Rows.Cast<DataRow>().Select(r => r["Tipo"] + ":" + Convert.ToDouble(r["Importe"])).OrderByDescending(x => x));
+        }
+
+        [Fact]
+        public void UtilImportReadsTheImportedCfdiAgainIntoItsTaxesAndProducts()
+        {
+            BatchTests.Setup();
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "util" + Guid.NewGuid().ToString("N"))).FullName;
+            File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi33.xml"), Path.Combine(dir, "cfdi33.xml"));
+            Assert.True(BatchTests.Run("admin admin ANRI " + dir + " 0 1").OK);
+            var util = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CLS_UtilImport
+                { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack(), ImportTaxes = true, ImportProduct = true };
+            var seen = new Dictionary<string, object>();
+            util.CallBack.GralCallBack += (o, e) => seen[e.Response.StepCustom] = (object)e.Response.TableValue ?? e.Response.MssgGral;
+            util.GetData(new DateTime(2021, 6, 1), new DateTime(2021, 6, 30), Uuid33);
+            util.ProcessCFDIs();
+            Assert.Equal("Proceso finalizado correctamente", seen["SHOWMSSG"]);
+            var row = ((DataTable)seen["LOADGRID"]).Rows.Cast<DataRow>().Single();
+            Assert.Equal("OK", row["Resultado"]);
+            Assert.Equal(1, BatchTests.Count("Aud_ImpuestosTraslados", "IdComprobante = @I AND impuesto = 'IVA' AND importe = 160", "@I", row["Id"]));
+            Assert.Equal(1, BatchTests.Count("eProduct", "Clave = 'sw-01' AND Descripcion = 'Licencia de software' AND ValorUnitario = 1000 AND NUM_DOC > 0"));
         }
 
         [Fact]

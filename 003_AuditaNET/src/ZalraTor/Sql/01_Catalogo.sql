@@ -1,4 +1,5 @@
--- The book catalogue of the eBook framework (CoreFoundation CLS_BookCatalog): the books (dbCONF_BLOQ) and their tables (dbMAESTRA).
+-- The book catalogue of the eBook framework (CoreFoundation CLS_BookCatalog): the books (dbCONF_BLOQ), their tables (dbMAESTRA)
+-- and the fields of their templates (DOC_GRL01, CLS_DOC_GRL01; a book's template is its CVE_DOC).
 IF OBJECT_ID('dbCONF_BLOQ') IS NULL
 CREATE TABLE dbCONF_BLOQ (CVE_BLOQ INT IDENTITY(1,1) NOT NULL PRIMARY KEY, DES_BLOQ NVARCHAR(100) NOT NULL, DESCRIPCION NVARCHAR(255) NULL,
     ESTATUS NCHAR(1) NOT NULL, STATUS_LIBRO NVARCHAR(20) NULL, FOL_INI INT NOT NULL, FOL_ACT INT NOT NULL, CVE_DOC INT NULL,
@@ -6,6 +7,11 @@ CREATE TABLE dbCONF_BLOQ (CVE_BLOQ INT IDENTITY(1,1) NOT NULL PRIMARY KEY, DES_B
 GO
 IF OBJECT_ID('dbMAESTRA') IS NULL
 CREATE TABLE dbMAESTRA (CVE_BLOQ INT NOT NULL PRIMARY KEY, TAB_ENC NVARCHAR(128) NOT NULL, TAB_DET NVARCHAR(128) NULL);
+GO
+IF OBJECT_ID('DOC_GRL01') IS NULL
+CREATE TABLE DOC_GRL01 (Id_Dato01 INT IDENTITY(1,1) NOT NULL PRIMARY KEY, Cve_Doc INT NULL, Plantilla INT NULL, Nombre NVARCHAR(MAX) NULL, Nom_Col NVARCHAR(MAX) NULL,
+    Dato_Gen NVARCHAR(MAX) NULL, Tipo NVARCHAR(MAX) NULL, Tipo_Sec NCHAR(1) NULL, Longitud INT NULL, C_Dato INT NULL, Coord_X INT NULL, Coord_Y INT NULL, Width INT NULL,
+    Idx_Tab INT NULL, Documentacion NVARCHAR(MAX) NULL, F_Obs NCHAR(1) NULL, O_Dato NCHAR(1) NULL, Rel_Def NCHAR(1) NULL, Llave NVARCHAR(MAX) NULL, Oculto NVARCHAR(MAX) NULL);
 GO
 -- Registers a book and its header (and detail) table; the book scripts call it before creating their tables.
 CREATE OR ALTER PROCEDURE dbo.usp_RegistraBook @Book NVARCHAR(100), @Header NVARCHAR(128), @Detail NVARCHAR(128) = NULL
@@ -18,4 +24,22 @@ BEGIN
     SELECT @Id = CVE_BLOQ FROM dbCONF_BLOQ WHERE DES_BLOQ = @Book AND ESTATUS = 'A';
     IF NOT EXISTS (SELECT 1 FROM dbMAESTRA WHERE CVE_BLOQ = @Id)
         INSERT INTO dbMAESTRA (CVE_BLOQ, TAB_ENC, TAB_DET) VALUES (@Id, @Header, @Detail);
+END
+GO
+-- Gives a registered book the template of its header table: a header field ('E') for each column but the eBook control columns,
+-- of the column's type (a length over 4000 is NVARCHAR(MAX)). The books whose rows the import loads through a work table made
+-- from the template (CLS_ImportarCFDISATv2.CreateBookTemp, CLS_UtilImport) call it after creating their tables.
+CREATE OR ALTER PROCEDURE dbo.usp_RegistraPlantilla @Book NVARCHAR(100)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    DECLARE @Id INT, @Table NVARCHAR(128);
+    SELECT @Id = B.CVE_BLOQ, @Table = M.TAB_ENC FROM dbCONF_BLOQ B INNER JOIN dbMAESTRA M ON M.CVE_BLOQ = B.CVE_BLOQ WHERE B.DES_BLOQ = @Book AND B.ESTATUS = 'A';
+    UPDATE dbCONF_BLOQ SET CVE_DOC = @Id WHERE CVE_BLOQ = @Id;
+    INSERT INTO DOC_GRL01 (Cve_Doc, Plantilla, Nombre, Nom_Col, Dato_Gen, Tipo, Tipo_Sec, Longitud)
+    SELECT @Id, @Id, C.COLUMN_NAME, C.COLUMN_NAME, C.COLUMN_NAME, CASE WHEN C.DATA_TYPE IN ('int', 'float', 'decimal') THEN 'NUMERO' WHEN C.DATA_TYPE = 'datetime' THEN 'FECHA'
+        WHEN C.DATA_TYPE = 'bit' THEN 'SINO' ELSE 'TEXTO' END, 'E', CASE C.CHARACTER_MAXIMUM_LENGTH WHEN -1 THEN 8000 ELSE ISNULL(C.CHARACTER_MAXIMUM_LENGTH, 0) END
+    FROM INFORMATION_SCHEMA.COLUMNS C WHERE C.TABLE_NAME = @Table
+        AND C.COLUMN_NAME NOT IN ('CVE_ENC', 'CVE_BLOQ', 'NUM_DOC', 'FHA_ALTA', 'FHA_CAMBIO', 'USUARIO', 'ULTIMOUSR', 'ACTUALIZADO', 'NUMDOCPADRE', 'BLQPADRE', 'CONT_ENC')
+        AND NOT EXISTS (SELECT 1 FROM DOC_GRL01 F WHERE F.Cve_Doc = @Id AND F.Nombre = C.COLUMN_NAME);
 END

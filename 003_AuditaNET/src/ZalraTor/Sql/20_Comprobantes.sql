@@ -50,3 +50,9 @@ BEGIN
     GROUP BY S.AgrupacionIdSAT, S.OrigenSAT, S.TipoComprobanteSAT
     ORDER BY S.OrigenSAT, S.TipoComprobanteSAT
 END
+GO
+-- The QR code of each printed CFDI (book eFact_QRCode, Guardata CLS_QRCodeBAL; the procedure RPT_USP_GetQRCode of the print formats reads it).
+EXEC dbo.usp_RegistraBook 'eFact_QRCode', 'eFact_QRCode';
+GO
+IF OBJECT_ID('eFact_QRCode') IS NULL
+CREATE TABLE eFact_QRCode (NUM_DOC INT IDENTITY(1,1) NOT NULL PRIMARY KEY, Aplicacion INT NULL, IdDocumento INT NULL, Cadena NVARCHAR(MAX) NULL, QRCode VARBINARY(MAX) NULL);

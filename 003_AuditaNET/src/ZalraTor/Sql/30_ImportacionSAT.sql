@@ -37,12 +37,18 @@ CREATE TABLE gComprobanteSATDET (IDDET INT IDENTITY(1,1) NOT NULL PRIMARY KEY, N
     ObjetoImp NVARCHAR(10) NULL);
 GO
 IF OBJECT_ID('Aud_ImpuestosTraslados') IS NULL
-CREATE TABLE Aud_ImpuestosTraslados (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL, impuesto NVARCHAR(10) NULL,
+CREATE TABLE Aud_ImpuestosTraslados (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_ENC INT NULL, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, FHA_CAMBIO DATETIME NULL,
+    USUARIO NVARCHAR(50) NULL, ULTIMOUSR NVARCHAR(50) NULL, ACTUALIZADO BIT NULL, NUMDOCPADRE INT NULL, BLQPADRE INT NULL, CONT_ENC INT NULL, impuesto NVARCHAR(10) NULL,
     tipoFactor NVARCHAR(20) NULL, IdComprobante INT NULL, tasa FLOAT NULL, importe FLOAT NULL, Base FLOAT NULL);
 GO
 IF OBJECT_ID('Aud_ImpuestosRetenciones') IS NULL
-CREATE TABLE Aud_ImpuestosRetenciones (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, USUARIO NVARCHAR(50) NULL, impuesto NVARCHAR(10) NULL,
+CREATE TABLE Aud_ImpuestosRetenciones (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_ENC INT NULL, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL, FHA_CAMBIO DATETIME NULL,
+    USUARIO NVARCHAR(50) NULL, ULTIMOUSR NVARCHAR(50) NULL, ACTUALIZADO BIT NULL, NUMDOCPADRE INT NULL, BLQPADRE INT NULL, CONT_ENC INT NULL, impuesto NVARCHAR(10) NULL,
     IdComprobante INT NULL, importe FLOAT NULL);
+GO
+-- CLS_UtilImport loads the taxes of the imported CFDI again through a work table made from these books' templates.
+EXEC dbo.usp_RegistraPlantilla 'Aud_ImpuestosTraslados';
+EXEC dbo.usp_RegistraPlantilla 'Aud_ImpuestosRetenciones';
 GO
 -- The mapping of the product AuditaNet: each loaded table to its book; a column C of the loaded table goes to the column of the book's table
 -- that is C with "SAT" put in (gMaestraSAT: Folio -> FolioSAT, Observaciones1 -> ObservacionesSAT1; gComprobanteSATENC: Sello -> SATSelloSAT).

@@ -1,4 +1,5 @@
 -- The books that an import with overwrite clears of the CFDI it brings again (CLS_gMaestraSAT_DAL.ExecDeleteUUIDs).
+-- gRecibosSAT and ComercioExteriorMercanciaSAT carry the columns that the payroll and foreign trade report procedures (Core CLS_Reports_BAL) read.
 EXEC dbo.usp_RegistraBook 'ACuentaTercerosSAT', 'ACuentaTercerosSAT';
 EXEC dbo.usp_RegistraBook 'ComplementosPagosPagoSAT', 'ComplementosPagosPagoSAT';
 EXEC dbo.usp_RegistraBook 'ComplementosPagosDoctoRelacionadoSAT', 'ComplementosPagosDoctoRelacionadoSAT';
@@ -28,9 +29,13 @@ IF OBJECT_ID('ComplementosPagosImpuestosSAT') IS NULL CREATE TABLE ComplementosP
 IF OBJECT_ID('ComplementosPagosTrasladoSAT') IS NULL CREATE TABLE ComplementosPagosTrasladoSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
 IF OBJECT_ID('ComplementosPagosRetencionSAT') IS NULL CREATE TABLE ComplementosPagosRetencionSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
 IF OBJECT_ID('ComplementosPagosTotalesSAT') IS NULL CREATE TABLE ComplementosPagosTotalesSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
-IF OBJECT_ID('gRecibosSAT') IS NULL CREATE TABLE gRecibosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, ComprobanteIdSAT INT NULL);
+IF OBJECT_ID('gRecibosSAT') IS NULL
+CREATE TABLE gRecibosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, ComprobanteIdSAT INT NULL, TipoMovimientoSAT NVARCHAR(10) NULL, TipoPercepcion_DeduccionSAT NVARCHAR(50) NULL,
+    ClaveSAT NVARCHAR(50) NULL, ConceptoSAT NVARCHAR(500) NULL, ImporteGravadoSAT FLOAT NULL, ImporteExentoSAT FLOAT NULL, ProcesadoSAT INT NULL);
 IF OBJECT_ID('ComercioExteriorSAT') IS NULL CREATE TABLE ComercioExteriorSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
-IF OBJECT_ID('ComercioExteriorMercanciaSAT') IS NULL CREATE TABLE ComercioExteriorMercanciaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComercioExteriorMercanciaSAT') IS NULL
+CREATE TABLE ComercioExteriorMercanciaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, NoIdentificacionSAT NVARCHAR(100) NULL, FraccionArancelariaSAT NVARCHAR(20) NULL,
+    UnidadAduanaSAT NVARCHAR(10) NULL, CantidadAduanaSAT FLOAT NULL, ValorUnitarioAduanaSAT FLOAT NULL, ValorDolaresSAT FLOAT NULL);
 IF OBJECT_ID('MercanciaDescripcionEspecificaSAT') IS NULL CREATE TABLE MercanciaDescripcionEspecificaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
 IF OBJECT_ID('Aud_ImpuestoProducto') IS NULL CREATE TABLE Aud_ImpuestoProducto (NUM_DOC INT NOT NULL PRIMARY KEY, IdDetalle INT NULL);
 IF OBJECT_ID('AddendaNumOrdenSAT') IS NULL CREATE TABLE AddendaNumOrdenSAT (NUM_DOC INT NOT NULL PRIMARY KEY, UUIDSAT NVARCHAR(50) NULL);
