@@ -94,7 +94,7 @@ class Translator
             if ((t.U == "WITH" && i + 2 < a.Count && a[i + 1].U == "(" && s_hints.Contains(a[i + 2].U ?? "")) || (t.U == "(" && i + 1 < a.Count && s_hints.Contains(a[i + 1].U ?? "") && l.Count > 0 && l[l.Count - 1].K != K.P && l[l.Count - 1].K != K.W || t.U == "(" && i + 1 < a.Count && a[i + 1].U == "NOLOCK"))
             { i = Close(a, t.U == "WITH" ? i + 1 : i); continue; }
             if (t.K == K.W && (t.U == "SYSOBJECTS")) { l.Add(R("tds_sysobjects")); continue; }
-            if (t.K == K.W && t.U == "SYS" && i + 2 < a.Count && a[i + 1].T == ".") { l.Add(R(a[i + 2].U == "TABLES" ? "tds_systables" : a[i + 2].U == "COLUMNS" ? "tds_syscolumns" : "tds_sysobjects")); i += 2; continue; }
+            if (t.K == K.W && t.U == "SYS" && i + 2 < a.Count && a[i + 1].T == ".") { l.Add(R(a[i + 2].U == "TABLES" ? "tds_systables" : a[i + 2].U == "COLUMNS" ? "tds_syscolumns" : a[i + 2].U == "INDEXES" ? "tds_sysindexes" : "tds_sysobjects")); i += 2; continue; }
             if (t.K == K.W && t.U == "INFORMATION_SCHEMA") { l.Add(R("tds_info")); continue; }
             l.Add(t);
         }
@@ -449,6 +449,8 @@ CREATE OR REPLACE VIEW tds_sysobjects AS
   FROM pg_class c LEFT JOIN tds_names n ON n.lname = c.relname WHERE c.relkind IN ('r', 'v', 'p') AND c.relnamespace = 'public'::regnamespace
   UNION ALL SELECT name::citext, hashtext(name), kind::citext, kind::citext, hashtext(name) FROM tds_procs;
 CREATE OR REPLACE VIEW tds_systables AS SELECT name, object_id FROM tds_sysobjects WHERE type = 'U';
+-- An index is created as <table>_<name> (PostgreSQL's index names are global); sys.indexes gives back its own name.
+CREATE OR REPLACE VIEW tds_sysindexes AS SELECT substr(indexname, length(tablename) + 2)::citext AS name, (quote_ident(tablename)::regclass)::oid::int AS object_id FROM pg_indexes WHERE schemaname = 'public';
 CREATE SCHEMA IF NOT EXISTS tds_info;
 CREATE OR REPLACE VIEW tds_info.tables AS
   SELECT current_database()::citext AS table_catalog, 'dbo'::citext AS table_schema, COALESCE(n.name, c.relname)::citext AS table_name, (CASE c.relkind WHEN 'v' THEN 'VIEW' ELSE 'BASE TABLE' END)::citext AS table_type
