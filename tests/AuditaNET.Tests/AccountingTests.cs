@@ -203,6 +203,19 @@ namespace AuditaNET.Tests
             Book("ExcluirProveedoresAndErrores", "Vendor", "200", "TipoExclusion", CLS_ExcluirProveedoresAndErrores_Info.TipoExclusionPaper.ExcluirProveedor.ToString());
             Book("ExcluirProveedoresAndErrores", "Vendor", "100", "TipoExclusion", CLS_ExcluirProveedoresAndErrores_Info.TipoExclusionPaper.ExcluirError.ToString(), "CodigoError", "E03");
             Assert.Equal(new[] { "100:E01:Complemento de pago no emitido" }, comparativo());
+
+            // Against the imported payment complements: amount paid and currency differ, a second payment of the complement's only
+            // installment, a complement cancelled.
+            BatchTests.ImportPagos();
+            var cancelado = new System.Data.DataTable();
+            cancelado.Columns.Add("UUID");
+            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
+            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
+            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
+            foreach (var (factura, fecha, importe, moneda) in new[] { (BatchTests.Factura3, new DateTime(2024, 3, 15), 1160.0, "USD"), (BatchTests.Factura3, new DateTime(2024, 3, 15), 1150.0, "MXN"),
+                (BatchTests.Factura4, new DateTime(2024, 1, 20), 580.0, "MXN") })
+                Book("MaestraSAP", "Vendor", "300", "RFC", Proveedor, "UUIDFactura", factura, "FechaFactura", fecha, "FechaPago", fecha, "ImportePagado", importe, "Moneda", moneda);
+            Assert.Equal(new[] { "300:E08", "300:E04,E06", "300:E07" }, reporte("", "", "2024-01-01"));
         }
 
         // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
