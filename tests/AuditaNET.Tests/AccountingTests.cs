@@ -175,10 +175,7 @@ namespace AuditaNET.Tests
             Assert.Equal(0, bal.ValidarProveedor("EKU9003173C9", "", "200"));
             Assert.Equal("100", Assert.Single(bal.GetProveedoresE().Rows.Cast<System.Data.DataRow>())["Vendor"]);
 
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "paper" + Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string f in new[] { "cfdi40.xml", "cfdi33.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
-            var r = BatchTests.Run("admin admin ANRI " + dir);
-            Assert.True(r.OK, r.Description);
+            BatchTests.Import("cfdi40.xml", "cfdi33.xml");
             // The SAP payments as entered in the book: one as the SAT has it but without its payment complement, one with another RFC and invoice amount.
             Book("MaestraSAP", "Vendor", "100", "RFC", Empresa, "CfdiNumRegistroSAP", "5100000001", "PaymentNumRegistroSAP", "1500000001", "UUIDFactura", BatchTests.Uuid40,
                 "FechaFactura", new DateTime(2023, 3, 20), "FechaPago", new DateTime(2023, 4, 10), "ImporteFactura", 2900.0, "ImportePagado", 2900.0, "Moneda", "MXN", "MetodoPago", "PPD");
@@ -206,12 +203,7 @@ namespace AuditaNET.Tests
 
             // Against the imported payment complements: amount paid and currency differ, a second payment of the complement's only
             // installment, a complement cancelled.
-            BatchTests.ImportPagos();
-            var cancelado = new System.Data.DataTable();
-            cancelado.Columns.Add("UUID");
-            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
-            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
-            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
+            PagosImportados();
             foreach (var (factura, fecha, importe, moneda) in new[] { (BatchTests.Factura3, new DateTime(2024, 3, 15), 1160.0, "USD"), (BatchTests.Factura3, new DateTime(2024, 3, 15), 1150.0, "MXN"),
                 (BatchTests.Factura4, new DateTime(2024, 1, 20), 580.0, "MXN") })
                 Book("MaestraSAP", "Vendor", "300", "RFC", Proveedor, "UUIDFactura", factura, "FechaFactura", fecha, "FechaPago", fecha, "ImportePagado", importe, "Moneda", moneda);
@@ -233,6 +225,18 @@ namespace AuditaNET.Tests
             var f = new System.Collections.Generic.List<CLS_FieldValues>();
             for (int i = 0; i < nv.Length; i += 2) f.Add(new CLS_FieldValues((string)nv[i], nv[i + 1]));
             return Functions.InsertinBook(book, f, null, null);
+        }
+
+        /// <summary>The CFDI of data/pagos imported by ANRI, the payment Cancelado then cancelled as the SAT status update marks it.</summary>
+        static Func<string, object> PagosImportados()
+        {
+            var id = BatchTests.ImportPagos();
+            var cancelado = new System.Data.DataTable();
+            cancelado.Columns.Add("UUID");
+            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
+            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
+            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
+            return id;
         }
 
         static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
@@ -257,7 +261,7 @@ namespace AuditaNET.Tests
         public void ErpPaymentsAreReconciledWithTheSatPaymentComplements()
         {
             var bal = Reconciliation();
-            var id = BatchTests.ImportPagos();
+            var id = PagosImportados();
             // The payments update writes the complements of a payment CFDI again from its XML.
             object antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.Pago33));
             var uuids = new System.Data.DataTable();
@@ -266,11 +270,6 @@ namespace AuditaNET.Tests
             new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
             Assert.Equal(2, BatchTests.Count("ComplementosPagosDoctoRelacionadoSAT D INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = D.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND P.MontoSAT = '2320.00' AND D.ImpPagadoSAT = '1160.00'", "@I", id(BatchTests.Pago33), "@A", antes));
-            var cancelado = new System.Data.DataTable();
-            cancelado.Columns.Add("UUID");
-            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
-            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
-            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura1, 1160);
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura2, 1160);
             ErpPayment("PAG-IMPORTE", BatchTests.Pago33, BatchTests.Factura1, 1000);

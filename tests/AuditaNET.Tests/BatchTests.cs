@@ -52,8 +52,16 @@ namespace AuditaNET.Tests
         public static string Folder(params string[] files)
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string f in files) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            foreach (string f in files) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, Path.GetFileName(f)));
             return dir;
+        }
+
+        /// <summary>Imports CFDI files of tests/data through ANRI, after the README's first steps (the company).</summary>
+        public static void Import(params string[] files)
+        {
+            Setup();
+            var r = Run("admin admin ANRI " + Folder(files));
+            Assert.True(r.OK, r.Description);
         }
 
         public static int Count(string table, string where, params object[] nv) => Convert.ToInt32(Sql("SELECT COUNT(*) FROM " + table + " WHERE " + where, nv));
@@ -85,11 +93,7 @@ namespace AuditaNET.Tests
         /// <summary>Imports the CFDI of data/pagos as ANRI does (again in place of the old ones); returns the gMaestraSAT ids of a UUID.</summary>
         public static Func<string, object> ImportPagos()
         {
-            Setup();
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pagos" + Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string f in Directory.GetFiles(Path.Combine(DatabaseFixture.DataFolder, "pagos"))) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-            var r = Run("admin admin ANRI " + dir);
-            Assert.True(r.OK, r.Description);
+            Import(Directory.GetFiles(Path.Combine(DatabaseFixture.DataFolder, "pagos")));
             return u => Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", u);
         }
 
@@ -109,8 +113,7 @@ namespace AuditaNET.Tests
         [Fact]
         public void AnriWithTheClientFlagAddsTheReceiversOfTheIssuedCfdiToTheClientsOnce()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string f in new[] { "cfdi40.xml", "cfdi33.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
+            string dir = Folder("cfdi40.xml", "cfdi33.xml");
             for (int i = 0; i < 2; i++)
             {
                 var r = Run("admin admin ANRI " + dir + " 1 1 1 0 0 0 0 0");

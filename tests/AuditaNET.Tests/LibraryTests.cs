@@ -248,11 +248,7 @@ namespace AuditaNET.Tests
         [Fact]
         public void SpecialMasterRecordsGetTheTaxesOfTheirOwnCfdiAndTheFilterOfVersion33AndLater()
         {
-            BatchTests.Setup();
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "anri" + Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string f in new[] { "cfdi32.xml", "cfdi33.xml", "cfdi40.xml" }) File.Copy(Path.Combine(DatabaseFixture.DataFolder, f), Path.Combine(dir, f));
-            var r = BatchTests.Run("admin admin ANRI " + dir);
-            Assert.True(r.OK, r.Description);
+            BatchTests.Import("cfdi32.xml", "cfdi33.xml", "cfdi40.xml");
             int v33 = Maestra("Junio", "Clientes", uuid: Uuid33), v32 = Maestra("Junio", "Clientes", uuid: "3C1D2E4F-6A7B-4C8D-9E0F-A1B2C3D4E5F6", version: "3.2"),
                 v40 = Maestra("Junio", "Clientes", uuid: BatchTests.Uuid40, version: "4.0");
             var bal = new CLS_gMaestraEspecialBAL();
@@ -265,9 +261,7 @@ namespace AuditaNET.Tests
         public void UtilImportReadsTheImportedCfdiAgainIntoItsTaxesAndProducts()
         {
             BatchTests.Setup();
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "util" + Guid.NewGuid().ToString("N"))).FullName;
-            File.Copy(Path.Combine(DatabaseFixture.DataFolder, "cfdi33.xml"), Path.Combine(dir, "cfdi33.xml"));
-            Assert.True(BatchTests.Run("admin admin ANRI " + dir + " 0 1").OK);
+            Assert.True(BatchTests.Run("admin admin ANRI " + BatchTests.Folder("cfdi33.xml") + " 0 1").OK);
             var util = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CLS_UtilImport
                 { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack(), ImportTaxes = true, ImportProduct = true };
             var seen = new Dictionary<string, object>();

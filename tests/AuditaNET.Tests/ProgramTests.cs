@@ -86,14 +86,6 @@ namespace AuditaNET.Tests
             Functions.InsertinBook("AgrupacionesSAT", new List<CLS_FieldValues> { new CLS_FieldValues("NombreSAT", nombre), new CLS_FieldValues("OrigenSAT", origen),
                 new CLS_FieldValues("TipoComprobanteSAT", "ingreso"), new CLS_FieldValues("IsDefaultSAT", true) }, null, Conn);
 
-        /// <summary>Imports CFDI files of tests/data through ANRI, after the README's first steps (the company).</summary>
-        static void Import(params string[] files)
-        {
-            BatchTests.Setup();
-            var r = BatchTests.Run("admin admin ANRI " + BatchTests.Folder(files));
-            Assert.True(r.OK, r.Description);
-        }
-
         static int IdOf(string uuid) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + uuid + "'", Conn));
 
         static bool s_Checked;
@@ -201,7 +193,7 @@ namespace AuditaNET.Tests
         [Fact]
         public void AnabListsTheImportedReceiptsUnderSinClasificarAndTheCancelledOnRequest()
         {
-            Import("cfdi40.xml");
+            BatchTests.Import("cfdi40.xml");
             string a = BatchTests.Uuid40;
             int mine = Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", a)), other = Clasificacion("Otras " + s_Uuid, "Clientes");
             var day = new DateTime(2023, 3, 20);
@@ -384,7 +376,7 @@ namespace AuditaNET.Tests
         [Fact]
         public void VerPagoPrintsTheReceiptsOfTheUuidsInOneReport()
         {
-            Import("cfdi40.xml", "cfdi33.xml");
+            BatchTests.Import("cfdi40.xml", "cfdi33.xml");
             string a = BatchTests.Uuid40, b = BatchTests.Uuid33;
             var option = new CLS_MenuOptions("VERPAGO");
             option.ParameterList.Add(a + "," + b);
