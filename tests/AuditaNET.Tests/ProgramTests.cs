@@ -208,6 +208,7 @@ namespace AuditaNET.Tests
                 // The taxes of the imported CFDI (IVA 400) as a column of their own, when the settings ask for them.
                 var view = Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "ImportGrid1View");
                 Assert.Equal(400m, Convert.ToDecimal(view.GetRowCellValue(0, view.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Single(x => x.FieldName == "IVA"))));
+                Assert.Equal("4.0", view.GetRowCellValue(0, view.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Single(x => x.Caption == "Versión")));
                 Field<DevExpress.XtraBars.BarButtonItem>(frm, "ShowCancelledbarButtonItem").PerformClick();
                 Idle(frm);
                 Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());

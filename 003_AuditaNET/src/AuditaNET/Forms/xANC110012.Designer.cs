@@ -527,7 +527,7 @@ namespace AuditaNET.Forms
             this.TipoComprobanteGridColumn.Name = "TipoComprobanteGridColumn";
             this.TipoComprobanteGridColumn.VisibleIndex = 11;
             this.VersionGridColumn.Caption = "Versión";
-            this.VersionGridColumn.FieldName = "Version";
+            this.VersionGridColumn.FieldName = "VersionCFDI";
             this.VersionGridColumn.Name = "VersionGridColumn";
             this.VersionGridColumn.VisibleIndex = 12;
             this.FormaDePagoGridColumn.Caption = "Forma de Pago";
