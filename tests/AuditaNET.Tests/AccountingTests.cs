@@ -246,6 +246,18 @@ namespace AuditaNET.Tests
                 FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
         }
 
+        /// <summary>The IVA refund report: the IVA of each invoice paid in the period in the share its payment complement paid, with the ERP payment.</summary>
+        [Fact]
+        public void IvaRefundReportGivesTheIvaOfTheShareOfEachInvoicePaidInThePeriod()
+        {
+            string pago = "8B5C9DAE-6F70-4B8C-9DAE-1F2A3B4C5D42", factura = "6F408102-5D7E-4F90-B132-4D5E6F708105";
+            BatchTests.Import("iva/factura40.xml", "iva/pago40.xml");
+            ErpPayment("PAG-IVA", pago, factura, 580, mes: 4);
+            var r = Assert.Single(LibraryTests.Report(CLS_Reports_BAL.GetOrCreateReportedevoluciónIVASAT(),
+                new System.Collections.Hashtable { { "@FHAINI", new DateTime(2024, 4, 1) }, { "@FHAFIN", new DateTime(2024, 4, 30) } }).Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new object[] { pago, factura, 580.0, 160.0, 80.0, "PAG-IVA" }, new[] { "UUIDPago", "UUIDFactura", "ImportePagado", "IvaFactura", "IvaPagado", "DocumentoERP" }.Select(c => r[c]));
+        }
+
         static CLS_PagoConciliado_BAL Reconciliation()
         {
             Company();

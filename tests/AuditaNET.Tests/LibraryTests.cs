@@ -97,7 +97,7 @@ namespace AuditaNET.Tests
         }
 
         /// <summary>Runs a report of CLS_Reports_BAL as the report viewer does: its stored SQL with the answers to its questions.</summary>
-        static DataTable Report(int id, Hashtable answers)
+        internal static DataTable Report(int id, Hashtable answers)
         {
             var bal = new LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_ReportBAL();
             Assert.Equal(bal.GetQuestions(id).Select(q => q.FilterName).OrderBy(x => x), answers.Keys.Cast<string>().OrderBy(x => x));
@@ -154,6 +154,32 @@ namespace AuditaNET.Tests
             Assert.Equal("4:Clientes:3:348", resumen(1, "Clientes"));
             var canc = Report(rep.GetOrCreateResumenMensualCancelados(), new Hashtable { { "@ANIO", 2021 }, { "@MES", 10 }, { "@ORIGEN", "" }, { "@INICIALES", GLOBAL.gUsuario.Iniciales } });
             Assert.Equal("4:1", string.Join(" ", canc.Rows.Cast<DataRow>().Select(r => r["Dia"] + ":" + r["Cantidad"])));
+        }
+
+        /// <summary>The annual payment summaries add the imported payment complements by month of their payment date (in pesos where the payment gives no exchange rate).</summary>
+        [Fact]
+        public void AnnualPaymentSummariesAddTheImportedPaymentsByMonth()
+        {
+            BatchTests.ImportPagos();
+            BatchTests.Import("iva/pago40.xml");
+            var rep = new CLS_Reports_BAL();
+            Func<int, string, string> resumen = (id, monto) => string.Join(" ", Report(id, new Hashtable { { "@ANIO", 2024 }, { "@ORIGEN", "Proveedores" }, { "@INICIALES", GLOBAL.gUsuario.Iniciales }, { "@FECHAPAGO", 1 } })
+                .Rows.Cast<DataRow>().Select(r => r["Mes"] + ":" + r["Comprobantes"] + ":" + r["Pagos"] + ":" + Convert.ToDouble(r[monto])));
+            Assert.Equal("1:2:2:2900 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos(), "Monto"));
+            Assert.Equal("1:2:2:2900 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos2(), "MontoMXN"));
+        }
+
+        /// <summary>The period comparison of the suppliers lists the issuers of the received CFDI, named as the supplier catalogue has them; the customers' one the receivers.</summary>
+        [Fact]
+        public void SupplierComparisonListsTheIssuersOfTheReceivedCfdi()
+        {
+            BatchTests.Setup();
+            Assert.True(BatchTests.Run("admin admin ANRI " + BatchTests.Folder("cfdi40.xml", "pagos/nota40.xml", "iva/factura40.xml") + " 1 1 1 1 0 0 0 0").OK);
+            var rep = new CLS_Reports_BAL();
+            Func<int, DateTime, string> comparativo = (id, d) => string.Join(" ", Report(id, new Hashtable { { "@pInit1", d }, { "@pFin1", d.AddMonths(1).AddDays(-1) }, { "@pInit2", d.AddMonths(2) },
+                { "@pFin2", d.AddMonths(3).AddDays(-1) } }).Rows.Cast<DataRow>().Select(r => r["RFC"] + ":" + r["RazonSocial"] + ":" + Convert.ToDouble(r["TotalPeriodo1"]) + ":" + Convert.ToDouble(r["TotalPeriodo2"]) + ":" + Convert.ToDouble(r["Diferencia"])));
+            Assert.Equal("IIA040805DZ4:INDISTRIA ILUMINADORA DE ALMACENES:116:1160:1044", comparativo(rep.getOrCreateReportComparativoSupplier(), new DateTime(2024, 2, 1)));
+            Assert.Equal("XOJI740919U48:INGRID XODAR JIMENEZ:0:2900:2900", comparativo(rep.getOrCreateReportComparativoClient(), new DateTime(2023, 1, 1)));
         }
 
         [Fact]
