@@ -275,6 +275,30 @@ namespace AuditaNET.Tests
             Assert.Equal(1, BatchTests.Count("eProduct", "Clave = 'sw-01' AND Descripcion = 'Licencia de software' AND ValorUnitario = 1000 AND NUM_DOC > 0"));
         }
 
+        /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0 with taxes and totals).</summary>
+        const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53";
+
+        [Fact]
+        public void AnriImportsThePayrollForeignTradeAndPagos20ComplementsTheReportsRead()
+        {
+            BatchTests.Import("complementos/nomina40.xml", "complementos/cce33.xml", "complementos/pago40.xml");
+            var rep = new CLS_Reports_BAL();
+            rep.VerifyDefaultProcedures();
+            Func<string, string, string, IEnumerable<string>> rows = (sp, uuid, col) => SqlHelper.GetTableFromStoredProcedure(sp, new Hashtable { { "@UUID", uuid } }, Conn).Rows.Cast<DataRow>()
+                .Select(r => r["ClaveSAT"] + ":" + r["ConceptoSAT"] + ":" + string.Join(":", col.Split(',').Select(c => Convert.ToDouble(r[c])))).OrderBy(x => x);
+            Assert.Equal(new[] { "001:Sueldo:9000:0", "010:Premio de puntualidad:0:1000" }, rows("RPT_USP_GetPercepcionesAuditaNET", Nomina, "ImporteGravadoSAT,ImporteExentoSAT"));
+            Assert.Equal(new[] { "001:Seguridad social:500", "002:ISR:1000" }, rows("RPT_USP_GetDeduccionesAuditaNET", Nomina, "DeduccionImporteSAT"));
+            var audit = Report(rep.GetOrCreateReporteAuditoriaNomina(), new Hashtable { { "@FINI", new DateTime(2025, 5, 1) }, { "@FFIN", new DateTime(2025, 5, 31) } }).Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { Nomina, 10000d, 1500d }, new[] { audit["UUID"], Convert.ToDouble(audit["Percepciones"]), Convert.ToDouble(audit["Deducciones"]) });
+            var goods = SqlHelper.GetTableFromStoredProcedure("usp_RPT_GET_COMERCIOEXTERIORSAT", new Hashtable { { "@IDMAESTRA", Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Cce + "'").Rows[0][0] } }, Conn);
+            Assert.Equal(new[] { "LAP-01:8471300100:2:200", "TEC-02:8471600300:1:100" }, goods.Rows.Cast<DataRow>()
+                .Select(r => r["NoIdentificacionSAT"] + ":" + r["FraccionArancelariaSAT"] + ":" + Convert.ToDouble(r["CantidadAduanaSAT"]) + ":" + Convert.ToDouble(r["ValorDolaresSAT"])).OrderBy(x => x));
+            object pago = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Pago20 + "'").Rows[0][0];
+            Assert.Equal(1, BatchTests.Count("ComplementosPagosTrasladoSAT T INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = T.OperacionIdSAT",
+                "P.OperacionIdSAT = @I AND T.ImpuestoSAT = 'IVA' AND T.TipoFactorSAT = 'Tasa' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", pago));
+            Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1160", "@I", pago));
+        }
+
         [Fact]
         public void RelatedUuidsAreSplitOncePerVoucherInTheDateRange()
         {

@@ -34,10 +34,14 @@ IF OBJECT_ID('ComplementosPagosTrasladoSAT') IS NULL CREATE TABLE ComplementosPa
     USUARIO NVARCHAR(50) NULL, CONT_ENC INT NULL, OperacionIdSAT INT NULL, ImpuestoSAT NVARCHAR(50) NULL, TipoFactorSAT NVARCHAR(50) NULL, TasaOCuotaSAT NVARCHAR(50) NULL, ImporteSAT NVARCHAR(50) NULL);
 IF OBJECT_ID('ComplementosPagosRetencionSAT') IS NULL CREATE TABLE ComplementosPagosRetencionSAT (NUM_DOC INT NOT NULL PRIMARY KEY, CVE_BLOQ INT NULL, FHA_ALTA DATETIME NULL,
     USUARIO NVARCHAR(50) NULL, CONT_ENC INT NULL, OperacionIdSAT INT NULL, ImpuestoSAT NVARCHAR(50) NULL, ImporteSAT NVARCHAR(50) NULL);
-IF OBJECT_ID('ComplementosPagosTotalesSAT') IS NULL CREATE TABLE ComplementosPagosTotalesSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
+IF OBJECT_ID('ComplementosPagosTotalesSAT') IS NULL CREATE TABLE ComplementosPagosTotalesSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL,
+    TotalRetencionesIVASAT FLOAT NULL, TotalRetencionesISRSAT FLOAT NULL, TotalRetencionesIEPSSAT FLOAT NULL, TotalTrasladosBaseIVA16SAT FLOAT NULL, TotalTrasladosImpuestoIVA16SAT FLOAT NULL,
+    TotalTrasladosBaseIVA8SAT FLOAT NULL, TotalTrasladosImpuestoIVA8SAT FLOAT NULL, TotalTrasladosBaseIVA0SAT FLOAT NULL, TotalTrasladosImpuestoIVA0SAT FLOAT NULL,
+    TotalTrasladosBaseIVAExentoSAT FLOAT NULL, MontoTotalPagosSAT FLOAT NULL);
 IF OBJECT_ID('gRecibosSAT') IS NULL
 CREATE TABLE gRecibosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, ComprobanteIdSAT INT NULL, TipoMovimientoSAT NVARCHAR(10) NULL, TipoPercepcion_DeduccionSAT NVARCHAR(50) NULL,
-    ClaveSAT NVARCHAR(50) NULL, ConceptoSAT NVARCHAR(500) NULL, ImporteGravadoSAT FLOAT NULL, ImporteExentoSAT FLOAT NULL, ProcesadoSAT INT NULL);
+    ClaveSAT NVARCHAR(50) NULL, ConceptoSAT NVARCHAR(500) NULL, ImporteGravadoSAT FLOAT NULL, ImporteExentoSAT FLOAT NULL, ProcesadoSAT INT NULL,
+    DeduccionImporteSAT FLOAT NULL, IdOperationSAT INT NULL);
 IF OBJECT_ID('ComercioExteriorSAT') IS NULL CREATE TABLE ComercioExteriorSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
 IF OBJECT_ID('ComercioExteriorMercanciaSAT') IS NULL
 CREATE TABLE ComercioExteriorMercanciaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, NoIdentificacionSAT NVARCHAR(100) NULL, FraccionArancelariaSAT NVARCHAR(20) NULL,
@@ -67,5 +71,19 @@ BEGIN
     INSERT INTO FieldsImportDET (NUM_DOC, CampoOrigen, CampoDestino)
     SELECT F.NUM_DOC, REPLACE(C.COLUMN_NAME, 'SAT', ''), C.COLUMN_NAME FROM FieldsImport F INNER JOIN INFORMATION_SCHEMA.COLUMNS C ON C.TABLE_NAME = F.BookDestinoInterno
     WHERE F.Producto = 'AuditaNet' AND F.NUM_DOC > 5;
+END
+GO
+-- The same for the payment taxes and totals (Pagos 1.0 and 2.0), the payroll receipts and the foreign trade complement with its goods.
+IF NOT EXISTS (SELECT 1 FROM FieldsImport WHERE Producto = 'AuditaNet' AND NUM_DOC = 10)
+BEGIN
+    INSERT INTO FieldsImport (NUM_DOC, Producto, BookOrigen, BookDestino, BookDestinoInterno) VALUES
+        (10, 'AuditaNet', 'ComplementosPagosImpuestos', 'ComplementosPagosImpuestosSAT', 'ComplementosPagosImpuestosSAT'),
+        (11, 'AuditaNet', 'ComplementosPagosTraslado', 'ComplementosPagosTrasladoSAT', 'ComplementosPagosTrasladoSAT'),
+        (12, 'AuditaNet', 'ComplementosPagosRetencion', 'ComplementosPagosRetencionSAT', 'ComplementosPagosRetencionSAT'),
+        (13, 'AuditaNet', 'ComplementosPagosTotales', 'ComplementosPagosTotalesSAT', 'ComplementosPagosTotalesSAT'), (14, 'AuditaNet', 'gRecibos', 'gRecibosSAT', 'gRecibosSAT'),
+        (15, 'AuditaNet', 'ComercioExterior', 'ComercioExteriorSAT', 'ComercioExteriorSAT'), (16, 'AuditaNet', 'ComercioExteriorMercancia', 'ComercioExteriorMercanciaSAT', 'ComercioExteriorMercanciaSAT');
+    INSERT INTO FieldsImportDET (NUM_DOC, CampoOrigen, CampoDestino)
+    SELECT F.NUM_DOC, REPLACE(C.COLUMN_NAME, 'SAT', ''), C.COLUMN_NAME FROM FieldsImport F INNER JOIN INFORMATION_SCHEMA.COLUMNS C ON C.TABLE_NAME = F.BookDestinoInterno
+    WHERE F.Producto = 'AuditaNet' AND F.NUM_DOC > 9;
 END
 GO
