@@ -275,8 +275,8 @@ namespace AuditaNET.Tests
             Assert.Equal(1, BatchTests.Count("eProduct", "Clave = 'sw-01' AND Descripcion = 'Licencia de software' AND ValorUnitario = 1000 AND NUM_DOC > 0"));
         }
 
-        /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0 with taxes and totals).</summary>
-        const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53";
+        /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0 with taxes and totals), a received 3.3 invoice at IVA 0% and 16%.</summary>
+        const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53", Recibida = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C54";
 
         [Fact]
         public void AnriImportsThePayrollForeignTradeAndPagos20ComplementsTheReportsRead()
@@ -297,6 +297,18 @@ namespace AuditaNET.Tests
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTrasladoSAT T INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = T.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND T.ImpuestoSAT = 'IVA' AND T.TipoFactorSAT = 'Tasa' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", pago));
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1160", "@I", pago));
+        }
+
+        [Fact]
+        public void UtilImportReplacesTheTaxRowsOfACfdiWithItsOwnTwoRows()
+        {
+            BatchTests.Import("complementos/recibida33.xml");
+            var util = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CLS_UtilImport { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack(), ImportTaxes = true };
+            util.GetData(new DateTime(2025, 6, 1), new DateTime(2025, 6, 30), Recibida);
+            util.ProcessCFDIs();
+            var id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Recibida + "'").Rows[0][0];
+            Assert.Equal(new[] { "IVA:0.16:160", "IVA:0:0" }, Sql("SELECT impuesto, tasa, importe FROM Aud_ImpuestosTraslados WHERE IdComprobante = " + id).Rows.Cast<DataRow>()
+                .Select(r => r["impuesto"] + ":" + Math.Round(Convert.ToDouble(r["tasa"]), 2) + ":" + Convert.ToDouble(r["importe"])).OrderBy(x => x));
         }
 
         [Fact]
