@@ -308,6 +308,34 @@ namespace AuditaNET.Tests
             Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
         }
 
+        // The reports of the reconciliation run from their saved definitions.
+        [Fact]
+        public void ReconciliationReportsRunTheirSavedDefinitions()
+        {
+            var bal = Reconciliation();
+            PagosImportados();
+            ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura1, 1160, mes: 4);
+            ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura2, 1160, mes: 4);
+            ErpPayment("PAG-R2", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500, mes: 4);
+            bal.GetOrCreateReportPagosERPConciliados();
+            bal.GetOrCreateReportPagosERPNoEmitidos();
+            bal.GetOrCreateReportFacturasERPNoEmitidosComplementarios();
+            bal.GetOrCreateReportPagosERPEstatusRFC();
+            new CLS_PagosERP_BAL().VerifyStoredProcedureFacturasNoEmitidosComplementarios();
+            string archivo = Path.Combine(new CLS_ConfigERP_BAL().GetEntityObjectTopOne().ExitososPath, Empresa + ".txt");
+            bal.ConciliarPagos("2024-04-01", "2024-04-30", "P", "", SavePaymentsNotIssued: true);
+            Assert.StartsWith("PAG-R2|" + Proveedor + "|", Assert.Single(File.ReadAllLines(archivo)));
+
+            var data = bal.GetConciliacionPagos("2024-04-01", "2024-04-30", "P", "", "");
+            var pago = data.Tables["Pagos"].Select("NoDocumentoPago = 'PAG-R1'")[0];
+            Assert.Equal(new[] { BatchTests.Factura1, BatchTests.Factura2 }, pago.GetChildRows("Facturas").Select(r => r["UUIDFactura"]));
+            Assert.Equal(2, data.Tables["Pagos"].Rows.Count);
+            Assert.Equal(new object[] { "PAG-R2" }, bal.GetReportFacturasERPNoEmitidos("P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
+            var estatus = Assert.Single(bal.GetEstatusPagos(Proveedor, "P").Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new[] { 2, 1, 1 }, new[] { "Pagos", "EnSAT", "NoEmitidos" }.Select(c => Convert.ToInt32(estatus[c])));
+            Assert.Equal(new object[] { "PAG-R1", "PAG-R2" }, bal.GetDetallesEstatusDePago(Proveedor, "P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
+        }
+
         [Fact]
         public void ManualReconciliationAcceptsAPaymentWithDifferencesUntilItIsUndone()
         {

@@ -112,9 +112,14 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
         public CLS_ReportInfo GetReport(int Id) { return Reports.Get(Id); }
         public List<CLS_ReportQuestionInfo> GetQuestions(int ReportId) { return Questions.FindBy(new CLS_ReportQuestionInfo { ReportId = ReportId }); }
 
-        /// <summary>Saves the report and replaces its questions; returns its Id.</summary>
+        /// <summary>
+        /// Saves the report and replaces its questions; returns its Id. A report with SQL runs as the procedure
+        /// usp_RPT_NAME (its StoredProcedure), made from the SQL with one parameter for each question unless it exists.
+        /// </summary>
         public int Save(CLS_ReportInfo Info, List<CLS_ReportQuestionInfo> ReportQuestions)
         {
+            if (!string.IsNullOrWhiteSpace(Info.SQLStatement))
+                Info.StoredProcedure = CreateProcedure("usp_RPT_" + Info.Name.ToUpperInvariant(), Info.SQLStatement, ReportQuestions ?? new List<CLS_ReportQuestionInfo>());
             int id = Reports.Save(Info);
             CLS_Store<CLS_ReportQuestionInfo> q = Questions;
             foreach (CLS_ReportQuestionInfo old in q.FindBy(new CLS_ReportQuestionInfo { ReportId = id })) q.Delete(old.Id);
@@ -124,6 +129,18 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
                 q.Save(n);
             }
             return id;
+        }
+
+        private string CreateProcedure(string Name, string Sql, List<CLS_ReportQuestionInfo> ReportQuestions)
+        {
+            string cn = string.IsNullOrEmpty(ConnectionString) ? LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString : ConnectionString;
+            if (Convert.ToInt32(SqlHelper.ExecuteDatatable("SELECT COUNT(*) FROM sysobjects WHERE name = @Name", new Hashtable { { "@Name", Name } }, cn, -1).Rows[0][0]) > 0)
+                return Name;
+            // Dates are answered as text ('' for none), so the SQL reads them as it needs.
+            string parameters = string.Join(", ", ReportQuestions.Select(q => string.Format("{0} {1} = NULL", q.FilterName,
+                q.FieldType == "NUMERO" ? "DECIMAL(18,6)" : q.FieldType == "SINO" ? "BIT" : "NVARCHAR(MAX)")));
+            SqlHelper.ExecuteNonQuery(string.Format("CREATE PROCEDURE [dbo].[{0}] {1}\r\nAS\r\nBEGIN\r\nSET NOCOUNT ON;\r\n{2}\r\nEND", Name, parameters, Sql), cn);
+            return Name;
         }
 
         /// <summary>Writes the report's print template (its attachment) into Folder and returns the file's path, "" when it has none.</summary>
