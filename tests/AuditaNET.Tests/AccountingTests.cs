@@ -303,7 +303,8 @@ namespace AuditaNET.Tests
             erp.VerifyStoredProcedureResumidoAnualPagos();
             var reporte = erp.CargarReporte("2024-01-01", "2024-01-31", "P", "").Tables["ALL"];
             Func<string, object> msg = d => reporte.Select("NoDocumentoPago = '" + d + "'")[0]["msg"];
-            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago" }, new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT") });
+            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago", "No se encontro complemento de pago" },
+                new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT"), msg("PAG-CANCELADO") });
             var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
             Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
         }
