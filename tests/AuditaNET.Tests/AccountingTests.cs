@@ -343,9 +343,12 @@ namespace AuditaNET.Tests
             var bal = Reconciliation();
             string uuidPago = BatchTests.Pago33;
             BatchTests.ImportPagos();
+            // A payment of two invoices, one of them with a difference.
             ErpPayment("PAG-MANUAL", uuidPago, BatchTests.Factura1, 1000, mes: 2);
+            ErpPayment("PAG-MANUAL", uuidPago, BatchTests.Factura2, 1160, mes: 2);
+            const string diferencia = "Complementos con diferencia|OK";
             Func<string> mensajes = () => { bal.ConciliarPagos("2024-02-01", "2024-02-29", "P", ""); return (string)bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]; };
-            Assert.Equal("Complementos con diferencia", mensajes());
+            Assert.Equal(diferencia, mensajes());
 
             string error = null;
             var callBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack();
@@ -356,14 +359,14 @@ namespace AuditaNET.Tests
             Assert.Null(error);
             Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
             Assert.Equal("OK - Conciliado Manualmente por diferencias", mensajes());
-            Assert.Equal("Complementos con diferencia", manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
+            Assert.Equal(diferencia, manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
 
             Assert.Empty(bal.conciliacionManual_GetPendientes("ERP", "P", "", "PAG-MANUAL", "2024-02-01", "2024-02-29").Tables[0].Rows);
             manual.EliminarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
                 new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Revisar", Accion = "ELIMINADO" } });
             Assert.Null(error);
-            Assert.Equal("Complementos con diferencia", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
-            Assert.Equal("Complementos con diferencia", mensajes());
+            Assert.Equal(diferencia, bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal(diferencia, mensajes());
         }
 
         [Fact]
