@@ -208,6 +208,11 @@ namespace AuditaNET.Tests
                 (BatchTests.Factura4, new DateTime(2024, 1, 20), 580.0, "MXN") })
                 Book("MaestraSAP", "Vendor", "300", "RFC", Proveedor, "UUIDFactura", factura, "FechaFactura", fecha, "FechaPago", fecha, "ImportePagado", importe, "Moneda", moneda);
             Assert.Equal(new[] { "300:E08", "300:E04,E06", "300:E07" }, reporte("", "", "2024-01-01"));
+            // The cancelled complement re-issued for the same invoice and date: the valid one wins.
+            Assert.Contains("300:E08:Complemento cancelado", comparativo());
+            BatchTests.Import("pagos/reemitido/reemitido40.xml");
+            Assert.Equal(new[] { "300:", "300:E04,E06", "300:E07" }, reporte("", "", "2024-01-01"));
+            Assert.DoesNotContain("300:E08:Complemento cancelado", comparativo());
         }
 
         // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
