@@ -208,6 +208,11 @@ namespace AuditaNET.Tests
                 (BatchTests.Factura4, new DateTime(2024, 1, 20), 580.0, "MXN") })
                 Book("MaestraSAP", "Vendor", "300", "RFC", Proveedor, "UUIDFactura", factura, "FechaFactura", fecha, "FechaPago", fecha, "ImportePagado", importe, "Moneda", moneda);
             Assert.Equal(new[] { "300:E08", "300:E04,E06", "300:E07" }, reporte("", "", "2024-01-01"));
+            // The cancelled complement re-issued for the same invoice and date: the valid one wins.
+            Assert.Contains("300:E08:Complemento cancelado", comparativo());
+            BatchTests.Import("pagos/reemitido/reemitido40.xml");
+            Assert.Equal(new[] { "300:", "300:E04,E06", "300:E07" }, reporte("", "", "2024-01-01"));
+            Assert.DoesNotContain("300:E08:Complemento cancelado", comparativo());
         }
 
         // Job 19: an ERP payment is matched to the SAT payment CFDI of its UUID and to the complement's related invoice.
@@ -315,9 +320,38 @@ namespace AuditaNET.Tests
             erp.VerifyStoredProcedureResumidoAnualPagos();
             var reporte = erp.CargarReporte("2024-01-01", "2024-01-31", "P", "").Tables["ALL"];
             Func<string, object> msg = d => reporte.Select("NoDocumentoPago = '" + d + "'")[0]["msg"];
-            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago" }, new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT") });
+            Assert.Equal(new object[] { "OK", "Importes Pagado no coinciden| ", "No se encontro complemento de pago", "No se encontro complemento de pago" },
+                new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT"), msg("PAG-CANCELADO") });
             var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
             Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
+        }
+
+        // The reports of the reconciliation run from their saved definitions.
+        [Fact]
+        public void ReconciliationReportsRunTheirSavedDefinitions()
+        {
+            var bal = Reconciliation();
+            PagosImportados();
+            ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura1, 1160, mes: 4);
+            ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura2, 1160, mes: 4);
+            ErpPayment("PAG-R2", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500, mes: 4);
+            bal.GetOrCreateReportPagosERPConciliados();
+            bal.GetOrCreateReportPagosERPNoEmitidos();
+            bal.GetOrCreateReportFacturasERPNoEmitidosComplementarios();
+            bal.GetOrCreateReportPagosERPEstatusRFC();
+            new CLS_PagosERP_BAL().VerifyStoredProcedureFacturasNoEmitidosComplementarios();
+            string archivo = Path.Combine(new CLS_ConfigERP_BAL().GetEntityObjectTopOne().ExitososPath, Empresa + ".txt");
+            bal.ConciliarPagos("2024-04-01", "2024-04-30", "P", "", SavePaymentsNotIssued: true);
+            Assert.StartsWith("PAG-R2|" + Proveedor + "|", Assert.Single(File.ReadAllLines(archivo)));
+
+            var data = bal.GetConciliacionPagos("2024-04-01", "2024-04-30", "P", "", "");
+            var pago = data.Tables["Pagos"].Select("NoDocumentoPago = 'PAG-R1'")[0];
+            Assert.Equal(new[] { BatchTests.Factura1, BatchTests.Factura2 }, pago.GetChildRows("Facturas").Select(r => r["UUIDFactura"]));
+            Assert.Equal(2, data.Tables["Pagos"].Rows.Count);
+            Assert.Equal(new object[] { "PAG-R2" }, bal.GetReportFacturasERPNoEmitidos("P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
+            var estatus = Assert.Single(bal.GetEstatusPagos(Proveedor, "P").Rows.Cast<System.Data.DataRow>());
+            Assert.Equal(new[] { 2, 1, 1 }, new[] { "Pagos", "EnSAT", "NoEmitidos" }.Select(c => Convert.ToInt32(estatus[c])));
+            Assert.Equal(new object[] { "PAG-R1", "PAG-R2" }, bal.GetDetallesEstatusDePago(Proveedor, "P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
         }
 
         [Fact]
@@ -326,9 +360,12 @@ namespace AuditaNET.Tests
             var bal = Reconciliation();
             string uuidPago = BatchTests.Pago33;
             BatchTests.ImportPagos();
+            // A payment of two invoices, one of them with a difference.
             ErpPayment("PAG-MANUAL", uuidPago, BatchTests.Factura1, 1000, mes: 2);
+            ErpPayment("PAG-MANUAL", uuidPago, BatchTests.Factura2, 1160, mes: 2);
+            const string diferencia = "Complementos con diferencia|OK";
             Func<string> mensajes = () => { bal.ConciliarPagos("2024-02-01", "2024-02-29", "P", ""); return (string)bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]; };
-            Assert.Equal("Complementos con diferencia", mensajes());
+            Assert.Equal(diferencia, mensajes());
 
             string error = null;
             var callBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack();
@@ -339,14 +376,14 @@ namespace AuditaNET.Tests
             Assert.Null(error);
             Assert.Equal("OK - Conciliado Manualmente por diferencias", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
             Assert.Equal("OK - Conciliado Manualmente por diferencias", mensajes());
-            Assert.Equal("Complementos con diferencia", manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
+            Assert.Equal(diferencia, manual.GetEntityObjectByNoDocumentoPago("PAG-MANUAL", uuidPago, "FORZADO").MensajeAnterior);
 
             Assert.Empty(bal.conciliacionManual_GetPendientes("ERP", "P", "", "PAG-MANUAL", "2024-02-01", "2024-02-29").Tables[0].Rows);
             manual.EliminarConciliacionManual(callBack, new System.Collections.Generic.List<CLS_ConciliacionManualREP_Info> {
                 new CLS_ConciliacionManualREP_Info { NoDocumentoPago = "PAG-MANUAL", UUID = uuidPago, Descripcion = "Revisar", Accion = "ELIMINADO" } });
             Assert.Null(error);
-            Assert.Equal("Complementos con diferencia", bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
-            Assert.Equal("Complementos con diferencia", mensajes());
+            Assert.Equal(diferencia, bal.getPago("PAG-MANUAL", uuidPago).Rows[0]["Mensajes"]);
+            Assert.Equal(diferencia, mensajes());
         }
 
         [Fact]
