@@ -161,12 +161,12 @@ namespace AuditaNET.Tests
         public void AnnualPaymentSummariesAddTheImportedPaymentsByMonth()
         {
             BatchTests.ImportPagos();
-            BatchTests.Import("iva/pago40.xml");
+            BatchTests.Import("iva/pago40.xml", "pagos/reemitido/reemitido40.xml");
             var rep = new CLS_Reports_BAL();
             Func<int, string, string> resumen = (id, monto) => string.Join(" ", Report(id, new Hashtable { { "@ANIO", 2024 }, { "@ORIGEN", "Proveedores" }, { "@INICIALES", GLOBAL.gUsuario.Iniciales }, { "@FECHAPAGO", 1 } })
                 .Rows.Cast<DataRow>().Select(r => r["Mes"] + ":" + r["Comprobantes"] + ":" + r["Pagos"] + ":" + Convert.ToDouble(r[monto])));
-            Assert.Equal("1:2:2:2900 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos(), "Monto"));
-            Assert.Equal("1:2:2:2900 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos2(), "MontoMXN"));
+            Assert.Equal("1:3:3:3480 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos(), "Monto"));
+            Assert.Equal("1:3:3:3480 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos2(), "MontoMXN"));
         }
 
         /// <summary>The period comparison of the suppliers lists the issuers of the received CFDI, named as the supplier catalogue has them; the customers' one the receivers.</summary>
