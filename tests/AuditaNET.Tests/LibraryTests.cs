@@ -316,10 +316,10 @@ namespace AuditaNET.Tests
             Assert.Equal(new[] { "001:Seguridad social:500", "002:ISR:1000" }, rows("RPT_USP_GetDeduccionesAuditaNET", Nomina, "DeduccionImporteSAT"));
             var audit = Report(rep.GetOrCreateReporteAuditoriaNomina(), new Hashtable { { "@FINI", new DateTime(2025, 5, 1) }, { "@FFIN", new DateTime(2025, 5, 31) } }).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { Nomina, 10000d, 1500d }, new[] { audit["UUID"], Convert.ToDouble(audit["Percepciones"]), Convert.ToDouble(audit["Deducciones"]) });
-            var goods = SqlHelper.GetTableFromStoredProcedure("usp_RPT_GET_COMERCIOEXTERIORSAT", new Hashtable { { "@IDMAESTRA", Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Cce + "'").Rows[0][0] } }, Conn);
+            var goods = SqlHelper.GetTableFromStoredProcedure("usp_RPT_GET_COMERCIOEXTERIORSAT", new Hashtable { { "@IDMAESTRA", ProgramTests.IdOf(Cce) } }, Conn);
             Assert.Equal(new[] { "LAP-01:8471300100:2:200", "TEC-02:8471600300:1:100" }, goods.Rows.Cast<DataRow>()
                 .Select(r => r["NoIdentificacionSAT"] + ":" + r["FraccionArancelariaSAT"] + ":" + Convert.ToDouble(r["CantidadAduanaSAT"]) + ":" + Convert.ToDouble(r["ValorDolaresSAT"])).OrderBy(x => x));
-            object pago = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Pago20 + "'").Rows[0][0];
+            int pago = ProgramTests.IdOf(Pago20);
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTrasladoSAT T INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = T.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND T.ImpuestoSAT = 'IVA' AND T.TipoFactorSAT = 'Tasa' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", pago));
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1160", "@I", pago));
@@ -332,7 +332,7 @@ namespace AuditaNET.Tests
             var util = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.CLS_UtilImport { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack(), ImportTaxes = true };
             util.GetData(new DateTime(2025, 6, 1), new DateTime(2025, 6, 30), Recibida);
             util.ProcessCFDIs();
-            var id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + Recibida + "'").Rows[0][0];
+            int id = ProgramTests.IdOf(Recibida);
             Assert.Equal(new[] { "IVA:0.16:160", "IVA:0:0" }, Sql("SELECT impuesto, tasa, importe FROM Aud_ImpuestosTraslados WHERE IdComprobante = " + id).Rows.Cast<DataRow>()
                 .Select(r => r["impuesto"] + ":" + Math.Round(Convert.ToDouble(r["tasa"]), 2) + ":" + Convert.ToDouble(r["importe"])).OrderBy(x => x));
         }

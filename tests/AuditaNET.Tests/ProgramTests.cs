@@ -86,7 +86,7 @@ namespace AuditaNET.Tests
             Functions.InsertinBook("AgrupacionesSAT", new List<CLS_FieldValues> { new CLS_FieldValues("NombreSAT", nombre), new CLS_FieldValues("OrigenSAT", origen),
                 new CLS_FieldValues("TipoComprobanteSAT", "ingreso"), new CLS_FieldValues("IsDefaultSAT", true) }, null, Conn);
 
-        static int IdOf(string uuid) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + uuid + "'", Conn));
+        internal static int IdOf(string uuid) => Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = '" + uuid + "'", Conn));
 
         static bool s_Checked;
         /// <summary>The table check of the program (VeldeTix CHK_DrareZo), which installs the EMI/REC procedures.</summary>
