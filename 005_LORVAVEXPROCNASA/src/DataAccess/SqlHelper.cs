@@ -44,8 +44,8 @@ namespace LORVAVEX.PROCNASA.DataAccess
             Convert.ToInt32(Run(connectionString, "SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @Name", CommandType.Text,
                 new Hashtable { { "@Name", tableName } }, -1, c => c.ExecuteScalar())) > 0;
 
-        public static bool StoreProcedureExists(string name) =>
-            Convert.ToInt32(Run(GLOBAL.CONFIG.SystemConnectionString, "SELECT COUNT(*) FROM sysobjects WHERE name = @Name AND type IN ('P','FN','IF','TF')", CommandType.Text,
+        public static bool StoreProcedureExists(string name, string connectionString = null) =>
+            Convert.ToInt32(Run(connectionString ?? GLOBAL.CONFIG.SystemConnectionString, "SELECT COUNT(*) FROM sysobjects WHERE name = @Name AND type IN ('P','FN','IF','TF')", CommandType.Text,
                 new Hashtable { { "@Name", name } }, -1, c => c.ExecuteScalar())) > 0;
 
         static T Run<T>(string connectionString, string text, CommandType type, Hashtable parameters, int timeout, Func<SqlCommand, T> action)

@@ -134,8 +134,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
         private string CreateProcedure(string Name, string Sql, List<CLS_ReportQuestionInfo> ReportQuestions)
         {
             string cn = string.IsNullOrEmpty(ConnectionString) ? LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString : ConnectionString;
-            if (Convert.ToInt32(SqlHelper.ExecuteDatatable("SELECT COUNT(*) FROM sysobjects WHERE name = @Name", new Hashtable { { "@Name", Name } }, cn, -1).Rows[0][0]) > 0)
-                return Name;
+            if (SqlHelper.StoreProcedureExists(Name, cn)) return Name;
             // Dates are answered as text ('' for none), so the SQL reads them as it needs.
             string parameters = string.Join(", ", ReportQuestions.Select(q => string.Format("{0} {1} = NULL", q.FilterName,
                 q.FieldType == "NUMERO" ? "DECIMAL(18,6)" : q.FieldType == "SINO" ? "BIT" : "NVARCHAR(MAX)")));
