@@ -179,12 +179,11 @@ namespace AuditaNET.Tests
 
         static DataTable Summary(xANC110012 frm) => (DataTable)Field<AuditaNET.Controls.CTRL_GeneralAgrupacion>(frm, "ctrL_GeneralAgrupacion1").pivot.DataSource;
 
-        /// <summary>Selects the summary row of a classification, as a click does, and returns the UUIDs the grid then lists.</summary>
+        /// <summary>Selects the summary row of a classification, as a click does (the old selection cleared, the new one set at once), and returns the UUIDs the grid then lists.</summary>
         static List<string> Rows(xANC110012 frm, int agrupacion)
         {
             var pivot = Field<AuditaNET.Controls.CTRL_GeneralAgrupacion>(frm, "ctrL_GeneralAgrupacion1").pivot;
             pivot.ClearSelection();
-            Idle(frm);
             foreach (DataGridViewRow r in pivot.Rows) r.Selected = Convert.ToInt32(((DataRowView)r.DataBoundItem)["AgrupacionId"]) == agrupacion;
             Idle(frm);
             return ((IEnumerable<VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info>)frm.ImportGrid2Control1.DataSource).Select(m => m.uuid).ToList();
@@ -213,6 +212,20 @@ namespace AuditaNET.Tests
                 Idle(frm);
                 Assert.Equal("2", Summary(frm).Select("AgrupacionId = " + mine).Single()["Cantidad"].ToString());
                 Assert.Equal(new[] { a, c }.OrderBy(x => x), Rows(frm, mine).OrderBy(x => x));
+            }
+        }
+
+        /// <summary>Another row clicked lists its own CFDI, a supplier row with the issuer's columns.</summary>
+        [Fact]
+        public void AnabListsTheCfdiOfEachSummaryRowClickedInTurnASupplierRowToo()
+        {
+            BatchTests.Import("complementos/cce33.xml", "complementos/pago40.xml");
+            Func<string, int> agrupacion = u => Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", u));
+            using (var frm = Anab(5, 2025))
+            {
+                Assert.Equal(new[] { LibraryTests.Cce }, Rows(frm, agrupacion(LibraryTests.Cce)));
+                Assert.Contains(LibraryTests.Pago20, Rows(frm, agrupacion(LibraryTests.Pago20)));
+                Assert.Contains(Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "ImportGrid1View").Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>(), c => c.Visible && c.Caption == "RFC Emisor");
             }
         }
 

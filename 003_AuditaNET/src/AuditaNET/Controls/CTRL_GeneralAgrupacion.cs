@@ -23,7 +23,8 @@ namespace AuditaNET.Controls
         public CTRL_GeneralAgrupacion()
         {
             pivot = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.AllCells };
-            pivot.SelectionChanged += (s, e) => { if (!m_Loading) FocusedCellChanged(); };
+            // A click first clears the old selection: the screen is told of a selection only once it holds a row.
+            pivot.SelectionChanged += (s, e) => { if (!m_Loading && pivot.SelectedRows.Count > 0) FocusedCellChanged(); };
             Controls.Add(pivot);
         }
 
