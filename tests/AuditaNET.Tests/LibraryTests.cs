@@ -301,8 +301,8 @@ namespace AuditaNET.Tests
             Assert.Equal(1, BatchTests.Count("eProduct", "Clave = 'sw-01' AND Descripcion = 'Licencia de software' AND ValorUnitario = 1000 AND NUM_DOC > 0"));
         }
 
-        /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0 with taxes and totals), a received 3.3 invoice at IVA 0% and 16%.</summary>
-        const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53", Recibida = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C54";
+        /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0, two payments, with taxes and totals), a received 3.3 invoice at IVA 0% and 16%.</summary>
+        internal const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53", Recibida = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C54";
 
         [Fact]
         public void AnriImportsThePayrollForeignTradeAndPagos20ComplementsTheReportsRead()
@@ -322,7 +322,9 @@ namespace AuditaNET.Tests
             int pago = ProgramTests.IdOf(Pago20);
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTrasladoSAT T INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = T.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND T.ImpuestoSAT = 'IVA' AND T.TipoFactorSAT = 'Tasa' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", pago));
-            Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1160", "@I", pago));
+            Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1660", "@I", pago));
+            Assert.Equal(1, BatchTests.Count("gRecibosSAT", "IdOperationSAT = @I AND TipoMovimientoSAT = 'O' AND TipoOtroPagoSAT = '002' AND OtroPagoClaveSAT = '002' AND OtroPagoConceptoSAT = 'Subsidio para el empleo' AND OtroPagoImporteSAT = 100",
+                "@I", ProgramTests.IdOf(Nomina)));
         }
 
         [Fact]

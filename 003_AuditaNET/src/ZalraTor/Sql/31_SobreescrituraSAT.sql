@@ -41,7 +41,8 @@ IF OBJECT_ID('ComplementosPagosTotalesSAT') IS NULL CREATE TABLE ComplementosPag
 IF OBJECT_ID('gRecibosSAT') IS NULL
 CREATE TABLE gRecibosSAT (NUM_DOC INT NOT NULL PRIMARY KEY, ComprobanteIdSAT INT NULL, TipoMovimientoSAT NVARCHAR(10) NULL, TipoPercepcion_DeduccionSAT NVARCHAR(50) NULL,
     ClaveSAT NVARCHAR(50) NULL, ConceptoSAT NVARCHAR(500) NULL, ImporteGravadoSAT FLOAT NULL, ImporteExentoSAT FLOAT NULL, ProcesadoSAT INT NULL,
-    DeduccionImporteSAT FLOAT NULL, IdOperationSAT INT NULL);
+    DeduccionImporteSAT FLOAT NULL, IdOperationSAT INT NULL, TipoOtroPagoSAT NVARCHAR(50) NULL, OtroPagoClaveSAT NVARCHAR(50) NULL, OtroPagoConceptoSAT NVARCHAR(500) NULL,
+    OtroPagoImporteSAT FLOAT NULL);
 IF OBJECT_ID('ComercioExteriorSAT') IS NULL CREATE TABLE ComercioExteriorSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL);
 IF OBJECT_ID('ComercioExteriorMercanciaSAT') IS NULL
 CREATE TABLE ComercioExteriorMercanciaSAT (NUM_DOC INT NOT NULL PRIMARY KEY, OperacionIdSAT INT NULL, NoIdentificacionSAT NVARCHAR(100) NULL, FraccionArancelariaSAT NVARCHAR(20) NULL,

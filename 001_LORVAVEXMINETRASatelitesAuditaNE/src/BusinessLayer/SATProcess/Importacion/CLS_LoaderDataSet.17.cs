@@ -108,10 +108,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                 {
                     if (VersionPago == "2.0")
                     {
-                        int NUMDOC20 = data.Tables["ComplementosPagosTotales"].Rows.Count;
+                        // The rows are numbered from 1, so the copies start after the last one.
+                        int NUMDOC20 = data.Tables["ComplementosPagosTotales"].Rows.Count + 1;
                         varlistComplementosPagos.Add("OperacionId", NUM_DOC.ToString());
-                        // The starting number is the current row count. When the table is empty it
-                        // is 0, so the copies keep the source NUM_DOC.
                         CopyRow("ComplementosPagosTotales", NUMDOC20, "NUM_DOC", varlistComplementosPagos, "OperacionId", IdMaestra.ToString(), "NUMERO");
                     }
 
