@@ -352,6 +352,12 @@ namespace AuditaNET.Tests
             var estatus = Assert.Single(bal.GetEstatusPagos(Proveedor, "P").Rows.Cast<System.Data.DataRow>());
             Assert.Equal(new[] { 2, 1, 1 }, new[] { "Pagos", "EnSAT", "NoEmitidos" }.Select(c => Convert.ToInt32(estatus[c])));
             Assert.Equal(new object[] { "PAG-R1", "PAG-R2" }, bal.GetDetallesEstatusDePago(Proveedor, "P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
+            // Saved again with other SQL and one more question, the report runs the new SQL.
+            var store = new CLS_ReportBAL();
+            var info = store.GetReport(CLS_PagoConciliado_BAL.ReporteEstatusRFC);
+            info.SQLStatement = "SELECT NoDocumentoPago FROM PagosERP WHERE NUM_DOC > 0 AND NoDocumentoPago = 'PAG-R2' AND @TIPO = 'DETALLES' AND @UNA IS NULL";
+            store.Save(info, store.GetQuestions(info.Id).Concat(new[] { new LORVAVEX.MINETRA.CoreFoundation.eBook.EntityObjects.CLS_ReportQuestionInfo { FilterName = "@UNA", FieldType = "TEXTO" } }).ToList());
+            Assert.Equal(new object[] { "PAG-R2" }, bal.GetDetallesEstatusDePago(Proveedor, "P").Rows.Cast<System.Data.DataRow>().Select(r => r["NoDocumentoPago"]));
         }
 
         [Fact]

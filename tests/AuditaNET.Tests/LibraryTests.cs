@@ -154,6 +154,9 @@ namespace AuditaNET.Tests
             Assert.Equal("4:Clientes:3:348", resumen(1, "Clientes"));
             var canc = Report(rep.GetOrCreateResumenMensualCancelados(), new Hashtable { { "@ANIO", 2021 }, { "@MES", 10 }, { "@ORIGEN", "" }, { "@INICIALES", GLOBAL.gUsuario.Iniciales } });
             Assert.Equal("4:1", string.Join(" ", canc.Rows.Cast<DataRow>().Select(r => r["Dia"] + ":" + r["Cantidad"])));
+            // The report saved again leaves the procedure of its name that the Sql scripts ship (the monthly screen's) as it is.
+            var pantalla = SqlHelper.GetTableFromStoredProcedure("usp_RPT_AuditaNet_ResumenMensual", new Hashtable { { "@Anio", 2021 }, { "@Mes", 10 }, { "@Cancelados", 0 }, { "@Origen", "'Clientes'" } }, Conn);
+            Assert.Equal("Clientes:2:232", string.Join(" ", pantalla.Rows.Cast<DataRow>().Select(r => r["Origen"] + ":" + r["Cantidad"] + ":" + Convert.ToDouble(r["Total"]))));
         }
 
         /// <summary>The annual payment summaries add the imported payment complements by month of their payment date (in pesos where the payment gives no exchange rate).</summary>

@@ -114,12 +114,13 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
 
         /// <summary>
         /// Saves the report and replaces its questions; returns its Id. A report with SQL runs as the procedure
-        /// usp_RPT_NAME (its StoredProcedure), made from the SQL with one parameter for each question unless it exists.
+        /// usp_RPT_NAME (its StoredProcedure), made from the SQL with one parameter for each question at each save; a procedure of that
+        /// name that the store did not make (one the Sql scripts ship) is kept and not taken as the report's.
         /// </summary>
         public int Save(CLS_ReportInfo Info, List<CLS_ReportQuestionInfo> ReportQuestions)
         {
             if (!string.IsNullOrWhiteSpace(Info.SQLStatement))
-                Info.StoredProcedure = CreateProcedure("usp_RPT_" + Info.Name.ToUpperInvariant(), Info.SQLStatement, ReportQuestions ?? new List<CLS_ReportQuestionInfo>());
+                Info.StoredProcedure = CreateProcedure("usp_RPT_" + Info.Name.ToUpperInvariant(), Info.SQLStatement, ReportQuestions ?? new List<CLS_ReportQuestionInfo>(), Info.StoredProcedure);
             int id = Reports.Save(Info);
             CLS_Store<CLS_ReportQuestionInfo> q = Questions;
             foreach (CLS_ReportQuestionInfo old in q.FindBy(new CLS_ReportQuestionInfo { ReportId = id })) q.Delete(old.Id);
@@ -131,14 +132,15 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
             return id;
         }
 
-        private string CreateProcedure(string Name, string Sql, List<CLS_ReportQuestionInfo> ReportQuestions)
+        private string CreateProcedure(string Name, string Sql, List<CLS_ReportQuestionInfo> ReportQuestions, string Own)
         {
             string cn = string.IsNullOrEmpty(ConnectionString) ? LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString : ConnectionString;
-            if (SqlHelper.StoreProcedureExists(Name, cn)) return Name;
+            // The report's StoredProcedure names the procedure once the store has made it.
+            if (!string.Equals(Own, Name, StringComparison.OrdinalIgnoreCase) && SqlHelper.StoreProcedureExists(Name, cn)) return Own;
             // Dates are answered as text ('' for none), so the SQL reads them as it needs.
             string parameters = string.Join(", ", ReportQuestions.Select(q => string.Format("{0} {1} = NULL", q.FilterName,
                 q.FieldType == "NUMERO" ? "DECIMAL(18,6)" : q.FieldType == "SINO" ? "BIT" : "NVARCHAR(MAX)")));
-            SqlHelper.ExecuteNonQuery(string.Format("CREATE PROCEDURE [dbo].[{0}] {1}\r\nAS\r\nBEGIN\r\nSET NOCOUNT ON;\r\n{2}\r\nEND", Name, parameters, Sql), cn);
+            SqlHelper.ExecuteNonQuery(string.Format("CREATE OR ALTER PROCEDURE [dbo].[{0}] {1}\r\nAS\r\nBEGIN\r\nSET NOCOUNT ON;\r\n{2}\r\nEND", Name, parameters, Sql), cn);
             return Name;
         }
 
