@@ -9,7 +9,6 @@ using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CalculoDiesel;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos;
-using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.ERP;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
@@ -236,11 +235,7 @@ namespace AuditaNET.Tests
         static Func<string, object> PagosImportados()
         {
             var id = BatchTests.ImportPagos();
-            var cancelado = new System.Data.DataTable();
-            cancelado.Columns.Add("UUID");
-            cancelado.Columns.Add("FechaCancelacion", typeof(DateTime));
-            cancelado.Rows.Add(BatchTests.Cancelado, new DateTime(2024, 1, 25));
-            Assert.True(CLS_SATProcess_DAL.SetStatusByUUID(cancelado));
+            BatchTests.Cancel(BatchTests.Cancelado, new DateTime(2024, 1, 25));
             return id;
         }
 
@@ -251,16 +246,25 @@ namespace AuditaNET.Tests
                 FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
         }
 
-        /// <summary>The IVA refund report: the IVA of each invoice paid in the period in the share its payment complement paid, with the ERP payment.</summary>
+        /// <summary>The IVA refund report: the IVA of each invoice paid in the period in the share its valid payment complement paid, in pesos, with the ERP payment.</summary>
         [Fact]
         public void IvaRefundReportGivesTheIvaOfTheShareOfEachInvoicePaidInThePeriod()
         {
             string pago = "8B5C9DAE-6F70-4B8C-9DAE-1F2A3B4C5D42", factura = "6F408102-5D7E-4F90-B132-4D5E6F708105";
-            BatchTests.Import("iva/factura40.xml", "iva/pago40.xml");
+            string pagoUsd = "8B5C9DAE-6F70-4B8C-9DAE-1F2A3B4C5D43", facturaUsd = "6F408102-5D7E-4F90-B132-4D5E6F708106";
+            BatchTests.Import("iva/factura40.xml", "iva/pago40.xml", "iva/dolares40.xml", "iva/pagodolares40.xml");
             ErpPayment("PAG-IVA", pago, factura, 580, mes: 4);
-            var r = Assert.Single(LibraryTests.Report(CLS_Reports_BAL.GetOrCreateReportedevoluciónIVASAT(),
-                new System.Collections.Hashtable { { "@FHAINI", new DateTime(2024, 4, 1) }, { "@FHAFIN", new DateTime(2024, 4, 30) } }).Rows.Cast<System.Data.DataRow>());
-            Assert.Equal(new object[] { pago, factura, 580.0, 160.0, 80.0, "PAG-IVA" }, new[] { "UUIDPago", "UUIDFactura", "ImportePagado", "IvaFactura", "IvaPagado", "DocumentoERP" }.Select(c => r[c]));
+            Func<int, System.Data.DataRow[]> reporte = mes => LibraryTests.Report(CLS_Reports_BAL.GetOrCreateReportedevoluciónIVASAT(), new System.Collections.Hashtable {
+                { "@FHAINI", new DateTime(2024, mes, 1) }, { "@FHAFIN", new DateTime(2024, mes, 28) } }).Rows.Cast<System.Data.DataRow>().ToArray();
+            var r = reporte(4);
+            Assert.Equal(2, r.Length);
+            Assert.Equal(new object[] { pago, factura, 580.0, 160.0, 80.0, "PAG-IVA" }, new[] { "UUIDPago", "UUIDFactura", "ImportePagado", "IvaFactura", "IvaPagado", "DocumentoERP" }.Select(c => r[0][c]));
+            // 58 USD paid at the payment's 18 pesos, of an invoice of 116 USD with 16 of IVA at its 17 pesos.
+            Assert.Equal(new object[] { pagoUsd, facturaUsd, 1044.0, 1972.0, 272.0, 144.0 }, new[] { "UUIDPago", "UUIDFactura", "ImportePagado", "TotalFactura", "IvaFactura", "IvaPagado" }.Select(c => r[1][c]));
+            PagosImportados();
+            var enero = reporte(1).Select(x => x["UUIDPago"]).ToArray();
+            Assert.Contains(BatchTests.Pago33, enero);
+            Assert.DoesNotContain(BatchTests.Cancelado, enero);
         }
 
         static CLS_PagoConciliado_BAL Reconciliation()

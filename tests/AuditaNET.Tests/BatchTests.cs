@@ -64,6 +64,16 @@ namespace AuditaNET.Tests
             Assert.True(r.OK, r.Description);
         }
 
+        /// <summary>Marks the CFDI cancelled as the SAT status update does.</summary>
+        public static void Cancel(string uuid, DateTime fecha)
+        {
+            var t = new System.Data.DataTable();
+            t.Columns.Add("UUID");
+            t.Columns.Add("FechaCancelacion", typeof(DateTime));
+            t.Rows.Add(uuid, fecha);
+            Assert.True(LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess.CLS_SATProcess_DAL.SetStatusByUUID(t));
+        }
+
         public static int Count(string table, string where, params object[] nv) => Convert.ToInt32(Sql("SELECT COUNT(*) FROM " + table + " WHERE " + where, nv));
 
         [Fact]

@@ -172,17 +172,22 @@ namespace AuditaNET.Tests
             Assert.Equal("1:3:3:3480 3:1:1:1150 4:1:1:580", resumen(rep.GetOrCreateResumenAnualPagos2(), "MontoMXN"));
         }
 
-        /// <summary>The period comparison of the suppliers lists the issuers of the received CFDI, named as the supplier catalogue has them; the customers' one the receivers.</summary>
+        /// <summary>The period comparison of the suppliers lists the issuers of the received CFDI, named as the supplier catalogue has them; the customers' one the receivers.
+        /// Totals of the valid CFDI, in pesos.</summary>
         [Fact]
         public void SupplierComparisonListsTheIssuersOfTheReceivedCfdi()
         {
             BatchTests.Setup();
-            Assert.True(BatchTests.Run("admin admin ANRI " + BatchTests.Folder("cfdi40.xml", "pagos/nota40.xml", "iva/factura40.xml") + " 1 1 1 1 0 0 0 0").OK);
+            Assert.True(BatchTests.Run("admin admin ANRI " + BatchTests.Folder("cfdi40.xml", "pagos/nota40.xml", "iva/factura40.xml", "iva/dolares40.xml") + " 1 1 1 1 0 0 0 0").OK);
             var rep = new CLS_Reports_BAL();
             Func<int, DateTime, string> comparativo = (id, d) => string.Join(" ", Report(id, new Hashtable { { "@pInit1", d }, { "@pFin1", d.AddMonths(1).AddDays(-1) }, { "@pInit2", d.AddMonths(2) },
                 { "@pFin2", d.AddMonths(3).AddDays(-1) } }).Rows.Cast<DataRow>().Select(r => r["RFC"] + ":" + r["RazonSocial"] + ":" + Convert.ToDouble(r["TotalPeriodo1"]) + ":" + Convert.ToDouble(r["TotalPeriodo2"]) + ":" + Convert.ToDouble(r["Diferencia"])));
             Assert.Equal("IIA040805DZ4:INDISTRIA ILUMINADORA DE ALMACENES:116:1160:1044", comparativo(rep.getOrCreateReportComparativoSupplier(), new DateTime(2024, 2, 1)));
             Assert.Equal("XOJI740919U48:INGRID XODAR JIMENEZ:0:2900:2900", comparativo(rep.getOrCreateReportComparativoClient(), new DateTime(2023, 1, 1)));
+            // The invoice of 116 USD at its 17 pesos; the supplier's April invoice, once cancelled, is left out.
+            Assert.Equal("XOJI740919U48:INGRID XODAR JIMENEZ:0:1972:1972", comparativo(rep.getOrCreateReportComparativoClient(), new DateTime(2024, 2, 1)));
+            BatchTests.Cancel("6F408102-5D7E-4F90-B132-4D5E6F708105", new DateTime(2024, 4, 10));
+            Assert.Equal("IIA040805DZ4:INDISTRIA ILUMINADORA DE ALMACENES:116:0:-116", comparativo(rep.getOrCreateReportComparativoSupplier(), new DateTime(2024, 2, 1)));
         }
 
         [Fact]
