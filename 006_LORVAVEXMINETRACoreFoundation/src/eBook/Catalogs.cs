@@ -119,12 +119,13 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
         /// </summary>
         public int Save(CLS_ReportInfo Info, List<CLS_ReportQuestionInfo> ReportQuestions)
         {
+            ReportQuestions = ReportQuestions ?? new List<CLS_ReportQuestionInfo>();
             if (!string.IsNullOrWhiteSpace(Info.SQLStatement))
-                Info.StoredProcedure = CreateProcedure("usp_RPT_" + Info.Name.ToUpperInvariant(), Info.SQLStatement, ReportQuestions ?? new List<CLS_ReportQuestionInfo>(), Info.StoredProcedure);
+                Info.StoredProcedure = CreateProcedure("usp_RPT_" + Info.Name.ToUpperInvariant(), Info.SQLStatement, ReportQuestions, Info.StoredProcedure);
             int id = Reports.Save(Info);
             CLS_Store<CLS_ReportQuestionInfo> q = Questions;
             foreach (CLS_ReportQuestionInfo old in q.FindBy(new CLS_ReportQuestionInfo { ReportId = id })) q.Delete(old.Id);
-            foreach (CLS_ReportQuestionInfo n in ReportQuestions ?? new List<CLS_ReportQuestionInfo>())
+            foreach (CLS_ReportQuestionInfo n in ReportQuestions)
             {
                 n.Id = 0; n.ReportId = id;
                 q.Save(n);
