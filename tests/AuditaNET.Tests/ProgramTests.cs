@@ -82,6 +82,9 @@ namespace AuditaNET.Tests
             return uuid;
         }
 
+        /// <summary>The classification of the stored CFDI of that UUID.</summary>
+        static int AgrupacionOf(string uuid) => Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", uuid));
+
         static int Clasificacion(string nombre, string origen) =>
             Functions.InsertinBook("AgrupacionesSAT", new List<CLS_FieldValues> { new CLS_FieldValues("NombreSAT", nombre), new CLS_FieldValues("OrigenSAT", origen),
                 new CLS_FieldValues("TipoComprobanteSAT", "ingreso"), new CLS_FieldValues("IsDefaultSAT", true) }, null, Conn);
@@ -194,7 +197,7 @@ namespace AuditaNET.Tests
         {
             BatchTests.Import("cfdi40.xml");
             string a = BatchTests.Uuid40;
-            int mine = Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", a)), other = Clasificacion("Otras " + s_Uuid, "Clientes");
+            int mine = AgrupacionOf(a), other = Clasificacion("Otras " + s_Uuid, "Clientes");
             var day = new DateTime(2023, 3, 20);
             string c = Cfdi("Clientes", mine, day, cancelado: true), d = Cfdi("Clientes", other, day), e = Cfdi("Clientes", mine, day.AddMonths(1));
             BatchTests.Sql("UPDATE gGeneralConfig SET MostrarImpuestos = 1, MostrarImpuestosSum = 1");
@@ -220,11 +223,10 @@ namespace AuditaNET.Tests
         public void AnabListsTheCfdiOfEachSummaryRowClickedInTurnASupplierRowToo()
         {
             BatchTests.Import("complementos/cce33.xml", "complementos/pago40.xml");
-            Func<string, int> agrupacion = u => Convert.ToInt32(BatchTests.Sql("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", u));
             using (var frm = Anab(5, 2025))
             {
-                Assert.Equal(new[] { LibraryTests.Cce }, Rows(frm, agrupacion(LibraryTests.Cce)));
-                Assert.Contains(LibraryTests.Pago20, Rows(frm, agrupacion(LibraryTests.Pago20)));
+                Assert.Equal(new[] { LibraryTests.Cce }, Rows(frm, AgrupacionOf(LibraryTests.Cce)));
+                Assert.Contains(LibraryTests.Pago20, Rows(frm, AgrupacionOf(LibraryTests.Pago20)));
                 Assert.Contains(Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "ImportGrid1View").Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>(), c => c.Visible && c.Caption == "RFC Emisor");
             }
         }
@@ -326,8 +328,8 @@ namespace AuditaNET.Tests
                 Check(frm, moved);
                 Assert.Equal(new[] { "xANC140010:Asignar Agrupación" }, Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "AgrupacionBarButtonItem").PerformClick,
                     close: typeof(xANC140010), use: f => { Field<DevExpress.XtraEditors.LookUpEdit>(f, "AgrupacionLookUpEdit").EditValue = to; Call(f, "AceptSimpleButton_Click"); }));
-                Assert.Equal(to, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + moved + "'", Conn)));
-                Assert.Equal(from, Convert.ToInt32(SqlHelper.ExecuteScalar("SELECT AgrupacionIdSAT FROM gMaestraSAT WHERE UUIDSAT = '" + kept + "'", Conn)));
+                Assert.Equal(to, AgrupacionOf(moved));
+                Assert.Equal(from, AgrupacionOf(kept));
             }
         }
 
