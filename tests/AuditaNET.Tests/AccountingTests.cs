@@ -339,11 +339,12 @@ namespace AuditaNET.Tests
             ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura1, 1160, mes: 4);
             ErpPayment("PAG-R1", BatchTests.Pago33, BatchTests.Factura2, 1160, mes: 4);
             ErpPayment("PAG-R2", Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), 500, mes: 4);
+            // The library's install call makes the procedure of the report's name before the report is saved.
+            new CLS_PagosERP_BAL().VerifyStoredProcedureFacturasNoEmitidosComplementarios();
             bal.GetOrCreateReportPagosERPConciliados();
             bal.GetOrCreateReportPagosERPNoEmitidos();
             bal.GetOrCreateReportFacturasERPNoEmitidosComplementarios();
             bal.GetOrCreateReportPagosERPEstatusRFC();
-            new CLS_PagosERP_BAL().VerifyStoredProcedureFacturasNoEmitidosComplementarios();
             string archivo = Path.Combine(new CLS_ConfigERP_BAL().GetEntityObjectTopOne().ExitososPath, Empresa + ".txt");
             bal.ConciliarPagos("2024-04-01", "2024-04-30", "P", "", SavePaymentsNotIssued: true);
             Assert.StartsWith("PAG-R2|" + Proveedor + "|", Assert.Single(File.ReadAllLines(archivo)));

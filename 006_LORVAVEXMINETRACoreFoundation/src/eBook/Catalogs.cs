@@ -114,8 +114,8 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
 
         /// <summary>
         /// Saves the report and replaces its questions; returns its Id. A report with SQL runs as the procedure
-        /// usp_RPT_NAME (its StoredProcedure), made from the SQL with one parameter for each question at each save; a procedure of that
-        /// name that the store did not make (one the Sql scripts ship) is kept and not taken as the report's.
+        /// usp_RPT_NAME (its StoredProcedure), made from the SQL with one parameter for each question at each save; where a procedure of that
+        /// name that the store did not make stands (one the Sql scripts ship or an install call made), it is kept and the report's is usp_RPT_NAME_EBOOK.
         /// </summary>
         public int Save(CLS_ReportInfo Info, List<CLS_ReportQuestionInfo> ReportQuestions)
         {
@@ -137,7 +137,7 @@ namespace LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer
         {
             string cn = string.IsNullOrEmpty(ConnectionString) ? LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString : ConnectionString;
             // The report's StoredProcedure names the procedure once the store has made it.
-            if (!string.Equals(Own, Name, StringComparison.OrdinalIgnoreCase) && SqlHelper.StoreProcedureExists(Name, cn)) return Own;
+            if (!string.Equals(Own, Name, StringComparison.OrdinalIgnoreCase) && SqlHelper.StoreProcedureExists(Name, cn)) Name += "_EBOOK";
             // Dates are answered as text ('' for none), so the SQL reads them as it needs.
             string parameters = string.Join(", ", ReportQuestions.Select(q => string.Format("{0} {1} = NULL", q.FilterName,
                 q.FieldType == "NUMERO" ? "DECIMAL(18,6)" : q.FieldType == "SINO" ? "BIT" : "NVARCHAR(MAX)")));
