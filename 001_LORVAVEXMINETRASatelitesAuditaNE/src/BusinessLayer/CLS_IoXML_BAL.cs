@@ -1006,9 +1006,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                                             if (nodeComproImpuestos.HasChildNodes)
                                             {
                                                 Impuestos.Retenciones = new List<CLS_Retencion>();
-                                                foreach (XmlNode nodeComproRetencion in nodeComproImpuestos.ChildNodes)
+                                                foreach (XmlNode nodeComproRetencion in ((XmlElement)nodeComproImpuestos).GetElementsByTagName(nodePrefix + "Retencion"))
                                                 {
-                                                    if (nodeComproImpuestos.Name == nodePrefix + "Retencion")
+                                                    if (nodeComproRetencion.Name == nodePrefix + "Retencion")
                                                     {
                                                         CLS_RetencionSATInfo Retencion = new CLS_RetencionSATInfo();
                                                         foreach (XmlAttribute attr in nodeComproRetencion.Attributes)
@@ -1037,9 +1037,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                                             if (nodeComproImpuestos.HasChildNodes)
                                             {
                                                 Impuestos.Traslados = new List<CLS_Traslado>();
-                                                foreach (XmlNode nodeComproTraslado in nodeComproImpuestos.ChildNodes)
+                                                foreach (XmlNode nodeComproTraslado in ((XmlElement)nodeComproImpuestos).GetElementsByTagName(nodePrefix + "Traslado"))
                                                 {
-                                                    if (nodeComproImpuestos.Name == nodePrefix + "Traslado")
+                                                    if (nodeComproTraslado.Name == nodePrefix + "Traslado")
                                                     {
                                                         CLS_TrasladoSATInfo Traslado = new CLS_TrasladoSATInfo();
                                                         foreach (XmlAttribute attr in nodeComproTraslado.Attributes)
@@ -1456,11 +1456,11 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                 {
                     if (node.Name == "implocal:ImpuestosLocales")
                     {
-                        // Only the first "implocal:RetencionesLocales" element is read. ReadXml
-                        // builds a table from it whose rows are the withholding entries.
-                        if (node.GetElementsByTagName("implocal:RetencionesLocales").Count > 0)
+                        // Every "implocal:RetencionesLocales" element is read. ReadXml
+                        // builds a table from each one whose rows are the withholding entries.
+                        for (int i = 0; i < node.GetElementsByTagName("implocal:RetencionesLocales").Count; i++)
                         {
-                            XmlNode xmlNode = node.GetElementsByTagName("implocal:RetencionesLocales").Item(0);
+                            XmlNode xmlNode = node.GetElementsByTagName("implocal:RetencionesLocales").Item(i);
                             XmlTextReader reader = new
                                   XmlTextReader(xmlNode.OuterXml, XmlNodeType.Element, null);
                             DataSet dsImpuestos = new DataSet();
@@ -1520,7 +1520,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                     {
                         if (node.GetElementsByTagName("implocal:TrasladosLocales").Count > 0)
                         {
-                            // Unlike the 3.2 and withholding versions, every
+                            // As in the 3.2 and withholding versions, every
                             // "implocal:TrasladosLocales" element is read, one data set each.
                             for (int i = 0; i < node.GetElementsByTagName("implocal:TrasladosLocales").Count; i++)
                             {
@@ -1588,7 +1588,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         }
 
         /// <summary>
-        /// 3.2 version of SetTrasladosLocales33. It reads only the first
+        /// 3.2 version of SetTrasladosLocales33. It reads every
         /// "implocal:TrasladosLocales" element, does not log each name, and leaves the rate at the
         /// row's default.
         /// </summary>
@@ -1600,9 +1600,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                 {
                     if (node.Name == "implocal:ImpuestosLocales")
                     {
-                        if (node.GetElementsByTagName("implocal:TrasladosLocales").Count > 0)
+                        for (int i = 0; i < node.GetElementsByTagName("implocal:TrasladosLocales").Count; i++)
                         {
-                            XmlNode xmlNode = node.GetElementsByTagName("implocal:TrasladosLocales").Item(0);
+                            XmlNode xmlNode = node.GetElementsByTagName("implocal:TrasladosLocales").Item(i);
                             XmlTextReader reader = new
                                   XmlTextReader(xmlNode.OuterXml, XmlNodeType.Element, null);
                             DataSet dsImpuestos = new DataSet();
@@ -1900,12 +1900,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                                                                     {
                                                                         case "002":
                                                                         case "IVA":
-                                                                            d.Tras_Iva = TrasladoRow["Importe"] == null ? 0 :
+                                                                            d.Tras_Iva = TrasladoRow["Importe"] == DBNull.Value ? 0 :
                                                                                 Convert.ToDecimal(TrasladoRow["Importe"]);
                                                                             break;
                                                                         case "003":
                                                                         case "IEPS":
-                                                                            d.Tras_IEPS = TrasladoRow["Importe"] == null ? 0 :
+                                                                            d.Tras_IEPS = TrasladoRow["Importe"] == DBNull.Value ? 0 :
                                                                                 Convert.ToDecimal(TrasladoRow["Importe"]);
                                                                             break;
                                                                     }
