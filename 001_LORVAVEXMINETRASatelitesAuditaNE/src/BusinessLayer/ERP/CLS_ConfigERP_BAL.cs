@@ -290,8 +290,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP
         }
 
         /// <summary>
-        /// Returns the stored configuration. When there is none, or it has no template list, it
-        /// creates the default folders, inserts a default record and seeds the email templates.
+        /// Returns the stored configuration. When it has no template list, it seeds the email
+        /// templates for it. When there is none, it creates the default folders, inserts a default
+        /// record and seeds the email templates.
         /// </summary>
         public CLS_ConfigERPInfo FillDefaultDatabase()
         {
@@ -302,8 +303,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.ERP
                 if ((ConfigERPInfo != null) && (ConfigERPInfo.Plantillas != null))
                 {
                     // A stored configuration that already has its template list is returned as is,
-                    // re-read from the store, and nothing below runs. A missing configuration, or
-                    // one whose Plantillas is null, falls through to build a fresh default.
+                    // re-read from the store, and nothing below runs. A stored configuration whose
+                    // Plantillas is null gets the templates seeded and is returned re-read. A
+                    // missing configuration falls through to build a fresh default.
+                    return GetEntityObjectTopOne();
+                }
+                if (ConfigERPInfo != null)
+                {
+                    CreateERPTemplates();
                     return GetEntityObjectTopOne();
                 }
 
