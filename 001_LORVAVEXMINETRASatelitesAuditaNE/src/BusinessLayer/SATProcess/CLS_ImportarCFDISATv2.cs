@@ -129,7 +129,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             try
             {
                 CLS_gMaestraSAT_BAL _gMaestraBAL = new CLS_gMaestraSAT_BAL();
-                CLS_gMaestraSAT_DAL _gMaestraDAL = new CLS_gMaestraSAT_DAL();
+                CLS_gMaestraSAT_DAL _gMaestraDAL = new CLS_gMaestraSAT_DAL() { ConnectionString = ConnectionString };
 
                 var ConfGeneralInfo = ConfGeneralBAL.GetGeneralConfigInfo();
                 // When the configured folder is still the default relative one, it is resolved
