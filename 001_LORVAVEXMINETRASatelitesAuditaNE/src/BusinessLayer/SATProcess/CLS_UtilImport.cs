@@ -494,6 +494,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                                     ValorUnitario = concepto.ValorUnitario;
                                     Importe = concepto.Importe;
                                     Descuento = concepto.Descuento;
+                                    TrasladoImpuesto = ""; TrasladoTipoFactor = ""; RetencionImpuesto = ""; RetencionTipoFactor = "";
+                                    TrasladoBase = 0; TrasladoTasaoCuota = 0; TrasladoImporte = 0; RetencionBase = 0; RetencionTasaoCuota = 0; RetencionImporte = 0;
                                     if (concepto.Impuestos != null && concepto.Impuestos.Traslados != null && concepto.Impuestos.Traslados.Count > 0)
                                     {
                                         // Only the first transfer and the first withholding of
