@@ -496,8 +496,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             Row["FormaPago"] = Comprobante.formaDePago;
             Row["RFC"] = Comprobante.Receptor.rfc;
             Row["RazonSocial"] = Comprobante.Receptor.nombre;
-            // Domicilio is dereferenced with no null check, so a receiver without an address
-            // throws here.
+            // The address columns are filled only when the receiver has a Domicilio node;
+            // otherwise they keep their default values.
+            if (Comprobante.Receptor.Domicilio != null)
+            {
             Row["Calle"] = Comprobante.Receptor.Domicilio.calle;
             Row["NoExterior"] = Comprobante.Receptor.Domicilio.noExterior;
             Row["NoInterior"] = Comprobante.Receptor.Domicilio.noInterior;
@@ -508,6 +510,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             Row["Estado"] = Comprobante.Receptor.Domicilio.estado;
             Row["Pais"] = Comprobante.Receptor.Domicilio.pais;
             Row["CodigoPostal"] = Comprobante.Receptor.Domicilio.codigoPostal;
+            }
             Row["Email"] = DBNull.Value;
             // Subtotal is perceptions only (exempt plus taxed). Deductions are subtracted later,
             // in Total.
