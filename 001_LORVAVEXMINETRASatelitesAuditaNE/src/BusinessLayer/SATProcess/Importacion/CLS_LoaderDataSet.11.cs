@@ -98,7 +98,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                 case "riesgopuesto":
                                     Nomina.RiesgoPuesto = SubAttrib.Value;
                                     break;
-                                case "salariobasecotapoor":
+                                case "salariobasecotapor":
                                     Nomina.SalarioBaseCotApoor = Convert.ToDecimal(SubAttrib.Value);
                                     break;
                                 case "salariodiariointegrado":
@@ -458,6 +458,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     gRecibos.Rows.Add(NewRow2);
                                 }
                             }
+                        }
 
                             //Si existe percepcion del tipo JubilacionPensionRetiro
                             if (item.Percepciones.JubilacionPensionRetiro != null)
@@ -504,7 +505,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                                 gRecibos.Rows.Add(NewRow3);
                             }
-                        }
 
                     }
 
@@ -717,6 +717,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             Row["RazonSocial"] = Comprobante.Receptor.nombre;
 
             //La dirección fiscal debe ser siempre la que se encuentra explicita en el CFDi, aunque existan direcciones de despacho relacionadas.
+            if (Comprobante.Receptor.Domicilio != null)
+            {
             Row["Calle"] = Comprobante.Receptor.Domicilio.calle;
             Row["NoExterior"] = Comprobante.Receptor.Domicilio.noExterior;
             Row["NoInterior"] = Comprobante.Receptor.Domicilio.noInterior;
@@ -727,6 +729,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             Row["Estado"] = Comprobante.Receptor.Domicilio.estado;
             Row["Pais"] = Comprobante.Receptor.Domicilio.pais;
             Row["CodigoPostal"] = Comprobante.Receptor.Domicilio.codigoPostal;
+            }
 
             Row["Email"] = System.DBNull.Value;
 
