@@ -141,7 +141,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             // SubsidioAlEmpleo
                             if (Ds.Tables.Contains("SubsidioAlEmpleo"))
                             {
-                                foreach (DataRow item in Ds.Tables["SubsidioAlEmpleo"].Rows)
+                                foreach (DataRow item in ChildRowsOf(op, Ds.Tables["SubsidioAlEmpleo"]))
                                 {
                                     CFDLib.Entities.Complementos.Nomina12.SubsidioAlEmpleoEntity se = new CFDLib.Entities.Complementos.Nomina12.SubsidioAlEmpleoEntity();
                                     if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado") && item["SubsidioCausado"] != DBNull.Value)
@@ -153,7 +153,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             // CompensacionSaldosAFavor
                             if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
                             {
-                                foreach (DataRow item in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+                                foreach (DataRow item in ChildRowsOf(op, Ds.Tables["CompensacionSaldosAFavor"]))
                                 {
                                     CFDLib.Entities.Complementos.Nomina12.CompensacionSaldosAFavorEntity cs = new CFDLib.Entities.Complementos.Nomina12.CompensacionSaldosAFavorEntity();
                                     if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor") && item["SaldoAFavor"] != DBNull.Value)
@@ -508,6 +508,18 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             {
                 throw new Exception(ex.Message + "\n" + ex.StackTrace);
             }
+        }
+
+        /// <summary>
+        /// Returns the rows of child that belong to parent through a nested relation. When no
+        /// relation links the two tables, every row of child is returned.
+        /// </summary>
+        private static IEnumerable<DataRow> ChildRowsOf(DataRow parent, DataTable child)
+        {
+            foreach (DataRelation rel in parent.Table.ChildRelations)
+                if (rel.ChildTable == child)
+                    return parent.GetChildRows(rel);
+            return child.Rows.Cast<DataRow>();
         }
         #endregion
     }
