@@ -125,8 +125,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                     }
 
 
-                    // Every OtroPago row is built here. The SubsidioAlEmpleo and
-                    // CompensacionSaldosAFavor tables are not keyed to a particular OtroPago.
+                    // Every OtroPago row is built here. Each one reads only the SubsidioAlEmpleo
+                    // and CompensacionSaldosAFavor rows nested under it.
                     if (Ds.Tables.Contains("OtrosPagos") && Ds.Tables.Contains("OtroPago") && Ds.Tables["OtroPago"].Rows.Count > 0)
                     {
                         Obj.OtrosPagos = new List<CFDLib.Entities.Complementos.Nomina12.OtroPagoEntity>();
@@ -147,9 +147,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                             if (Ds.Tables.Contains("SubsidioAlEmpleo"))
                             {
-                                // Each SubsidioAlEmpleo row replaces the last, so every OtroPago
-                                // gets the subsidy from the final row of the table.
-                                foreach (DataRow subsidio in Ds.Tables["SubsidioAlEmpleo"].Rows)
+                                // Only the SubsidioAlEmpleo rows nested in this OtroPago are read.
+                                foreach (DataRow subsidio in ChildRowsOf(Row, Ds.Tables["SubsidioAlEmpleo"]))
                                 {
                                     CFDLib.Entities.Complementos.Nomina12.SubsidioAlEmpleoEntity subsidioalempleo = new CFDLib.Entities.Complementos.Nomina12.SubsidioAlEmpleoEntity();
                                     if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado"))
@@ -163,8 +162,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
                             {
                                 // This follows the same rule as the subsidy: each OtroPago
-                                // receives the last CompensacionSaldosAFavor row.
-                                foreach (DataRow saldoafavor in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+                                // receives only its own CompensacionSaldosAFavor row.
+                                foreach (DataRow saldoafavor in ChildRowsOf(Row, Ds.Tables["CompensacionSaldosAFavor"]))
                                 {
                                     CFDLib.Entities.Complementos.Nomina12.CompensacionSaldosAFavorEntity compensacionsaldosafavor = new CFDLib.Entities.Complementos.Nomina12.CompensacionSaldosAFavorEntity();
                                     if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor"))
