@@ -302,8 +302,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         }
                     }
 
-                    // Other payments are built from the OtroPago table as a whole, not per
-                    // payment.
+                    // Other payments are built from the OtroPago table, each with the rows nested
+                    // under it.
                     if (Ds.Tables.Contains("OtrosPagos") && Ds.Tables.Contains("OtroPago") && Ds.Tables["OtroPago"].Rows.Count > 0)
                     {
                         nomina12Comp.OtrosPagos = new List<OtroPagoEntity>();
@@ -322,12 +322,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     otroPago.Importe = Convert.ToDecimal(drow["Importe"].ToString());
                             }
 
-                            // Every payment gets the last SubsidioAlEmpleo row in the data set,
-                            // because the table is not filtered by parent row. With two payments
-                            // and one subsidy row, both payments carry the same subsidy.
+                            // Each payment gets the last SubsidioAlEmpleo row nested under it.
                             if (Ds.Tables.Contains("SubsidioAlEmpleo"))
                             {
-                                foreach (DataRow rSubsidio in Ds.Tables["SubsidioAlEmpleo"].Rows)
+                                foreach (DataRow rSubsidio in ChildRowsOf(drow, Ds.Tables["SubsidioAlEmpleo"]))
                                 {
                                     SubsidioAlEmpleoEntity SubsidioAlEmpleo = new SubsidioAlEmpleoEntity();
                                     if (Ds.Tables["SubsidioAlEmpleo"].Columns.Contains("SubsidioCausado"))
@@ -341,10 +339,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             }
 
                             // The same applies to the balance compensation: each payment ends up
-                            // with the last CompensacionSaldosAFavor row of the whole table.
+                            // with the last CompensacionSaldosAFavor row nested under it.
                             if (Ds.Tables.Contains("CompensacionSaldosAFavor"))
                             {
-                                foreach (DataRow rCompensacion in Ds.Tables["CompensacionSaldosAFavor"].Rows)
+                                foreach (DataRow rCompensacion in ChildRowsOf(drow, Ds.Tables["CompensacionSaldosAFavor"]))
                                 {
                                     CompensacionSaldosAFavorEntity CompensacionSaldosAFavor = new CompensacionSaldosAFavorEntity();
                                     if (Ds.Tables["CompensacionSaldosAFavor"].Columns.Contains("SaldoAFavor"))
