@@ -281,6 +281,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         // Counts tables, so it is 1 only on the first pass, which selects the
                         // in-place update over a new document.
                         TiDNDG += 1;
+                        num += 1;
                     }
                 }
                 else
