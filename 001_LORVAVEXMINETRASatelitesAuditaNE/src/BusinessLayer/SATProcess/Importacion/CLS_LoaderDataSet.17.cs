@@ -164,9 +164,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         CopyRow("gComprobanteDET", 0, "", varlistaComprobanteDET, "ClaveGuidDet", ClaveGuidDetOld, "TEXTO");
 
                         #endregion
-                        int NUMDOC_IP = data.Tables["ImpuestoProducto"].Rows.Count;
+                        int NUMDOC_IP = data.Tables["ImpuestoProducto"].Rows.Count + 1;
                         varlistImpCommon["ClaveGuidDet"] = ClaveGuidDet.ToString();
-                        CopyRow("ImpuestoProducto", NUMDOC_IP, "NUM_DOC", varlistImpCommon, "ClaveGuidDet", ClaveGuidDet.ToString(), "TEXTO");
+                        CopyRow("ImpuestoProducto", NUMDOC_IP, "NUM_DOC", varlistImpCommon, "ClaveGuidDet", ClaveGuidDetOld, "TEXTO");
                     }
                 }
 
@@ -175,7 +175,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                 #region ImpuestosTraslados
 
-                int NUMDOC2 = data.Tables["ImpuestosTraslados"].Rows.Count;
+                int NUMDOC2 = data.Tables["ImpuestosTraslados"].Rows.Count + 1;
                 varlistaImpuestosTraslados.Add("IdComprobante", NUM_DOC.ToString());
                 // Transferred taxes hang off the gMaestra id, not the header id. Source rows are
                 // found by IdMaestra, and the copies point to NUM_DOC.
@@ -185,7 +185,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                 #region ImpuestosRetenciones
 
-                int NUMDOC3 = data.Tables["ImpuestosRetenciones"].Rows.Count;
+                int NUMDOC3 = data.Tables["ImpuestosRetenciones"].Rows.Count + 1;
                 varlistaImpuestosRetenciones.Add("IdComprobante", NUM_DOC.ToString());
                 CopyRow("ImpuestosRetenciones", NUMDOC3, "NUM_DOC", varlistaImpuestosRetenciones, "IdComprobante", IdMaestra.ToString(), "NUMERO");
 
@@ -194,7 +194,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                 #region AddendaNumOrden
 
-                int NUMDOC4 = data.Tables["AddendaNumOrden"].Rows.Count;
+                int NUMDOC4 = data.Tables["AddendaNumOrden"].Rows.Count + 1;
                 varlistAddenda.Add("UUID", UUIDGeneric);
                 // Order-number addenda and, below, fuel statements are linked by UUID text rather
                 // than by a numeric id.
@@ -266,7 +266,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                                 #region MercanciaDescripcionEspecifica
 
-                                int NUMDOC_ME = data.Tables["MercanciaDescripcionEspecifica"].Rows.Count;
+                                int NUMDOC_ME = data.Tables["MercanciaDescripcionEspecifica"].Rows.Count + 1;
                                 // Specific descriptions follow their goods row. Source rows are
                                 // matched by NUMDOC_E, and the copies point to the new iMercancia.
                                 varlistMercanciaDescEsp["OperacionId"] = iMercancia.ToString();
@@ -287,7 +287,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                 #region EstadoDeCuentaCombustible
 
                 varlistSpecificFile_EstadoCuentaComb.Add("UUID", UUIDGeneric);
-                int NUMDOC5 = data.Tables["EstadoDeCuentaCombustible"].Rows.Count;
+                int NUMDOC5 = data.Tables["EstadoDeCuentaCombustible"].Rows.Count + 1;
                 CopyRow("EstadoDeCuentaCombustible", NUMDOC5, "NUM_DOC", varlistSpecificFile_EstadoCuentaComb, "UUID", UUID, "TEXTO");
 
                 #endregion
