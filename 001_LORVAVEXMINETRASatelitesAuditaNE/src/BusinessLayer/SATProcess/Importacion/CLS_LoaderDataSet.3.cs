@@ -308,9 +308,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                     }
                 }
 
-                // Matches exactly 10, not 10 and above, so it runs only when the failure came
-                // after the payments step.
-                if (LevelOfRemove == 10)
+                // Matches 10 and above, so it runs whenever the failure came after the payments
+                // step.
+                if (LevelOfRemove >= 10)
                 {
                     // LIKE '%UUID%' picks every master row whose UUID contains this one as a
                     // substring, which can include the current invoice's own row.
@@ -394,11 +394,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                             // Recurses with level 9 and remove true, so the payment document's own
                             // master, header, detail and lower-level rows are deleted. A level
-                            // below 10 keeps the recursion from entering this block again.
+                            // below 10 keeps the recursion from entering this block again. From level
+                            // 11 the receipts block below deletes them, after its gRecibos rows.
+                            if (LevelOfRemove == 10)
                             RemoveRowTablesBulk(
                                 PagoIdgMaestra,
                                 Convert.ToInt32(drgComprobanteENCPago[0]["NUM_DOC"]),
-                                LevelOfRemove == 11 ? 9 : LevelOfRemove - 1,
+                                LevelOfRemove >= 10 ? 9 : LevelOfRemove - 1,
                                 true);
                         }
                     }
@@ -407,7 +409,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                 // Same pattern as level 10, applied to receipts. An ENC lookup that finds nothing
                 // leaves ComprobanteId at 0, and that 0 is used for the gRecibos filter and the
                 // recursive call.
-                if (LevelOfRemove == 11)
+                if (LevelOfRemove >= 11)
                 {
                     DataRow[] drgMaestraRecibo = data.Tables["gMaestra"].Select("UUID like '%" + UUID + "%'");
                     foreach (DataRow drgM in drgMaestraRecibo)
@@ -428,12 +430,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             }
                         }
 
-                        // Level 11 maps to 9 here, so the recursion stops short of the payment and
-                        // receipt blocks.
+                        // Level 11 and above map to 9 here, so the recursion stops short of the
+                        // payment and receipt blocks.
                         RemoveRowTablesBulk(
                                 Convert.ToInt32(drgM["NUM_DOC"]),
                                 ComprobanteId,
-                                LevelOfRemove == 11 ? 9 : LevelOfRemove - 1,
+                                LevelOfRemove >= 11 ? 9 : LevelOfRemove - 1,
                                 true);
                     }
 
