@@ -299,9 +299,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     // tax summary id through OperacionId and not to the payment.
                                     if (child.HasChildNodes)
                                     {
-                                        foreach (XmlNode childHijo in child.ChildNodes)                                        
+                                        foreach (XmlNode childHijo in ((XmlElement)child).GetElementsByTagName(strPrefix + "Retencion"))                                        
                                         {
-                                            if (child.Name != strPrefix + "Retencion") continue;
+                                            if (childHijo.Name != strPrefix + "Retencion") continue;
                                             Int32 intCountRetencion = (data.Tables["ComplementosPagosRetencion"].Rows.Count);                                            
                                             DataRow rowRetenciones = data.Tables["ComplementosPagosRetencion"].NewRow();
                                             rowRetenciones["CVE_ENC"] = intCountRetencion + 1;
@@ -355,9 +355,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     }
                                     if (child.HasChildNodes)
                                     {
-                                        foreach (XmlNode childHijo in child.ChildNodes)
+                                        foreach (XmlNode childHijo in ((XmlElement)child).GetElementsByTagName(strPrefix + "Traslado"))
                                         {
-                                            if (child.Name != strPrefix + "Traslado") continue;
+                                            if (childHijo.Name != strPrefix + "Traslado") continue;
                                             Int32 intCountTraslado = (data.Tables["ComplementosPagosTraslado"].Rows.Count);
                                             DataRow rowTraslado = data.Tables["ComplementosPagosTraslado"].NewRow();
                                             rowTraslado["CVE_ENC"] = intCountTraslado + 1;
