@@ -153,6 +153,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             // stays true and the break after the finally block runs.
             int intento = 1, Maxintentos = 3;
             bool _controlImportacion = true;
+            bool xmlRepaired = false;
             while (intento <= Maxintentos)
             {
                 try
@@ -184,7 +185,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                     bool validateFileExist = File.Exists(validatePath);
                     // Reparar xml para poder importarlo
                     if (validateFileExist)
+                    {
                         RepairXmlSchema(xmlPath, version);
+                        xmlRepaired = true;
+                    }
 
                     switch (version)
                     {
@@ -205,8 +209,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                     if (validateFileExist)
                         RestoreXmlSchema(xmlPath, XmlContent);
                 }
-                catch (System.OutOfMemoryException)
+                catch (System.OutOfMemoryException oomEx)
                 {
+                    vErrorMessage = oomEx.Message;
                     // The attempt count is raised before the comparison. So on the first memory
                     // failure intento goes to 2 and the file is retried, and on the second it goes
                     // to 3, which equals Maxintentos, so the file is logged and the loop ends.
@@ -236,8 +241,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                 }
                 finally
                 {
-                    // When a retry is pending, this block does nothing: the file stays where it is
-                    // and nothing is logged, so the next attempt can read it again.
+                    if (xmlRepaired)
+                    {
+                        RestoreXmlSchema(xmlPath, XmlContent);
+                        xmlRepaired = false;
+                    }
+                    // When a retry is pending, the file stays where it is and nothing is logged,
+                    // so the next attempt can read it again.
                     if (_controlImportacion)
                     {
                         // verificar y mover el archivo a la carpeta de erroress
@@ -473,9 +483,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             }
         }
         /// <summary>
-        /// Only the root element itself is checked, once for each top-level node of the document.
-        /// It is returned only if its name contains "Addenda" and it has children, so nested
-        /// Addenda elements are never found here.
+        /// Each direct child of the root element is checked. The first one whose name contains
+        /// "Addenda" and that has children is returned; deeper Addenda elements are not searched.
         /// </summary>
         private static System.Xml.XmlNode GetAddendaNode(string XmlContent)
         {
@@ -483,10 +492,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
             {
                 if (string.IsNullOrWhiteSpace(XmlContent))
                     throw new Exception("No recibí los parámetros necesarios para ejecutar esta función.");
-
-                // This substitution applies only to the local copy used for the search. The
-                // caller's text keeps "Antigüedad".
-                XmlContent = XmlContent.Replace("Antigüedad","Antiguedad");
 
                 System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
                 try
@@ -504,12 +509,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                     System.Xml.XmlNode xmlRoot = xmlDocument.DocumentElement;
                     if (xmlRoot != null && xmlRoot.ChildNodes != null && xmlRoot.ChildNodes.Count > 0)
                     {
-                        foreach (System.Xml.XmlNode iNode in xmlDocument.ChildNodes)
+                        foreach (System.Xml.XmlNode iNode in xmlRoot.ChildNodes)
                         {
-                            if (xmlRoot.Name.Contains("Addenda"))
+                            if (iNode.Name.Contains("Addenda"))
                             {
-                                if (xmlRoot.HasChildNodes)
-                                    return xmlRoot;
+                                if (iNode.HasChildNodes)
+                                    return iNode;
                             }
                                
                         }
