@@ -297,13 +297,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATWSProcess
             string X509Certificate = Convert.ToBase64String(request.Signature.KeyInfo.X509Data.X509Certificate, 0, request.Signature.KeyInfo.X509Data.X509Certificate.Length); ;
             spWs.AppendLine(string.Format(@"<Signature xmlns=""http://www.w3.org/2000/09/xmldsig#"">"));
             spWs.AppendLine(string.Format(@"<SignedInfo>"));
-            spWs.AppendLine(string.Format(@"<CanonicalizationMethod Algorithm=""http://www.w3.org/TR/2001/REC-xml-c14n20010315""/>"));
+            spWs.AppendLine(string.Format(@"<CanonicalizationMethod Algorithm=""http://www.w3.org/TR/2001/REC-xml-c14n-20010315""/>"));
             spWs.AppendLine(string.Format(@"<SignatureMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#rsa-sha1""/>"));
             spWs.AppendLine(string.Format(@"<Reference URI="""">"));
             spWs.AppendLine(string.Format(@"<Transforms>"));
-            spWs.AppendLine(string.Format(@"Transform Algorithm=""http://www.w3.org/2000/09/xmldsig#envelopedsignature""/"));
+            spWs.AppendLine(string.Format(@"<Transform Algorithm=""http://www.w3.org/2000/09/xmldsig#enveloped-signature""/>"));
             spWs.AppendLine(string.Format(@"</Transforms>"));
-            spWs.AppendLine(string.Format(@"DigestMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#sha1""/>"));
+            spWs.AppendLine(string.Format(@"<DigestMethod Algorithm=""http://www.w3.org/2000/09/xmldsig#sha1""/>"));
             spWs.AppendLine(string.Format(@"<DigestValue>{0}</DigestValue>", digestValue));
             spWs.AppendLine(string.Format(@"</Reference>"));
             spWs.AppendLine(string.Format(@"</SignedInfo>"));
