@@ -123,10 +123,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
                 LoadStepDefault();
 
                 var rutasZipDescargados = new List<string>();
+                var puedeDescargar = CanExecuteStep(estatus.EstatusAuditaNET, Estatus.Descargando);
                 rutasZipDescargados = Execute_Descarga(ref estatus);
 
                 // isRecovering is reset to false at the start of Execute_Descarga, so this chooses
                 // Descargado unless something sets the flag afterwards.
+                if (puedeDescargar)
                 ChangeEstatus(ref estatus, isRecovering ? Estatus.Recuperado : Estatus.Descargado);               
 
                 LoadData();
