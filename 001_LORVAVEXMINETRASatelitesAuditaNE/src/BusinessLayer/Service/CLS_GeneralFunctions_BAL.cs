@@ -60,7 +60,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
                 // concatenation. A stray quote would split an sc.exe argument. sc.exe needs the
                 // space after "=" in binpath=, start= and displayname=, so these options must keep
                 // that spacing.
-                ps.StartInfo.Arguments = "create \"" + servicio.Replace("\"", "") + "\" binpath=\"" + ServicePath.Replace("\"", "") + "\" start=auto displayname=\"AuditaNetService (" + displayName + ")\"";
+                ps.StartInfo.Arguments = "create \"" + servicio.Replace("\"", "") + "\" binpath= \"" + ServicePath.Replace("\"", "") + "\" start= auto displayname= \"AuditaNetService (" + displayName + ")\"";
                 // The "runas" verb only takes effect when the shell launches the process
                 // (UseShellExecute, the default on .NET Framework). That is what lets sc.exe ask
                 // for elevation.
