@@ -151,6 +151,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
                 }
                 ChangeEstatus(ref _SolicitudInfo, _SolicitudInfo.EstatusAuditaNET);
                 Processing = false;
+                throw;
             }
         }
         private void ImportProcessCompleted(RunWorkerCompletedEventArgs e)
@@ -342,8 +343,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             if (!RLocal) currentStep--;
             if (!RCentral) currentStep--;
             ChangeStatusProgress(currentStep, 0, "En Proceso", "Importando...");
-            // ImportBAL is the instance the timer polls for progress, while the import itself runs
-            // on ImportBAL2.
+            // ImportBAL is the instance the timer polls for progress, and the import itself runs
+            // on it as well.
             ImportBAL = new CLS_ImportarCFDISATv2("");
             ImportBAL.PathXMLs = FinalPathZip;
             ImportBAL.ProgressImport = 0;
@@ -353,10 +354,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             string Mssg = string.Empty;
             try
             {
-                CLS_ImportarCFDISATv2 ImportBAL2 = new CLS_ImportarCFDISATv2("");
-                ImportBAL2.StartImport(_WSSolicitud, FinalPathZip);
+                Mssg = ImportBAL.StartImport(_WSSolicitud, FinalPathZip);
+                if (!string.IsNullOrWhiteSpace(Mssg)) throw new Exception(Mssg);
             }
-            catch (Exception ex) { Mssg = ex.Message; }
+            catch (Exception ex) { Mssg = ex.Message; ImportTimer.Stop(); throw; }
             // The completion handler is called synchronously with the captured message, not as a
             // cancellation.
             ImportProcessCompleted(new RunWorkerCompletedEventArgs(Mssg, null, false));
