@@ -37,6 +37,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
         private readonly Timer WaitTimer = new Timer();
         private string MonitorConfigPath = Resources.MonitorConfigFileName;
         private bool Processing = false;
+        private readonly object QueueLock = new object();
 
         #endregion
 
@@ -144,6 +145,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
 
         private void VerifyTimer_Tick(object sender, EventArgs e)
         {
+            lock (QueueLock)
             try
             {
                 //Carga la cantidad de segundos para ejecutar el proceso
@@ -184,6 +186,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
         /// </summary>
         private void ContinuosTimer_Tick(object sender, EventArgs e)
         {
+            lock (QueueLock)
             try
             {
                 // The tick stops its own timer first so that a slow pass can never overlap the
@@ -249,6 +252,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
                     }
                     catch (Exception exx)
                     {
+                        descargandoTMP.Add(item);
                         Log(string.Format("Error al encolar descarga (Proyecto: {0}, NumDocSolicitud: {1}). {2}"
                         , item.IdProyecto, item.IdSolicitudSAT, exx.Message));
                     }
