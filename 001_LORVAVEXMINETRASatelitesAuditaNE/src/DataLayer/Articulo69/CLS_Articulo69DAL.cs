@@ -226,7 +226,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
             // other currency multiplies by the rate. Every type except 'ingreso' is negated.
             // Example: 100 USD at rate 20 gives 2000 as ingreso and -2000 otherwise.
             sqlCommand.AppendLine("case when TipoComprobanteSAT = 'ingreso' then case when MonedaSAT = 'MXN' or isnull(TipoCambioSAT,0)= 0 then TotalSAT else TotalSAT* TipoCambioSAT end  else case when MonedaSAT = 'MXN'or isnull(TipoCambioSAT,0)= 0 then TotalSAT *-1 else TotalSAT* TipoCambioSAT *-1 end end as TotalSAT,");
-            sqlCommand.AppendLine("MonedaSAT,VersionSAT,FormaDePagoSAT,MetodoDePagoSAT, cast((0) as bit) as Marcar,OrigenSAT AS Origen, convert(bit, CanceladoSAT) as Cancelado, case when TipoComprobanteSAT='ingreso' then 'Factura' when TipoComprobanteSAT = 'pago' then 'Pago' when TipoComprobanteSAT = 'trasaldo' then 'Traslado' else  'Nota de Crédito' end as TipoComprobante");
+            sqlCommand.AppendLine("MonedaSAT,VersionSAT,FormaDePagoSAT,MetodoDePagoSAT, cast((0) as bit) as Marcar,OrigenSAT AS Origen, convert(bit, CanceladoSAT) as Cancelado, case when TipoComprobanteSAT='ingreso' then 'Factura' when TipoComprobanteSAT = 'pago' then 'Pago' when TipoComprobanteSAT = 'traslado' then 'Traslado' else  'Nota de Crédito' end as TipoComprobante");
             sqlCommand.AppendLine("into #auditanet");
             sqlCommand.AppendLine("from #fact_auditanet fa inner join gMaestraSAT GMS on fa.NUM_DOC = GMS.NUM_DOC");
             sqlCommand.AppendLine("");
@@ -234,7 +234,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
             sqlCommand.AppendLine("--Paso 5.Guardar en una tabla temporal todos los datos de las facturas encontradas en guardata");
             sqlCommand.AppendLine("select cast((0) as bit) as IsAuditaNet, cast((1) as bit) as IsGuardata, GM.NUM_DOC, Serie as SerieSAT, Folio as FolioSAT, FechaFacturacion as FechaFacturacionSAT, FechaTimbrado as FechaTimbradoSAT, case Origen when 'Proveedores' then RFCEmisor else RFCReceptor end as RFC, case Origen when 'Proveedores' then RazonSocialEmisor else RazonSocialReceptor end as RazonSocialReceptorSAT,UUID as UUIDSAT, Descuento as DescuentoSAT,");
             sqlCommand.AppendLine("case when TipoComprobante = 'ingreso' then case when Moneda = 'MXN' or isnull(TipoCambio,0)= 0 then Total else Total* TipoCambio end  else case when Moneda = 'MXN'or isnull(TipoCambio,0)= 0 then Total *-1 else Total* TipoCambio *-1 end end as TotalSAT,");
-            sqlCommand.AppendLine("Moneda, Version, FormaDePago, MetodoDePago, cast((0) as bit) as Marcar, GM.Origen AS Origen, Convert(bit, Cancelado) as Cancelado, case when TipoComprobante='ingreso' then 'Factura' when TipoComprobante = 'pago' then 'Pago' when TipoComprobante = 'trasaldo' then 'Traslado' else  'Nota de Crédito' end as TipoComprobante");
+            sqlCommand.AppendLine("Moneda, Version, FormaDePago, MetodoDePago, cast((0) as bit) as Marcar, GM.Origen AS Origen, Convert(bit, Cancelado) as Cancelado, case when TipoComprobante='ingreso' then 'Factura' when TipoComprobante = 'pago' then 'Pago' when TipoComprobante = 'traslado' then 'Traslado' else  'Nota de Crédito' end as TipoComprobante");
             sqlCommand.AppendLine("into #guardata");
             sqlCommand.AppendLine("from #fact_guardata fg inner join @gMaestra GM on fg.num_doc = GM.num_doc");
             sqlCommand.AppendLine("");
@@ -317,14 +317,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                 sqlCommandRfCs.AppendLine("select r.RFC, GM.NUM_DOC into #fact_guardata from #tmpRFC r inner join " + HeaderTableNamegMaestra + " GM on r.RFC = GM.RFCEmisor where GM.NUM_DOC>0 and GM.Origen='Proveedores'");
                 sqlCommandRfCs.AppendLine("insert into #fact_guardata select r.RFC, GM.NUM_DOC from #tmpRFC r inner join " + HeaderTableNamegMaestra + " GM on r.RFC = GM.RFCReceptor where GM.NUM_DOC>0 and GM.Origen='Clientes'");
                 sqlCommandRfCs.AppendLine("--Paso 4.Guardar en una tabla temporal todos los datos de las facturas encontradas en auditanet");
-                sqlCommandRfCs.AppendLine("select cast((1) as bit) as IsAuditaNet, cast((0) as bit) as IsGuardata, GMS.NUM_DOC, SerieSAT, FolioSAT, FechaFacturacionSAT, FechaTimbradoSAT, fa.RFC, RazonSocialEmisorSAT,UUIDSAT,DescuentoSAT,");
+                sqlCommandRfCs.AppendLine("select cast((1) as bit) as IsAuditaNet, cast((0) as bit) as IsGuardata, GMS.NUM_DOC, SerieSAT, FolioSAT, FechaFacturacionSAT, FechaTimbradoSAT, fa.RFC, case OrigenSAT when 'Proveedores' then RazonSocialEmisorSAT else RazonSocialReceptorSAT end as RazonSocialEmisorSAT,UUIDSAT,DescuentoSAT,");
                 sqlCommandRfCs.AppendLine("case when TipoComprobanteSAT = 'ingreso' then case when MonedaSAT = 'MXN' or isnull(TipoCambioSAT,0)= 0 then TotalSAT else TotalSAT* TipoCambioSAT end  else case when MonedaSAT = 'MXN'or isnull(TipoCambioSAT,0)= 0 then TotalSAT *-1 else TotalSAT* TipoCambioSAT *-1 end end as TotalSAT,");
                 sqlCommandRfCs.AppendLine("MonedaSAT,VersionSAT,FormaDePagoSAT,MetodoDePagoSAT, cast((0) as bit) as Marcar,OrigenSAT AS Origen,cast(GMS.CanceladoSAT as bit) Cancelado");
                 sqlCommandRfCs.AppendLine("into #auditanet");
                 sqlCommandRfCs.AppendLine("from #fact_auditanet fa inner join gMaestraSAT GMS on fa.NUM_DOC = GMS.NUM_DOC");
 
                 sqlCommandRfCs.AppendLine("--Paso 5.Guardar en una tabla temporal todos los datos de las facturas encontradas en guardata");
-                sqlCommandRfCs.AppendLine("select cast((0) as bit) as IsAuditaNet, cast((1) as bit) as IsGuardata, GM.NUM_DOC, Serie as SerieSAT, Folio as FolioSAT, FechaFacturacion as FechaFacturacionSAT, FechaTimbrado as FechaTimbradoSAT, fg.RFC, RazonSocialReceptor as RazonSocialReceptorSAT,UUID as UUIDSAT, Descuento as DescuentoSAT,");
+                sqlCommandRfCs.AppendLine("select cast((0) as bit) as IsAuditaNet, cast((1) as bit) as IsGuardata, GM.NUM_DOC, Serie as SerieSAT, Folio as FolioSAT, FechaFacturacion as FechaFacturacionSAT, FechaTimbrado as FechaTimbradoSAT, fg.RFC, case GM.Origen when 'Proveedores' then RazonSocialEmisor else RazonSocialReceptor end as RazonSocialReceptorSAT,UUID as UUIDSAT, Descuento as DescuentoSAT,");
                 sqlCommandRfCs.AppendLine("case when TipoComprobante = 'ingreso' then case when Moneda = 'MXN' or isnull(TipoCambio,0)= 0 then Total else Total* TipoCambio end  else case when Moneda = 'MXN'or isnull(TipoCambio,0)= 0 then Total *-1 else Total* TipoCambio *-1 end end as TotalSAT,");
                 sqlCommandRfCs.AppendLine("Moneda, Version, FormaDePago, MetodoDePago, cast((0) as bit) as Marcar, GM.Origen AS Origen,cast(GM.Cancelado as bit) Cancelado");
                 sqlCommandRfCs.AppendLine("into #guardata");
@@ -1071,7 +1071,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     sqlCommand.AppendLine("BEGIN  ");
                     sqlCommand.AppendLine("insert into #Articulo69 ");
                     sqlCommand.AppendLine("select top 1 A69.num_doc,A69.rfc,A69.RazonSocial,A69.Tipo,A69.IsArticulo69,");
-                    sqlCommand.AppendLine("A69.EstatusInvestigacion,A69.[Message],A69.Persona,A69.FechaInicial,A69.FechaPublicacion,A69.FechaActualizacionLista,A69.FechaListaSAT,A69.Origen,0,Dc.Adjunto");
+                    sqlCommand.AppendLine("A69.EstatusInvestigacion,A69.[Message],A69.Persona,A69.FechaInicial,A69.FechaPublicacion,A69.FechaListaSAT,A69.FechaActualizacionLista,A69.Origen,0,Dc.Adjunto");
                     sqlCommand.AppendLine(string.Format("from {0} A69", HeaderTableName));
                     sqlCommand.AppendLine(string.Format("left outer join  #DocDi Dc on A69.RFC collate SQL_Latin1_General_CP1_CI_AS =Dc.RFC "));
                     sqlCommand.AppendLine(string.Format("where num_doc >0 and A69.RFC =@RFC order by A69.FHA_ALTA desc"));
@@ -1123,9 +1123,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     sqlCommand.AppendLine("BEGIN  ");
                     sqlCommand.AppendLine("insert into #Articulo69 ");
                     sqlCommand.AppendLine(string.Format("select top 1 num_doc,rfc,RazonSocial,Tipo,Origen,'{0}',", EscapeSql(Empresa)));
-                    // Division is inserted through SqlValueList: a numeric value becomes a number
-                    // and any other text becomes a quoted string.
-                    sqlCommand.AppendLine(string.Format("EstatusInvestigacion,case when isnull(ULTIMOUSR ,'' )='' then USUARIO else ULTIMOUSR end , case when isnull(FHA_CAMBIO,'' )='' then FHA_ALTA else FHA_CAMBIO end, {0} ", SqlValueList(Division)));
+                    // Division is inserted as a single quoted string literal.
+                    sqlCommand.AppendLine(string.Format("EstatusInvestigacion,case when isnull(ULTIMOUSR ,'' )='' then USUARIO else ULTIMOUSR end , case when isnull(FHA_CAMBIO,'' )='' then FHA_ALTA else FHA_CAMBIO end, '{0}' ", EscapeSql(Division)));
                     sqlCommand.AppendLine(string.Format("from {0} where num_doc>0 and RFC=@RFC order by FHA_ALTA desc", HeaderTableName));
                     sqlCommand.AppendLine("FETCH NEXT FROM #ListaNegra INTO @RFC");
                     sqlCommand.AppendLine("END");
@@ -1636,6 +1635,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                 CallBack.FireEvent(new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundResponseInfo() { StepCustom = "MensajeAlSplash", MssgGral = "Importando a BD..." });
                 // The merge script reports its error text in a result column instead of throwing.
                 string Error = InsertOrUpdateLN();
+                if (!string.IsNullOrEmpty(Error)) throw new Exception(Error);
 
                 CallBack.FireEvent(new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundResponseInfo() { StepCustom = "TerminoProceso", MssgGral = "Proceso de actualización terminado correctamente." });
             }
