@@ -389,6 +389,11 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     orNoAplicaInfo.Descripcion = "Es cliente, No se le dio efecto fiscal a los comprobantes, No se tuvieron operaciones.";
                     Insert(orNoAplicaInfo);
 
+                    if (orRemoverEstatus != null && orRemoverEstatus.Id >= 1 && orRemoverEstatus.Id <= 4)
+                    {
+                        orRemoverEstatus = null;
+                    }
+
                 }
 
                 // This runs independently of the branch above, so "Remover Estatus" is added to
@@ -414,14 +419,39 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     clEstatus.Add(orEnPlazoNuevo);
 
                     CLS_EstatusInvestigacionInfo orEnProceso = new CLS_EstatusInvestigacionInfo();
-                    orEnProceso.Estatus = "En Proceso";
-                    orEnProceso.Descripcion = "La Investigación esta en Proceso";
+                    orEnProceso.Estatus = "Presentado";
+                    orEnProceso.Descripcion = "Se presentó documentación al SAT dentro del plazo de 30 días y se encuentra en espera de la resolución.";
                     clEstatus.Add(orEnProceso);
 
                     CLS_EstatusInvestigacionInfo orFinalizado = new CLS_EstatusInvestigacionInfo();
-                    orFinalizado.Estatus = "Finalizado";
-                    orFinalizado.Descripcion = "Investigacion Finalizada.";
+                    orFinalizado.Estatus = "Resolución positiva";
+                    orFinalizado.Descripcion = "El SAT reconoce la existencia de las operaciones.";
                     clEstatus.Add(orFinalizado);
+
+                    CLS_EstatusInvestigacionInfo orResolNegNuevo = new CLS_EstatusInvestigacionInfo();
+                    orResolNegNuevo.Estatus = "Resolución negativa";
+                    orResolNegNuevo.Descripcion = "El SAT no reconoce la existencia de las operaciones.";
+                    clEstatus.Add(orResolNegNuevo);
+
+                    CLS_EstatusInvestigacionInfo orNoPresentadoNuevo = new CLS_EstatusInvestigacionInfo();
+                    orNoPresentadoNuevo.Estatus = "No presentado";
+                    orNoPresentadoNuevo.Descripcion = "No se entregó documentación al SAT dentro del plazo de 30 días, está en proceso de recabar información y/o ya se cuenta con la documentación en espera de que se ejerzan facultades de comprobación.";
+                    clEstatus.Add(orNoPresentadoNuevo);
+
+                    CLS_EstatusInvestigacionInfo orAutocorreccionNuevo = new CLS_EstatusInvestigacionInfo();
+                    orAutocorreccionNuevo.Estatus = "Autocorrección";
+                    orAutocorreccionNuevo.Descripcion = "La compañía reconoce el riesgo de las operaciones y optó por autocorregir los cálculos fiscales.";
+                    clEstatus.Add(orAutocorreccionNuevo);
+
+                    CLS_EstatusInvestigacionInfo orMedDefensaNuevo = new CLS_EstatusInvestigacionInfo();
+                    orMedDefensaNuevo.Estatus = "Medio de defensa";
+                    orMedDefensaNuevo.Descripcion = "El SAT determinó un crédito fiscal y la compañía interpuso un medio de defensa.";
+                    clEstatus.Add(orMedDefensaNuevo);
+
+                    CLS_EstatusInvestigacionInfo orNoAplicaNuevo = new CLS_EstatusInvestigacionInfo();
+                    orNoAplicaNuevo.Estatus = "No aplica";
+                    orNoAplicaNuevo.Descripcion = "Es cliente, No se le dio efecto fiscal a los comprobantes, No se tuvieron operaciones.";
+                    clEstatus.Add(orNoAplicaNuevo);
                     
                     CLS_EstatusInvestigacionInfo orRemoverEstatusNuevo = new CLS_EstatusInvestigacionInfo();
                     orRemoverEstatusNuevo.Estatus = "Remover Estatus";
