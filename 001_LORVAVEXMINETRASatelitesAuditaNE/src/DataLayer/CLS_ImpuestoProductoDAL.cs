@@ -125,7 +125,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 {
                                     if (item.Impuestos.Traslados == null && item.Impuestos.Retenciones == null)
                                         continue;
-                                    if (item.Impuestos.Traslados.Count <= 0 && item.Impuestos.Retenciones.Count <= 0)
+                                    if ((item.Impuestos.Traslados?.Count ?? 0) <= 0 && (item.Impuestos.Retenciones?.Count ?? 0) <= 0)
                                         continue;
                                 }
                                 // The detail row is matched on invoice id, item code, description,
@@ -278,6 +278,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             IntValue = j
                         });
                     }
+                    // Rows left from invoices after the last flush are saved here.
+                    if (dtTable.Rows.Count > 0)
+                    {
+                        DAL.GetFolio(BookName, tempFolioCount);
+                        InsertBulk(dtTable, headerTableName);
+                    }
                 }
 
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "FINISHED" });
@@ -393,7 +399,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 {
                                     if (item.Impuestos.Traslados == null && item.Impuestos.Retenciones == null)
                                         continue;
-                                    if (item.Impuestos.Traslados.Count <= 0 && item.Impuestos.Retenciones.Count <= 0)
+                                    if ((item.Impuestos.Traslados?.Count ?? 0) <= 0 && (item.Impuestos.Retenciones?.Count ?? 0) <= 0)
                                         continue;
                                 }
                                 // The concept and the detail row at the same position must have
@@ -401,7 +407,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 // this concept is not paired.
                                 if (String.Compare(item.NoIdentificacion, BookMaestra.dtDet.Rows[index]["noIdentificacion"].ToString().Trim(), true) != 0)
                                 {
-                                    j += 1;
+                                    index += 1;
                                     continue;
                                 }
                                 int IdDet = 0;
@@ -518,6 +524,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             IntValue = j
                         });
                     }
+                    // Scripts left from invoices after the last flush are run here.
+                    if (script.Length > 0)
+                        EjecutaInserciones(script);
                 }
 
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "FINISHED" });
@@ -609,7 +618,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                         continue;
                                     }
 
-                                    if (item.Impuestos.Traslados.Count <= 0 && item.Impuestos.Retenciones.Count <= 0)
+                                    if ((item.Impuestos.Traslados?.Count ?? 0) <= 0 && (item.Impuestos.Retenciones?.Count ?? 0) <= 0)
                                     {
                                         index += 1;
                                         continue;
@@ -738,6 +747,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             StringBuilder sb2 = new StringBuilder();
                             sb2.AppendLine(string.Format(" delete Aud_ImpuestosRetenciones where IdComprobante = {0} ", Convert.ToInt32(IdgMaestraSAT)));
                             deleteRetenidos.AppendLine(sb2.ToString());
+                            if (comprobante.Impuestos != null && comprobante.Impuestos.Traslados != null)
                             foreach (var imp in comprobante.Impuestos.Traslados)
                             {
                                 StringBuilder sb = new StringBuilder();
@@ -771,6 +781,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 scriptTraslado.AppendLine(sb.ToString());
                             }
 
+                            if (comprobante.Impuestos != null && comprobante.Impuestos.Retenciones != null)
                             foreach (var imp in comprobante.Impuestos.Retenciones)
                             {
                                 StringBuilder sb = new StringBuilder();
@@ -929,6 +940,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             script.AppendLine("end try");
             script.AppendLine("begin catch");
             script.AppendLine("rollback tran;");
+            script.AppendLine("throw;");
             script.AppendLine("end catch");
             if (!string.IsNullOrEmpty(script.ToString()))
                 SqlHelper.ExecuteNonQuery(script.ToString(), ConnectionString, 999);
@@ -1111,7 +1123,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                     {
                                         if (item.Impuestos.Traslados == null && item.Impuestos.Retenciones == null)
                                             continue;
-                                        if (item.Impuestos.Traslados.Count <= 0 && item.Impuestos.Retenciones.Count <= 0)
+                                        if ((item.Impuestos.Traslados?.Count ?? 0) <= 0 && (item.Impuestos.Retenciones?.Count ?? 0) <= 0)
                                             continue;
                                     }
                                     query = string.Format("select Det.iddet " +
@@ -1168,7 +1180,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                     if (item.Impuestos.Retenciones != null && item.Impuestos.Retenciones.Count > 0)
                                     {
                                         int count2 = 0;
-                                        if (count2 < (item.Impuestos.Traslados.Count))
+                                        if (count2 == item.Impuestos.Retenciones.Count)
                                         {
                                             if (!log.Contains("Impuestos Retenidos Importados"))
                                                 log += ("Impuestos Retenidos Importados" + ",");
@@ -1254,6 +1266,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 IntValue = j
                             });
                         }
+                    }
+                    // Rows left from invoices after the last flush are saved here.
+                    if (dtTable.Rows.Count > 0)
+                    {
+                        DAL.GetFolio(BookName, tempFolioCount);
+                        InsertBulk(dtTable, headerTableName);
                     }
                 }
                 CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "FINISHED" });
@@ -1409,7 +1427,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                         continue;
                                     }
 
-                                    if (item.Impuestos.Traslados.Count <= 0 && item.Impuestos.Retenciones.Count <= 0)
+                                    if ((item.Impuestos.Traslados?.Count ?? 0) <= 0 && (item.Impuestos.Retenciones?.Count ?? 0) <= 0)
                                     {
                                         index += 1;
                                         continue;
@@ -1507,6 +1525,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                             StringBuilder sb2 = new StringBuilder();
                             sb2.AppendLine(string.Format(" delete Aud_ImpuestosRetenciones where IdComprobante = {0} ", Convert.ToInt32(IdgMaestraSAT)));
                             deleteRetenidos.AppendLine(sb2.ToString());
+                            if (comprobante.Impuestos != null && comprobante.Impuestos.Traslados != null)
                             foreach (var imp in comprobante.Impuestos.Traslados)
                             {
                                 StringBuilder sb = new StringBuilder();
@@ -1536,6 +1555,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                                 scriptTraslado.AppendLine(sb.ToString());
                             }
 
+                            if (comprobante.Impuestos != null && comprobante.Impuestos.Retenciones != null)
                             foreach (var imp in comprobante.Impuestos.Retenciones)
                             {
                                 StringBuilder sb = new StringBuilder();
