@@ -179,7 +179,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     lstFieldValues.Add(new CLS_FieldValues("totalSAT", ValesDeDespensa.total.ToString().Trim(), FieldType.typeNUMERIC));
                     lstFieldValues.Add(new CLS_FieldValues("UUIDSAT", ValesDeDespensa.UUID, FieldType.typeTEXT));
                     List<List<CLS_FieldValues>> lstDetalle = new List<List<CLS_FieldValues>>();
-                    foreach (EntityObjects.CLS_ValesDeDespensaDET_Info item in ValesDeDespensa.Detalles)
+                    foreach (EntityObjects.CLS_ValesDeDespensaDET_Info item in ValesDeDespensa.Detalles ?? new List<EntityObjects.CLS_ValesDeDespensaDET_Info>())
                     {
                         List<CLS_FieldValues> subItem = new List<CLS_FieldValues>();
                         subItem.Add(new CLS_FieldValues("identificadorSAT", item.identificador, FieldType.typeTEXT));
