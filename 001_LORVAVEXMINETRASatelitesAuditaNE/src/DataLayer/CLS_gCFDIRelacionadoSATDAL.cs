@@ -69,7 +69,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                 // LEN >= 36 selects vouchers holding at least one full UUID. The DATEADD/DATEDIFF
                 // pair cuts the time off FechaTimbradoSAT, so both range ends count as whole days,
                 // e.g. 2024-01-01 to 2024-01-31 keeps every stamp on the 31st.
-                query.AppendLine("SELECT 0 AS IdTipo, TipoRelacionSAT, UUIDSAT, IdgMaestraSAT, CfdiRelacionadoUUIDSAT FROM " + sourceBookName + " WHERE LEN(CfdiRelacionadoUUIDSAT) >= 36 AND DATEADD(dd, 0, DATEDIFF(dd, 0, FechaTimbradoSAT)) >= ''" + FhaIni.ToString("yyyy-MM-dd") + "'' AND DATEADD(dd, 0, DATEDIFF(dd, 0, FechaTimbradoSAT)) <= ''" + FhaFin.ToString("yyyy-MM-dd") + "'' AND NUM_DOC > 0; -- order by NUM_DOC desc;");
+                query.AppendLine("SELECT 0 AS IdTipo, TipoRelacionSAT, UUIDSAT, IdgMaestraSAT, CfdiRelacionadoUUIDSAT FROM " + sourceBookName + " WHERE LEN(CfdiRelacionadoUUIDSAT) >= 36 AND DATEADD(dd, 0, DATEDIFF(dd, 0, FechaTimbradoSAT)) >= ''" + FhaIni.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'' AND DATEADD(dd, 0, DATEDIFF(dd, 0, FechaTimbradoSAT)) <= ''" + FhaFin.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'' AND NUM_DOC > 0; -- order by NUM_DOC desc;");
                 
                 query.AppendLine("OPEN c_UUIDREL ");
                 query.AppendLine("FETCH NEXT FROM c_UUIDREL  ");
