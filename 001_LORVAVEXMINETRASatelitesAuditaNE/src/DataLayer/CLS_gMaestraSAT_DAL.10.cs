@@ -504,7 +504,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 				// The masters' NUM_DOC and UUID are saved in #UUIDSELIMINAR before this delete
 				// runs. Every later step joins on that table, not on GMAESTRASAT, so the saving
 				// step must stay ahead of this delete.
-				strSQLDT8.AppendLine("DELETE G FROM GMAESTRASAT G INNER JOIN #UUIDSELIMINAR U ON G.NUM_DOC = U.NUM_DOC ");
+				strSQLDT8.AppendLine("DELETE G FROM " + HeaderTableNameGMSAT + " G INNER JOIN #UUIDSELIMINAR U ON G.NUM_DOC = U.NUM_DOC ");
 				strSQLDT8.AppendLine("");
 				strSQLDT8.AppendLine("--GCOMPROBANTESATENC");
 				strSQLDT8.AppendLine("INSERT INTO #GCOMPENC");
