@@ -425,7 +425,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             sb.AppendLine("commit tran");
             sb.AppendLine("end try");
             sb.AppendLine("begin catch");
-            sb.AppendLine("rollback tran");
+            sb.AppendLine("rollback tran;");
+            sb.AppendLine("throw;");
             sb.AppendLine("end catch");
             sb.AppendLine("select @IdMaestra;");
 
