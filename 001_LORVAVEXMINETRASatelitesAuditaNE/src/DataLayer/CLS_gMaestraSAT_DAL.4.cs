@@ -145,7 +145,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             // The new record's NUM_DOC is the current FOL_ACT of the active dbconf_bloq entry
             // named by BookName. The counter is raised only after the insert at line 165. Both
             // steps run inside the same transaction, so a rollback also undoes the increment.
-            Query.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", this.BookName));
+            Query.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", this.BookName));
             Query.AppendLine("INSERT INTO gMaestraSat ( ");
 
             Query.Append(FilaMaestraSAT.FechaTimbrado + "," + FilaMaestraSAT.Folio + "," + FilaMaestraSAT.Origen + "," + FilaMaestraSAT.IdPDF + "," + FilaMaestraSAT.RazonSocialEmisor + ",");
