@@ -145,10 +145,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 
                             if (Mercancia.DescripcionesEspecificas.Count > 0)
                             {
-                                SQLInsertMercancias.AppendLine("select @BookId_MercanciaDescEspecifica = cve_bloq, @IdMercanciaDescEspecifica = FOL_ACT from dbconf_bloq where des_bloq = 'MercanciaDescripcionEspecificaSAT' and estatus = 'A';");
-
                                 foreach (LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.Complementos.ComercioExterior.CLS_DescipcionEspecificaSATInfo DescripcionEspecifica in Mercancia.DescripcionesEspecificas)
                                 {
+                                    SQLInsertMercancias.AppendLine("select @BookId_MercanciaDescEspecifica = cve_bloq, @IdMercanciaDescEspecifica = FOL_ACT from dbconf_bloq where des_bloq = 'MercanciaDescripcionEspecificaSAT' and estatus = 'A';");
+
                                     SQLInsertMercancias.Append(string.Concat("Insert into ", MercanciaDescEspecificaTableName, "(CVE_BLOQ,  NUM_DOC, FHA_ALTA, USUARIO, CONT_ENC,"));
 
                                     SQLInsertMercancias.AppendLine(string.Concat(DescripcionEspecificaFieldNames.Marca, ",", DescripcionEspecificaFieldNames.Modelo, ",", DescripcionEspecificaFieldNames.SubModelo, ",", DescripcionEspecificaFieldNames.NumeroSerie, ",", DescripcionEspecificaFieldNames.OperacionId,") "));
@@ -172,7 +172,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             }
             catch (Exception)
             {
-
+                throw;
             }
 
             return SQLInsert.ToString();
@@ -230,7 +230,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             }
             catch (Exception)
             {
-
+                throw;
             }
 
             return SQLInsert.ToString();
