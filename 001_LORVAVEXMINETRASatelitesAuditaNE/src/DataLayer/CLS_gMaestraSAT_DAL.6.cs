@@ -100,7 +100,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             GMaestrasat["FormaDePagoSAT"] = MaestraInfo.FormaDePago;
             GMaestrasat["MetodoDePagoSAT"] = MaestraInfo.MetodoDePago;
             GMaestrasat["LugarExpedicionSAT"] = MaestraInfo.LugarExpedicion;
-            GMaestrasat["XMLSAT"] = PROCNASA.Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''"));
+            GMaestrasat["XMLSAT"] = PROCNASA.Funciones.sqlEscape(MaestraInfo.XML);
             dtGmaestrasat.Rows.Add(GMaestrasat);
 
 
