@@ -35,8 +35,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             {
                 try
                 {
-                    // The command text begins afresh for every row. It is cleared only after the
-                    // batch has run successfully.
+                    // The command text begins afresh for every row. It is cleared before each
+                    // row is built.
+                    SbSQLCmd.Clear();
                     SbSQLCmd.AppendLine(@"declare @IdMaestra numeric(9,0); declare @Id numeric(9,0); declare @BookId numeric(9,0); declare @IdComprobante numeric(9,0); declare @cve_enc numeric(9,0); ");
 
                     SbSQLCmd.AppendLine(@"begin tran");
@@ -117,7 +118,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 
                     // A failure raised inside the batch is returned as an ErrorMessage row, not as
                     // an exception. Only errors thrown on the client reach the catch below, so
-                    // this row is marked as imported either way.
+                    // the returned row is checked before the row is marked as imported.
                     SbSQLCmd.AppendLine("SELECT ISNULL(ERROR_MESSAGE(),'') AS ErrorMessage");
 
                     SbSQLCmd.AppendLine("commit tran");
@@ -128,6 +129,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     SbSQLCmd.AppendLine("end catch");
                     DataTable result = SqlHelper.ExecuteDatatable(SbSQLCmd.ToString(), GetCanceladoParams(drCancelado), ConnectionString, 0);
                     SbSQLCmd.Clear();
+
+                    if (result != null && result.Rows.Count > 0 && !string.IsNullOrEmpty(result.Rows[0]["ErrorMessage"].ToString()))
+                        throw new Exception(result.Rows[0]["ErrorMessage"].ToString());
 
                     UpdateProcessCFDI(true, "OK".StringLimit(100), drCancelado["UUID"].ToString());
                 }
@@ -152,6 +156,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             {
                 try
                 {
+                    SbSQLCmd.Clear();
                     SbSQLCmd.AppendLine(@"declare @IdMaestra numeric(9,0); declare @Id numeric(9,0); declare @BookId numeric(9,0); declare @IdComprobante numeric(9,0); declare @cve_enc numeric(9,0); ");
 
                     SbSQLCmd.AppendLine(@"begin tran");
@@ -224,6 +229,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     SbSQLCmd.AppendLine("end catch");
                     DataTable result = SqlHelper.ExecuteDatatable(SbSQLCmd.ToString(), GetCanceladoParams(drCancelado), ConnectionString, 0);
                     SbSQLCmd.Clear();
+
+                    if (result != null && result.Rows.Count > 0 && !string.IsNullOrEmpty(result.Rows[0]["ErrorMessage"].ToString()))
+                        throw new Exception(result.Rows[0]["ErrorMessage"].ToString());
 
                     UpdateProcessCFDI(true, "OK".StringLimit(100), drCancelado["UUID"].ToString());
                 }
