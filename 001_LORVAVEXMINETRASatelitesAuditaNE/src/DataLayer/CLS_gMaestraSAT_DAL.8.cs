@@ -273,8 +273,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     {
                         if (Nomina12Entity.Receptor != null && Nomina12Entity.Version == "1.2")
                         {
-                            ComprobanteNomina.total = Nomina12Entity.TotalPercepciones - Nomina12Entity.TotalDeducciones;
-                            ComprobanteNomina.subTotal = Nomina12Entity.TotalPercepciones;
+                            ComprobanteNomina.total = (Nomina12Entity.TotalPercepciones + Nomina12Entity.TotalOtrosPagos) - Nomina12Entity.TotalDeducciones;
+                            ComprobanteNomina.subTotal = Nomina12Entity.TotalPercepciones + Nomina12Entity.TotalOtrosPagos;
 
                             String txt = BuildNomina12String(MaestraInfo, ComprobanteHeaderTableName, Nomina12Entity, gReciboSATTablename, ComprobanteNomina);
 
