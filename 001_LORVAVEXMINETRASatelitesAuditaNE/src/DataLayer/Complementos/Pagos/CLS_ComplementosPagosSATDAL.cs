@@ -203,12 +203,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                         catch(Exception ex)
                         {
                             resultado = Funciones.sqlEscape(Funciones.StringLimit(ex.Message, 400, "..."));
-                            listaUUIDs.Add(uuid);
+                            listaUUIDs.Add(string.Format("{0}: {1}", uuid, resultado));
                         }
                     }
                 }
 
-                CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "FINISHED" });
+                if (listaUUIDs.Count > 0) CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "ERROR", MssgDet = string.Format("ProcessData: {0}", string.Join(Environment.NewLine, listaUUIDs)) });
+                else CallBack.FireEvent(new CLS_BackgroundResponseInfo { StepCustom = "FINISHED" });
             }
             catch (Exception ex)
             {
@@ -427,15 +428,15 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                                 }
                             }
 
-                            // The Retencion and Traslado checks compare the name of the Impuestos
-                            // node itself, not of its child. For that reason both lists always
-                            // stay empty, but they are created whenever the node has children.
+                            // Retencion and Traslado elements are read from anywhere under the
+                            // Impuestos node (inside its Retenciones and Traslados). Both lists are
+                            // created whenever the node has children.
                             if (childXMLNode.HasChildNodes)
                             {
                                 impuesto.Retenciones = new List<CLS_Retencion>();
-                                foreach (System.Xml.XmlNode childXMLNode2 in childXMLNode.ChildNodes)
+                                foreach (System.Xml.XmlNode childXMLNode2 in ((System.Xml.XmlElement)childXMLNode).GetElementsByTagName(tag + "Retencion"))
                                 {
-                                    if (childXMLNode.Name != tag + "Retencion") continue;
+                                    if (childXMLNode2.Name != tag + "Retencion") continue;
 
                                     var retencion = new CLS_RetencionSATInfo();
 
@@ -469,9 +470,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Complementos.Pagos
                             if (childXMLNode.HasChildNodes)
                             {
                                 impuesto.Traslados = new List<CLS_Traslado>();
-                                foreach (System.Xml.XmlNode childXMLNode2 in childXMLNode.ChildNodes)
+                                foreach (System.Xml.XmlNode childXMLNode2 in ((System.Xml.XmlElement)childXMLNode).GetElementsByTagName(tag + "Traslado"))
                                 {
-                                    if (childXMLNode.Name != tag + "Traslado") continue;
+                                    if (childXMLNode2.Name != tag + "Traslado") continue;
 
                                     var traslado = new CLS_TrasladoSATInfo();
 
