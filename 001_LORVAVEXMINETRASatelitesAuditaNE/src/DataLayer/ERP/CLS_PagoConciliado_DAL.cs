@@ -1550,6 +1550,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                 row["Notificar"] = false;
                 row["ExisteSAT"] = true;
                 row["DatosCorrectos"] = 1;
+                if (!string.IsNullOrEmpty(row["Plantillas"].ToString())) row["Plantillas"] = row["Plantillas"] + ",";
                 switch (numero)
                 {
                     case 1:
@@ -1589,7 +1590,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                         row["DatosCorrectos"] = false;
                         break;
                 }
-                if (!string.IsNullOrEmpty(row["Plantillas"].ToString())) row["Plantillas"] = row["Plantillas"].ToString().Remove(row["Plantillas"].ToString().Length - 1, 1);
+                if (!string.IsNullOrEmpty(row["Plantillas"].ToString())) row["Plantillas"] = row["Plantillas"].ToString().TrimEnd(',');
             }
             catch (Exception e)
             {
