@@ -749,7 +749,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                                         decimal dPago = dTipoCambioP > 0 ? (dTipoCambioP * iPago1) : iPago1;
                                         decimal dCPago = dTipoCambioEP > 0 ? (dTipoCambioEP*iPago2) : iPago2;
 
-                                        row["Dif_Factura"] = Math.Abs(dPago - dCPago);
+                                        row["Dif_Pago"] = Math.Abs(dPago - dCPago);
                                         if (dPago != dCPago && DiferenciaCantidades < Math.Abs(dPago-dCPago))
                                         {
                                             msg = msg + "Importes Pagado no coinciden| ";row["Errores"] = row["Errores"].ToString()+string.Format("{0},{1}", "ImportePagado", "ImportePagadoSAT");
@@ -1429,6 +1429,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                             catch (Exception ex)
                             {
                                 Console.WriteLine(ex.Message);
+                                throw;
                             }
                         }
 
@@ -1503,6 +1504,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                        throw;
                     }
 
                 }
@@ -1700,8 +1702,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
                 
                 dtPagos.Rows.Add(draPagos);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception(string.Format("AddRow: {0}", ex.Message));
             }
         }
 
@@ -1761,7 +1764,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.ERP
         {
             string query = string.Empty;
             bool flag = false;
-            query = string.Format("SELECT TOP 1 * FROM {0} WHERE ORIGENCOMPROBANTE = {1};", HeaderTableName, tipo);
+            query = string.Format("SELECT TOP 1 1 FROM {0} WHERE ORIGENCOMPROBANTE = '{1}';", HeaderTableName, EscapeSql(tipo));
             flag = Convert.ToBoolean(SqlHelper.ExecuteScalar(query, ConnectionString));
             return flag;
         }
