@@ -103,7 +103,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
         #region Manejo de Working Tables
         /// <summary>
         /// Bulk-copies downloaded CFDI entries into the working table on the book connection. Any
-        /// failure is swallowed, so the caller cannot tell whether rows were written.
+        /// failure is passed on to the caller.
         /// </summary>
         public static void InsertCFDI(System.Data.DataTable dt)
         {
@@ -117,13 +117,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
                 }
                 catch (Exception ex)
                 {
+                    throw;
                 }
             }
         }
 
         /// <summary>
-        /// Bulk-copies cancellation entries into the cancellation working table. Only SqlException
-        /// is caught; other exceptions reach the caller.
+        /// Bulk-copies cancellation entries into the cancellation working table. Every exception,
+        /// SqlException included, reaches the caller.
         /// </summary>
         public static void InsertCANC(System.Data.DataTable dt)
         {
@@ -137,6 +138,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
                 }
                 catch (SqlException ex)
                 {
+                    throw;
                 }
             }
         }
@@ -1473,7 +1475,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
                 foreach (DataRow rw in BooksList.Find(x => x.BookName == "MercanciaDescripcionEspecificaSAT").DataContent.Rows)
                 {
                     rw["NUM_DOC"] = IdMercanciaDescripcionEspecificaSAT + Convert.ToInt32(rw["NUM_DOC"].ToString());
-                    rw["OperacionIdSAT"] = IdComercioExteriorSAT + Convert.ToInt32(rw["OperacionIdSAT"].ToString());
+                    rw["OperacionIdSAT"] = IdComercioExteriorMercanciaSAT + Convert.ToInt32(rw["OperacionIdSAT"].ToString());
                 }
                 if (IsMISATIX)
                 {
