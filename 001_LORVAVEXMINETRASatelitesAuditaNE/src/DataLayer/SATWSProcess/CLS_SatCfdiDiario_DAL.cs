@@ -777,11 +777,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATWSProcess
                 List<Diario> Datos = new List<Diario>();
                 DateTime _fecha;
                 int diasXmes = 0;
-                // With aux the list starts on 1 October of the year before anioinicio, but it
-                // keeps the day count worked out below, so it also ends that many days earlier.
+                // With aux the list starts on 1 October of the year before anioinicio, and the
+                // days up to 1 January are added before the day count worked out below.
                 // The day count starts at January of anioinicio whatever mesinicial is.
                 if (aux)
+                {
                     _fecha = new DateTime(anioinicio - 1, 10, 1);
+                    diasXmes = (new DateTime(anioinicio, 1, 1) - _fecha).Days;
+                }
                 else
                     _fecha = new DateTime(anioinicio, 1, 1);
 
