@@ -85,7 +85,7 @@ namespace AuditaNET.Forms.Grupos
                     }
                     // The period is reloaded after the dialog closes so a changed group name shows
                     // in the grid.
-                    this.GridControl1.DataSource = CurrentSettings.GruposBAL.GetGruposInfoDt(this.MonthComboBoxEdit.SelectedItem.ToString(), Convert.ToInt32(this.AnioSpinEdit.EditValue));
+                    this.GridControl1.DataSource = CurrentSettings.GruposBAL.GetGruposInfoBySatellite(this.MonthComboBoxEdit.SelectedItem.ToString(), Convert.ToInt32(this.AnioSpinEdit.EditValue), (Int32)CurrentSatellite);
                     this.GridView1.ExpandAllGroups();
                 }
                 else
