@@ -34,8 +34,8 @@ namespace AuditaNET.Forms
         }
         private void xANC150010_Load(object sender, EventArgs e)
         {
-            // bStart and bEnableEvents gate the one-time setup; the finally resets them so setup
-            // is not re-run and the accept button stays blocked.
+            // bStart and bEnableEvents gate the one-time setup; the finally resets them so events
+            // are enabled and the accept button can run.
             if (bStart)
             {
                 bStart = !bStart;
@@ -60,7 +60,7 @@ namespace AuditaNET.Forms
                     finally
                     {
                         bStart = true;
-                        bEnableEvents = false; ;
+                        bEnableEvents = true;
                     }
                 }
             }
