@@ -33,14 +33,22 @@ namespace AuditaNET.Forms
                 XmlPath = String.Format("{0}-{1}.xml", gMaestraInfo.Serie, gMaestraInfo.ID);
                 XmlPath = Path.Combine(Environment.CurrentDirectory, XmlPath);
                 xmlDoc.Save(XmlPath);
-                webBrowser1.Navigate(XmlPath);
-                try
+                WebBrowserDocumentCompletedEventHandler onLoaded = null;
+                onLoaded = (s, a) =>
                 {
-                    // A failed delete is ignored so the view still opens; the file may then remain
-                    // on disk.
-                    File.Delete(XmlPath);
-                }
-                catch (Exception) { }
+                    webBrowser1.DocumentCompleted -= onLoaded;
+                    try
+                    {
+                        // A failed delete is ignored so the view still opens; the file may then remain
+                        // on disk.
+                        File.Delete(XmlPath);
+                    }
+                    catch (Exception) { }
+                };
+                webBrowser1.DocumentCompleted += onLoaded;
+                // Without DocumentCompleted (no browser engine under Mono) the file is deleted when the viewer closes.
+                FormClosed += (s, a) => onLoaded(s, null);
+                webBrowser1.Navigate(XmlPath);
             }
             catch (Exception ef)
             {
