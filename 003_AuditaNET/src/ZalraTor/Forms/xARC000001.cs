@@ -348,8 +348,7 @@ namespace ZalraTor.Forms
                 Cursor = Cursors.WaitCursor;
                 try
                 {
-                    // Only one document is opened. The ID is read from the focused grid row, while
-                    // the ticked row is read but not used further.
+                    // Only one document is opened. The ID is read from the first ticked row.
                     if (TempGridCheckMarkSelection.SelectedCount > 0)
                     {
                         CLS_gMaestraInfo gMaestrasInfo = null;
@@ -359,7 +358,7 @@ namespace ZalraTor.Forms
                         if (columna != null)
                         {
                             CLS_gMaestraSAT_BAL _BAL = new CLS_gMaestraSAT_BAL();
-                            gMaestrasInfo = _BAL.GetEntityObjects(Convert.ToInt32(gridView1.GetFocusedRowCellValue(columna)));
+                            gMaestrasInfo = _BAL.GetEntityObjects(Convert.ToInt32(row["ID"]));
                             // A uuid longer than 36 characters triggers a separate load of the XML
                             // text through GetGenericXML.
                             if (gMaestrasInfo.uuid.Length > 36)
