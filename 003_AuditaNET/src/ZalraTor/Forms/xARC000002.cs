@@ -191,16 +191,16 @@ namespace ZalraTor.Forms
                     ResultGridControl.DataSource = dt;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 this.CloseSplash();
-                throw;
+                MessageBox.Show(ex.Message);
             }
             finally
             {
                 this.CloseSplash();
                 // This runs in finally, so "Proceso Finalizado" also shows after a validation
-                // error or a failed query, and before the rethrown exception reaches the caller.
+                // error or a failed query, after the error message is shown.
                 MessageBox.Show("Proceso Finalizado");
             }
         }
@@ -298,9 +298,8 @@ namespace ZalraTor.Forms
                         if (__gMaestraIdGridColumn != null)
                         {
                             CLS_gMaestraSAT_BAL __Item = new CLS_gMaestraSAT_BAL();
-                            // The record is loaded from the focused grid row's ID, not from the
-                            // checked row read above, so the two can differ.
-                            __gMaestraInfo = __Item.GetEntityObjects(Convert.ToInt32(this.gridView1.GetFocusedRowCellValue(__gMaestraIdGridColumn)));
+                            // The record is loaded from the ID of the checked row read above.
+                            __gMaestraInfo = __Item.GetEntityObjects(Convert.ToInt32(__Row["ID"]));
 
                             // A uuid longer than 36 characters is not a plain 36-character UUID,
                             // so the XML is fetched again by that value through GetGenericXML. A
