@@ -187,7 +187,7 @@ namespace VeldeTix.DataLayer
                         WHERE (MAESTRA.NUM_DOC > 0) AND ({4} = '{2}') AND ({3} = '{1}') AND ({5} IN ({6})){7}", HeaderTableName, EscapeSqlLiteral(Mes), Anio, FieldName.Mes, FieldName.Año, FieldName.Origen, FormatSqlLiteralList(Origen), strSucursal, HeaderTableCombustibles, FieldName.uuid , HeaderTableDivisas));
                     //Envía a consultar la maestra con los parámetros
 
-                    DataTable dt = SqlHelper.ExecuteDatatable(sb.ToString(), CONFIG.SystemConnectionString, 900);
+                    DataTable dt = SqlHelper.ExecuteDatatable(sb.ToString(), m_ConnectionString, 900);
 
                     // Verifica si la tabla contiene datos, si los hay,  setea las propiedades del objeto
                     if (dt != null && dt.Rows.Count > 0)
