@@ -246,12 +246,12 @@ namespace ZalraTor.Forms
                     gridView1.Columns["UUID"].Visible = false;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // On error the wait form is closed before rethrowing; the finally block then calls
-                // CloseSplash again, which does nothing once splash is null.
+                // On error the wait form is closed before the message is shown; the finally block
+                // then calls CloseSplash again, which does nothing once splash is null.
                 CloseSplash();
-                throw;
+                MessageBox.Show(ex.Message);
             }
             finally
             {
