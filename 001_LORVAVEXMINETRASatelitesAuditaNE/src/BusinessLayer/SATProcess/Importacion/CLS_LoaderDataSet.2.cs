@@ -572,15 +572,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                 row["EmisorRFC"] = Comprobante32.Emisor.rfc;
                 row["FormaDePago"] = Comprobante32.formaDePago;
                 row["NoCertificado"] = Comprobante32.noCertificado;
-                // The receiver's Domicilio is dereferenced the same way, so a missing receiver
-                // address also stops the header load.
-                row["ReceptorCalle"] = Comprobante32.Receptor.Domicilio.calle;
-                row["ReceptorCodigoPostal"] = Comprobante32.Receptor.Domicilio.codigoPostal;
-                row["ReceptorColonia"] = Comprobante32.Receptor.Domicilio.colonia;
-                row["ReceptorEstado"] = Comprobante32.Receptor.Domicilio.estado;
-                row["ReceptorMunicipio"] = Comprobante32.Receptor.Domicilio.municipio;
-                row["ReceptorNoExterior"] = Comprobante32.Receptor.Domicilio.noExterior;
-                row["ReceptorPais"] = Comprobante32.Receptor.Domicilio.pais;
+                // The receiver's Domicilio is optional; without it these columns stay empty.
+                row["ReceptorCalle"] = Comprobante32.Receptor.Domicilio?.calle;
+                row["ReceptorCodigoPostal"] = Comprobante32.Receptor.Domicilio?.codigoPostal;
+                row["ReceptorColonia"] = Comprobante32.Receptor.Domicilio?.colonia;
+                row["ReceptorEstado"] = Comprobante32.Receptor.Domicilio?.estado;
+                row["ReceptorMunicipio"] = Comprobante32.Receptor.Domicilio?.municipio;
+                row["ReceptorNoExterior"] = Comprobante32.Receptor.Domicilio?.noExterior;
+                row["ReceptorPais"] = Comprobante32.Receptor.Domicilio?.pais;
                 row["ReceptorRazonSocial"] = Comprobante32.Receptor.nombre;
                 row["ReceptorRFC"] = Comprobante32.Receptor.rfc;
                 row["Serie"] =  Comprobante32.serie;
