@@ -2047,8 +2047,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                 if (gComprobanteInfo == null) gComprobanteInfo = new CLS_gComprobanteInfo();
                 gComprobanteInfo.CondicionesDePago = Comprobante.condicionesDePago;
                 gComprobanteInfo.Descuento = Convert.ToDouble(Comprobante.descuento);
-                // DomicilioFiscal and the receiver's Domicilio are dereferenced directly, so an
-                // invoice that omits them throws.
+                // DomicilioFiscal is dereferenced directly, so an invoice that omits it throws.
+                // The receiver's Domicilio is optional; without it its fields stay null.
                 gComprobanteInfo.EmisorCalle = Comprobante.Emisor.DomicilioFiscal.calle;
                 gComprobanteInfo.EmisorCodigoPostal = Comprobante.Emisor.DomicilioFiscal.codigoPostal;
                 gComprobanteInfo.EmisorColonia = Comprobante.Emisor.DomicilioFiscal.colonia;
@@ -2067,13 +2067,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
                 if (Comprobante.Impuestos.Traslados.Count > 0)
                     gComprobanteInfo.Iva = Convert.ToDouble(Comprobante.Impuestos.Traslados[0].importe);
                 gComprobanteInfo.NoCertificadoSAT = ActualDataSet.Tables["TimbreFiscalDigital"].Rows[0]["noCertificadoSAT"].ToString();
-                gComprobanteInfo.ReceptorCalle = Comprobante.Receptor.Domicilio.calle;
-                gComprobanteInfo.ReceptorCodigoPostal = Comprobante.Receptor.Domicilio.codigoPostal;
-                gComprobanteInfo.ReceptorColonia = Comprobante.Receptor.Domicilio.colonia;
-                gComprobanteInfo.ReceptorEstado = Comprobante.Receptor.Domicilio.estado;
-                gComprobanteInfo.ReceptorMunicipio = Comprobante.Receptor.Domicilio.municipio;
-                gComprobanteInfo.ReceptorNoExterior = Comprobante.Receptor.Domicilio.noExterior;
-                gComprobanteInfo.ReceptorPais = Comprobante.Receptor.Domicilio.pais;
+                gComprobanteInfo.ReceptorCalle = Comprobante.Receptor.Domicilio?.calle;
+                gComprobanteInfo.ReceptorCodigoPostal = Comprobante.Receptor.Domicilio?.codigoPostal;
+                gComprobanteInfo.ReceptorColonia = Comprobante.Receptor.Domicilio?.colonia;
+                gComprobanteInfo.ReceptorEstado = Comprobante.Receptor.Domicilio?.estado;
+                gComprobanteInfo.ReceptorMunicipio = Comprobante.Receptor.Domicilio?.municipio;
+                gComprobanteInfo.ReceptorNoExterior = Comprobante.Receptor.Domicilio?.noExterior;
+                gComprobanteInfo.ReceptorPais = Comprobante.Receptor.Domicilio?.pais;
                 gComprobanteInfo.ReceptorRazonSocial = Comprobante.Receptor.nombre;
                 gComprobanteInfo.ReceptorRFC = Comprobante.Receptor.rfc;
                 gComprobanteInfo.SelloCFD = ActualDataSet.Tables["TimbreFiscalDigital"].Rows[0]["SelloCFD"].ToString();
