@@ -132,7 +132,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             //Siempre y cuando el XML este como texto
             if (MaestraInfo.uuid.Length == 36)
             {//Sucede cuando es tipo BASE64 no se puede concatenar en sql server
-                Query.Append(FilaMaestraSAT.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "',");
+                Query.Append(FilaMaestraSAT.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML) + "',");
             }
             // Audit fields always get the current local time and the initials of the current user.
             Query.Append("FHA_CAMBIO='" + DateTime.Now.ToString("yyyy-MM-dd H:mm:ss") + "', ULTIMOUSR='" + gUsuario.Iniciales + "'");
@@ -173,7 +173,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             Query.Append(MaestraInfo.Total.ToString() + ",'" + EscapeSqlText(MaestraInfo.uuid) + "','");
             if (MaestraInfo.uuid.Length == 36)//Puede ser un base64
             {
-                Query.Append(Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "','");
+                Query.Append(Funciones.sqlEscape(MaestraInfo.XML) + "','");
             }
             Query.Append(Funciones.sqlEscape(EscapeSqlText(MaestraInfo.TipoComprobante)) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
             Query.Append(MaestraInfo.Año.ToString() + ",'" + EscapeSqlText(MaestraInfo.Mes) + "'," + (MaestraInfo.Cancelado ? "1" : "0") + ",'" + Funciones.sqlEscape(EscapeSqlText(MaestraInfo.Moneda)) + "'," + MaestraInfo.TipoDeCambio.ToString()+ ",");
