@@ -99,7 +99,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             sb.Append(tblGMaestraSAT.ISHPorcentaje.ToString() + " = " + MaestraInfo.ISHPorcentaje.ToString() + ",");
             sb.Append(tblGMaestraSAT.ISHImporte.ToString() + " = " + MaestraInfo.ISHImporte.ToString() + ",");
             sb.Append(tblGMaestraSAT.VersionCFDI.ToString() + " = '" + Literal(MaestraInfo.VersionCFDI) + "',");
-            sb.Append(tblGMaestraSAT.XML.ToString() + " = '" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "',");
+            sb.Append(tblGMaestraSAT.XML.ToString() + " = '" + Funciones.sqlEscape(MaestraInfo.XML) + "',");
             sb.Append(tblGMaestraSAT.FormaDePago.ToString() + " = '" + Literal(MaestraInfo.FormaDePago) + "',");
             sb.Append(tblGMaestraSAT.MetodoDePago.ToString() + " = '" + Literal(MaestraInfo.MetodoDePago) + "',");
             sb.Append("FHA_CAMBIO='" + DateTime.Now.ToString("yyyy-MM-dd H:mm:ss") + "', ULTIMOUSR='" + GLOBAL.gUsuario.Iniciales + "'");
@@ -119,7 +119,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             sb.AppendLine(")VALUES(");
             sb.Append("'" + MaestraInfo.FechaTimbrado.ToString("yyyy-MM-dd H:mm:ss") + "','" + Literal(MaestraInfo.Folio) + "','" + Funciones.sqlEscape(MaestraInfo.Origen) + "'," + MaestraInfo.IdPDF.ToString() + ",'" + Funciones.sqlEscape(MaestraInfo.RazonSocialEmisor.Replace("'", "''")) + "',");
             sb.Append("'" + Funciones.sqlEscape(MaestraInfo.RazonSocialReceptor.Replace("'", "''")) + "','" + Funciones.sqlEscape(MaestraInfo.RFCEmisor) + "','" + Funciones.sqlEscape(MaestraInfo.RFCReceptor) + "','" + Literal(MaestraInfo.Serie) + "'," + MaestraInfo.Subtotal.ToString() + ",");
-            sb.Append(MaestraInfo.Total.ToString() + ",'" + Literal(MaestraInfo.uuid) + "','" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "','" + Funciones.sqlEscape(MaestraInfo.TipoComprobante) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
+            sb.Append(MaestraInfo.Total.ToString() + ",'" + Literal(MaestraInfo.uuid) + "','" + Funciones.sqlEscape(MaestraInfo.XML) + "','" + Funciones.sqlEscape(MaestraInfo.TipoComprobante) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
             sb.Append(MaestraInfo.Año.ToString() + ",'" + Literal(MaestraInfo.Mes) + "'," + (MaestraInfo.Cancelado ? "1" : "0") + ",'" + Funciones.sqlEscape(MaestraInfo.Moneda) + "'," + MaestraInfo.TipoDeCambio.ToString() + ",");
             sb.Append("'" + Funciones.sqlEscape(MaestraInfo.Informacion) + "'," + (MaestraInfo.IsValid ? "1" : "0") + ",'" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.ClaveNomina)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.TipoNomina)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.PeriodicidadPago)) + "',");
             sb.Append("'" + sFechaPago + "','" + MaestraInfo.FechaFacturacion.ToString("yyyy-MM-dd H:mm:ss") + "'," + (MaestraInfo.CanceladoContabilizado ? "1" : "0") + ",'" + Funciones.sqlEscape(MaestraInfo.AcuseCancelado.Replace("'", "''")) + "'," + MaestraInfo.Descuento.ToString() + "," + MaestraInfo.ISHPorcentaje.ToString() + "," + MaestraInfo.ISHImporte.ToString() + "," + MaestraInfo.Iva.ToString() + ",'" + Literal(MaestraInfo.VersionCFDI) + "','" + Funciones.sqlEscape(MaestraInfo.FormaDePago) + "','" + Funciones.sqlEscape(MaestraInfo.MetodoDePago) + "',");
