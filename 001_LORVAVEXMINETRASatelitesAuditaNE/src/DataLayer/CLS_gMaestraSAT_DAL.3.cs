@@ -149,7 +149,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 
             if (MaestraInfo.uuid.Length == 36)
             {
-                QueryB.Append(gMaestraSATFieldNames.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "',");
+                QueryB.Append(gMaestraSATFieldNames.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML) + "',");
             }
 
             QueryB.Append("FHA_CAMBIO='" + DateTime.Now.ToString("yyyy-MM-dd H:mm:ss") + "', ULTIMOUSR='" + LORVAVEX.PROCNASA.GLOBAL.gUsuario.Iniciales + "'");
@@ -178,7 +178,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             QueryB.Append((TotalComprobanteNomina != 0 ? TotalComprobanteNomina : MaestraInfo.Total).ToString() + ",'" + Funciones.sqlEscape(MaestraInfo.uuid) + "','");
             if (MaestraInfo.uuid.Length == 36)
             {
-                QueryB.Append(Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "','");
+                QueryB.Append(Funciones.sqlEscape(MaestraInfo.XML) + "','");
             }
             QueryB.Append(Funciones.sqlEscape(MaestraInfo.TipoComprobante) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
             QueryB.Append(MaestraInfo.Año.ToString() + ",'" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.Mes)) + "'," + (MaestraInfo.Cancelado ? "1" : "0") + ",'" + Funciones.sqlEscape(MaestraInfo.Moneda) + "'," + MaestraInfo.TipoDeCambio.ToString() + ",");
