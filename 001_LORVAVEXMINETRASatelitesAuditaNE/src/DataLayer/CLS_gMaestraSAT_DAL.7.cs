@@ -84,7 +84,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     // The new document number is the book's current folio, read before the
                     // increment further down. If FOL_ACT is 57, the row gets NUM_DOC 57 and the
                     // counter becomes 58.
-                    SbSQLCmd.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", BookName));
+                    SbSQLCmd.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", BookName));
                     SbSQLCmd.AppendLine("INSERT INTO gMaestraSat ( ");
                     SbSQLCmd.Append(oFieldNames.FechaTimbrado + "," + oFieldNames.RazonSocialEmisor + ",");
                     SbSQLCmd.Append(oFieldNames.RazonSocialReceptor + "," + oFieldNames.RFCEmisor + "," + oFieldNames.RFCReceptor + ",");
@@ -190,7 +190,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     SbSQLCmd.AppendLine(@"else");
                     SbSQLCmd.AppendLine(@"begin");
 
-                    SbSQLCmd.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", BookName));
+                    SbSQLCmd.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", BookName));
                     SbSQLCmd.AppendLine("INSERT INTO gMaestraSat ( ");
                     SbSQLCmd.Append(oFieldNames.FechaTimbrado + "," + oFieldNames.RazonSocialEmisor + ",");
                     SbSQLCmd.Append(oFieldNames.RazonSocialReceptor + "," + oFieldNames.RFCEmisor + "," + oFieldNames.RFCReceptor + ",");
