@@ -107,7 +107,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             sb.AppendLine("end");
             sb.AppendLine("else");
             sb.AppendLine("begin");
-            sb.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", BookName));
+            sb.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", BookName));
             sb.AppendLine("INSERT INTO gMaestraSat ( ");
             sb.Append(tblGMaestraSAT.FechaTimbrado.ToString() + "," + tblGMaestraSAT.Folio.ToString() + "," + tblGMaestraSAT.Origen.ToString() + "," + tblGMaestraSAT.IdPDF.ToString() + "," + tblGMaestraSAT.RazonSocialEmisor.ToString() + ",");
             sb.Append(tblGMaestraSAT.RazonSocialReceptor.ToString() + "," + tblGMaestraSAT.RFCEmisor.ToString() + "," + tblGMaestraSAT.RFCReceptor.ToString() + "," + tblGMaestraSAT.Serie.ToString() + "," + tblGMaestraSAT.Subtotal.ToString() + ",");
