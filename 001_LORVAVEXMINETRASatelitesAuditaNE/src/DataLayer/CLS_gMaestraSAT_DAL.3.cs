@@ -158,7 +158,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             QueryB.AppendLine("end");
             QueryB.AppendLine("else");
             QueryB.AppendLine("begin");
-            QueryB.AppendLine(String.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", this.BookName));
+            QueryB.AppendLine(String.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", this.BookName));
             QueryB.AppendLine("INSERT INTO gMaestraSat ( ");
             QueryB.Append(gMaestraSATFieldNames.FechaTimbrado + "," + gMaestraSATFieldNames.Folio + "," + gMaestraSATFieldNames.Origen + "," + gMaestraSATFieldNames.IdPDF + "," + gMaestraSATFieldNames.RazonSocialEmisor + ",");
             QueryB.Append(gMaestraSATFieldNames.RazonSocialReceptor + "," + gMaestraSATFieldNames.RFCEmisor + "," + gMaestraSATFieldNames.RFCReceptor + "," + gMaestraSATFieldNames.Serie + "," + gMaestraSATFieldNames.Subtotal + ",");
