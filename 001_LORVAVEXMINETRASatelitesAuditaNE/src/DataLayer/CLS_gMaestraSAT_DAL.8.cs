@@ -111,7 +111,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     cmdText.AppendLine("end");
                     cmdText.AppendLine("else");
                     cmdText.AppendLine("begin");
-                    cmdText.AppendLine($"select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{this.BookName}' and estatus = 'A'");
+                    cmdText.AppendLine($"select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{this.BookName}' and estatus = 'A'");
                     cmdText.AppendLine("INSERT INTO gMaestraSat ( ");
                     cmdText.Append(fields.FechaTimbrado + "," + fields.Folio + "," + fields.Origen + "," + fields.IdPDF + "," + fields.RazonSocialEmisor + ",");
                     cmdText.Append(fields.RazonSocialReceptor + "," + fields.RFCEmisor + "," + fields.RFCReceptor + "," + fields.Serie + "," + fields.Subtotal + ",");
