@@ -143,7 +143,9 @@ namespace AuditaNET.Tests
         {
             Checked();
             var day = new DateTime(Year, 3, 10);
-            string mine = Cfdi(origen, 0, day), other = Cfdi(origen == "Clientes" ? "Proveedores" : "Clientes", 0, day), later = Cfdi(origen, 0, day.AddDays(5));
+            string xml = File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"));
+            string mine = Cfdi(origen, 0, day, xml: xml), focused = Cfdi(origen, 0, day, xml: xml);
+            string other = Cfdi(origen == "Clientes" ? "Proveedores" : "Clientes", 0, day), later = Cfdi(origen, 0, day.AddDays(5));
             using (var frm = (Form)Activator.CreateInstance(screen))
             {
                 frm.Show();
@@ -155,10 +157,17 @@ namespace AuditaNET.Tests
                 Assert.DoesNotContain(other, rows);
                 Assert.DoesNotContain(later, rows);
 
+                // The XML viewer shows the ticked CFDI, not the one of the focused row.
+                var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "gridView1");
+                int ticked = rows.IndexOf(mine);
+                Field<ArrayList>(Field<object>(frm, "TempGridCheckMarkSelection"), "m_Selection").Add(grid.GetRow(ticked));
+                grid.FocusedRowHandle = rows.IndexOf(focused);
+                string shown = null;
+                Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ViewXMLbarButtonItem").PerformClick, close: typeof(xANV100010), use: f => shown = ((xANV100010)f).gMaestraInfo.uuid);
+                Assert.Equal(mine, shown);
+
                 Field<DevExpress.XtraEditors.DateEdit>(frm, "FirstDate").DateTime = day.AddDays(2);
-                Exception error = null;
-                Assert.Equal(new[] { "Proceso Finalizado" }, Run(() => error = Record.Exception(() => Call(frm, "BuscarSimpleButton_Click"))));
-                Assert.Equal("Fecha inicial y Fecha final incorrecta.", error.InnerException.Message);
+                Assert.Equal(new[] { "Fecha inicial y Fecha final incorrecta.", "Proceso Finalizado" }, Run(() => Call(frm, "BuscarSimpleButton_Click")));
             }
         }
 
