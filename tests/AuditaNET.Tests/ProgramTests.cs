@@ -279,7 +279,12 @@ namespace AuditaNET.Tests
                 Rows(frm, agrupacion);
                 var view = Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerXMLbarButtonItem");
                 Check(frm, withXml);
-                Assert.Equal(new[] { "xANV100010:xANV100010" }, Run(view.PerformClick, close: typeof(xANV100010)));
+                // The viewer's file is there for the browser while it is open, and gone once it closes.
+                string file = Path.Combine(Environment.CurrentDirectory, "A-" + IdOf(withXml) + ".xml");
+                bool open = false;
+                Assert.Equal(new[] { "xANV100010:xANV100010" }, Run(view.PerformClick, close: typeof(xANV100010), use: f => open = File.Exists(file)));
+                Assert.True(open);
+                Assert.False(File.Exists(file));
                 Check(frm, without);
                 Assert.StartsWith("El registro seleccionado no contiene el XML.", Assert.Single(Run(view.PerformClick)));
                 Check(frm, withXml, without);
