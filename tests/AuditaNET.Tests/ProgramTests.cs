@@ -348,6 +348,30 @@ namespace AuditaNET.Tests
         }
 
         [Fact]
+        public void AnabMovesTheCheckedReceiptsToTheChosenMonthAndYear()
+        {
+            int agrupacion = Clasificacion("Mes " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 12, 1);
+            string moved = Cfdi("Clientes", agrupacion, day), kept = Cfdi("Clientes", agrupacion, day);
+            using (var frm = Anab(12))
+            {
+                Rows(frm, agrupacion);
+                Check(frm, moved);
+                Assert.Equal(new[] { "Confirma que desea mover los registros seleccionados a otro ejercicio?", "xANC150010:Seleccionar Mes y Año" },
+                    Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "CambiarañoBarButtonItem").PerformClick, DialogResult.Yes, typeof(xANC150010), f =>
+                    {
+                        Field<DevExpress.XtraEditors.ComboBoxEdit>(f, "MonthComboBoxEdit").SelectedIndex = 0;
+                        Field<DevExpress.XtraEditors.SpinEdit>(f, "AnioSpinEdit").EditValue = Year + 1;
+                        Call(f, "AceptSimpleButton_Click");
+                    }));
+                Idle(frm);
+            }
+            string Period(string uuid) => BatchTests.Sql("SELECT MesSAT + ' ' + CAST(AnioSAT AS VARCHAR(4)) FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", uuid).ToString();
+            Assert.Equal("Enero " + (Year + 1), Period(moved));
+            Assert.Equal("Diciembre " + Year, Period(kept));
+        }
+
+        [Fact]
         public void AnabValidatesTheCheckedReceiptsAgainstTheSat()
         {
             int agrupacion = Clasificacion("SAT " + s_Uuid, "Clientes");
