@@ -239,11 +239,11 @@ namespace AuditaNET.Tests
             return id;
         }
 
-        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
+        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1, string monedaDR = "MXN", double tipoCambioDR = 1)
         {
             new CLS_PagosERP_BAL().Save(new CLS_PagosERPInfo { RFCEmisor = Empresa, OrigenComprobante = "P", NoDocumentoPago = doc, UUIDPago = uuidPago, RFCProveedor = Proveedor,
                 ClaveProveedor = "100", FechaPago = new DateTime(2024, mes, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
-                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
+                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = monedaDR, TipoCambioDR = tipoCambioDR, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
         }
 
         /// <summary>The IVA refund report: the IVA of each invoice paid in the period in the share its valid payment complement paid, in pesos, with the ERP payment.</summary>
@@ -328,6 +328,10 @@ namespace AuditaNET.Tests
                 new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT"), msg("PAG-CANCELADO") });
             var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
             Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
+            // 50 USD at 20 pesos paid of a peso invoice the SAT shows paid with 1160 pesos: the 160 pesos are the payment's difference, not the invoice's.
+            ErpPayment("PAG-USD", BatchTests.Pago33, BatchTests.Factura1, 50, mes: 6, monedaDR: "USD", tipoCambioDR: 20);
+            var usd = erp.CargarReporte("2024-06-01", "2024-06-30", "P", "").Tables["ALL"].Select("NoDocumentoPago = 'PAG-USD'")[0];
+            Assert.Equal(new[] { 0.0, 160.0 }, new[] { "Dif_Factura", "Dif_Pago" }.Select(c => Convert.ToDouble(usd[c])));
         }
 
         // The reports of the reconciliation run from their saved definitions.
