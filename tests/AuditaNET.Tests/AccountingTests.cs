@@ -283,12 +283,20 @@ namespace AuditaNET.Tests
         {
             var bal = Reconciliation();
             var id = PagosImportados();
+            // A payment CFDI whose XML holds an apostrophe (its issuer's name).
+            const string apostrofe = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E16";
+            BatchTests.Import("apostrofe/pago33.xml");
+            object xml = BatchTests.Sql("SELECT XmlSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", apostrofe);
+            Assert.Contains("D'ANGELO", (string)xml);
             // The payments update writes the complements of a payment CFDI again from its XML.
             object antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.Pago33));
             var uuids = new System.Data.DataTable();
             uuids.Columns.Add("uuid");
             uuids.Rows.Add(BatchTests.Pago33);
+            uuids.Rows.Add(apostrofe);
             new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
+            // It writes the stored XML again as it was (trimmed).
+            Assert.Equal(((string)xml).Trim(), BatchTests.Sql("SELECT XmlSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", apostrofe));
             Assert.Equal(2, BatchTests.Count("ComplementosPagosDoctoRelacionadoSAT D INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = D.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND P.MontoSAT = '2320.00' AND D.ImpPagadoSAT = '1160.00'", "@I", id(BatchTests.Pago33), "@A", antes));
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura1, 1160);
