@@ -157,6 +157,12 @@ namespace AuditaNET.Tests
             Assert.Equal(CLS_SolicitudInfo.Estatus.ImportacionCompleta, bal.GetEntityObject(s.Id).EstatusAuditaNET);
             object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33);
             Assert.Equal(1, Count("gComprobanteSATDET D INNER JOIN gComprobanteSATENC C ON C.NUM_DOC = D.NUM_DOC", "C.IdgMaestraSAT = @I AND D.Descripcion = 'Licencia de software'", "@I", id));
+            // Its zip gone, ANDB fails at the extraction and says so; ANDA again downloads nothing and leaves that status.
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Sql("SELECT RutaZip FROM SATWSDescarga WHERE IdSolicitud = @I", "@I", s.IdSolicitud).ToString()));
+            Assert.False(Run("admin admin ANDB " + s.Id).OK);
+            Assert.Equal(CLS_SolicitudInfo.Estatus.ExtraccionFallida, bal.GetEntityObject(s.Id).EstatusAuditaNET);
+            Assert.True(Run("admin admin ANDA " + s.Id).OK);
+            Assert.Equal(CLS_SolicitudInfo.Estatus.ExtraccionFallida, bal.GetEntityObject(s.Id).EstatusAuditaNET);
         }
 
         [Theory]
