@@ -312,10 +312,13 @@ namespace AuditaNET.Tests
         /// <summary>The CFDI of data/complementos: a 4.0 payroll receipt (Nómina 1.2), a 3.3 export invoice (cce11, two goods), a 4.0 payment (Pagos 2.0, two payments, with taxes and totals), a received 3.3 invoice at IVA 0% and 16%.</summary>
         internal const string Nomina = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C51", Cce = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C52", Pago20 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C53", Recibida = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C54";
 
+        /// <summary>The CFDI of data/recibos: a 3.2 payroll receipt (Nómina 1.1) without the receiver's address, a 4.0 retirement payment (Nómina 1.2) with two perceptions.</summary>
+        internal const string Nomina32 = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C61", Jubilacion = "8A1B2C3D-4E5F-4A6B-8C7D-9E0F1A2B3C62";
+
         [Fact]
         public void AnriImportsThePayrollForeignTradeAndPagos20ComplementsTheReportsRead()
         {
-            BatchTests.Import("complementos/nomina40.xml", "complementos/cce33.xml", "complementos/pago40.xml");
+            BatchTests.Import("complementos/nomina40.xml", "complementos/cce33.xml", "complementos/pago40.xml", "recibos/nomina32.xml", "recibos/jubilacion40.xml");
             var rep = new CLS_Reports_BAL();
             rep.VerifyDefaultProcedures();
             Func<string, string, string, IEnumerable<string>> rows = (sp, uuid, col) => SqlHelper.GetTableFromStoredProcedure(sp, new Hashtable { { "@UUID", uuid } }, Conn).Rows.Cast<DataRow>()
@@ -333,6 +336,9 @@ namespace AuditaNET.Tests
             Assert.Equal(1, BatchTests.Count("ComplementosPagosTotalesSAT", "OperacionIdSAT = @I AND TotalTrasladosBaseIVA16SAT = 1000 AND TotalTrasladosImpuestoIVA16SAT = 160 AND MontoTotalPagosSAT = 1660", "@I", pago));
             Assert.Equal(1, BatchTests.Count("gRecibosSAT", "IdOperationSAT = @I AND TipoMovimientoSAT = 'O' AND TipoOtroPagoSAT = '002' AND OtroPagoClaveSAT = '002' AND OtroPagoConceptoSAT = 'Subsidio para el empleo' AND OtroPagoImporteSAT = 100",
                 "@I", ProgramTests.IdOf(Nomina)));
+            // A 3.2 receipt whose receiver has no address keeps its movements; a retirement paid with two perceptions gives one J row.
+            Assert.Equal(1, BatchTests.Count("gRecibosSAT", "IdOperationSAT = @I AND TipoMovimientoSAT = 'P' AND ConceptoSAT = 'Sueldo' AND ImporteGravadoSAT = 5000", "@I", ProgramTests.IdOf(Nomina32)));
+            Assert.Equal(1, BatchTests.Count("gRecibosSAT", "IdOperationSAT = @I AND TipoMovimientoSAT = 'J'", "@I", ProgramTests.IdOf(Jubilacion)));
         }
 
         [Fact]
