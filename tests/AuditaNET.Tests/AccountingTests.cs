@@ -299,6 +299,16 @@ namespace AuditaNET.Tests
             Assert.Equal(((string)xml).Trim(), BatchTests.Sql("SELECT XmlSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", apostrofe));
             Assert.Equal(2, BatchTests.Count("ComplementosPagosDoctoRelacionadoSAT D INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = D.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND P.MontoSAT = '2320.00' AND D.ImpPagadoSAT = '1160.00'", "@I", id(BatchTests.Pago33), "@A", antes));
+            // And the withheld and transferred taxes of a payment, under its new tax summary.
+            BatchTests.Import("pagoimpuestos/pagoimpuestos33.xml");
+            antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.PagoImpuestos));
+            uuids.Rows[0][0] = BatchTests.PagoImpuestos;
+            new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
+            string impuestos = "ComplementosPagosImpuestosSAT I INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = I.OperacionIdSAT INNER JOIN ";
+            Assert.Equal(1, BatchTests.Count(impuestos + "ComplementosPagosRetencionSAT R ON R.OperacionIdSAT = I.NUM_DOC",
+                "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND R.ImpuestoSAT = 'ISR' AND R.ImporteSAT = '100.00'", "@I", id(BatchTests.PagoImpuestos), "@A", antes));
+            Assert.Equal(1, BatchTests.Count(impuestos + "ComplementosPagosTrasladoSAT T ON T.OperacionIdSAT = I.NUM_DOC",
+                "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND T.ImpuestoSAT = 'IVA' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", id(BatchTests.PagoImpuestos), "@A", antes));
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura1, 1160);
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura2, 1160);
             ErpPayment("PAG-IMPORTE", BatchTests.Pago33, BatchTests.Factura1, 1000);

@@ -23,6 +23,8 @@ namespace AuditaNET.Tests
         public const string Pago33 = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E33", Pago40 = "4D2E6F80-3B5C-4D7E-9F10-2B3C4D5E6F40", Cancelado = "7A4B8C9D-5E6F-4A7B-8C9D-0E1F2A3B4C41",
             Nota = "5E3F7091-4C6D-4E8F-A021-3C4D5E6F7011", Factura1 = "6F408102-5D7E-4F90-B132-4D5E6F708101", Factura2 = "6F408102-5D7E-4F90-B132-4D5E6F708102",
             Factura3 = "6F408102-5D7E-4F90-B132-4D5E6F708103", Factura4 = "6F408102-5D7E-4F90-B132-4D5E6F708104";
+        /// <summary>The 3.3 payment of data/pagoimpuestos, with a withheld ISR of 100 and a transferred IVA of 160.</summary>
+        public const string PagoImpuestos = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E39";
 
         public BatchTests() { Setup(); }
 
@@ -118,6 +120,12 @@ namespace AuditaNET.Tests
             Assert.Equal(1, Count("ComplementosPagosDoctoRelacionadoSAT", "OperacionIdSAT = @P AND ImpPagadoSAT = '1150.00' AND IdDocumentoSAT = @A", "@P", pago, "@A", Factura3));
             object tipo = Sql("SELECT NUM_DOC FROM TipoRelacionCFDISAT WHERE IdOperacion = @I AND Tipo = '01' AND UUIDMaestra = @U", "@I", id(Nota), "@U", Nota);
             Assert.Equal(2, Count("UUIDRelacionadoCFDISAT", "IdTipo = @T AND IdOperacion = @I AND UUIDRelacionado IN (@A, @B)", "@T", tipo, "@I", id(Nota), "@A", Factura1, "@B", Factura2));
+            // A 3.3 payment's withheld and transferred taxes are stored under its tax summary.
+            Import("pagoimpuestos/pagoimpuestos33.xml");
+            object impuestos = Sql("SELECT I.NUM_DOC FROM ComplementosPagosImpuestosSAT I INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = I.OperacionIdSAT " +
+                "WHERE P.OperacionIdSAT = @I AND I.TotalImpuestosRetenidosSAT = '100.00' AND I.TotalImpuestosTrasladadosSAT = '160.00'", "@I", id(PagoImpuestos));
+            Assert.Equal(1, Count("ComplementosPagosRetencionSAT", "OperacionIdSAT = @O AND ImpuestoSAT = 'ISR' AND ImporteSAT = '100.00'", "@O", impuestos));
+            Assert.Equal(1, Count("ComplementosPagosTrasladoSAT", "OperacionIdSAT = @O AND ImpuestoSAT = 'IVA' AND TipoFactorSAT = 'Tasa' AND TasaOCuotaSAT = '0.160000' AND ImporteSAT = '160.00'", "@O", impuestos));
         }
 
         [Fact]
