@@ -239,11 +239,11 @@ namespace AuditaNET.Tests
             return id;
         }
 
-        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1)
+        static void ErpPayment(string doc, string uuidPago, string uuidFactura, double pagado, string parcialidad = "1", int mes = 1, string monedaDR = "MXN", double tipoCambioDR = 1)
         {
             new CLS_PagosERP_BAL().Save(new CLS_PagosERPInfo { RFCEmisor = Empresa, OrigenComprobante = "P", NoDocumentoPago = doc, UUIDPago = uuidPago, RFCProveedor = Proveedor,
                 ClaveProveedor = "100", FechaPago = new DateTime(2024, mes, 15, 10, 0, 0), Moneda = "MXN", TipoCambio = 1, MontoPago = pagado, UUIDFactura = uuidFactura,
-                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = "MXN", TipoCambioDR = 1, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
+                FechaFacturacion = new DateTime(2024, 1, 5), MonedaDR = monedaDR, TipoCambioDR = tipoCambioDR, ImporteFactura = 1160, ImportePagado = pagado, Parcialidad = parcialidad, MetodoPago = "PPD" });
         }
 
         /// <summary>The IVA refund report: the IVA of each invoice paid in the period in the share its valid payment complement paid, in pesos, with the ERP payment.</summary>
@@ -283,14 +283,32 @@ namespace AuditaNET.Tests
         {
             var bal = Reconciliation();
             var id = PagosImportados();
+            // A payment CFDI whose XML holds an apostrophe (its issuer's name).
+            const string apostrofe = "3C1D5E7F-2A4B-4C6D-8E0F-1A2B3C4D5E16";
+            BatchTests.Import("apostrofe/pago33.xml");
+            object xml = BatchTests.Sql("SELECT XmlSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", apostrofe);
+            Assert.Contains("D'ANGELO", (string)xml);
             // The payments update writes the complements of a payment CFDI again from its XML.
             object antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.Pago33));
             var uuids = new System.Data.DataTable();
             uuids.Columns.Add("uuid");
             uuids.Rows.Add(BatchTests.Pago33);
+            uuids.Rows.Add(apostrofe);
             new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
+            // It writes the stored XML again as it was (trimmed).
+            Assert.Equal(((string)xml).Trim(), BatchTests.Sql("SELECT XmlSAT FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", apostrofe));
             Assert.Equal(2, BatchTests.Count("ComplementosPagosDoctoRelacionadoSAT D INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = D.OperacionIdSAT",
                 "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND P.MontoSAT = '2320.00' AND D.ImpPagadoSAT = '1160.00'", "@I", id(BatchTests.Pago33), "@A", antes));
+            // And the withheld and transferred taxes of a payment, under its new tax summary.
+            BatchTests.Import("pagoimpuestos/pagoimpuestos33.xml");
+            antes = BatchTests.Sql("SELECT NUM_DOC FROM ComplementosPagosPagoSAT WHERE OperacionIdSAT = @I", "@I", id(BatchTests.PagoImpuestos));
+            uuids.Rows[0][0] = BatchTests.PagoImpuestos;
+            new CLS_ComplementosPagosSATDAL { CallBack = new LORVAVEX.PROCNASA.BackgroundTask.CLS_BackgroundCallBack() }.actualizarComplementosPago(uuids);
+            string impuestos = "ComplementosPagosImpuestosSAT I INNER JOIN ComplementosPagosPagoSAT P ON P.NUM_DOC = I.OperacionIdSAT INNER JOIN ";
+            Assert.Equal(1, BatchTests.Count(impuestos + "ComplementosPagosRetencionSAT R ON R.OperacionIdSAT = I.NUM_DOC",
+                "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND R.ImpuestoSAT = 'ISR' AND R.ImporteSAT = '100.00'", "@I", id(BatchTests.PagoImpuestos), "@A", antes));
+            Assert.Equal(1, BatchTests.Count(impuestos + "ComplementosPagosTrasladoSAT T ON T.OperacionIdSAT = I.NUM_DOC",
+                "P.OperacionIdSAT = @I AND P.NUM_DOC <> @A AND T.ImpuestoSAT = 'IVA' AND T.TasaOCuotaSAT = '0.160000' AND T.ImporteSAT = '160.00'", "@I", id(BatchTests.PagoImpuestos), "@A", antes));
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura1, 1160);
             ErpPayment("PAG-OK", BatchTests.Pago33, BatchTests.Factura2, 1160);
             ErpPayment("PAG-IMPORTE", BatchTests.Pago33, BatchTests.Factura1, 1000);
@@ -328,6 +346,10 @@ namespace AuditaNET.Tests
                 new[] { msg("PAG-OK"), msg("PAG-IMPORTE"), msg("PAG-SINSAT"), msg("PAG-CANCELADO") });
             var enero = erp.CargarReporteAnualResumido(LORVAVEX.PROCNASA.GLOBAL.CONFIG.SystemConnectionString, "2024", "P").Select("Mes = 1")[0];
             Assert.Equal(new[] { 5.0, 5560, 1, 2320 }, new[] { "PagosERP", "ImporteERP", "PagosSAT", "ImporteSAT" }.Select(c => Convert.ToDouble(enero[c])));
+            // 50 USD at 20 pesos paid of a peso invoice the SAT shows paid with 1160 pesos: the 160 pesos are the payment's difference, not the invoice's.
+            ErpPayment("PAG-USD", BatchTests.Pago33, BatchTests.Factura1, 50, mes: 6, monedaDR: "USD", tipoCambioDR: 20);
+            var usd = erp.CargarReporte("2024-06-01", "2024-06-30", "P", "").Tables["ALL"].Select("NoDocumentoPago = 'PAG-USD'")[0];
+            Assert.Equal(new[] { 0.0, 160.0 }, new[] { "Dif_Factura", "Dif_Pago" }.Select(c => Convert.ToDouble(usd[c])));
         }
 
         // The reports of the reconciliation run from their saved definitions.

@@ -143,7 +143,9 @@ namespace AuditaNET.Tests
         {
             Checked();
             var day = new DateTime(Year, 3, 10);
-            string mine = Cfdi(origen, 0, day), other = Cfdi(origen == "Clientes" ? "Proveedores" : "Clientes", 0, day), later = Cfdi(origen, 0, day.AddDays(5));
+            string xml = File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi40.xml"));
+            string mine = Cfdi(origen, 0, day, xml: xml), focused = Cfdi(origen, 0, day, xml: xml);
+            string other = Cfdi(origen == "Clientes" ? "Proveedores" : "Clientes", 0, day), later = Cfdi(origen, 0, day.AddDays(5));
             using (var frm = (Form)Activator.CreateInstance(screen))
             {
                 frm.Show();
@@ -155,10 +157,17 @@ namespace AuditaNET.Tests
                 Assert.DoesNotContain(other, rows);
                 Assert.DoesNotContain(later, rows);
 
+                // The XML viewer shows the ticked CFDI, not the one of the focused row.
+                var grid = Field<DevExpress.XtraGrid.Views.Grid.GridView>(frm, "gridView1");
+                int ticked = rows.IndexOf(mine);
+                Field<ArrayList>(Field<object>(frm, "TempGridCheckMarkSelection"), "m_Selection").Add(grid.GetRow(ticked));
+                grid.FocusedRowHandle = rows.IndexOf(focused);
+                string shown = null;
+                Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "ViewXMLbarButtonItem").PerformClick, close: typeof(xANV100010), use: f => shown = ((xANV100010)f).gMaestraInfo.uuid);
+                Assert.Equal(mine, shown);
+
                 Field<DevExpress.XtraEditors.DateEdit>(frm, "FirstDate").DateTime = day.AddDays(2);
-                Exception error = null;
-                Assert.Equal(new[] { "Proceso Finalizado" }, Run(() => error = Record.Exception(() => Call(frm, "BuscarSimpleButton_Click"))));
-                Assert.Equal("Fecha inicial y Fecha final incorrecta.", error.InnerException.Message);
+                Assert.Equal(new[] { "Fecha inicial y Fecha final incorrecta.", "Proceso Finalizado" }, Run(() => Call(frm, "BuscarSimpleButton_Click")));
             }
         }
 
@@ -270,7 +279,12 @@ namespace AuditaNET.Tests
                 Rows(frm, agrupacion);
                 var view = Field<DevExpress.XtraBars.BarButtonItem>(frm, "VerXMLbarButtonItem");
                 Check(frm, withXml);
-                Assert.Equal(new[] { "xANV100010:xANV100010" }, Run(view.PerformClick, close: typeof(xANV100010)));
+                // The viewer's file is there for the browser while it is open, and gone once it closes.
+                string file = Path.Combine(Environment.CurrentDirectory, "A-" + IdOf(withXml) + ".xml");
+                bool open = false;
+                Assert.Equal(new[] { "xANV100010:xANV100010" }, Run(view.PerformClick, close: typeof(xANV100010), use: f => open = File.Exists(file)));
+                Assert.True(open);
+                Assert.False(File.Exists(file));
                 Check(frm, without);
                 Assert.StartsWith("El registro seleccionado no contiene el XML.", Assert.Single(Run(view.PerformClick)));
                 Check(frm, withXml, without);
@@ -331,6 +345,30 @@ namespace AuditaNET.Tests
                 Assert.Equal(to, AgrupacionOf(moved));
                 Assert.Equal(from, AgrupacionOf(kept));
             }
+        }
+
+        [Fact]
+        public void AnabMovesTheCheckedReceiptsToTheChosenMonthAndYear()
+        {
+            int agrupacion = Clasificacion("Mes " + s_Uuid, "Clientes");
+            var day = new DateTime(Year, 12, 1);
+            string moved = Cfdi("Clientes", agrupacion, day), kept = Cfdi("Clientes", agrupacion, day);
+            using (var frm = Anab(12))
+            {
+                Rows(frm, agrupacion);
+                Check(frm, moved);
+                Assert.Equal(new[] { "Confirma que desea mover los registros seleccionados a otro ejercicio?", "xANC150010:Seleccionar Mes y Año" },
+                    Run(Field<DevExpress.XtraBars.BarButtonItem>(frm, "CambiarañoBarButtonItem").PerformClick, DialogResult.Yes, typeof(xANC150010), f =>
+                    {
+                        Field<DevExpress.XtraEditors.ComboBoxEdit>(f, "MonthComboBoxEdit").SelectedIndex = 0;
+                        Field<DevExpress.XtraEditors.SpinEdit>(f, "AnioSpinEdit").EditValue = Year + 1;
+                        Call(f, "AceptSimpleButton_Click");
+                    }));
+                Idle(frm);
+            }
+            string Period(string uuid) => BatchTests.Sql("SELECT MesSAT + ' ' + CAST(AnioSAT AS VARCHAR(4)) FROM gMaestraSAT WHERE UUIDSAT = @U", "@U", uuid).ToString();
+            Assert.Equal("Enero " + (Year + 1), Period(moved));
+            Assert.Equal("Diciembre " + Year, Period(kept));
         }
 
         [Fact]

@@ -132,7 +132,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             //Siempre y cuando el XML este como texto
             if (MaestraInfo.uuid.Length == 36)
             {//Sucede cuando es tipo BASE64 no se puede concatenar en sql server
-                Query.Append(FilaMaestraSAT.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "',");
+                Query.Append(FilaMaestraSAT.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML) + "',");
             }
             // Audit fields always get the current local time and the initials of the current user.
             Query.Append("FHA_CAMBIO='" + DateTime.Now.ToString("yyyy-MM-dd H:mm:ss") + "', ULTIMOUSR='" + gUsuario.Iniciales + "'");
@@ -145,7 +145,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             // The new record's NUM_DOC is the current FOL_ACT of the active dbconf_bloq entry
             // named by BookName. The counter is raised only after the insert at line 165. Both
             // steps run inside the same transaction, so a rollback also undoes the increment.
-            Query.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{0}' and estatus = 'A'", this.BookName));
+            Query.AppendLine(string.Format("select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{0}' and estatus = 'A'", this.BookName));
             Query.AppendLine("INSERT INTO gMaestraSat ( ");
 
             Query.Append(FilaMaestraSAT.FechaTimbrado + "," + FilaMaestraSAT.Folio + "," + FilaMaestraSAT.Origen + "," + FilaMaestraSAT.IdPDF + "," + FilaMaestraSAT.RazonSocialEmisor + ",");
@@ -173,7 +173,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             Query.Append(MaestraInfo.Total.ToString() + ",'" + EscapeSqlText(MaestraInfo.uuid) + "','");
             if (MaestraInfo.uuid.Length == 36)//Puede ser un base64
             {
-                Query.Append(Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "','");
+                Query.Append(Funciones.sqlEscape(MaestraInfo.XML) + "','");
             }
             Query.Append(Funciones.sqlEscape(EscapeSqlText(MaestraInfo.TipoComprobante)) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
             Query.Append(MaestraInfo.Año.ToString() + ",'" + EscapeSqlText(MaestraInfo.Mes) + "'," + (MaestraInfo.Cancelado ? "1" : "0") + ",'" + Funciones.sqlEscape(EscapeSqlText(MaestraInfo.Moneda)) + "'," + MaestraInfo.TipoDeCambio.ToString()+ ",");

@@ -105,13 +105,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     cmdText.Append(fields.FormaDePago + " = '" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.FormaDePago)) + "',");
                     cmdText.Append(fields.MetodoDePago + " = '" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.MetodoDePago)) + "',");
                     cmdText.Append(fields.LugarExpedicion + " = '" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.LugarExpedicion)) + "',");
-                    cmdText.Append(fields.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "',");
+                    cmdText.Append(fields.XML + " = '" + Funciones.sqlEscape(MaestraInfo.XML) + "',");
                     cmdText.Append("FHA_CAMBIO='" + DateTime.Now.ToString("yyyy-MM-dd H:mm:ss") + "', ULTIMOUSR='" + GLOBAL.gUsuario.Iniciales + "'");
                     cmdText.AppendLine("WHERE " + fields.uuid + "='" + Funciones.sqlEscape(MaestraInfo.uuid) + "'");
                     cmdText.AppendLine("end");
                     cmdText.AppendLine("else");
                     cmdText.AppendLine("begin");
-                    cmdText.AppendLine($"select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq where des_bloq = '{this.BookName}' and estatus = 'A'");
+                    cmdText.AppendLine($"select @BookId = cve_bloq, @IdMaestra = FOL_ACT from dbconf_bloq with (updlock, holdlock) where des_bloq = '{this.BookName}' and estatus = 'A'");
                     cmdText.AppendLine("INSERT INTO gMaestraSat ( ");
                     cmdText.Append(fields.FechaTimbrado + "," + fields.Folio + "," + fields.Origen + "," + fields.IdPDF + "," + fields.RazonSocialEmisor + ",");
                     cmdText.Append(fields.RazonSocialReceptor + "," + fields.RFCEmisor + "," + fields.RFCReceptor + "," + fields.Serie + "," + fields.Subtotal + ",");
@@ -123,7 +123,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     cmdText.AppendLine(")VALUES(");
                     cmdText.Append("'" + MaestraInfo.FechaTimbrado.ToString("yyyy-MM-dd H:mm:ss") + "','" + Funciones.sqlEscape(MaestraInfo.Folio) + "','" + Funciones.sqlEscape(MaestraInfo.Origen) + "'," + MaestraInfo.IdPDF.ToString() + ",'" + Funciones.sqlEscape(MaestraInfo.RazonSocialEmisor.Replace("'", "''")) + "',");
                     cmdText.Append("'" + Funciones.sqlEscape(MaestraInfo.RazonSocialReceptor.Replace("'", "''")) + "','" + Funciones.sqlEscape(MaestraInfo.RFCEmisor) + "','" + Funciones.sqlEscape(MaestraInfo.RFCReceptor) + "','" + Funciones.sqlEscape(MaestraInfo.Serie) + "'," + MaestraInfo.Subtotal.ToString() + ",");
-                    cmdText.Append(MaestraInfo.Total.ToString() + ",'" + Funciones.sqlEscape(MaestraInfo.uuid) + "','" + Funciones.sqlEscape(MaestraInfo.XML.Replace("'", "''")) + "','" + Funciones.sqlEscape(MaestraInfo.TipoComprobante) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
+                    cmdText.Append(MaestraInfo.Total.ToString() + ",'" + Funciones.sqlEscape(MaestraInfo.uuid) + "','" + Funciones.sqlEscape(MaestraInfo.XML) + "','" + Funciones.sqlEscape(MaestraInfo.TipoComprobante) + "'," + MaestraInfo.AgrupacionId.ToString() + ",");
                     cmdText.Append(MaestraInfo.Año.ToString() + ",'" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.Mes)) + "'," + ((MaestraInfo.Cancelado) ? "1" : "0") + ",'" + Funciones.sqlEscape(MaestraInfo.Moneda) + "'," + MaestraInfo.TipoDeCambio.ToString() + ",");
                     cmdText.Append("'" + Funciones.sqlEscape(MaestraInfo.Informacion) + "'," + ((MaestraInfo.IsValid) ? "1" : "0") + ",'" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.ClaveNomina)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.TipoNomina)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.PeriodicidadPago)) + "',");
                     cmdText.Append(FechaPago + ",'" + MaestraInfo.FechaFacturacion.ToString("yyyy-MM-dd H:mm:ss") + "'," + ((MaestraInfo.CanceladoContabilizado) ? "1" : "0") + ",'" + Funciones.sqlEscape(MaestraInfo.AcuseCancelado.Replace("'", "''")) + "'," + MaestraInfo.Descuento.ToString() + "," + MaestraInfo.ISHPorcentaje.ToString() + "," + MaestraInfo.ISHImporte.ToString() + "," + MaestraInfo.Iva.ToString() + ",'" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.VersionCFDI)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.FormaDePago)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.MetodoDePago)) + "','" + Funciones.sqlEscape(Convert.ToString(MaestraInfo.LugarExpedicion)) + "',");
@@ -273,8 +273,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                     {
                         if (Nomina12Entity.Receptor != null && Nomina12Entity.Version == "1.2")
                         {
-                            ComprobanteNomina.total = Nomina12Entity.TotalPercepciones - Nomina12Entity.TotalDeducciones;
-                            ComprobanteNomina.subTotal = Nomina12Entity.TotalPercepciones;
+                            ComprobanteNomina.total = (Nomina12Entity.TotalPercepciones + Nomina12Entity.TotalOtrosPagos) - Nomina12Entity.TotalDeducciones;
+                            ComprobanteNomina.subTotal = Nomina12Entity.TotalPercepciones + Nomina12Entity.TotalOtrosPagos;
 
                             String txt = BuildNomina12String(MaestraInfo, ComprobanteHeaderTableName, Nomina12Entity, gReciboSATTablename, ComprobanteNomina);
 
