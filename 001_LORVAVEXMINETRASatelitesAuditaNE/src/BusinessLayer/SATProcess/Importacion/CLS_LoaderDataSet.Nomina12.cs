@@ -16,7 +16,6 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 {
     public partial class CLS_LoaderDataSet
     {
-        //BUG 36026: Problema al Importar Archivo CFDI con complemento Nomina
         private CFDLib.Entities.Complementos.Nomina12.NominaEntity CreateNomina12Object(DataSet Ds, Comprobante Comprobante)
         {
             try
