@@ -55,12 +55,12 @@ namespace AuditaNET.Tests
         static string Cfdi33 { get { return File.ReadAllText(Path.Combine(DatabaseFixture.DataFolder, "cfdi33.xml")).Replace(Kemper, Rfc); } }
 
         /// <summary>Reads a CFDI 3.3 text as CLS_ComplementosPagosSATDAL does: IsValid, GetXMLInfo3_3, CreategComprobanteObject3_3.</summary>
-        static CLS_QuanoliagMaestra_Info Read33(string xml, out CLS_gComprobanteInfo comprobante, string tipoFecha = "Fecha de Timbrado")
+        static CLS_gMaestraInfo Read33(string xml, out CLS_gComprobanteInfo comprobante, string tipoFecha = "Fecha de Timbrado")
         {
             var io = new CLS_IoXML_BAL { GralConfig = new CLS_GeneralConfig_Info { TipoFecha = tipoFecha }, AgrupacionesList = new List<CLS_AgrupacionesInfo>() };
             Assert.True(io.IsValid(xml, "Texto"));
             var c33 = LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects.cfdv3_3.Comprobante.Deserialize(xml);
-            var m = io.GetXMLInfo3_3(new CLS_QuanoliagMaestra_Info { XML = xml }, c33, new CLS_BitacoraInfo());
+            var m = io.GetXMLInfo3_3(new CLS_gMaestraInfo { XML = xml }, c33, new CLS_BitacoraInfo());
             comprobante = CLS_IoXML_BAL.CreategComprobanteObject3_3(LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer.CLS_IoXMLBAL.CreategComprobanteObject(null, m), c33, xml, "Texto");
             return m;
         }
@@ -232,7 +232,7 @@ namespace AuditaNET.Tests
             int cli = MaestraSAT("Enero", "Clientes", "A"), pro = MaestraSAT("Enero", "Proveedores", "P"), can = MaestraSAT("Enero", "Clientes", "A", cancelado: true);
             MaestraSAT("Febrero", "Clientes", "A"); MaestraSAT("Enero", "Recibos de Nómina", "N");
             Sql("INSERT INTO Divisas (NUM_DOC, idgmaestrasat, tipodeoperacion) VALUES (" + (++m_Doc) + ", " + pro + ", 'Compra')");
-            var l = new CLS_QuanoliagMaestra_BAL().GetEntityObjectsbyMesAño2("Enero", 2021, false, new CLS_QuanoliagMaestra_Info.FieldNames(), "'Clientes','Proveedores'");
+            var l = new CLS_gMaestra_BAL().GetEntityObjectsbyMesAño2("Enero", 2021, false, new CLS_gMaestraInfo.FieldNames(), "'Clientes','Proveedores'");
             Assert.Equal(new[] { cli, pro, can }, l.Select(x => x.ID).OrderBy(x => x));
             Assert.Equal("Compra", l.Single(x => x.ID == pro).TipoOperacion_Divisas);
             Assert.True(l.Single(x => x.ID == can).Cancelado);
@@ -248,11 +248,11 @@ namespace AuditaNET.Tests
             Sql("INSERT INTO Aud_UserSucursal (NUM_DOC, AsignadoAUsuario, Sucursal) VALUES (1, '" + GLOBAL.gUsuario.Iniciales + "', 1)");
             try
             {
-                var ids = new CLS_QuanoliagMaestra_BAL().GetEntityObjectsbyMesAño2("Marzo", 2021, false, new CLS_QuanoliagMaestra_Info.FieldNames()).Select(x => x.ID).OrderBy(x => x);
+                var ids = new CLS_gMaestra_BAL().GetEntityObjectsbyMesAño2("Marzo", 2021, false, new CLS_gMaestraInfo.FieldNames()).Select(x => x.ID).OrderBy(x => x);
                 // With FolioSAT as the Folio column the branch filter is skipped (the DAL says so): both suppliers stay.
                 Assert.Equal(new[] { a, p1, p2 }, ids);
                 Sql("UPDATE dbCONF_BLOQ SET ESTATUS = 'B' WHERE DES_BLOQ = 'Aud_UserSerie'");
-                Assert.Equal(4, new CLS_QuanoliagMaestra_BAL().GetEntityObjectsbyMesAño2("Marzo", 2021, false, new CLS_QuanoliagMaestra_Info.FieldNames()).Count);
+                Assert.Equal(4, new CLS_gMaestra_BAL().GetEntityObjectsbyMesAño2("Marzo", 2021, false, new CLS_gMaestraInfo.FieldNames()).Count);
             }
             finally { Sql("DELETE FROM Aud_UserSerie; DELETE FROM Aud_UserSucursal; UPDATE dbCONF_BLOQ SET ESTATUS = 'A' WHERE DES_BLOQ = 'Aud_UserSerie'"); }
         }

@@ -198,7 +198,7 @@ namespace AuditaNET.Tests
             pivot.ClearSelection();
             foreach (DataGridViewRow r in pivot.Rows) r.Selected = Convert.ToInt32(((DataRowView)r.DataBoundItem)["AgrupacionId"]) == agrupacion;
             Idle(frm);
-            return ((IEnumerable<VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info>)frm.ImportGrid2Control1.DataSource).Select(m => m.uuid).ToList();
+            return ((IEnumerable<VeldeTix.EntityObjects.CLS_gMaestraInfo>)frm.ImportGrid2Control1.DataSource).Select(m => m.uuid).ToList();
         }
 
         [Fact]
@@ -264,7 +264,7 @@ namespace AuditaNET.Tests
         {
             var selection = Field<LORVAVEX.MINETRA.WinForms.Common.GridCheckBoxRowSelector>(frm, "TempGridCheckMarkSelection");
             selection.ClearSelection();
-            foreach (var m in (IEnumerable<VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info>)frm.ImportGrid2Control1.DataSource)
+            foreach (var m in (IEnumerable<VeldeTix.EntityObjects.CLS_gMaestraInfo>)frm.ImportGrid2Control1.DataSource)
                 if (uuids.Contains(m.uuid)) Field<ArrayList>(selection, "m_Selection").Add(m);
         }
 

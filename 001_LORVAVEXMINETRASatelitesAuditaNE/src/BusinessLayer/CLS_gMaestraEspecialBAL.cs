@@ -2,7 +2,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
 {
     #region Using Directives
     using System;
-    using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+    using VeldeTix.EntityObjects;
     using System.Data;
     using System.Collections.Generic;
     using System.Xml.Serialization;

@@ -21,13 +21,13 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer
         }
 
         /// <summary>The SAT master record with that UUID, null when there is none; an empty conn uses the book connection.</summary>
-        public VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info GetEntityObjectByUUID(string UUID, string conn)
+        public VeldeTix.EntityObjects.CLS_gMaestraInfo GetEntityObjectByUUID(string UUID, string conn)
         {
             return m_gMaestraSATDAL.GetEntityObjectsByUUID_Estatus(UUID, string.IsNullOrEmpty(conn) ? m_gMaestraSATDAL.ConnectionString : conn);
         }
 
         /// <summary>Saves the cancellation flag and message (and the other header fields) of a SAT master record.</summary>
-        public bool CancelOnSatellite(VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info gMaestraInfo, VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info.FieldNames FieldName)
+        public bool CancelOnSatellite(VeldeTix.EntityObjects.CLS_gMaestraInfo gMaestraInfo, VeldeTix.EntityObjects.CLS_gMaestraInfo.FieldNames FieldName)
         {
             return m_gMaestraSATDAL.Update(gMaestraInfo, FieldName) > 0;
         }

@@ -217,7 +217,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             return dt;
         }
 
-        public DataTable GetNCDtByUUIDsCalculado(int Anio, int Mes, VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info.FieldNames FieldsMaestra, Guardata.Core.EntityObjects.CLS_gComprobanteInfo.FieldNames FieldsComprobante, ref SqlConnection Connection)
+        public DataTable GetNCDtByUUIDsCalculado(int Anio, int Mes, VeldeTix.EntityObjects.CLS_gMaestraInfo.FieldNames FieldsMaestra, Guardata.Core.EntityObjects.CLS_gComprobanteInfo.FieldNames FieldsComprobante, ref SqlConnection Connection)
         {
             return GetNCDtByUUIDs2(Anio, Mes, "#gMaestraCalculado", F, FieldsComprobante, ref Connection);
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 using N11 = CFDLib.Entities;
 using N12 = CFDLib.Entities.Complementos.Nomina12;
 

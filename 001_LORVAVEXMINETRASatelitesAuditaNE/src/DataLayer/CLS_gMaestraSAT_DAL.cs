@@ -1,6 +1,6 @@
 #region Librerias
 using System;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;

@@ -5,7 +5,7 @@ using VeldeTix.EntityObjects;
 
 namespace VeldeTix.BusinessLayer
 {
-    public class CLS_QuanoliagMaestra_BAL
+    public class CLS_gMaestra_BAL
     {
         #region CONSTANTS
 
@@ -16,7 +16,7 @@ namespace VeldeTix.BusinessLayer
 
         #region FIELDS
 
-        CLS_QuanoliagMaestra_DAL m_gMaestraDAL;
+        CLS_gMaestra_DAL m_gMaestraDAL;
         /// <summary>
         /// Reads and writes the DAL held in m_gMaestraDAL. If the gMaestraDAL property is replaced
         /// later, the two can point to different objects.
@@ -31,7 +31,7 @@ namespace VeldeTix.BusinessLayer
 
         #region PROPERTIES
 
-        public CLS_QuanoliagMaestra_DAL gMaestraDAL
+        public CLS_gMaestra_DAL gMaestraDAL
         {
             get;
             set;
@@ -40,9 +40,9 @@ namespace VeldeTix.BusinessLayer
 
         #region CONSTRUCTORS
 
-        public CLS_QuanoliagMaestra_BAL()
+        public CLS_gMaestra_BAL()
         {
-            m_gMaestraDAL = new CLS_QuanoliagMaestra_DAL();
+            m_gMaestraDAL = new CLS_gMaestra_DAL();
             // Both the field and the property start out referring to the same DAL instance.
             gMaestraDAL = m_gMaestraDAL;
         }
@@ -56,7 +56,7 @@ namespace VeldeTix.BusinessLayer
         /// gMaestraDAL property, not the field. Errors are thrown again with only their message,
         /// which drops the original type and stack trace.
         /// </summary>
-        public List<CLS_QuanoliagMaestra_Info> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_QuanoliagMaestra_Info.FieldNames FieldName, string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
+        public List<CLS_gMaestraInfo> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_gMaestraInfo.FieldNames FieldName, string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
         {
             try
             {

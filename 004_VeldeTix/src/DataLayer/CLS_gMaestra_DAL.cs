@@ -9,7 +9,7 @@ using System.Text;
 
 namespace VeldeTix.DataLayer
 {
-    public class CLS_QuanoliagMaestra_DAL
+    public class CLS_gMaestra_DAL
     {
         /// <summary>
         /// These constants hold different names from the BookName properties below, which the
@@ -22,7 +22,7 @@ namespace VeldeTix.DataLayer
         private string HeaderTableName = string.Empty;
         private string m_ConnectionString;
 
-        private CLS_QuanoliagMaestra_Info.FieldNames m_fieldName = new CLS_QuanoliagMaestra_Info.FieldNames();
+        private CLS_gMaestraInfo.FieldNames m_fieldName = new CLS_gMaestraInfo.FieldNames();
 
       
 
@@ -51,7 +51,7 @@ namespace VeldeTix.DataLayer
             set { m_ConnectionString = value; }
         }
 
-        public virtual CLS_QuanoliagMaestra_Info.FieldNames FieldName
+        public virtual CLS_gMaestraInfo.FieldNames FieldName
         {
             get { return m_fieldName; }
         }
@@ -65,7 +65,7 @@ namespace VeldeTix.DataLayer
         /// The connection string is set only when the system one is non-empty; otherwise it stays
         /// null until the property is assigned.
         /// </summary>
-        public CLS_QuanoliagMaestra_DAL()
+        public CLS_gMaestra_DAL()
         {
             if (!string.IsNullOrEmpty(CONFIG.SystemConnectionString))
             {
@@ -81,7 +81,7 @@ namespace VeldeTix.DataLayer
         /// Returns an empty list when the header table cannot be resolved or no row matches; any
         /// failure is rethrown as a plain Exception carrying only the message.
         /// </summary>
-        public List<CLS_QuanoliagMaestra_Info> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_QuanoliagMaestra_Info.FieldNames FieldName, string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
+        public List<CLS_gMaestraInfo> GetEntityObjectsbyMesAño2(string Mes, int Anio, bool IncludeXML, CLS_gMaestraInfo.FieldNames FieldName, string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
         {
             try
             {
@@ -192,7 +192,7 @@ namespace VeldeTix.DataLayer
                     // Verifica si la tabla contiene datos, si los hay,  setea las propiedades del objeto
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        List<CLS_QuanoliagMaestra_Info> dataEntityObject = new List<CLS_QuanoliagMaestra_Info>();
+                        List<CLS_gMaestraInfo> dataEntityObject = new List<CLS_gMaestraInfo>();
                         foreach (DataRow row in dt.Rows)
                             dataEntityObject.Add(GetEntityObjects(row, FieldName));
                         return dataEntityObject;
@@ -206,7 +206,7 @@ namespace VeldeTix.DataLayer
                 throw new Exception(ee.Message);
             }
 
-            return new List<CLS_QuanoliagMaestra_Info>();
+            return new List<CLS_gMaestraInfo>();
         }
 
         /// <summary>
@@ -215,8 +215,8 @@ namespace VeldeTix.DataLayer
         /// data query runs on this.ConnectionString, which stays null when the system connection
         /// was empty at construction.
         /// </summary>
-        public List<CLS_QuanoliagMaestra_Info> GetEntityObjectsbyMesAño(string Mes, int Anio, bool IncludeXML,
-                                                CLS_QuanoliagMaestra_Info.FieldNames FieldName,
+        public List<CLS_gMaestraInfo> GetEntityObjectsbyMesAño(string Mes, int Anio, bool IncludeXML,
+                                                CLS_gMaestraInfo.FieldNames FieldName,
                                                 string Origen = "'Clientes','Proveedores','Recibos de Nómina'")
         {
             try
@@ -288,7 +288,7 @@ namespace VeldeTix.DataLayer
                     // Verifica si la tabla contiene datos, si los hay,  setea las propiedades del objeto
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        List<CLS_QuanoliagMaestra_Info> dataEntityObject = new List<CLS_QuanoliagMaestra_Info>();
+                        List<CLS_gMaestraInfo> dataEntityObject = new List<CLS_gMaestraInfo>();
                         foreach (DataRow row in dt.Rows)
                             dataEntityObject.Add(GetEntityObjects(row, FieldName));
                         return dataEntityObject;
@@ -300,7 +300,7 @@ namespace VeldeTix.DataLayer
                 throw new Exception(ee.Message);
             }
 
-            return new List<CLS_QuanoliagMaestra_Info>();
+            return new List<CLS_gMaestraInfo>();
         }
 
         /// <summary>
@@ -308,12 +308,12 @@ namespace VeldeTix.DataLayer
         /// if missing; columns only some queries produce are first checked with Columns.Contains. A
         /// DBNull leaves the property at its default.
         /// </summary>
-        public CLS_QuanoliagMaestra_Info GetEntityObjects(DataRow Row, CLS_QuanoliagMaestra_Info.FieldNames fieldName)
+        public CLS_gMaestraInfo GetEntityObjects(DataRow Row, CLS_gMaestraInfo.FieldNames fieldName)
         {
             try
             {
-                CLS_QuanoliagMaestra_Info entityObject = new CLS_QuanoliagMaestra_Info();
-                CLS_QuanoliagMaestra_Info item = entityObject;
+                CLS_gMaestraInfo entityObject = new CLS_gMaestraInfo();
+                CLS_gMaestraInfo item = entityObject;
                 if (!IsDBNull(Row[fieldName.FechaTimbrado])) item.FechaTimbrado = Convert.ToDateTime(Row[fieldName.FechaTimbrado]);
                 if (!IsDBNull(Row[fieldName.Folio])) item.Folio = Row[fieldName.Folio].ToString();
                 if (!IsDBNull(Row[fieldName.ID])) item.ID = Convert.ToInt32(Row[fieldName.ID]);
@@ -432,12 +432,12 @@ namespace VeldeTix.DataLayer
         /// not a DataRow, so the DBNull checks only skip values that are DBNull.Value itself;
         /// property values pass through, and ToString on a null string property throws.
         /// </summary>
-        public CLS_QuanoliagMaestra_Info GetEntityObjects3(CLS_QuanoliagMaestra_Info fieldName)
+        public CLS_gMaestraInfo GetEntityObjects3(CLS_gMaestraInfo fieldName)
         {
             try
             {
-                CLS_QuanoliagMaestra_Info entityObject = new CLS_QuanoliagMaestra_Info();
-                CLS_QuanoliagMaestra_Info item = entityObject;
+                CLS_gMaestraInfo entityObject = new CLS_gMaestraInfo();
+                CLS_gMaestraInfo item = entityObject;
                 if (!IsDBNull(fieldName.FechaTimbrado)) item.FechaTimbrado = fieldName.FechaTimbrado;
                 if (!IsDBNull(fieldName.Folio)) item.Folio = fieldName.Folio.ToString();
                 if (!IsDBNull(fieldName.ID)) item.ID = Convert.ToInt32(fieldName.ID);

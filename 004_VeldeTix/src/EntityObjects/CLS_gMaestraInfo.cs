@@ -6,7 +6,7 @@ namespace VeldeTix.EntityObjects
     /// Encapsula todas las propiedades de una venta
     /// </summary>
 
-    public class CLS_QuanoliagMaestra_Info
+    public class CLS_gMaestraInfo
     {
 
         #region Propiedades Generales

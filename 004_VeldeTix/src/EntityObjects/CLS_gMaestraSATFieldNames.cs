@@ -8,7 +8,7 @@ namespace VeldeTix.EntityObjects
     /// constant in DataBaseFieldName with the same string, so renaming a column means editing both
     /// places or the two lookups will disagree.
     /// </summary>
-    public class CLS_gMaestraSATFieldNames : CLS_QuanoliagMaestra_Info.FieldNames
+    public class CLS_gMaestraSATFieldNames : CLS_gMaestraInfo.FieldNames
     {
         #region Fields
         /// <summary>

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 
 namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer
 {

@@ -5,7 +5,7 @@ using System.Data;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
 using LORVAVEX.PROCNASA.DataAccess;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 
 namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.BusinessLayer
 {

@@ -23,7 +23,7 @@ namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer
             string grupos = m.GetHeaderTableName(BookName), nombres = m.GetHeaderTableName(NombresBookName), maestra = m.GetHeaderTableName(MaestraBookName);
             if (string.IsNullOrEmpty(grupos) || string.IsNullOrEmpty(nombres) || string.IsNullOrEmpty(maestra)) return null;
             var f = FieldName; var n = new CLS_GruposNombresInfo.FieldNames();
-            string nombre = BookName.EndsWith("_SAT") ? "NombreSAT" : n.Nombre; var g = new VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info.FieldNames();
+            string nombre = BookName.EndsWith("_SAT") ? "NombreSAT" : n.Nombre; var g = new VeldeTix.EntityObjects.CLS_gMaestraInfo.FieldNames();
             string sql = string.Format("SELECT N.[{0}] AS Nombre, G.NUM_DOC AS Num_Doc, G.[{1}] AS gMaestraID, G.[{2}] AS idGrupo, ISNULL(M.[{3}], '') + ISNULL(M.[{4}], '') AS SerieFolio, " +
                 "M.[{5}] AS UUID, M.[{6}] AS RazonSocialEmisor, M.[{7}] AS RazonSocialReceptor, M.[{8}] AS Total, M.[{9}] AS Origen, M.[{10}] AS TipoComprobante " +
                 "FROM [{11}] G JOIN [{12}] N ON N.NUM_DOC = G.[{2}] JOIN [{13}] M ON M.NUM_DOC = G.[{1}] WHERE G.NUM_DOC > 0 AND M.[{14}] = @Mes AND M.[{15}] = @Anio",

@@ -7,12 +7,12 @@ using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.PROCNASA.DataAccess;
 using VeldeTix.DataLayer;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 
 namespace LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer
 {
-    /// <summary>The gMaestra book DAL (VeldeTix's CLS_QuanoliagMaestra_DAL) with the members the SAT book overrides.</summary>
-    public class CLS_gMaestraDAL : CLS_QuanoliagMaestra_DAL
+    /// <summary>The gMaestra book DAL (VeldeTix's CLS_gMaestra_DAL) with the members the SAT book overrides.</summary>
+    public class CLS_gMaestraDAL : CLS_gMaestra_DAL
     {
         protected string HeaderTableName { get; set; }
 

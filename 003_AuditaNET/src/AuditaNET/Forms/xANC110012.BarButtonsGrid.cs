@@ -1,5 +1,4 @@
 using System;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
@@ -228,7 +227,7 @@ namespace AuditaNET.Forms
             {
                 if (e.IsGetData)
                 {
-                    CLS_QuanoliagMaestra_Info cRow = (CLS_QuanoliagMaestra_Info)e.Row;
+                    CLS_gMaestraInfo cRow = (CLS_gMaestraInfo)e.Row;
                     if (cRow != null)
                     {
                         if (dtFacturasImpuestos != null && dtFacturasImpuestos.Rows.Count > 0)
@@ -382,7 +381,7 @@ namespace AuditaNET.Forms
         /// Writes the cancellation state to the gMaestraSAT header table. Throws if that table
         /// cannot be resolved.
         /// </summary>
-        public virtual bool CancelOnSatellite(CLS_QuanoliagMaestra_Info MaestraInfo, CLS_QuanoliagMaestra_Info.FieldNames FieldName)
+        public virtual bool CancelOnSatellite(CLS_gMaestraInfo MaestraInfo, CLS_gMaestraInfo.FieldNames FieldName)
         {
             CLS_MAESTRA mMaestra = new CLS_MAESTRA();
             string sBookName = "gMaestraSAT";
@@ -421,7 +420,7 @@ namespace AuditaNET.Forms
         /// values. Placeholders must be written in upper case, because column names are upper-cased
         /// before matching.
         /// </summary>
-        public string GetMaestraOutputFileName(CLS_QuanoliagMaestra_Info gMaestraInfo, string OutputFormat)
+        public string GetMaestraOutputFileName(CLS_gMaestraInfo gMaestraInfo, string OutputFormat)
         {
             // With no pattern, the name is the uuid.
             if (string.IsNullOrEmpty(OutputFormat))

@@ -1,5 +1,4 @@
 using System;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
@@ -118,8 +117,8 @@ namespace AuditaNET.Forms
                             }
 
 
-                            List<CLS_QuanoliagMaestra_Info> gMaestraVigeList = resultado["VIGENTES_LIST"] as List<CLS_QuanoliagMaestra_Info>;
-                            List<CLS_QuanoliagMaestra_Info> gMaestraCancList = resultado["CANCELADOS_LIST"] as List<CLS_QuanoliagMaestra_Info>;
+                            List<CLS_gMaestraInfo> gMaestraVigeList = resultado["VIGENTES_LIST"] as List<CLS_gMaestraInfo>;
+                            List<CLS_gMaestraInfo> gMaestraCancList = resultado["CANCELADOS_LIST"] as List<CLS_gMaestraInfo>;
 
                             // The current and cancelled lists keep growing across loads. Nothing
                             // here clears them, so each FINISHED appends to what is already held.
@@ -129,7 +128,7 @@ namespace AuditaNET.Forms
                             if (gMaestraCancList != null && gMaestraCancList.Count > 0)
                                 m_gMaestraCancList.AddRange(gMaestraCancList);
 
-                            m_gMaestraList = new List<CLS_QuanoliagMaestra_Info>();
+                            m_gMaestraList = new List<CLS_gMaestraInfo>();
                             // FindAll builds a fresh list, so adding the cancelled entries below
                             // leaves m_gMaestraVigeList as it was. Entries with ID 0 or less are
                             // left out of the displayed set.
@@ -152,7 +151,7 @@ namespace AuditaNET.Forms
                                 string oriComprobante = string.Empty;
                                 string tipoComprobante = string.Empty;
                                 TempGridCheckMarkSelection.ClearSelection();
-                                List<CLS_QuanoliagMaestra_Info> temporalList = new List<CLS_QuanoliagMaestra_Info>();
+                                List<CLS_gMaestraInfo> temporalList = new List<CLS_gMaestraInfo>();
 
                                 // Reverse changes the control's own list in place, so its order
                                 // flips on every load that gets this far. That flip decides the
@@ -164,7 +163,7 @@ namespace AuditaNET.Forms
 
                                     if (tempMaestraInfoList != null && tempMaestraInfoList.Count > 0)
                                     {
-                                        foreach (CLS_QuanoliagMaestra_Info current in tempMaestraInfoList)
+                                        foreach (CLS_gMaestraInfo current in tempMaestraInfoList)
                                         {
                                             // The flag ends up set by whichever document is
                                             // handled last. For example, a payroll "egreso"
@@ -364,7 +363,7 @@ namespace AuditaNET.Forms
 
                         for (int i = 0; i < TempGridCheckMarkSelection.SelectedCount; i++)
                         {
-                            CLS_QuanoliagMaestra_Info info = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                            CLS_gMaestraInfo info = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
 
                             if (info != null)
                             {
@@ -504,7 +503,7 @@ namespace AuditaNET.Forms
                     // also lets other UI events run while the loop is in progress.
                     Application.DoEvents();
 
-                    CLS_QuanoliagMaestra_Info gInfo = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                    CLS_gMaestraInfo gInfo = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
 
                     if (gInfo != null)
                     {
@@ -652,13 +651,13 @@ namespace AuditaNET.Forms
                     List<string> ids = new List<string>();
                     for (int i = 0; i < TempGridCheckMarkSelection.SelectedCount; i++)
                     {
-                        CLS_QuanoliagMaestra_Info info = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                        CLS_gMaestraInfo info = TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
 
                         if (info != null)
                             ids.Add(info.ID.ToString());
                     }
 
-                    // IDs are sent as strings. Rows that are not CLS_QuanoliagMaestra_Info are
+                    // IDs are sent as strings. Rows that are not CLS_gMaestraInfo are
                     // skipped, so the list can be empty and still be passed on.
                     this.CurrentSettings.m_gMaestraBAL.DesmarcarPoliza(ids);
                     TempGridCheckMarkSelection.ClearSelection();

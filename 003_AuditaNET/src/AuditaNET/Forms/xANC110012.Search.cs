@@ -43,8 +43,8 @@ namespace AuditaNET.Forms
                     if (string.IsNullOrEmpty(MonthComboBoxEdit.SelectedItem.ToString()))
                         throw new Exception("Debe establecer un mes");
 
-                    this.m_gMaestraCancList = new List<CLS_QuanoliagMaestra_Info>();
-                    this.m_gMaestraVigeList = new List<CLS_QuanoliagMaestra_Info>();
+                    this.m_gMaestraCancList = new List<CLS_gMaestraInfo>();
+                    this.m_gMaestraVigeList = new List<CLS_gMaestraInfo>();
 
                     OrigenesConsultados = new List<OrigenStruct>();
 
@@ -147,11 +147,11 @@ namespace AuditaNET.Forms
 
                         if (OrigenesConsultados.Exists(x => x.Nombre == origen.Replace("'", string.Empty) && !x.Consultado))
                         {
-                            CLS_QuanoliagMaestra_BAL QuanoliabioMaestraBAL = new CLS_QuanoliagMaestra_BAL();
+                            CLS_gMaestra_BAL gMaestraBAL = new CLS_gMaestra_BAL();
                             UpdateOrigen(origen.Replace("'", string.Empty));
 
                             #region --NUEVO=
-                            List<CLS_QuanoliagMaestra_Info> listaMaestra = QuanoliabioMaestraBAL.GetEntityObjectsbyMesAño2(MonthComboBoxEdit.SelectedItem.ToString(), Convert.ToInt32(AnioSpinEdit.EditValue), false, CurrentSettings.FieldsMaestra, origen);
+                            List<CLS_gMaestraInfo> listaMaestra = gMaestraBAL.GetEntityObjectsbyMesAño2(MonthComboBoxEdit.SelectedItem.ToString(), Convert.ToInt32(AnioSpinEdit.EditValue), false, CurrentSettings.FieldsMaestra, origen);
                             m_gMaestraVigeList.AddRange(listaMaestra.FindAll(x => x.Cancelado == false));
                             m_gMaestraCancList.AddRange(listaMaestra.FindAll(x => x.Cancelado == true));
 
@@ -217,7 +217,7 @@ namespace AuditaNET.Forms
                             }
                         }
                     }
-                    this.m_gMaestraList = new List<CLS_QuanoliagMaestra_Info>();
+                    this.m_gMaestraList = new List<CLS_gMaestraInfo>();
                     if (this.m_gMaestraVigeList != null && this.m_gMaestraVigeList.Count > 0)
                         this.m_gMaestraList = this.m_gMaestraVigeList.FindAll(x => x.ID > 0);
                     if (this.m_gMaestraCancList != null && this.m_gMaestraCancList.Count > 0)
@@ -232,13 +232,13 @@ namespace AuditaNET.Forms
                 {
                     this.Cursor = Cursors.WaitCursor;
                     TempGridCheckMarkSelection.ClearSelection();
-                    List<CLS_QuanoliagMaestra_Info> selectedList = new List<CLS_QuanoliagMaestra_Info>();
+                    List<CLS_gMaestraInfo> selectedList = new List<CLS_gMaestraInfo>();
                     foreach (int Agrupacion in ctrL_GeneralAgrupacion1.AgrupacionIdList)
                     {
-                        List<CLS_QuanoliagMaestra_Info> finalList = this.m_gMaestraList.FindAll(x => x.AgrupacionId == Agrupacion);
+                        List<CLS_gMaestraInfo> finalList = this.m_gMaestraList.FindAll(x => x.AgrupacionId == Agrupacion);
                         if (finalList != null && finalList.Count > 0)
                         {
-                            foreach (CLS_QuanoliagMaestra_Info curItem in finalList)
+                            foreach (CLS_gMaestraInfo curItem in finalList)
                             {
                                 //Active las opciones de: Trabajadores Espirit(btnTrabajadores)
                                 if (curItem.Origen.Trim() == "Recibos de Nómina" && string.Equals(curItem.TipoComprobante, "egreso"))
@@ -487,8 +487,8 @@ namespace AuditaNET.Forms
                 else
                     AddOrigen("Recibos de Nómina");
 
-                List<CLS_QuanoliagMaestra_Info> m_gMaestraVigeList = new List<CLS_QuanoliagMaestra_Info>();
-                List<CLS_QuanoliagMaestra_Info> m_gMaestraCancList = new List<CLS_QuanoliagMaestra_Info>();
+                List<CLS_gMaestraInfo> m_gMaestraVigeList = new List<CLS_gMaestraInfo>();
+                List<CLS_gMaestraInfo> m_gMaestraCancList = new List<CLS_gMaestraInfo>();
                 DataTable dtNombresImpuestos = new DataTable();
                 DataTable dtFacturasImpuestos = new DataTable();
 
@@ -515,16 +515,16 @@ namespace AuditaNET.Forms
                             UpdateOrigen(origen.Replace("'", string.Empty));
 
                             #region --NUEVO=
-                            List<CLS_QuanoliagMaestra_Info> listaMaestra;
-                            CLS_QuanoliagMaestra_BAL QuanoliabioMaestraBAL = new CLS_QuanoliagMaestra_BAL();
+                            List<CLS_gMaestraInfo> listaMaestra;
+                            CLS_gMaestra_BAL gMaestraBAL = new CLS_gMaestra_BAL();
                             generalConfig = generalConfigBAL.GetGeneralConfigInfo();
                             if(generalConfig.EstadoDeCuentaCombustible == true)
                             {
-                                listaMaestra = QuanoliabioMaestraBAL.GetEntityObjectsbyMesAño2(Mes, Anio, false, CurrentSettings.FieldsMaestra, origen);
+                                listaMaestra = gMaestraBAL.GetEntityObjectsbyMesAño2(Mes, Anio, false, CurrentSettings.FieldsMaestra, origen);
                             }
                             else
                             {
-                                listaMaestra = QuanoliabioMaestraBAL.GetEntityObjectsbyMesAño2(Mes, Anio, false, CurrentSettings.FieldsMaestra, origen);
+                                listaMaestra = gMaestraBAL.GetEntityObjectsbyMesAño2(Mes, Anio, false, CurrentSettings.FieldsMaestra, origen);
                             }
 
 
@@ -614,8 +614,8 @@ namespace AuditaNET.Forms
                             // A new summary starts a fresh period. The receipt lists, the
                             // consulted origins and the tax tables are cleared so that the next
                             // group selection queries again from scratch.
-                            this.m_gMaestraCancList = new List<CLS_QuanoliagMaestra_Info>();
-                            this.m_gMaestraVigeList = new List<CLS_QuanoliagMaestra_Info>();
+                            this.m_gMaestraCancList = new List<CLS_gMaestraInfo>();
+                            this.m_gMaestraVigeList = new List<CLS_gMaestraInfo>();
 
                             this.OrigenesConsultados = new List<OrigenStruct>();
                             this.dtNombresImpuestos = new DataTable();

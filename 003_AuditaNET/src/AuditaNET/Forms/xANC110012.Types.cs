@@ -28,7 +28,7 @@ namespace AuditaNET.Forms
             public bool ShowTaxesDetail { get; set; }
             public bool ShowTaxesSum { get; set; }
             public int TipoMigracion { get; set; }
-            public CLS_QuanoliagMaestra_Info.FieldNames FieldsMaestra { get; set; }
+            public CLS_gMaestraInfo.FieldNames FieldsMaestra { get; set; }
             public CLS_GruposComprobantesBAL GruposBAL { get; set; }
             public CLS_GruposNombresBAL GruposNombresBAL { get; set; }
             public CLS_gMaestraBAL m_gMaestraBAL { get; set; }

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -151,7 +150,7 @@ namespace AuditaNET.Forms
                         // one, the screen stays open and the search is re-run.
                         if (this.SesionId > 0)
                         {
-                            var selectedRow = TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_QuanoliagMaestra_Info;
+                            var selectedRow = TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo;
                             if (selectedRow != null)
                             {
                                 var sessionVar = new LORVAVEX.MINETRA.CoreFoundation.eBook.CLS_SESS_VARS(this.SesionId.ToString())
@@ -208,7 +207,7 @@ namespace AuditaNET.Forms
                         var ctrltmp = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CLS_gMaestraSAT_BAL();
                         using (var frm = new xANV100010())
                         {
-                            var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_QuanoliagMaestra_Info;
+                            var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo;
 
                             var tmpGmaestra = new CLS_gMaestraInfo()
                             {
@@ -262,7 +261,7 @@ namespace AuditaNET.Forms
                         using (var frm = new xANV100010())
                         {
                             // This handler reads the row as the Guardata voucher type, while the
-                            // XML, print and PDF handlers read it as CLS_QuanoliagMaestra_Info.
+                            // XML, print and PDF handlers read it as CLS_gMaestraInfo.
                             // The grid's row type decides which of them get a non-null row.
                             var gMaestraInfoRow = (this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo);
                             if (gMaestraInfoRow.Cancelado == false)
@@ -311,7 +310,7 @@ namespace AuditaNET.Forms
                     {
                         // The report type is chosen from the first selected row's origin only. All
                         // rows in the batch print with that one report.
-                        var aux = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_QuanoliagMaestra_Info;
+                        var aux = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo;
 
                         var reportBAL = new LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.CLS_ReportBAL();
                         if (string.Equals(aux.Origen.Trim(), "Recibos de Nómina".Trim()))
@@ -334,7 +333,7 @@ namespace AuditaNET.Forms
 
                         for (int i = 0; i < TempGridCheckMarkSelection.SelectedCount; i++)
                         {
-                            aux = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                            aux = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
                             // Builds the report parameter as a comma-joined ID list. Selected IDs
                             // 12, 15 and 20 give "12,15,20", and a single row gives just "12".
                             if (string.IsNullOrEmpty(sb)) sb = aux.ID.ToString();
@@ -410,7 +409,7 @@ namespace AuditaNET.Forms
                     if (this.TempGridCheckMarkSelection.SelectedCount != 1)
                         throw new Exception("Solamente se puede seleccionar un comprobante");
 
-                    var aux = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_QuanoliagMaestra_Info;
+                    var aux = this.TempGridCheckMarkSelection.GetSelectedRow(0) as CLS_gMaestraInfo;
                     if (aux == null)
                         throw new Exception("El comprobante no existe");
 
@@ -566,7 +565,7 @@ namespace AuditaNET.Forms
                             var ctrltmp = new LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.CLS_gMaestraSAT_BAL();
                             for (int i = 0; i < TempGridCheckMarkSelection.SelectedCount; i++)
                             {
-                                var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                                var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
 
                                 var tmpGmaestra = new CLS_gMaestraInfo()
                                 {
@@ -700,7 +699,7 @@ namespace AuditaNET.Forms
                                 // Shows a one-based counter, e.g. "1 de 3" for the first file.
                                 splashScreenManager1.SetWaitFormDescription($"{i + 1} de {TempGridCheckMarkSelection.SelectedCount}");
 
-                                var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_QuanoliagMaestra_Info;
+                                var tmp = this.TempGridCheckMarkSelection.GetSelectedRow(i) as CLS_gMaestraInfo;
 
                                 // The output name comes from the configured name format. Two rows
                                 // that resolve to the same name overwrite each other in the

@@ -36,7 +36,7 @@ namespace AuditaNET.Forms
 {
     public partial class xANC110012 : LORVAVEX.MINETRA.WinForms.eBookGeneralRibbonForm
     {
-        List<CLS_QuanoliagMaestra_Info> m_gMaestraList, m_gMaestraVigeList, m_gMaestraCancList;
+        List<CLS_gMaestraInfo> m_gMaestraList, m_gMaestraVigeList, m_gMaestraCancList;
 
         public bool m_IsCancelledVisible { get; set; }
 
@@ -210,7 +210,7 @@ namespace AuditaNET.Forms
                     ShowTaxes = generalConfig.MostrarImpuestos,
                     ShowTaxesDetail = generalConfig.MostrarImpuestosDet,
                     ShowTaxesSum = generalConfig.MostrarImpuestosSum,
-                    FieldsMaestra = new CLS_QuanoliagMaestra_Info.FieldNames(),
+                    FieldsMaestra = new CLS_gMaestraInfo.FieldNames(),
                     GruposBAL = new CLS_GruposComprobantesBAL(),
                     GruposNombresBAL = new CLS_GruposNombresBAL(),
                     m_gMaestraBAL = new CLS_gMaestraBAL(),
@@ -253,7 +253,7 @@ namespace AuditaNET.Forms
                     ShowTaxes = generalConfig.MostrarImpuestos,
                     ShowTaxesDetail = generalConfig.MostrarImpuestosDet,
                     ShowTaxesSum = generalConfig.MostrarImpuestosSum,
-                    FieldsMaestra = new CLS_QuanoliagMaestra_Info.FieldNames(),
+                    FieldsMaestra = new CLS_gMaestraInfo.FieldNames(),
                     GruposBAL = new CLS_GruposComprobantesSAT_BAL(),
                     GruposNombresBAL = new CLS_GruposNombresSAT_BAL(),
                     m_gMaestraBAL = new CLS_gMaestraSAT_BAL(),
@@ -468,7 +468,7 @@ namespace AuditaNET.Forms
         /// Converts an amount to local currency and applies the accounting sign for the document's
         /// source and type. _gInfo.Origen must not be null, since it is trimmed before any check.
         /// </summary>
-        private double ToCurrency(double _value, CLS_QuanoliagMaestra_Info _gInfo)
+        private double ToCurrency(double _value, CLS_gMaestraInfo _gInfo)
         {
             // Any exchange rate of 0, 1, 10, 100 or 1000 is treated as no rate and replaced by 1,
             // and so is any rate on a document whose currency is MXN or PESOS after trimming and

@@ -1,5 +1,5 @@
 using System;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;

@@ -1,5 +1,5 @@
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.EntityObjects;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 using static LORVAVEX.PROCNASA.GLOBAL;
 using System;
 using System.Collections.Generic;

@@ -29,7 +29,7 @@ IF OBJECT_ID('UsuariosPermisos') IS NULL
 CREATE TABLE dbo.UsuariosPermisos (Login NVARCHAR(50) NOT NULL, Satelite NVARCHAR(20) NOT NULL, Posicion INT NOT NULL, Permitido BIT NOT NULL,
     PRIMARY KEY (Login, Satelite, Posicion));
 GO
--- Series and branches assigned to users (VeldeTix CLS_QuanoliagMaestra_DAL); a restriction is on while its book is
+-- Series and branches assigned to users (VeldeTix CLS_gMaestra_DAL); a restriction is on while its book is
 -- registered and active (41_UserRestricciones.sql) and the user has rows in it.
 IF OBJECT_ID('Aud_UserSerie') IS NULL
 CREATE TABLE Aud_UserSerie (NUM_DOC INT NOT NULL PRIMARY KEY, Serie NVARCHAR(50) NULL, AsignadoAUsuario NVARCHAR(50) NULL);

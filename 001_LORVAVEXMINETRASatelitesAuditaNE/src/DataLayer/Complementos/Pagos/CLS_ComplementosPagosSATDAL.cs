@@ -1,5 +1,5 @@
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.BusinessLayer;
-using CLS_gMaestraInfo = VeldeTix.EntityObjects.CLS_QuanoliagMaestra_Info;
+using VeldeTix.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.eBOOK.DataLayer;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.BusinessLayer.DefaultBooks;
 using LORVAVEX.MINETRA.CoreFoundation.eBook.DataLayer;
