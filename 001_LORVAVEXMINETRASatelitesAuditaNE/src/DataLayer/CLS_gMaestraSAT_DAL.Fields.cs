@@ -1,5 +1,5 @@
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer;
-using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
+using VeldeTix.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects;
 using LORVAVEX.MINETRA.Satelites.Guardata.Core.DataLayer;
 

@@ -2,7 +2,6 @@
 
 using System;
 using VeldeTix.EntityObjects;
-using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Text;
 using System.Data;
 using System.Collections.Generic;

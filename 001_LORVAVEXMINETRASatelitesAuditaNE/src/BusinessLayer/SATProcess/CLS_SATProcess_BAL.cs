@@ -1,6 +1,5 @@
 using System;
 using VeldeTix.EntityObjects;
-using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Linq;
 using LORVAVEX.MINETRA.CoreFoundation.Common.DataLayer.DataAccess.SQL;
 using System.Data;

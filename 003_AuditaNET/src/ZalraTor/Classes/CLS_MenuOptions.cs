@@ -1,6 +1,5 @@
 using System;
 using VeldeTix.EntityObjects;
-using CLS_gMaestraSATFieldNames = VeldeTix.EntityObjects.CLS_gMaestraSATFieldNames;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
