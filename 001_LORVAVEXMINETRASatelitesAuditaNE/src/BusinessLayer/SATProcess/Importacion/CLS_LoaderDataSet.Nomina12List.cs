@@ -109,20 +109,20 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         // EmisorEntity itself, since this code never assigns it. Attributes absent
                         // in the XML are still copied across, as the defaults of the temporary
                         // entity.
-                        foreach (XmlElement _XmlADualcatElement in _XmlEmisorElement.GetElementsByTagName("nomina12:EntidadSNCF"))
+                        foreach (XmlElement _XmlEntidadSNCFElement in _XmlEmisorElement.GetElementsByTagName("nomina12:EntidadSNCF"))
                         {
-                            if (_XmlADualcatElement.Name != "nomina12:EntidadSNCF") continue;
+                            if (_XmlEntidadSNCFElement.Name != "nomina12:EntidadSNCF") continue;
 
                             CFDLib.Entities.Complementos.Nomina12.EntidadSNCFEntity _AdditionalEntity = new CFDLib.Entities.Complementos.Nomina12.EntidadSNCFEntity();
-                            foreach (XmlAttribute _XmlADCAttr in _XmlADualcatElement.Attributes)
+                            foreach (XmlAttribute _XmlEntidadSNCFAttr in _XmlEntidadSNCFElement.Attributes)
                             {
-                                switch (_XmlADCAttr.Name.ToLower())
+                                switch (_XmlEntidadSNCFAttr.Name.ToLower())
                                 {
                                     case "origenrecurso":
-                                        _AdditionalEntity.OrigenRecurso = _XmlADCAttr.Value;
+                                        _AdditionalEntity.OrigenRecurso = _XmlEntidadSNCFAttr.Value;
                                         break;
                                     case "montorecursopropio":
-                                        _AdditionalEntity.MontoRecursoPropio = Convert.ToDecimal(_XmlADCAttr.Value);
+                                        _AdditionalEntity.MontoRecursoPropio = Convert.ToDecimal(_XmlEntidadSNCFAttr.Value);
                                         break;
                                 }
                             }
