@@ -42,9 +42,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                 int NUM_DOC = IdMaestra;
                 int IdComp = IdComprobante;
-                List<DataTable> Ortop = new List<DataTable>();
+                List<DataTable> NominaTables = new List<DataTable>();
 
-                // Ortop stays empty unless Ds has a non-empty Nomina table with a Version column.
+                // NominaTables stays empty unless Ds has a non-empty Nomina table with a Version column.
                 // An empty list ends the method at the final return without touching gMaestra or
                 // gRecibos.
                 if (Ds != null)
@@ -59,23 +59,23 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                             if (Ds.Tables["Nomina"].Rows[0]["Version"].ToString() == "1.2")
                             {
                                 VerNomina = "1.2";
-                                Ortop = GetNomina12BookDataSet_List(XMLFile, ComprobanteNomina, data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString());
+                                NominaTables = GetNomina12BookDataSet_List(XMLFile, ComprobanteNomina, data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString());
                             }
                             else
                             {
                                 VerNomina = "1.1";
-                                Ortop = GetNominaBookDataSet_List(ComprobanteNomina, data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString());
+                                NominaTables = GetNominaBookDataSet_List(ComprobanteNomina, data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString());
                             }
                         }
                     }
                 }
 
-                if (Ortop.Count > 0)
+                if (NominaTables.Count > 0)
                 {
                     int num = 0;
-                    int TiDNDG = 1;
+                    int TableNumber = 1;
 
-                    foreach (DataTable dTaPrimSal in Ortop)
+                    foreach (DataTable dtNomina in NominaTables)
                     {
                         DataRow mrMaestra = data.Tables["gMaestra"].Rows[IdMaestra - 1];
                         DataRow cEncabezado = data.Tables["gComprobanteENC"].Rows[IdComprobante - 1];
@@ -87,8 +87,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         // have at least one row and carry ClaveNomina, TipoNomina, FechaPago,
                         // PeriodicidadPago, Total and Subtotal. Otherwise the indexer throws and
                         // the whole call fails through the catch below.
-                        string _ClaveNomina = dTaPrimSal.Rows[0]["ClaveNomina"] != DBNull.Value ? dTaPrimSal.Rows[0]["ClaveNomina"].ToString() : string.Empty;
-                        string _TipoNomina = dTaPrimSal.Rows[0]["TipoNomina"] != DBNull.Value ? dTaPrimSal.Rows[0]["TipoNomina"].ToString() : string.Empty;
+                        string _ClaveNomina = dtNomina.Rows[0]["ClaveNomina"] != DBNull.Value ? dtNomina.Rows[0]["ClaveNomina"].ToString() : string.Empty;
+                        string _TipoNomina = dtNomina.Rows[0]["TipoNomina"] != DBNull.Value ? dtNomina.Rows[0]["TipoNomina"].ToString() : string.Empty;
 
                         if(num > 0)
                             _ClaveNomina = _ClaveNomina.Replace(data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString().Replace("-", ""), string.Format("{0}{1}", data.Tables["gMaestra"].Rows[IdMaestra - 1]["UUID"].ToString().Replace("-", ""), num.ToString()));
@@ -96,11 +96,11 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         // The header payment date is stored as text in the same format used for
                         // FHA_ALTA and FechaInicioRelLaboral, e.g. 2021-03-05 0:00:00 for a
                         // midnight value.
-                        string _FechaPago = dTaPrimSal.Rows[0]["FechaPago"] != DBNull.Value ? Convert.ToDateTime(dTaPrimSal.Rows[0]["FechaPago"]).ToString("yyyy-MM-dd H:mm:ss") : string.Empty;
-                        string _PeriodicidadPago = dTaPrimSal.Rows[0]["PeriodicidadPago"] != DBNull.Value ? dTaPrimSal.Rows[0]["PeriodicidadPago"].ToString() : string.Empty;
+                        string _FechaPago = dtNomina.Rows[0]["FechaPago"] != DBNull.Value ? Convert.ToDateTime(dtNomina.Rows[0]["FechaPago"]).ToString("yyyy-MM-dd H:mm:ss") : string.Empty;
+                        string _PeriodicidadPago = dtNomina.Rows[0]["PeriodicidadPago"] != DBNull.Value ? dtNomina.Rows[0]["PeriodicidadPago"].ToString() : string.Empty;
 
-                        double _TotalNomina = dTaPrimSal.Rows[0]["Total"] != DBNull.Value ? Convert.ToDouble(dTaPrimSal.Rows[0]["Total"].ToString()) : 0;
-                        double _SubTotalNomina = dTaPrimSal.Rows[0]["Subtotal"] != DBNull.Value ? Convert.ToDouble(dTaPrimSal.Rows[0]["Subtotal"].ToString()) : 0;
+                        double _TotalNomina = dtNomina.Rows[0]["Total"] != DBNull.Value ? Convert.ToDouble(dtNomina.Rows[0]["Total"].ToString()) : 0;
+                        double _SubTotalNomina = dtNomina.Rows[0]["Subtotal"] != DBNull.Value ? Convert.ToDouble(dtNomina.Rows[0]["Subtotal"].ToString()) : 0;
                         // The discount is derived, not read. Subtotal 10000 and Total 8500 give
                         // Descuento 1500. A null Total counts as 0, so the discount then equals
                         // the full subtotal.
@@ -110,7 +110,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         // rows in place. Every later table becomes a new document through
                         // InsertGenericDOC, so a receipt with three tables yields the original
                         // document plus two more.
-                        if (TiDNDG == 1)
+                        if (TableNumber == 1)
                         {
                             mrMaestra["Subtotal"] = _SubTotalNomina;
                             mrMaestra["Total"] = _TotalNomina;
@@ -131,16 +131,16 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                         }
                         else
                         {
-                            // TiDNDG is 2 for the second table, so its title is the UUID with "-1"
+                            // TableNumber is 2 for the second table, so its title is the UUID with "-1"
                             // appended. The third table gets "-2", and so on.
-                            string TitleCFDI = string.Format("{0}-{1}", mrMaestra["UUID"].ToString(), (TiDNDG - 1));
+                            string TitleCFDI = string.Format("{0}-{1}", mrMaestra["UUID"].ToString(), (TableNumber - 1));
                             // NUM_DOC and IdComp are passed by reference. The detail rows below
                             // take ComprobanteId and IdOperation from whatever values this call
                             // leaves in them, not from the ones originally passed in.
                             InsertGenericDOC(ref NUM_DOC, ref IdComp, mrMaestra["UUID"].ToString(), TitleCFDI, true, _SubTotalNomina, _TotalNomina, _DescuentoNomina, _ClaveNomina, _TipoNomina, false, DateTime.MinValue, 0, "", _PeriodicidadPago, _FechaPago);
                         }
 
-                        foreach (DataRow dRtSecond in dTaPrimSal.Rows)
+                        foreach (DataRow dRtSecond in dtNomina.Rows)
                         {
                             // The detail key is the row count plus one, taken before the add. With
                             // 5 rows present, the new row gets NUM_DOC 6. This numbering relies on
@@ -280,7 +280,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
                         // Counts tables, so it is 1 only on the first pass, which selects the
                         // in-place update over a new document.
-                        TiDNDG += 1;
+                        TableNumber += 1;
                         num += 1;
                     }
                 }
