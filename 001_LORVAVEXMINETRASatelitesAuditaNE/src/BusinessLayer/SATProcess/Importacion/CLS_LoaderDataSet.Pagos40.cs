@@ -189,10 +189,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
                                     // With 4 payment rows already loaded, this payment gets 5.
                                     // This stays unique only while rows are only ever appended to
                                     // the table, never removed.
-                                    int natvarraInt32 = data.Tables["ComplementosPagosPago"].Rows.Count;
-                                    natvarraInt32 = natvarraInt32 + 1;
-
-                                    int vidRowPago = natvarraInt32;
+                                    int vidRowPago = data.Tables["ComplementosPagosPago"].Rows.Count + 1;
                                     DataRow newRowPago = data.Tables["ComplementosPagosPago"].NewRow();
                                     newRowPago["CVE_ENC"] = vidRowPago;
                                     newRowPago["CVE_BLOQ"] = System.DBNull.Value;
@@ -342,9 +339,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess.Imp
 
 
                                             // Links the related document to its payment through
-                                            // the payment's CVE_ENC (natvarraInt32, the same value
-                                            // as vidRowPago).
-                                            newRowDoctoRelacionado["OperacionId"] = natvarraInt32;
+                                            // the payment's CVE_ENC (vidRowPago).
+                                            newRowDoctoRelacionado["OperacionId"] = vidRowPago;
 
                                             foreach (XmlAttribute attribut in nodeDoctoRelacionado.Attributes)
                                             {
