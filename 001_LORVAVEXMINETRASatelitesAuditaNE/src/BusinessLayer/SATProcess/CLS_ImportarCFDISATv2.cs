@@ -191,7 +191,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
                             // example, two rows give 'u1','u2'.
                             UUIDsToImport += UUIDsToImport.Length > 0 ? string.Format(",'{0}'", drFile["UUID"].ToString()) : string.Format("'{0}'", drFile["UUID"].ToString());
 
-                            files.Add(string.Format("{0}{1}.xml", di.FullName, (string)drFile["UUID"].ToString()));
+                            files.Add(string.Format("{0}{1}.xml", di.FullName, drFile["UUID"].ToString()));
                             if ((Boolean)drFile["Cancelled"]) //verificar cancelada
                             {
                                 cancelados.Add(new string[] { drFile["UUID"].ToString(), drFile["DateCancellation"] == DBNull.Value ? "" : drFile["DateCancellation"].ToString() });

@@ -456,7 +456,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                 {
                     List<CLS_FieldValues> sFieldValues = new List<CLS_FieldValues>();
                     sFieldValues.Add(new CLS_FieldValues("RFC", Articulo69Info.RFC, FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("RazonSocial", Articulo69Info.RazonSocial.ToString().ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("RazonSocial", Articulo69Info.RazonSocial.ToString(), FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("IsArticulo69", (Convert.ToBoolean(Articulo69Info.IsArticulo69) ? 1 : 0).ToString(), FieldType.cteBOOLEAN));
                     sFieldValues.Add(new CLS_FieldValues("Tipo", Articulo69Info.Tipo, FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", Articulo69Info.EstatusInvestigacion, FieldType.cteCHAR));
@@ -495,15 +495,15 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     sFieldValues.Add(new CLS_FieldValues("RazonSocial", nRow["RazonSocial"].ToString(), FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("IsArticulo69", (Convert.ToBoolean(nRow["IsArticulo69"]) ? 1 : 0).ToString(), FieldType.cteBOOLEAN));
                     sFieldValues.Add(new CLS_FieldValues("Tipo", nRow["Tipo"].ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", nRow["EstatusInvestigacion"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("Message", nRow["Message"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("Persona", nRow["Persona"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("FechaInicial", nRow["FechaInicial"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("FechaPublicacion", nRow["FechaPublicacion"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("FechaListaSAT", nRow["FechaListaSAT"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("FechaActualizacionLista", nRow["FechaActualizacionLista"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("FechaValidacionRFC", nRow["FechaValidacionRFC"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("Origen", nRow["Origen"].ToString().ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", nRow["EstatusInvestigacion"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("Message", nRow["Message"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("Persona", nRow["Persona"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("FechaInicial", nRow["FechaInicial"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("FechaPublicacion", nRow["FechaPublicacion"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("FechaListaSAT", nRow["FechaListaSAT"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("FechaActualizacionLista", nRow["FechaActualizacionLista"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("FechaValidacionRFC", nRow["FechaValidacionRFC"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("Origen", nRow["Origen"].ToString(), FieldType.cteCHAR));
                     CLS_MAESTRA CLS_MAESTRBL = new CLS_MAESTRA() { ConnectionString = ConnectionString };
                     HeaderTableName = CLS_MAESTRBL.GetHeaderTableName(BookName);
                     if (!string.IsNullOrEmpty(HeaderTableName))
@@ -525,7 +525,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                 {
                     List<CLS_FieldValues> sFieldValues = new List<CLS_FieldValues>();
                     sFieldValues.Add(new CLS_FieldValues("RFC", Articulo69Info.RFC, FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("RazonSocial", Articulo69Info.RazonSocial.ToString().ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("RazonSocial", Articulo69Info.RazonSocial.ToString(), FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("IsArticulo69", (Convert.ToBoolean(Articulo69Info.IsArticulo69) ? 1 : 0).ToString(), FieldType.cteBOOLEAN));
                     sFieldValues.Add(new CLS_FieldValues("Tipo", Articulo69Info.Tipo, FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", Articulo69Info.EstatusInvestigacion, FieldType.cteCHAR));
@@ -562,15 +562,15 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.Articulo69
                     sFieldValues.Add(new CLS_FieldValues("RazonSocial", nRow["RazonSocial"].ToString(), FieldType.cteCHAR));
                     sFieldValues.Add(new CLS_FieldValues("IsArticulo69", (Convert.ToBoolean(nRow["IsArticulo69"]) ? 1 : 0).ToString(), FieldType.cteBOOLEAN));
                     sFieldValues.Add(new CLS_FieldValues("Tipo", nRow["Tipo"].ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", nRow["EstatusInvestigacion"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("Message", nRow["Message"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("Persona", nRow["Persona"].ToString().ToString(), FieldType.cteCHAR));
-                    sFieldValues.Add(new CLS_FieldValues("FechaInicial", nRow["FechaInicial"].ToString().ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("FechaPublicacion", nRow["FechaPublicacion"].ToString().ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("EstatusInvestigacion", nRow["EstatusInvestigacion"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("Message", nRow["Message"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("Persona", nRow["Persona"].ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("FechaInicial", nRow["FechaInicial"].ToString(), FieldType.cteDATE));
+                    sFieldValues.Add(new CLS_FieldValues("FechaPublicacion", nRow["FechaPublicacion"].ToString(), FieldType.cteDATE));
                     sFieldValues.Add(new CLS_FieldValues("FechaListaSAT", nRow["FechaListaSAT"].ToString(), FieldType.cteDATE));
                     sFieldValues.Add(new CLS_FieldValues("FechaActualizacionLista", nRow["FechaActualizacionLista"].ToString(), FieldType.cteDATE));
                     sFieldValues.Add(new CLS_FieldValues("FechaValidacionRFC", nRow["FechaValidacionRFC"].ToString(), FieldType.cteDATE));
-                    sFieldValues.Add(new CLS_FieldValues("Origen", nRow["Origen"].ToString().ToString(), FieldType.cteCHAR));
+                    sFieldValues.Add(new CLS_FieldValues("Origen", nRow["Origen"].ToString(), FieldType.cteCHAR));
                     CLS_MAESTRA CLS_MAESTRBL = new CLS_MAESTRA() { ConnectionString = ConnectionString };
                     HeaderTableName = CLS_MAESTRBL.GetHeaderTableName(BookName);
                     if (!string.IsNullOrEmpty(HeaderTableName))
