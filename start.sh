@@ -10,7 +10,7 @@ cd "$(dirname "$0")"
 dotnet build AuditaNET.sln -nologo -v q >/dev/null
 bash stubs/SqlServer/start.sh
 bash stubs/SAT/start.sh "${SAT_CFDI_FOLDER:-tests/data}"
-cd 003_AuditaNET/src/bin/Debug
+cd AuditaNET/bin/Debug
 csharp -r:LORVAVEX.PROCNASA.dll Sql/CreateDatabase.cs
 export MONO_IOMAP=all
 if [ -n "${DISPLAY:-}" ]; then exec mono AuditaNET.exe "$@"; else exec xvfb-run -a mono AuditaNET.exe "$@"; fi

@@ -8,6 +8,6 @@ folder=$(cd "${1:?usage: start.sh CFDI_FOLDER [port]}" && pwd); port=${2:-${SAT_
 run=$root/run/sat; mkdir -p "$run"
 dotnet build "$here/SAT.csproj" -v q -nologo >/dev/null
 [ -f "$run/pid" ] && kill "$(cat "$run/pid")" 2>/dev/null && sleep 1
-nohup dotnet "$here/bin/Debug/SAT.dll" "$port" "$folder" "${LORVAVEX_SYS:-$root/003_AuditaNET/src/ZalraTor/Lorvavex.sys}" >"$run/sat.log" 2>&1 & echo $! >"$run/pid"
+nohup dotnet "$here/bin/Debug/SAT.dll" "$port" "$folder" "${LORVAVEX_SYS:-$root/AuditaNET/ZalraTor/Lorvavex.sys}" >"$run/sat.log" 2>&1 & echo $! >"$run/pid"
 for i in $(seq 60); do (echo >"/dev/tcp/127.0.0.1/$port") 2>/dev/null && exit 0; sleep 0.5; done
 echo "SAT stand-in did not start; see $run/sat.log" >&2; exit 1

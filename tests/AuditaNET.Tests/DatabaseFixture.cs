@@ -15,7 +15,7 @@ namespace AuditaNET.Tests
     /// </summary>
     public class DatabaseFixture
     {
-        public static readonly string ProgramFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../003_AuditaNET/src/bin/Debug"));
+        public static readonly string ProgramFolder = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../AuditaNET/bin/Debug"));
         public static readonly string DataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
 
         public DatabaseFixture()
