@@ -55,6 +55,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
 
         #region Public properties
 
+        /// <summary>
+        /// The environment variable that carries the user's password to the programs AuditaNET
+        /// starts, which leave the password empty on their command line.
+        /// </summary>
+        public const string PasswordVariable = "AUDITANET_PASSWORD";
+
         public string OptionKey { get; set; }
         public List<string> ParameterList { get; set; }
 
@@ -70,8 +76,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
                 this.PathCorp = Path;
                 // The configuration is loaded from the "Lorvavex" settings under Path and mapped
                 // onto the legacy CONN_STRING_* fields, using the same SIST/Estuder, BOOK/System
-                // pairing as VerifySelectProject.
-                if (GLOBAL.CONFIG!=null || string.IsNullOrEmpty(GLOBAL.CONFIG.SystemConnectionString))
+                // pairing as VerifySelectProject. A configuration already set with a system
+                // connection string is kept.
+                if (GLOBAL.CONFIG == null || string.IsNullOrEmpty(GLOBAL.CONFIG.SystemConnectionString))
                 {
                     GLOBAL.CONFIG = new CLS_Config99("Lorvavex",Path);
                     GLOBAL.CONFIG.Read();
@@ -89,10 +96,11 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
 
                 // Argument layout: index 0 is the login, index 1 is the password, index 2 is the
                 // option key, and everything from index 3 on goes to the option. Every problem is
-                // returned as a message, and an empty string means success.
+                // returned as a message, and an empty string means success. An empty password
+                // is taken from PasswordVariable.
                 if (Parameters.Length > 1)
                 {
-                    if (CLS_USUARIO.ExistUsuario_(Parameters[0], Parameters[1]))
+                    if (CLS_USUARIO.ExistUsuario_(Parameters[0], Parameters[1] != string.Empty ? Parameters[1] : Environment.GetEnvironmentVariable(PasswordVariable)))
                         GLOBAL.gUsuario = CLS_USUARIO.GetUsuaurioByLogin_(Parameters[0]);
                     else
                         return "El usuario especificado no existe, favor de verificar los datos.";
@@ -409,14 +417,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
                             CLS_RemoteProjectInfo _projectInfoRemote = objService.GetProject(Convert.ToInt32(projectCode));
                             if (_projectInfoRemote == null)
                             {
-                                // This overload ends the whole process with exit code 0 when the
-                                // project cannot be found or its database cannot be reached.
-                                // Control never returns to ExecuteOption, so no failure record is
-                                // produced. The int overload throws instead.
-                                MessageBox.Show(string.Format("No fue posible encontrar al proyecto [{0}] especificado en el Projects.sys", projectCode));
-                                //Salimos de la aplicación
-                                Environment.Exit (0);
-                                
+                                // As in the int overload, the failure goes back to ExecuteOption,
+                                // which answers it as a failed Response.
+                                throw new Exception(string.Format("No fue posible encontrar al proyecto [{0}] especificado en el Projects.sys", projectCode));
                             }
                             else
                             {
@@ -518,10 +521,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
                     // checked here.
                     if (!SqlHelper.VerifyDatabaseConnection(GLOBAL.CONFIG.SystemConnectionString))
                     {
-                        MessageBox.Show(string.Format("No fue posible contectarse al proyecto especificado: {0}", projectCode));
-                        //Salimos de la aplicación
-                        Environment.Exit(0);
-                        
+                        throw new Exception(string.Format("No fue posible contectarse al proyecto especificado: {0}", projectCode));
                     }
                 }
             }
@@ -725,15 +725,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
                     string[] listparamsprincipales = listaPathYparams[2].Split(' ');
                     paramList = new List<string>();
                     paramList.Add(listaPathYparams[1]);
-                    paramList.Add(listparamsprincipales[1]);
-                    paramList.Add(listparamsprincipales[2]);
-                    paramList.Add(listparamsprincipales[3]);
-                    paramList.Add(listparamsprincipales[4]);
-                    paramList.Add(listparamsprincipales[5]);
-                    paramList.Add(listparamsprincipales[6]);
-                    paramList.Add(listparamsprincipales[7]);
-                    paramList.Add(listparamsprincipales[8]);
-                    paramList.Add(listparamsprincipales[9]);
+                    // Up to nine values follow the path; trailing ones may be left out.
+                    for (int x = 1; x < listparamsprincipales.Length && x <= 9; x++)
+                        paramList.Add(listparamsprincipales[x]);
                 }
 
                 // "-1" means no path was given. ImportPath is then taken from the configured

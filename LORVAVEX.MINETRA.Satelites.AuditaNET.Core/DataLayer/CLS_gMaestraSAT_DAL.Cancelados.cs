@@ -436,7 +436,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
         }
 
         /// <summary>
-        /// Any error from the statement is discarded, and the caller gets no sign that it failed.
+        /// An error from the statement goes to the caller.
         /// </summary>
         public void ExecImport(string sql)
         {
@@ -444,8 +444,9 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
             {
                 SqlHelper.ExecuteScalar(sql, ConnectionString, 999);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                throw new Exception(string.Format("ExecImport: {0}", ex.Message));
             }
         }
 

@@ -295,10 +295,8 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
                         idpagodoc++;
                     }
 
-                    // Any exception in this block ends the tax rows for this payment only. Rows
-                    // already added and counters already advanced stay as they are, and the outer
-                    // loop goes on to the next payment. A null Impuestos, Retenciones or Traslados
-                    // collection ends up here.
+                    // Any exception in this block, a null Impuestos, Retenciones or Traslados
+                    // collection included, goes to the caller with the section's name, as in Save2.
                     try
                     {
                         foreach (CLS_ImpuestosSATInfo PagoI in Pago.Impuestos)
@@ -362,14 +360,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer
 
                         }
                     }
-                    catch (Exception)
+                    catch (Exception Ex)
                     {
-
+                        throw new Exception("Pago: " + Ex.Message);
                     }
                 }
             }
 
-            // The method always returns an empty string, whatever rows were added.
+            // An empty string means every row was added.
             return "";
         }
 

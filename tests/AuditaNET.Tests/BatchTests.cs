@@ -84,8 +84,8 @@ namespace AuditaNET.Tests
             string dir = Folder("cfdi40.xml");
             object last = null;
             // Without overwrite a CFDI already there is left as it is; by default, or with overwrite, it is put in again in place of the old one.
-            // A quoted path is read from the raw line (its flags then run to a ninth value, as the scheduler adds its [ProjectId=n]).
-            foreach (var (args, replaced) in new[] { (dir + " 0 1 0 0 0 0 0 0", false), (dir + " 0 1", false), (dir, true), ("\"" + dir + "\" 1 1 0 0 0 0 0 0 x", true) })
+            // A quoted path is read from the raw line, with up to nine values after it (the scheduler adds its [ProjectId=n]) or fewer.
+            foreach (var (args, replaced) in new[] { (dir + " 0 1 0 0 0 0 0 0", false), (dir + " 0 1", false), (dir, true), ("\"" + dir + "\" 1 1 0 0 0 0 0 0 x", true), ("\"" + dir + "\" 0 1", false) })
             {
                 var r = Run("admin admin ANRI " + args);
                 Assert.True(r.OK, r.Description);
@@ -161,6 +161,9 @@ namespace AuditaNET.Tests
             Assert.Equal(1, Count("SATWSDescarga", "IdSolicitud = @I AND IdPaquete = @P", "@I", s.IdSolicitud, "@P", s.IdSolicitud + "_01"));
             // ANDB as the request monitor starts it: "AuditaNET.exe user pass ANDB id [ProjectId=n] [EXEC]" beside itself.
             new CLS_MonitorSolicitudesCFDI_BAL().LaunchImport(new CLS_SolicitudInfo { Id = s.Id, ProjectId = 1 });
+            // The password reaches it through its environment: no command line, which other users can read, holds it.
+            foreach (string proc in Directory.GetDirectories("/proc"))
+                try { Assert.DoesNotContain("admin\0admin\0ANDB", File.ReadAllText(Path.Combine(proc, "cmdline"))); } catch (IOException) { }
             for (int i = 0; i < 240 && bal.GetEntityObject(s.Id).EstatusAuditaNET != CLS_SolicitudInfo.Estatus.ImportacionCompleta; i++) System.Threading.Thread.Sleep(500);
             Assert.Equal(CLS_SolicitudInfo.Estatus.ImportacionCompleta, bal.GetEntityObject(s.Id).EstatusAuditaNET);
             object id = Sql("SELECT NUM_DOC FROM gMaestraSAT WHERE UUIDSAT = @U AND TotalSAT = 1160 AND VersionSAT = '3.3' AND AnioSAT = 2021", "@U", Uuid33);
@@ -182,10 +185,12 @@ namespace AuditaNET.Tests
         [InlineData("admin admin ANCM 2023-03-01 2023-03-31 2 0 1 0", "PerformEnvioSolicitud: El parámetro correspondiente al tipo de comprobante no es correcto, debe ser 0 para emitidos y 1 para recibidos.")]
         [InlineData("admin admin ANDA 0", "PerformDescargaCFDI: No se recibió el Id de la solicitud.")]
         [InlineData("admin admin ANDB 999", "PerformImportacionCFDI: No se ha cargado la solicitud.")]
+        [InlineData("admin admin ANDB 1 [ProjectId=2]", "No fue posible contectarse al proyecto especificado: 2")]
         [InlineData("admin admin ANRI /no/existe 0 1", "Importarción_Manual: StartImport: Could not find a part of the path")]
         public void AFailedOptionAnswersAFailedResponseWithItsReason(string args, string reason)
         {
             var r = Run(args);
+            DatabaseFixture.Configure(); // a project that fails to open stays in GLOBAL.CONFIG
             Assert.False(r.OK);
             Assert.StartsWith(reason, r.Description);
             Assert.Contains("<Campo2>False</Campo2>", r.Data);

@@ -32,6 +32,21 @@ namespace AuditaNET.Tests
             create.WaitForExit();
             if (create.ExitCode != 0 || output.Contains("Exception")) throw new Exception("CreateDatabase: " + output);
 
+            Configure();
+            // Project 1 of Projects.sys on this run's databases, for the runs the program starts with [ProjectId=1].
+            var projects = System.Xml.Linq.XDocument.Load(Path.Combine(ProgramFolder, "Projects.sys"));
+            foreach (var e in projects.Descendants().Where(e => e.Name.LocalName.EndsWith("Database")))
+                e.Value = CLS_Encryption.Encrypt(CLS_Encryption.Decrypt(e.Value).Replace("AuditaNET_", run + "_"));
+            // Project 2, on a server that is gone.
+            var gone = new System.Xml.Linq.XElement(projects.Root.Element("Project"));
+            gone.Element("ProjectId").Value = CLS_Encryption.Encrypt("2");
+            gone.Element("PasswordServer").Value = CLS_Encryption.Encrypt("127.0.0.1,9");
+            projects.Root.Add(gone);
+            projects.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Projects.sys"));
+        }
+
+        public static void Configure()
+        {
             GLOBAL.CONFIG = new CLS_Config99("Lorvavex", AppDomain.CurrentDomain.BaseDirectory);
             GLOBAL.CONFIG.Read();
             GLOBAL.CONFIG.CONN_STRING_SIST = GLOBAL.CONFIG.EstuderConnectionString;
@@ -39,11 +54,6 @@ namespace AuditaNET.Tests
             GLOBAL.CONFIG.CONN_STRING_BOOK = GLOBAL.CONFIG.SystemConnectionString;
             GLOBAL.CONFIG.CLAVE_SISTEMA = "ZalraTor";
             GLOBAL.gUsuario = LORVAVEX.PROCNASA.Classes.CLS_USUARIO.GetUsuaurioByLogin_("admin");
-            // Project 1 of Projects.sys on this run's databases, for the runs the program starts with [ProjectId=1].
-            var projects = System.Xml.Linq.XDocument.Load(Path.Combine(ProgramFolder, "Projects.sys"));
-            foreach (var e in projects.Descendants().Where(e => e.Name.LocalName.EndsWith("Database")))
-                e.Value = CLS_Encryption.Encrypt(CLS_Encryption.Decrypt(e.Value).Replace("AuditaNET_", run + "_"));
-            projects.Save(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Projects.sys"));
         }
     }
 

@@ -8,6 +8,7 @@ using System.IO;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.EntityObjects.SATProcess;
 using System.Data;
 using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess;
+using LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes;
 using DevExpress.XtraEditors;
 using System.Threading;
 using CFDlib;
@@ -2177,13 +2178,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Process p = new Process();
             p.StartInfo.FileName = Path.Combine(Application.StartupPath, "AuditaNET.exe");
             string arguments = string.Format(@"{0} {1} {2} {3} [ProjectId={4}]",
-                            PROCNASA.GLOBAL.gUsuario.Login, PROCNASA.GLOBAL.gUsuario.Password,
+                            PROCNASA.GLOBAL.gUsuario.Login, "\"\"",
                             "ANBM",
                             CurrentSettings.Id.ToString(),
                             PROCNASA.GLOBAL.CONFIG.ProjectCode);
             p.StartInfo.Arguments = arguments;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, PROCNASA.GLOBAL.gUsuario.Password);
             p.Start();
             DownloadRunning = true;
 
@@ -2194,13 +2196,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Process p = new Process();
             p.StartInfo.FileName = Path.Combine(Application.StartupPath, "AuditaNET.exe");
             string arguments = String.Format(@"{0} {1} {2} {3} 0 [ProjectId={4}]",
-                            PROCNASA.GLOBAL.gUsuario.Login, PROCNASA.GLOBAL.gUsuario.Password,
+                            PROCNASA.GLOBAL.gUsuario.Login, "\"\"",
                             "ANBN",
                             CurrentSettings.Id.ToString(),
                             PROCNASA.GLOBAL.CONFIG.ProjectCode);
             p.StartInfo.Arguments = arguments;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, PROCNASA.GLOBAL.gUsuario.Password);
             p.Start();
             ImportRunning = true;
         }
@@ -2210,13 +2213,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Process p = new Process();
             p.StartInfo.FileName = Path.Combine(Application.StartupPath, "AuditaNET.exe");
             string arguments = string.Format(@"{0} {1} {2} {3} 1 [ProjectId={4}]",
-                            PROCNASA.GLOBAL.gUsuario.Login, PROCNASA.GLOBAL.gUsuario.Password,
+                            PROCNASA.GLOBAL.gUsuario.Login, "\"\"",
                             "ANBN",
                             CurrentSettings.Id.ToString(),
                             PROCNASA.GLOBAL.CONFIG.ProjectCode);
             p.StartInfo.Arguments = arguments;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, PROCNASA.GLOBAL.gUsuario.Password);
             p.Start();
             ImportReceivedRunning = true;
         }
@@ -2226,7 +2230,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Process p = new Process();
             p.StartInfo.FileName = Path.Combine(Application.StartupPath, "AuditaNET.exe");
             string arguments = String.Format(@"{0} {1} {2} {3} {4} [ProjectId={5}]",
-                            PROCNASA.GLOBAL.gUsuario.Login, PROCNASA.GLOBAL.gUsuario.Password,
+                            PROCNASA.GLOBAL.gUsuario.Login, "\"\"",
                             "ANBO",
                             CurrentSettings.Id.ToString(),
                             IsAutoImport ? 1 : 0,
@@ -2234,6 +2238,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             p.StartInfo.Arguments = arguments;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, PROCNASA.GLOBAL.gUsuario.Password);
             p.Start();
         }
 
@@ -2242,13 +2247,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.SATProcess
             Process p = new Process();
             p.StartInfo.FileName = Path.Combine(Application.StartupPath, "AuditaNET.exe");
             string arguments = string.Format(@"{0} {1} {2} {3} [ProjectId={4}]",
-                            PROCNASA.GLOBAL.gUsuario.Login, PROCNASA.GLOBAL.gUsuario.Password,
+                            PROCNASA.GLOBAL.gUsuario.Login, "\"\"",
                             "ANBP",
                             Result,
                             PROCNASA.GLOBAL.CONFIG.ProjectCode);
             p.StartInfo.Arguments = arguments;
             p.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
             p.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, PROCNASA.GLOBAL.gUsuario.Password);
             p.Start();
         }
 

@@ -833,12 +833,12 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             System.Diagnostics.Process process = new System.Diagnostics.Process();
 
             process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AuditaNET.exe");
-            // The arguments are login, password, a mode token, the request number, [ProjectId=n]
-            // and [EXEC]. The mode token is the only thing that differs between LaunchDownload and
-            // LaunchImport.
+            // The arguments are login, an empty password (the password goes in the child's
+            // environment), a mode token, the request number, [ProjectId=n] and [EXEC]. The mode
+            // token is the only thing that differs between LaunchDownload and LaunchImport.
             var args = string.Format("{0} {1} {2} {3} [ProjectId={4}] [EXEC]"
                 , GLOBAL.gUsuario.Login
-                , GLOBAL.gUsuario.Password
+                , "\"\""
                 , "ANDA"
                 , _solicitudInfo.Id
                 , _solicitudInfo.ProjectId
@@ -847,6 +847,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             process.StartInfo.Arguments = args;
             process.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
             process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, GLOBAL.gUsuario.Password);
             // The child process is not awaited. Its progress is seen only through the request
             // status that later passes read from the database.
             process.Start();
@@ -861,7 +862,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             process.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AuditaNET.exe");
             var args = string.Format("{0} {1} {2} {3} [ProjectId={4}] [EXEC]"
                 , GLOBAL.gUsuario.Login
-                , GLOBAL.gUsuario.Password
+                , "\"\""
                 , "ANDB"
                 , _solicitudInfo.Id
                 , _solicitudInfo.ProjectId
@@ -870,6 +871,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.BusinessLayer.Service
             process.StartInfo.Arguments = args;
             process.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
             process.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            Environment.SetEnvironmentVariable(CLS_Execute.PasswordVariable, GLOBAL.gUsuario.Password);
             process.Start();
         }
 

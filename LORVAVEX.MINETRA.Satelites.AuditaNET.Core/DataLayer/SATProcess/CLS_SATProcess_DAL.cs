@@ -1917,7 +1917,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
             }
         }
         /// <summary>
-        /// ProcessId and the stored flag value both come from EstatusImportacion. T selects issued
+        /// ProcessId comes from EstatusImportacion, and the finish flag is set to 1. T selects issued
         /// (0) or received for both the finish flag and its retry counter.
         /// </summary>
         public void UpdateImportSATProcess(int EstatusImportacion, int T, string ErrorMessage)
@@ -1933,7 +1933,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
                 // A successful import clears the retry counter.
                 if (string.IsNullOrEmpty(ErrorMessage))
                     sql += string.Format("    UPDATE {0} SET {4}={1}, {5}=0 where ProcessId={2} {3}",
-                            ProcessTableName, EstatusImportacion, ProcessId, "\n", ImportFinished, RetryImport);
+                            ProcessTableName, 1, ProcessId, "\n", ImportFinished, RetryImport);
                 else
                 {
                     //SE DEBE PREGUNTAR SI SEARCH Y DOWNLOAD SON 1 Y EL COMENTARIO QUE SI EXISTA LUEGO QUE NO SE ACTUALICE
@@ -1945,10 +1945,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATProcess
                     // flag and keeps the retry counter. Otherwise the counter is cleared.
                     sql += string.Format("  IF @SEARCH=1 AND @DOWNLOAD=1 AND ISNULL(@COMMENTS,'')='' BEGIN {0}", "\n");
                     sql += string.Format("      UPDATE {0} SET {4}={1} where ProcessId={2} {3}",
-                            ProcessTableName, EstatusImportacion, ProcessId, "\n", ImportFinished);
+                            ProcessTableName, 1, ProcessId, "\n", ImportFinished);
                     sql += string.Format("  END ELSE BEGIN {0}", "\n");
                     sql += string.Format("      UPDATE {0} SET {4}={1}, {5}=0 where ProcessId={2} {3}",
-                            ProcessTableName, EstatusImportacion, ProcessId, "\n", ImportFinished, RetryImport);
+                            ProcessTableName, 1, ProcessId, "\n", ImportFinished, RetryImport);
                     sql += string.Format("  END {0}", "\n");
                 }
                 sql += string.Format("  COMMIT TRANSACTION {0}", "\n");

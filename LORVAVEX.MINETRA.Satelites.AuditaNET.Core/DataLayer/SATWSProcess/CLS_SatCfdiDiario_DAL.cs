@@ -1188,7 +1188,7 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.DataLayer.SATWSProcess
                     {
                         Fila["Msj"] = "OK";
                     }
-                    else if ((item.AnalisisExecutado != Diario.TiposComprobante.Ambos) || DatosBD > DatosSAT && DatosBD != 0 && DatosSAT != 0)
+                    else if ((item.AnalisisExecutado != Diario.TiposComprobante.Ambos) || DatosBD > DatosSAT && DatosBD != 0)
                     {
                         // These branches are tested in order and the first match wins. When no
                         // branch matches, Msj stays empty and Status is 0.
