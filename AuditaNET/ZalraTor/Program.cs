@@ -113,10 +113,10 @@ namespace ZalraTor
                 {
                     // Index 0 is the executable path, so at least three entries are needed for a
                     // login and password; with only the executable the main window opens with no
-                    // user set. An empty password is taken from CLS_Execute.PasswordVariable.
+                    // user set.
                     if (Parameters.Length > 2)
                     {
-                        if (LORVAVEX.PROCNASA.Classes.CLS_USUARIO.ExistUsuario_(Parameters[1], Parameters[2] != string.Empty ? Parameters[2] : Environment.GetEnvironmentVariable(CLS_Execute.PasswordVariable)))
+                        if (LORVAVEX.PROCNASA.Classes.CLS_USUARIO.ExistUsuario_(Parameters[1], CLS_Execute.PasswordOf(Parameters[2])))
                             GLOBAL.gUsuario = LORVAVEX.PROCNASA.Classes.CLS_USUARIO.GetUsuaurioByLogin_(Parameters[1]);
                         else
                         {

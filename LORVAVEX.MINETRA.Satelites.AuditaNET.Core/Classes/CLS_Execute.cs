@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
 using LORVAVEX.MINETRA.CoreFoundation.CHK_NET.EntityObjects;
 using LORVAVEX.MINETRA.CoreFoundation.Chk_Net.BusinessLayer;
 using LORVAVEX.MINETRA.CoreFoundation.MinetraLicenseService;
@@ -61,6 +60,14 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
         /// </summary>
         public const string PasswordVariable = "AUDITANET_PASSWORD";
 
+        /// <summary>
+        /// The password given on a command line, or PasswordVariable's value when it is empty.
+        /// </summary>
+        public static string PasswordOf(string argument)
+        {
+            return argument != string.Empty ? argument : Environment.GetEnvironmentVariable(PasswordVariable);
+        }
+
         public string OptionKey { get; set; }
         public List<string> ParameterList { get; set; }
 
@@ -96,11 +103,10 @@ namespace LORVAVEX.MINETRA.Satelites.AuditaNET.Core.Classes
 
                 // Argument layout: index 0 is the login, index 1 is the password, index 2 is the
                 // option key, and everything from index 3 on goes to the option. Every problem is
-                // returned as a message, and an empty string means success. An empty password
-                // is taken from PasswordVariable.
+                // returned as a message, and an empty string means success.
                 if (Parameters.Length > 1)
                 {
-                    if (CLS_USUARIO.ExistUsuario_(Parameters[0], Parameters[1] != string.Empty ? Parameters[1] : Environment.GetEnvironmentVariable(PasswordVariable)))
+                    if (CLS_USUARIO.ExistUsuario_(Parameters[0], PasswordOf(Parameters[1])))
                         GLOBAL.gUsuario = CLS_USUARIO.GetUsuaurioByLogin_(Parameters[0]);
                     else
                         return "El usuario especificado no existe, favor de verificar los datos.";
